@@ -1,0 +1,15 @@
+using DevExpress.XtraReports.UI;
+
+namespace DrasaLio.ReportEngine
+{
+    public class SQRichText : XRRichText
+    {
+        #region Constructors and Destructors
+
+        public SQRichText() {
+
+        }
+
+        #endregion
+    }
+}

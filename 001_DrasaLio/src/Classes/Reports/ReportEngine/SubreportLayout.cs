@@ -1,0 +1,11 @@
+using DevExpress.XtraPrinting;
+
+namespace DrasaLio.ReportEngine
+{
+    internal class SubreportLayout : ReportLayout
+    {
+        public SubreportLayout() : base() { 
+        }
+
+    }
+}

@@ -1,0 +1,3 @@
+namespace DrasaLio.DynamicScripting {
+    public enum ScriptingLanguages { Unknown, CSharp, VisualBasic }
+}

@@ -1,0 +1,11 @@
+namespace DrasaLio.Messaging{
+    public enum Messages {
+        RefreshDataDictionary,
+        RefreshSchedules,
+        RefreshSecurity,
+        RefreshUIReports,
+        RefreshDatasources,
+        RefreshReports,
+        RefreshUITemplates
+    }
+}

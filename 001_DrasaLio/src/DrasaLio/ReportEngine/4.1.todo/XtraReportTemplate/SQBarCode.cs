@@ -1,0 +1,9 @@
+namespace DrasaLio.ReportEngine
+{
+    public class SQBarCode : DevExpress.XtraReports.UI.XRBarCode
+    {
+        public SQBarCode()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DrasaLio.ReportEngine
+{
+    public class SQCheckbox : DevExpress.XtraReports.UI.XRCheckBox
+    {
+        public SQCheckbox()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DrasaLio.ReportEngine
+{
+    public class SQLabel : DevExpress.XtraReports.UI.XRLabel
+    {
+        public SQLabel()
+        {
+        }
+    }
+}

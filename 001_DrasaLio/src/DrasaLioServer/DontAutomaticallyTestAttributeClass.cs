@@ -1,0 +1,10 @@
+namespace DrasaLio.Library
+{
+    [AttributeUsage(AttributeTargets.All)]
+    public class DontAutomaticallyTestAttribute : Attribute
+    {
+        public DontAutomaticallyTestAttribute() 
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace DrasaLio.ReportEngine;
+
+public class ChartFieldCollection : ReportFieldCollection<ChartField>
+{
+    internal string Area;
+}

@@ -1,0 +1,13 @@
+using DrasaLio.Localization;
+
+namespace DrasaLio.Filtering;
+
+public class OperatorLess : Operator
+{
+    public OperatorLess()
+        : base()
+    {
+        _name = "less than";
+        _hasNotVersion = false;
+    }
+}

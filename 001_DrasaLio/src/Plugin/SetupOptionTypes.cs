@@ -1,0 +1,32 @@
+namespace DrasaLio.Plugins;
+
+/// <summary>
+/// The type of value to prompt the user for.
+/// </summary>
+public enum SetupOptionTypes
+{
+	/// <summary>
+	/// A Yes/No or True/False value (prompt with a checkbox).
+	/// </summary>
+	Logical,
+
+	/// <summary>
+	/// A list of options to choose from.
+	/// </summary>
+	OptionList,
+
+	/// <summary>
+	/// A Password (prompt with a TextBox and mask characters as they type).
+	/// </summary>
+	Password,
+
+	/// <summary>
+	/// Plain text (prompt with a TextBox).
+	/// </summary>
+	Text,
+
+	/// <summary>
+	/// A connection string.
+	/// </summary>
+	ConnectionString
+}

@@ -1,0 +1,9 @@
+using DevExpress.XtraPivotGrid;
+
+namespace DrasaLio.ReportEngine
+{
+    public class CrossTabFieldCollection : ReportFieldCollection<CrossTabField>
+    {
+        internal PivotArea? Area;
+    }
+}

@@ -1,0 +1,92 @@
+namespace DrasaLio.ReportEngine;
+
+/// <summary>
+/// Defines an enum for the file extensions.
+/// </summary>
+public enum FileTypes
+{
+	/// <summary>
+	/// Not a valid file type.
+	/// </summary>
+	None,
+
+	/// <summary>
+	/// CSV – for Microsoft Excel
+	/// </summary>
+	CSV,
+
+	/// <summary>
+	/// HTML File – for Web pages.
+	/// </summary>
+	HTML,
+
+	/// <summary>
+	/// BMP – raster (bit-mapped) format.
+	/// </summary>
+	BMP,
+
+	/// <summary>
+	/// GIF file.
+	/// </summary>
+	GIF,
+
+	/// <summary>
+	/// JPG file.
+	/// </summary>
+	JPG,
+
+	/// <summary>
+	/// PNG file.
+	/// </summary>
+	PNG,
+
+	/// <summary>
+	/// TIFF file.
+	/// </summary>
+	TIFF,
+
+	/// <summary>
+	/// Mime HTML Report file – for Microsoft Word documents.
+	/// </summary>
+	MHT,
+
+	/// <summary>
+	/// Portable Document Format file – for viewing in Adobe Acrobat Reader.
+	/// </summary>
+	PDF,
+
+	/// <summary>
+	/// RTF file – for versions of Microsoft Word prior to 2007.
+	/// </summary>
+	RTF,
+
+	/// <summary>
+	/// Text file – can be used with programs like Notepad.
+	/// </summary>
+	Text,
+
+	/// <summary>
+	/// XLS file – for Microsoft Excel versions 97-2003.
+	/// </summary>
+	XLS,
+
+	/// <summary>
+	/// XLSX file – for Microsoft Excel 2007 and newer.
+	/// </summary>
+	XLSX,
+
+	/// <summary>
+	/// Microsoft Excel XLS file with full formatting of the report.
+	/// </summary>
+	XLSFullFormat,
+
+	/// <summary>
+	/// Microsoft Excel XLSX file with full formatting of the report.
+	/// </summary>
+	XLSXFullFormat,
+
+	/// <summary>
+	/// XML file - can be used with Visio.
+	/// </summary>
+	XML
+}

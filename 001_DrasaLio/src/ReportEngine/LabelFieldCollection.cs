@@ -1,0 +1,8 @@
+namespace DrasaLio.ReportEngine;
+
+public class LabelFieldCollection : ReportFieldCollection<LabelField>
+{
+    public LabelFieldCollection()
+    {
+    }
+}

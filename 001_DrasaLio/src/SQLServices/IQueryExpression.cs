@@ -1,0 +1,7 @@
+namespace DrasaLio.SQLServices
+{
+  public interface IQueryExpression : ISQLElement
+  {
+    UnionType UnionOperator { get; set; }
+  }
+}

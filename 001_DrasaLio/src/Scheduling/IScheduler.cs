@@ -1,0 +1,15 @@
+using System;
+using DrasaLio.Collections;
+
+namespace DrasaLio.Scheduling
+{
+  public interface IScheduler
+  {
+    global::Quartz.IScheduler Quartz { get; }
+    ISchedulerService Service { get; }
+    IKeyedCollection<ISchedule> Schedules { get; }
+    void RunScheduleByID(Guid id);
+    int ErrorCode { get; set; }
+    void HandleRenamedUser(string oldname, string newname);
+  }
+}

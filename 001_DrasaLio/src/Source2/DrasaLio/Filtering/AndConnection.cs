@@ -1,0 +1,10 @@
+namespace DrasaLio.Filtering;
+
+public class AndConnection: FilterConnection
+{
+    public AndConnection()
+    {
+        _name = "and";
+    }
+    
+}
