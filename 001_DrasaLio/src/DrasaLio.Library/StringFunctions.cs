@@ -80,7 +80,7 @@ public static class StringFunctions
     /// <summary>
     /// Adds a trailing backslash to a path.
     /// </summary>
-    public static string AddBS(string path)
+    public static string AddBS(this string path)
     {
         if (string.IsNullOrEmpty(path))
         {
@@ -451,7 +451,7 @@ public static class StringFunctions
     }
 
     /// <exception cref="ArgumentNullException"></exception>
-    public static string? EncryptString(string plainText, string sharedSecret)
+    public static string? EncryptString(this string plainText, string sharedSecret)
     {
         if (string.IsNullOrEmpty(plainText))
         {
@@ -489,7 +489,7 @@ public static class StringFunctions
         return outStr;
     }
 
-    public static string? DecryptString(string cipherText, string sharedSecret)
+    public static string? DecryptString(this string cipherText, string sharedSecret)
     {
 
         if (string.IsNullOrEmpty(cipherText))

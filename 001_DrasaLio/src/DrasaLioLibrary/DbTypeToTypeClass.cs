@@ -117,13 +117,13 @@ namespace DrasaLio.Library
         }
 
 
-        public static Type ToNetType(DbType dbType) => Find(dbType).Type;
+        public static Type ToNetType(this DbType dbType) => Find(dbType).Type;
 
-        public static Type ToNetType(SqlDbType sqlDbType) => Find(sqlDbType).Type;
+        public static Type ToNetType(this SqlDbType sqlDbType) => Find(sqlDbType).Type;
 
-        public static DbType ToDbType(Type type) => Find(type).DbType;
+        public static DbType ToDbType(this Type type) => Find(type).DbType;
 
-        public static DbType ToDbType(SqlDbType sqlDbType) => Find(sqlDbType).DbType;
+        public static DbType ToDbType(this SqlDbType sqlDbType) => Find(sqlDbType).DbType;
 
         public static SqlDbType ToSqlDbType(Type type) => Find(type).SqlDbType;
 

@@ -4,18 +4,18 @@ namespace DrasaLio.Library
 {
     public static class ObjectFunctions
     {
-        public static string GetClassName(object item) 
+        public static string GetClassName(this object item) 
         {
             var classname = item.GetType().ToString();
             return classname.Substring(classname.LastIndexOf(".") + 1);
         }
 
-        public static string GetClassName(string fullClass)
+        public static string GetClassName(this string fullClass)
         {
             return fullClass.Substring(fullClass.LastIndexOf(".") + 1);
         }
 
-        public static string GetFullClassName(string className, Type referenceClass)
+        public static string GetFullClassName(this string className, Type referenceClass)
         {
             var classname = referenceClass.ToString();
             return classname.Substring(0, classname.LastIndexOf(".") + 1) + className;

@@ -9,7 +9,7 @@ namespace DrasaLio.Library
         /// </summary>
         /// <param name="datetime"></param>
         /// <returns></returns>
-        public static DateTime SetMaxTime(DateTime datetime)
+        public static DateTime SetMaxTime(this DateTime datetime)
         {
             return new DateTime(datetime.Year, datetime.Month, datetime.Day, 23, 59, 59);
         }
@@ -19,7 +19,7 @@ namespace DrasaLio.Library
         /// </summary>
         /// <param name="datetime"></param>
         /// <returns></returns>
-        public static DateTime SetMinTime(DateTime datetime)
+        public static DateTime SetMinTime(this DateTime datetime)
         {
             return new DateTime(datetime.Year, datetime.Month, datetime.Day, 0, 0, 0);
         }
