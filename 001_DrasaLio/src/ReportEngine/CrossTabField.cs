@@ -4,7 +4,6 @@ using DrasaLio.DataDictionary;
 using DevExpress.XtraPivotGrid;
 using DevExpress.XtraReports.UserDesigner;
 using DrasaLio.Library;
-using System.Windows.Forms;
 
 namespace DrasaLio.ReportEngine
 {

@@ -4,7 +4,6 @@ using DrasaLio.SQLServices;
 using DrasaLio.Collections;
 using DrasaLio.DataDictionary;
 using DrasaLio.Storage;
-using DrasaLio.DataAccess;
 using DrasaLio.Security;
 
 namespace DrasaLio.ReportEngine

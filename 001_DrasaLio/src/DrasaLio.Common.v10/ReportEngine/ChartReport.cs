@@ -14,7 +14,6 @@ using DevExpress.XtraReports.UI;
 using DevExpress.XtraPrinting;
 using DrasaLio.DataDictionary;
 using DrasaLio.ConfigurationManager;
-using DrasaLio.Databases;
 using DrasaLio.ExpressionEvaluator;
 using System.Collections.Specialized;
 using DashStyle = DevExpress.XtraCharts.DashStyle;

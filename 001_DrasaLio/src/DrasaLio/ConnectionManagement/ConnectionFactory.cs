@@ -10,8 +10,6 @@ using DrasaLio.Security;
 using System.Collections.Generic;
 using DrasaLio.DataDictionary;
 using System.Collections.ObjectModel;
-using RuntimeConstants;
-using DrasaLio.MetadataRepository;
 using Microsoft.Extensions.Logging;
 
 namespace DrasaLio.ConnectionManagement

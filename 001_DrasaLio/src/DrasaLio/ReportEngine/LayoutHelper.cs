@@ -11,11 +11,7 @@ using DrasaLio.ExpressionEvaluator;
 using DrasaLio.Filtering;
 using DrasaLio.Library;
 using DrasaLio.Localization;
-using DrasaLio.Pivot;
-using DrasaLio.PivotLayout;
-using DrasaLio.Reports.ReportEngine.Linq;
 using DrasaLio.Security;
-using DrasaLio.TemporalFragments;
 
 using System;
 using System.Collections.Generic;

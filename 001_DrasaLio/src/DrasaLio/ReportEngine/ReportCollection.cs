@@ -16,15 +16,9 @@ using System.Linq.Expressions;
 using System.Collections;
 using DrasaLio.Plugins;
 using DrasaLio.Localization;
-using DrasaLio.ReportEngine.Summaries;
-using DrasaLio.ReportEngine.Triggers;
-using DrasaLio.Reports;
 using DrasaLio.Licensing;
-using DrasaLio.ExpressionEvaluator.Exceptions;
-using DrasaLio.Schedule;
 using System.Xml;
 using System.Runtime.Serialization;
-using DrasaLio.Integration;
 using Microsoft.Extensions.Logging;
 using Microsoft.EntityFrameworkCore;
 

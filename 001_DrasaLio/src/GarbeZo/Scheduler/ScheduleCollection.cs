@@ -9,7 +9,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using Microsoft.EntityFrameworkCore;
 using DrasaLio.Scheduling;
-using DrasaLio.Utilities;
 using Microsoft.Extensions.DependencyInjection;
 using DrasaLio.ConfigurationManager;
 

@@ -13,7 +13,6 @@ using DrasaLio.ExpressionEvaluator;
 using DrasaLio.Library;
 using DrasaLio.Localization;
 using DrasaLio.Security;
-using DrasaLio.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -21,7 +20,6 @@ using System.Drawing;
 using System.Linq;
 using System.Threading;
 using static DrasaLio.ReportEngine.QuickReportLayoutHelper;
-using static DrasaLio.Utilities.SessionVariables;
 
 namespace DrasaLio.ReportEngine
 {

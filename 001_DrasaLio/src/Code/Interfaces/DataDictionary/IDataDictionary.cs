@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using DrasaLio.Collections;
 using DrasaLio.Security;
-using DrasaLio.XmlSerializing;
 
 namespace DrasaLio.DataDictionary {
     [Description("Represents a table in the data dictionary.")]

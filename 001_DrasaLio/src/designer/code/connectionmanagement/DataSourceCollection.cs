@@ -6,26 +6,17 @@ using System.ComponentModel;
 using System.IO;
 using DrasaLio.ConfigurationManager;
 using DrasaLio.Library;
-using DrasaLio.PluginInterfaces;
-using DrasaLio.BusinessClasses.BusinessInterfaces;
-using DrasaLio.Property;
-using DrasaLio.Report;
 
 using System.Runtime.InteropServices;
 using System.Linq;
-using DrasaLio.WinDesigner;
 using DrasaLio.DataDictionary;
 using DrasaLio.Localization;
 using DrasaLio.Security;
 using DrasaLio.Plugins;
 using Microsoft.Extensions.Logging;
-using DrasaLio.Designer;
 using System.Transactions;
 using Microsoft.EntityFrameworkCore;
 using DrasaLio.Connections;
-using DrasaLio.Report.Reserved;
-using DrasaLio.ConfigurationManager.Net9;
-using DrasaLio.Plugins.Netstandard20;
 
 namespace DrasaLio.ConnectionManagement
 {

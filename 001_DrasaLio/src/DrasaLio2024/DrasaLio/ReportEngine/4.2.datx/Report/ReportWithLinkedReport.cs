@@ -1,5 +1,4 @@
 using DrasaLio.Library;
-using DrasaLio.ReportEngine.Properties;
 using System.Collections.Specialized;
 using System.Xml;
 
