@@ -20,7 +20,7 @@ namespace DrasaLio.Library
         /// <summary>
         /// Converts an html color (#RRGGBB, #RGB or a color name) to a color; an empty string gives an empty color
         /// </summary>
-        public static Color FromHtmlHexadecimal(string html)
+        public static Color FromHtmlHexadecimal(this string html)
         {
             if (string.IsNullOrWhiteSpace(html))
             {

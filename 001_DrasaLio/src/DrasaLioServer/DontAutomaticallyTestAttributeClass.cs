@@ -1,3 +1,5 @@
+using System;
+
 namespace DrasaLio.Library
 {
     [AttributeUsage(AttributeTargets.All)]

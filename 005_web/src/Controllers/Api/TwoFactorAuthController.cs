@@ -7,6 +7,7 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Linq;
 using DrasaLio.Collections;
+using DrasaLio.Library;
 
 namespace DrasaLio.Web
 {
