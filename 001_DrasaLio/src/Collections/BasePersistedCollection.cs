@@ -212,7 +212,7 @@ namespace DrasaLio.Collections
 							item.Changed = false;
 
 							if (checkForDuplicates &&
-								(this.Any(i => i.ID == item.ID) || (!_allowDuplicateNames && IsDuplicateName(item))))
+								(this[item.ID] != null || (!_allowDuplicateNames && IsDuplicateName(item))))
 							{
 								continue;
 							}

@@ -87,5 +87,34 @@ namespace DrasaLio.Tests.Collections
 			Assert.Equal(id, sales.ID);
 			Assert.False(sales.Internal);
 		}
+
+		[Fact]
+		public void ALaterDatabaseAddsOnlyItemsNotAlreadyLoaded()
+		{
+			using var first = new SQLiteTestProvider();
+			using var second = new SQLiteTestProvider();
+			var roles = new TestRoleCollection(first);
+			roles.CreateTable();
+			TestRole admin = roles.New("Administrator");
+			roles.SaveItem(admin);
+			roles.Provider = second;
+			roles.CreateTable();
+			roles.SaveItem(admin);
+			roles.Remove(admin);
+			roles.SaveItem(roles.New("administrator"));
+			roles.SaveItem(roles.New("Sales"));
+
+			var loaded = new TestRoleCollection(first, allowMultipleConnections: true);
+			using (var conn = first.GetConnection())
+			{
+				loaded.LoadCollection(conn, false);
+			}
+			using (var conn = second.GetConnection())
+			{
+				loaded.LoadCollection(conn, true);
+			}
+
+			Assert.Equal(new[] { "Administrator", "Sales" }, loaded.Select(r => r.Name));
+		}
 	}
 }
