@@ -26,10 +26,5 @@ namespace DrasaLio.Collections
 				}
 			}
 		}
-
-		public override string ToString()
-		{
-			return Name;
-		}
 	}
 }
