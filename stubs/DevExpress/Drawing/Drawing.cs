@@ -9,6 +9,21 @@ namespace DevExpress.Drawing
 
 	public enum DXGraphicsUnit { World = 0, Display = 1, Pixel = 2, Point = 3, Inch = 4, Document = 5, Millimeter = 6 }
 
+	/// <summary>Converts a font to and from its invariant text form ("Arial, 9.75pt, style=Bold").</summary>
+	public class DXFontConverter : System.ComponentModel.TypeConverter
+	{
+		public override bool CanConvertFrom(System.ComponentModel.ITypeDescriptorContext context, Type sourceType) => sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
+		public override bool CanConvertTo(System.ComponentModel.ITypeDescriptorContext context, Type destinationType) => destinationType == typeof(string) || base.CanConvertTo(context, destinationType);
+		public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) => value is string s ? DXFont.Parse(s) : base.ConvertFrom(context, culture, value);
+		public override object ConvertTo(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
+		{
+			if (destinationType == typeof(string))
+				return value is DXFont f ? f.ToInvariantString() : "";
+			return base.ConvertTo(context, culture, value, destinationType);
+		}
+	}
+
+	[System.ComponentModel.TypeConverter(typeof(DXFontConverter))]
 	public class DXFont : ICloneable
 	{
 		public DXFont(string name, float size) : this(name, size, DXFontStyle.Regular, DXGraphicsUnit.Point) { }

@@ -446,7 +446,7 @@ namespace DevExpress.XtraReports.UI
 				if (pi.PageInfo == PageInfo.DateTime) item.Text = ReportExpression.Format(string.IsNullOrEmpty(pi.Format) ? "{0}" : pi.Format, DateTime.Now);
 				else if (pi.PageInfo == PageInfo.UserName) item.Text = Environment.UserName;
 			}
-			if (c is XRPictureBox || c is XRBarCode || c is XRShape || c is XRZipCode)
+			if (c is XRPictureBox || c is XRChart || c is XRBarCode || c is XRShape || c is XRZipCode)
 				item.IsPicture = true;
 			bool b4 = false;
 			var url = Bind(c, "NavigateUrl", scope, ref b4);
