@@ -314,7 +314,18 @@ namespace DevExpress.Drawing.Printing
 		LetterExtra = 50, LegalExtra = 51, TabloidExtra = 52, A4Extra = 53, LetterTransverse = 54,
 		A4Transverse = 55, LetterExtraTransverse = 56, APlus = 57, BPlus = 58, LetterPlus = 59, A4Plus = 60,
 		A5Transverse = 61, B5Transverse = 62, A3Extra = 63, A5Extra = 64, B5Extra = 65, A2 = 66,
-		A3Transverse = 67, A3ExtraTransverse = 68, A6 = 70,
+		A3Transverse = 67, A3ExtraTransverse = 68, JapaneseDoublePostcard = 69, A6 = 70, JapaneseEnvelopeKakuNumber2 = 71,
+		JapaneseEnvelopeKakuNumber3 = 72, JapaneseEnvelopeChouNumber3 = 73, JapaneseEnvelopeChouNumber4 = 74,
+		LetterRotated = 75, A3Rotated = 76, A4Rotated = 77, A5Rotated = 78, B4JisRotated = 79, B5JisRotated = 80,
+		JapanesePostcardRotated = 81, JapaneseDoublePostcardRotated = 82, A6Rotated = 83, JapaneseEnvelopeKakuNumber2Rotated = 84,
+		JapaneseEnvelopeKakuNumber3Rotated = 85, JapaneseEnvelopeChouNumber3Rotated = 86, JapaneseEnvelopeChouNumber4Rotated = 87,
+		B6Jis = 88, B6JisRotated = 89, Standard12x11 = 90, JapaneseEnvelopeYouNumber4 = 91, JapaneseEnvelopeYouNumber4Rotated = 92,
+		Prc16K = 93, Prc32K = 94, Prc32KBig = 95, PrcEnvelopeNumber1 = 96, PrcEnvelopeNumber2 = 97, PrcEnvelopeNumber3 = 98,
+		PrcEnvelopeNumber4 = 99, PrcEnvelopeNumber5 = 100, PrcEnvelopeNumber6 = 101, PrcEnvelopeNumber7 = 102,
+		PrcEnvelopeNumber8 = 103, PrcEnvelopeNumber9 = 104, PrcEnvelopeNumber10 = 105, Prc16KRotated = 106, Prc32KRotated = 107,
+		Prc32KBigRotated = 108, PrcEnvelopeNumber1Rotated = 109, PrcEnvelopeNumber2Rotated = 110, PrcEnvelopeNumber3Rotated = 111,
+		PrcEnvelopeNumber4Rotated = 112, PrcEnvelopeNumber5Rotated = 113, PrcEnvelopeNumber6Rotated = 114,
+		PrcEnvelopeNumber7Rotated = 115, PrcEnvelopeNumber8Rotated = 116, PrcEnvelopeNumber9Rotated = 117, PrcEnvelopeNumber10Rotated = 118,
 	}
 
 	/// <summary>Page sizes in hundredths of an inch.</summary>
@@ -325,6 +336,12 @@ namespace DevExpress.Drawing.Printing
 			switch (kind)
 			{
 				case DXPaperKind.Legal: return new System.Drawing.Size(850, 1400);
+				case DXPaperKind.LetterRotated: return new System.Drawing.Size(1100, 850);
+				case DXPaperKind.A4Rotated: return new System.Drawing.Size(1169, 827);
+				case DXPaperKind.A3Rotated: return new System.Drawing.Size(1654, 1169);
+				case DXPaperKind.A5Rotated: return new System.Drawing.Size(827, 583);
+				case DXPaperKind.B4JisRotated: return new System.Drawing.Size(1433, 1012);
+				case DXPaperKind.B5JisRotated: return new System.Drawing.Size(1012, 717);
 				case DXPaperKind.A4: case DXPaperKind.A4Small: return new System.Drawing.Size(827, 1169);
 				case DXPaperKind.A3: return new System.Drawing.Size(1169, 1654);
 				case DXPaperKind.A5: return new System.Drawing.Size(583, 827);

@@ -406,46 +406,7 @@ namespace DevExpress.PivotGrid.Printing
 
 namespace DevExpress.XtraReports.UI
 {
-	/// <summary>The appearance (colours, font, alignment) of one part of a pivot grid.</summary>
-	public class XRAppearanceObject
-	{
-		public Color BackColor { get; set; } = Color.Empty;
-		public Color ForeColor { get; set; } = Color.Empty;
-		public Color BorderColor { get; set; } = Color.Empty;
-		public DXFont Font { get; set; }
-		public HorzAlignment TextHorizontalAlignment { get; set; }
-		public VertAlignment TextVerticalAlignment { get; set; }
-		public DevExpress.Utils.WordWrap WordWrap { get; set; }
-	}
-}
-
-namespace DevExpress.XtraReports.UI.PivotGrid
-{
-	public class PivotGridAppearances
-	{
-		public XRAppearanceObject Cell { get; } = new XRAppearanceObject();
-		public XRAppearanceObject FieldValue { get; } = new XRAppearanceObject();
-		public XRAppearanceObject FieldValueTotal { get; } = new XRAppearanceObject();
-		public XRAppearanceObject FieldValueGrandTotal { get; } = new XRAppearanceObject();
-		public XRAppearanceObject FieldHeader { get; } = new XRAppearanceObject();
-		public XRAppearanceObject TotalCell { get; } = new XRAppearanceObject();
-		public XRAppearanceObject GrandTotalCell { get; } = new XRAppearanceObject();
-	}
-
-	public class XRPivotGridField : PivotGridFieldBase
-	{
-		public XRPivotGridField() { }
-		public XRPivotGridField(string fieldName, PivotArea area) : base(fieldName, area) { }
-		public PivotGridAppearances Appearance { get; } = new PivotGridAppearances();
-	}
-
-	public class XRPivotGridFieldCollection : Collection<XRPivotGridField>
-	{
-		public XRPivotGridField this[string name] => this.FirstOrDefault(f => f.Name == name) ?? this.FirstOrDefault(f => f.FieldName == name);
-		public XRPivotGridField Add(string fieldName, PivotArea area) { var f = new XRPivotGridField(fieldName, area); Add(f); return f; }
-		public void AddRange(XRPivotGridField[] fields) { foreach (var f in fields) Add(f); }
-		protected override void InsertItem(int index, XRPivotGridField item) { item.Index = index; base.InsertItem(index, item); }
-	}
+	using DevExpress.XtraReports.UI.PivotGrid;
 
 	/// <summary>Report pivot grid: computes its cells from the data source when read.</summary>
 	public class XRPivotGrid : XRControl
@@ -503,4 +464,46 @@ namespace DevExpress.XtraReports.UI.PivotGrid
 		public PivotGridFieldBase GetFieldByArea(PivotArea area, int index) => Current.FieldByArea(area, index);
 		public List<PivotGridFieldBase> GetFieldsByArea(PivotArea area) => Fields.Where(f => f.Area == area).Cast<PivotGridFieldBase>().ToList();
 	}
+
+	/// <summary>The appearance (colours, font, alignment) of one part of a pivot grid.</summary>
+	public class XRAppearanceObject
+	{
+		public Color BackColor { get; set; } = Color.Empty;
+		public Color ForeColor { get; set; } = Color.Empty;
+		public Color BorderColor { get; set; } = Color.Empty;
+		public DXFont Font { get; set; }
+		public HorzAlignment TextHorizontalAlignment { get; set; }
+		public VertAlignment TextVerticalAlignment { get; set; }
+		public DevExpress.Utils.WordWrap WordWrap { get; set; }
+	}
+}
+
+namespace DevExpress.XtraReports.UI.PivotGrid
+{
+	public class PivotGridAppearances
+	{
+		public XRAppearanceObject Cell { get; } = new XRAppearanceObject();
+		public XRAppearanceObject FieldValue { get; } = new XRAppearanceObject();
+		public XRAppearanceObject FieldValueTotal { get; } = new XRAppearanceObject();
+		public XRAppearanceObject FieldValueGrandTotal { get; } = new XRAppearanceObject();
+		public XRAppearanceObject FieldHeader { get; } = new XRAppearanceObject();
+		public XRAppearanceObject TotalCell { get; } = new XRAppearanceObject();
+		public XRAppearanceObject GrandTotalCell { get; } = new XRAppearanceObject();
+	}
+
+	public class XRPivotGridField : PivotGridFieldBase
+	{
+		public XRPivotGridField() { }
+		public XRPivotGridField(string fieldName, PivotArea area) : base(fieldName, area) { }
+		public PivotGridAppearances Appearance { get; } = new PivotGridAppearances();
+	}
+
+	public class XRPivotGridFieldCollection : Collection<XRPivotGridField>
+	{
+		public XRPivotGridField this[string name] => this.FirstOrDefault(f => f.Name == name) ?? this.FirstOrDefault(f => f.FieldName == name);
+		public XRPivotGridField Add(string fieldName, PivotArea area) { var f = new XRPivotGridField(fieldName, area); Add(f); return f; }
+		public void AddRange(XRPivotGridField[] fields) { foreach (var f in fields) Add(f); }
+		protected override void InsertItem(int index, XRPivotGridField item) { item.Index = index; base.InsertItem(index, item); }
+	}
+
 }

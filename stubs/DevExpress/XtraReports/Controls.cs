@@ -136,6 +136,9 @@ namespace DevExpress.XtraReports.UI
 		public PaddingInfo SnapLinePadding { get; set; }
 		public bool LockedInUserDesigner { get; set; }
 		public TextAdjustMode TextFitMode { get; set; }
+		public ProcessDuplicatesMode ProcessDuplicatesMode { get; set; }
+		public ProcessDuplicatesTarget ProcessDuplicatesTarget { get; set; }
+		public ValueSuppressType ProcessNullValues { get; set; }
 
 		public event BeforePrintEventHandler BeforePrint;
 		public event EventHandler AfterPrint;
@@ -244,9 +247,6 @@ namespace DevExpress.XtraReports.UI
 		public float Angle { get; set; }
 		public string[] Lines { get => (Text ?? "").Split('\n'); set => Text = string.Join("\n", value ?? new string[0]); }
 		public string NullValueText { get; set; } = "";
-		public ValueSuppressType ProcessDuplicatesMode { get; set; }
-		public ProcessDuplicatesTarget ProcessDuplicatesTarget { get; set; }
-		public ValueSuppressType ProcessNullValues { get; set; }
 		[LayoutObject] public XRSummary Summary { get; set; } = new XRSummary();
 		public bool AllowMarkupText { get; set; }
 	}
@@ -317,6 +317,7 @@ namespace DevExpress.XtraReports.UI
 		public bool AutoModule { get; set; }
 		public float Module { get; set; } = 2f;
 		public BarCodeOrientation Orientation { get; set; }
+		public TextAlignment Alignment { get; set; } = TextAlignment.TopLeft;
 		public byte[] BinaryData { get; set; }
 	}
 	public enum BarCodeOrientation { Normal, UpsideDown, RotateLeft, RotateRight }
@@ -359,6 +360,13 @@ namespace DevExpress.XtraReports.UI
 	}
 
 	public class XRPageBreak : XRControl { }
+
+	/// <summary>Cross-tab control: holds its data source; exports print its cells through the pivot grid builder.</summary>
+	public class XRCrossTab : XRControl
+	{
+		[NotInLayout] public object DataSource { get; set; }
+		public string DataMember { get; set; } = "";
+	}
 
 	#endregion
 
@@ -476,6 +484,10 @@ namespace DevExpress.XtraReports.UI
 		public bool? Visible { get; set; }
 		public TextAlignment? TextAlignment { get; set; }
 		public BorderSide? Borders { get; set; }
+		public float BorderWidth { get; set; }
+		public Color BorderColor { get; set; } = Color.Empty;
+		public BorderDashStyle? BorderDashStyle { get; set; }
+		public PaddingInfo Padding { get; set; }
 	}
 
 	public class FormattingRule

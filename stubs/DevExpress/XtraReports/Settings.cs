@@ -69,3 +69,21 @@ namespace DevExpress.XtraReports.Native.Parameters
 		}
 	}
 }
+
+namespace DevExpress.XtraReports.Localization
+{
+	public enum ReportStringId { Msg_FileNotFound, Msg_WrongReportClassName, Msg_CreateReportInstance, Msg_InvalidReportSource }
+
+	/// <summary>Report engine texts; the stand-in gives the names of the string ids.</summary>
+	public class ReportLocalizer
+	{
+		public static ReportLocalizer Active { get; set; } = new ReportLocalizer();
+		public virtual string GetLocalizedString(ReportStringId id) => id.ToString();
+	}
+}
+
+namespace DevExpress.XtraReports.UserDesigner
+{
+	/// <summary>Commands of the report designer (no designer runs here).</summary>
+	public enum ReportCommand { None, NewReport, OpenFile, SaveFile, SaveFileAs, Undo, Redo, Cut, Copy, Paste, Delete }
+}
