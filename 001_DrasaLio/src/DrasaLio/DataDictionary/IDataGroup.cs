@@ -37,7 +37,7 @@ namespace DrasaLio.DataDictionary
 	/// A collection of data groups.
 	/// </summary>
 	[Description("A collection of data groups.")]
-	public interface IDataGroupCollection : IStoredCollection<DataGroup>
+	public interface IDataGroupCollection : ICollection<DataGroup>, IStoredCollection<DataGroup>
 	{
 		IEnumerable<DataGroup> Where(Func<DataGroup, bool> predicate);
     }

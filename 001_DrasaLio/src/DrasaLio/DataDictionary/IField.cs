@@ -84,7 +84,7 @@ namespace DrasaLio.DataDictionary
 	/// A collection of fields.
 	/// </summary>
 	[Description("A collection of fields.")]
-	public interface IFieldCollection : IStoredCollection<Field>
+	public interface IFieldCollection : ICollection<Field>, IStoredCollection<Field>
 	{
 		IEnumerable<Field> Where(Func<Field, bool> predicate);
 		bool Any(Func<Field, bool> predicate);

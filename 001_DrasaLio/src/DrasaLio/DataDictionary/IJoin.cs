@@ -40,7 +40,7 @@ namespace DrasaLio.DataDictionary
 	/// A collection of joins.
 	/// </summary>
 	[Description("A collection of joins.")]
-	public interface IJoinCollection : IStoredCollection<Join>
+	public interface IJoinCollection : ICollection<Join>, IStoredCollection<Join>
 	{
 		IEnumerable<Join> Where(Func<Join, bool> predicate);
 		bool Any(Func<Join, bool> predicate);
