@@ -436,6 +436,11 @@ namespace DrasaLio.DataDictionary
             ConnectToMetaData();
         }
 
+        public Task ReloadDataDictionaryAsync()
+        {
+            return Task.Run(() => ReloadDataDictionary());
+        }
+
         public void DeleteApplicationView(IApplicationView appView)
         {
             foreach (var v in ApplicationViews.GetApplicationViewsInDataGroup(null, appView))

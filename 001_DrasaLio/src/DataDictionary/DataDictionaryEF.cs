@@ -331,6 +331,26 @@ namespace DrasaLio.DataDictionary
             }
         }
 
+        public void CreateSQLitePackageForFormulas(string path)
+        {
+            File.Delete(path);
+
+            var optionsBuilder = new DbContextOptionsBuilder<DrasaLioAppContext>();
+            optionsBuilder.UseSqlite(string.Format("Data Source={0}", path));
+
+            using (var sqliteDbContext = new DrasaLioAppContext(optionsBuilder.Options))
+            {
+                sqliteDbContext.Database.EnsureCreated();
+
+                using (var appDbContext = _services.GetRequiredService<IDbContextFactory<DrasaLioAppContext>>().CreateDbContext())
+                {
+                    sqliteDbContext.Formulas.AddRange(appDbContext.Formulas.AsNoTracking());
+                    sqliteDbContext.SaveChanges();
+                }
+                sqliteDbContext.Database.CloseConnection();
+            }
+        }
+
         public Task ReloadDataDictionaryAsync()
         {
             return Task.Run(() => ReloadDataDictionary());

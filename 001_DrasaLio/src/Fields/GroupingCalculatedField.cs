@@ -24,7 +24,7 @@ namespace DrasaLio.DataDictionary
         /// </summary>
         public List<string> groupingFieldNames = new List<string>();
 
-        private readonly FilterConditions _filterConditions = new FilterConditions();
+        private readonly Filtering.FilterConditions _filterConditions = new Filtering.FilterConditions();
         private ObservableCollection<Field> _groupingFields;
         private SummaryTypes _summaryType = SummaryTypes.None;
 

@@ -36,6 +36,16 @@ namespace DrasaLio
         public DrasaLioContext(DbContextOptions<DrasaLioContext> options)
             : base(options)
         {
+            ChangeTracker.Tracked += DropDefaultResources;
+        }
+
+        // A project read from the database holds the user resources stored with it, not the defaults its constructor adds.
+        private static void DropDefaultResources(object sender, EntityTrackedEventArgs e)
+        {
+            if (e.FromQuery && e.Entry.Entity is ProjectInstance project)
+            {
+                project._userResources.RemoveAll(x => x.Id == 0);
+            }
         }
 
         protected override void OnConfiguring(DbContextOptionsBuilder options)
