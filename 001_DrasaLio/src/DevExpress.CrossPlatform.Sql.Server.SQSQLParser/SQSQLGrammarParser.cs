@@ -2,9 +2,6 @@ namespace DrasaLio.SQLServices {
   using Antlr.Runtime;
 
   public partial class SQSQLGrammarParser : Parser {
-    private const int ALL=4;
-    private const int ANY=6;
-    private const int ASSIGNEQUAL=9;
 
   // $ANTLR start "intervalLiteral"
   // intervalLiteral : INTERVAL ( unaryOperator )? AsciiStringLiteral datetimeField ( LPAREN Integer RPAREN )? ;

@@ -559,7 +559,7 @@ namespace DrasaLio.SQLServices
 
 			                if (state.failed) return expression;
 			                PushFollow(Follow._expression_in_selectItem1106);
-			                b = expression();
+			                b = this.expression();
 
 			                PopFollow();
 
@@ -591,7 +591,7 @@ namespace DrasaLio.SQLServices
 			            // SQSQLGrammar.g:274:4: b= expression a= alias1
 			            {
 			                PushFollow(Follow._expression_in_selectItem1140);
-			                b_3 = expression();
+			                b_3 = this.expression();
 
 			                PopFollow();
 
@@ -613,7 +613,7 @@ namespace DrasaLio.SQLServices
 			            // SQSQLGrammar.g:275:4: b= expression
 			            {
 			                PushFollow(Follow._expression_in_selectItem1152);
-			                expression45 = expression();
+			                expression45 = this.expression();
 
 			                PopFollow();
 

@@ -23,6 +23,7 @@ namespace DrasaLio.SQLServices
 
         public static readonly UnionType UNION = new UnionType(1,"UNION");
         public static readonly UnionType UNIONALL = new UnionType(2, "UNION ALL");
+        public static readonly UnionType None = null;
 
         public static UnionType FromString(String uniontoken)
         {

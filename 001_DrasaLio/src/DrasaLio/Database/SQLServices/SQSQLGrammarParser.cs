@@ -59,7 +59,7 @@ public partial class SQSQLGrammarParser : Parser {
     			        	JOIN36 = (Antlr.Runtime.IToken)Match(input,JOIN,Follow._JOIN_in_joinedTable1361); if (state.failed) return result;
     			        	PushFollow(Follow._subTableSource_in_joinedTable1363);
     			        	s = subTableSource();
-    			        	state.followingStackPointer--;
+    			        	state._fsp--;
     			        	if (state.failed) return result;
     			        	if ( state.backtracking == 0 )
     			        	{
@@ -73,16 +73,16 @@ public partial class SQSQLGrammarParser : Parser {
     			        {
     			        	PushFollow(Follow._joinOn_in_joinedTable1374);
     			        	jo = joinOn();
-    			        	state.followingStackPointer--;
+    			        	state._fsp--;
     			        	if (state.failed) return result;
     			        	PushFollow(Follow._subTableSource_in_joinedTable1376);
     			        	subj = subTableSource();
-    			        	state.followingStackPointer--;
+    			        	state._fsp--;
     			        	if (state.failed) return result;
     			        	Match(input,ON,Follow._ON_in_joinedTable1378); if (state.failed) return result;
     			        	PushFollow(Follow._searchCondition_in_joinedTable1380);
     			        	searchCondition37 = searchCondition();
-    			        	state.followingStackPointer--;
+    			        	state._fsp--;
     			        	if (state.failed) return result;
     			        	if ( state.backtracking == 0 )
     			        	{
@@ -97,7 +97,7 @@ public partial class SQSQLGrammarParser : Parser {
     			        	Match(input,COMMA,Follow._COMMA_in_joinedTable1390); if (state.failed) return result;
     			        	PushFollow(Follow._subTableSource_in_joinedTable1392);
     			        	subt = subTableSource();
-    			        	state.followingStackPointer--;
+    			        	state._fsp--;
     			        	if (state.failed) return result;
     			        	if ( state.backtracking == 0 )
     			        	{
@@ -166,7 +166,7 @@ public partial class SQSQLGrammarParser : Parser {
 
     			PushFollow(Follow._identifier_in_alias11418);
     			identifier38 = identifier();
-    			state.followingStackPointer--;
+    			state._fsp--;
     			if (state.failed) return retval;
     			if ( state.backtracking == 0 )
     			{
@@ -204,7 +204,7 @@ public partial class SQSQLGrammarParser : Parser {
     		{
     			PushFollow(Follow._identifier_in_alias21435);
     			identifier39 = identifier();
-    			state.followingStackPointer--;
+    			state._fsp--;
     			if (state.failed) return result;
     			Match(input,ASSIGNEQUAL,Follow._ASSIGNEQUAL_in_alias21437); if (state.failed) return result;
     			if ( state.backtracking == 0 )
@@ -241,7 +241,7 @@ public partial class SQSQLGrammarParser : Parser {
     		{
     			PushFollow(Follow._dbObject_in_tableColumns1455);
     			dbObject40 = dbObject(true);
-    			state.followingStackPointer--;
+    			state._fsp--;
     			if (state.failed) return result;
     			Match(input,DOT_STAR,Follow._DOT_STAR_in_tableColumns1458); if (state.failed) return result;
     			if ( state.backtracking == 0 )
@@ -282,7 +282,7 @@ public partial class SQSQLGrammarParser : Parser {
     		{
     			PushFollow(Follow._additiveSubExpression_in_expression1484);
     			additiveSubExpression(exprList, null);
-    			state.followingStackPointer--;
+    			state._fsp--;
     			if (state.failed) return result;
     			// SQSQLGrammar.g:410:4: ( additiveOperator additiveSubExpression[exprList, $additiveOperator.text] )*
     			try
@@ -309,11 +309,11 @@ public partial class SQSQLGrammarParser : Parser {
     					// SQSQLGrammar.g:410:5: additiveOperator additiveSubExpression[exprList, $additiveOperator.text]
     					PushFollow(Follow._additiveOperator_in_expression1491);
     					additiveOperator41 = additiveOperator();
-    					state.followingStackPointer--;
+    					state._fsp--;
     					if (state.failed) return result;
     					PushFollow(Follow._additiveSubExpression_in_expression1493);
     					additiveSubExpression(exprList, (additiveOperator41!=null ? input.ToString(additiveOperator41.Start, additiveOperator41.Stop) : null));
-    					state.followingStackPointer--;
+    					state._fsp--;
     					if (state.failed) return result;
     				} while (true);
     			}
@@ -355,7 +355,7 @@ public partial class SQSQLGrammarParser : Parser {
     		{
     			PushFollow(Follow._subExpression_in_additiveSubExpression1516);
     			a = subExpression();
-    			state.followingStackPointer--;
+    			state._fsp--;
     			if (state.failed) return ;
     			if ( state.backtracking == 0 )
     			{
@@ -387,11 +387,11 @@ public partial class SQSQLGrammarParser : Parser {
     					// SQSQLGrammar.g:429:5: multiplicativeArithmeticOperator b= subExpression
     					PushFollow(Follow._multiplicativeArithmeticOperator_in_additiveSubExpression1526);
     					multiplicativeArithmeticOperator42 = multiplicativeArithmeticOperator();
-    					state.followingStackPointer--;
+    					state._fsp--;
     					if (state.failed) return ;
     					PushFollow(Follow._subExpression_in_additiveSubExpression1530);
     					b = subExpression();
-    					state.followingStackPointer--;
+    					state._fsp--;
     					if (state.failed) return ;
     					if ( state.backtracking == 0 )
     					{
@@ -476,7 +476,7 @@ public partial class SQSQLGrammarParser : Parser {
     		        	Match(input,LPAREN,Follow._LPAREN_in_bracketedTerm1561); if (state.failed) return result;
     		        	PushFollow(Follow._selectStatement_in_bracketedTerm1563);
     		        	selectStatement43 = selectStatement();
-    		        	state.followingStackPointer--;
+    		        	state._fsp--;
     		        	if (state.failed) return result;
     		        	Match(input,RPAREN,Follow._RPAREN_in_bracketedTerm1565); if (state.failed) return result;
     		        	if ( state.backtracking == 0 )
@@ -492,7 +492,7 @@ public partial class SQSQLGrammarParser : Parser {
     		        	Match(input,LPAREN,Follow._LPAREN_in_bracketedTerm1580); if (state.failed) return result;
     		        	PushFollow(Follow._expression_in_bracketedTerm1582);
     		        	expression44 = expression();
-    		        	state.followingStackPointer--;
+    		        	state._fsp--;
     		        	if (state.failed) return result;
     		        	Match(input,RPAREN,Follow._RPAREN_in_bracketedTerm1584); if (state.failed) return result;
     		        	if ( state.backtracking == 0 )
@@ -577,7 +577,7 @@ public partial class SQSQLGrammarParser : Parser {
     		        	        {
     		        	        	PushFollow(Follow._unaryOperator_in_subExpression1612);
     		        	        	unaryOperator46 = unaryOperator();
-    		        	        	state.followingStackPointer--;
+    		        	        	state._fsp--;
     		        	        	if (state.failed) return result;
 
     		        	        }
@@ -587,7 +587,7 @@ public partial class SQSQLGrammarParser : Parser {
 
     		        	PushFollow(Follow._constant_in_subExpression1615);
     		        	constant45 = constant();
-    		        	state.followingStackPointer--;
+    		        	state._fsp--;
     		        	if (state.failed) return result;
     		        	if ( state.backtracking == 0 )
     		        	{
@@ -620,7 +620,7 @@ public partial class SQSQLGrammarParser : Parser {
     		        	        {
     		        	        	PushFollow(Follow._unaryOperator_in_subExpression1635);
     		        	        	unaryOperator47 = unaryOperator();
-    		        	        	state.followingStackPointer--;
+    		        	        	state._fsp--;
     		        	        	if (state.failed) return result;
 
     		        	        }
@@ -630,7 +630,7 @@ public partial class SQSQLGrammarParser : Parser {
 
     		        	PushFollow(Follow._variableReference_in_subExpression1638);
     		        	e = variableReference();
-    		        	state.followingStackPointer--;
+    		        	state._fsp--;
     		        	if (state.failed) return result;
     		        	if ( state.backtracking == 0 )
     		        	{
@@ -663,7 +663,7 @@ public partial class SQSQLGrammarParser : Parser {
     		        	        {
     		        	        	PushFollow(Follow._unaryOperator_in_subExpression1655);
     		        	        	unaryOperator48 = unaryOperator();
-    		        	        	state.followingStackPointer--;
+    		        	        	state._fsp--;
     		        	        	if (state.failed) return result;
 
     		        	        }
@@ -703,7 +703,7 @@ public partial class SQSQLGrammarParser : Parser {
     		        	        {
     		        	        	PushFollow(Follow._unaryOperator_in_subExpression1677);
     		        	        	unaryOperator49 = unaryOperator();
-    		        	        	state.followingStackPointer--;
+    		        	        	state._fsp--;
     		        	        	if (state.failed) return result;
 
     		        	        }
@@ -713,7 +713,7 @@ public partial class SQSQLGrammarParser : Parser {
 
     		        	PushFollow(Follow._function_in_subExpression1680);
     		        	func = function();
-    		        	state.followingStackPointer--;
+    		        	state._fsp--;
     		        	if (state.failed) return result;
     		        	if ( state.backtracking == 0 )
     		        	{
@@ -746,7 +746,7 @@ public partial class SQSQLGrammarParser : Parser {
     		        	        {
     		        	        	PushFollow(Follow._unaryOperator_in_subExpression1697);
     		        	        	unaryOperator50 = unaryOperator();
-    		        	        	state.followingStackPointer--;
+    		        	        	state._fsp--;
     		        	        	if (state.failed) return result;
 
     		        	        }
@@ -756,7 +756,7 @@ public partial class SQSQLGrammarParser : Parser {
 
     		        	PushFollow(Follow._bracketedTerm_in_subExpression1700);
     		        	b = bracketedTerm();
-    		        	state.followingStackPointer--;
+    		        	state._fsp--;
     		        	if (state.failed) return result;
     		        	if ( state.backtracking == 0 )
     		        	{
@@ -789,7 +789,7 @@ public partial class SQSQLGrammarParser : Parser {
     		        	        {
     		        	        	PushFollow(Follow._unaryOperator_in_subExpression1718);
     		        	        	unaryOperator51 = unaryOperator();
-    		        	        	state.followingStackPointer--;
+    		        	        	state._fsp--;
     		        	        	if (state.failed) return result;
 
     		        	        }
@@ -799,7 +799,7 @@ public partial class SQSQLGrammarParser : Parser {
 
     		        	PushFollow(Follow._dbObject_in_subExpression1721);
     		        	c = dbObject(false);
-    		        	state.followingStackPointer--;
+    		        	state._fsp--;
     		        	if (state.failed) return result;
     		        	if ( state.backtracking == 0 )
     		        	{
@@ -832,7 +832,7 @@ public partial class SQSQLGrammarParser : Parser {
     		        	        {
     		        	        	PushFollow(Follow._unaryOperator_in_subExpression1739);
     		        	        	unaryOperator52 = unaryOperator();
-    		        	        	state.followingStackPointer--;
+    		        	        	state._fsp--;
     		        	        	if (state.failed) return result;
 
     		        	        }
@@ -842,7 +842,7 @@ public partial class SQSQLGrammarParser : Parser {
 
     		        	PushFollow(Follow._caseFunction_in_subExpression1742);
     		        	case_func = caseFunction();
-    		        	state.followingStackPointer--;
+    		        	state._fsp--;
     		        	if (state.failed) return result;
     		        	if ( state.backtracking == 0 )
     		        	{
@@ -875,7 +875,7 @@ public partial class SQSQLGrammarParser : Parser {
     		        	        {
     		        	        	PushFollow(Follow._unaryOperator_in_subExpression1759);
     		        	        	unaryOperator53 = unaryOperator();
-    		        	        	state.followingStackPointer--;
+    		        	        	state._fsp--;
     		        	        	if (state.failed) return result;
 
     		        	        }
@@ -885,7 +885,7 @@ public partial class SQSQLGrammarParser : Parser {
 
     		        	PushFollow(Follow._castFunction_in_subExpression1762);
     		        	cast_func = castFunction();
-    		        	state.followingStackPointer--;
+    		        	state._fsp--;
     		        	if (state.failed) return result;
     		        	if ( state.backtracking == 0 )
     		        	{
@@ -899,7 +899,7 @@ public partial class SQSQLGrammarParser : Parser {
     		        {
     		        	PushFollow(Follow._datetimeField_in_subExpression1776);
     		        	ap = datetimeField();
-    		        	state.followingStackPointer--;
+    		        	state._fsp--;
     		        	if (state.failed) return result;
     		        	if ( state.backtracking == 0 )
     		        	{

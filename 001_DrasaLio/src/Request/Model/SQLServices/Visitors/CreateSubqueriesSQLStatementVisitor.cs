@@ -1,5 +1,5 @@
 using System.Runtime.Serialization.Formatters;
-using Antlr3.Runtime;
+using Antlr.Runtime;
 using DrasaLio.Filtering;
 
 namespace DrasaLio.SQLServices;

@@ -66,7 +66,7 @@ namespace DrasaLio.SQLServices
         }
     }
 
-    public class SQLStatement : IQueryExpression
+    public class SQLStatement : IQueryExpression, IExpression
     {
         public List<IQueryExpression> QueryExpressions { get; set; }
         public OrderByClause? OrderBy { get; set; }
