@@ -2,8 +2,8 @@ using DrasaLio.ConfigurationManager;
 using DrasaLio.DataDictionary;
 using DrasaLio.Library;
 using DrasaLio.ReportEngine;
-using QuickGraph;
-using QuickGraph.Algorithms;
+using QuikGraph;
+using QuikGraph.Algorithms;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,7 +36,7 @@ namespace DrasaLio.SQLServices
 
 		private readonly HowToFilterUnfavoredTable _filterbehavior;
 
-		public FromClauseBuilder(bool nativefrom, IDataDictionary datadictionary, HowToFilterUnfavoredTable filterbehavior, SQLStatement sql)
+		public FromClauseBuilder(bool nativefrom, IDataDictionary datadictionary, HowToFilterUnfavoredTable filterbehavior, SQLStatement sql = null)
 		{
 			_datadictionary = datadictionary;
 			_filterbehavior = filterbehavior;
@@ -57,7 +57,7 @@ namespace DrasaLio.SQLServices
 					JoinWeights.Add(edge, join.Weight);
 				}
 			}
-			Indexer = JoinWeights.GetIndexer();
+			Indexer = AlgorithmExtensions.GetIndexer(JoinWeights);
 			NativeFrom = nativefrom;
 			JoinsInvolved = new List<Join>();
 		}

@@ -60,7 +60,7 @@ namespace DrasaLio.SQLServices
 			return new AliasedExpression{Alias = ToIdentifier(alias, begin, end), Expression = dbobj };
 		}
 
-		public static TableSource ToTableSource(this Table table1, Table table2, EffectiveJoin join,List<IFilterCondition> whereclause, bool aliassubtable)
+		public static TableSource ToTableSource(this Table table1, Table table2 = null, EffectiveJoin join = null, List<IFilterCondition> whereclause = null, bool aliassubtable = false)
 		{
 			TableSource source = new TableSource();
 

@@ -395,7 +395,7 @@ namespace DrasaLio.SQLServices
 		}
 
 		/// <summary>
-		/// Integer, Real (with fraction and / or exponent) and hex (0x..) literals.
+		/// Integer, Real (digits with a fraction) and hex (0x..) literals.
 		/// </summary>
 		private void mNumber()
 		{
@@ -418,15 +418,6 @@ namespace DrasaLio.SQLServices
 				state.type = Real;
 				while (char.IsDigit((char)input.LA(1)))
 					input.Consume();
-			}
-			if ((input.LA(1) == 'e' || input.LA(1) == 'E')
-				&& (char.IsDigit((char)input.LA(2)) || ((input.LA(2) == '+' || input.LA(2) == '-') && char.IsDigit((char)input.LA(3)))))
-			{
-				input.Consume();
-				input.Consume();
-				while (char.IsDigit((char)input.LA(1)))
-					input.Consume();
-				state.type = Real;
 			}
 		}
 

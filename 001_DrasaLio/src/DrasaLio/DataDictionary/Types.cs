@@ -55,6 +55,8 @@ namespace DrasaLio.DataDictionary
     {
             [Display(Name = "Field")]
             Field = 0x00000000,
+            Regular = Field,
+            FieldExpression = Field,
             [Display(Name = "Database Expression")]
             DatabaseExpression = 0x00000001,
             [Display(Name = "Expression")]
@@ -70,6 +72,7 @@ namespace DrasaLio.DataDictionary
 		[Display(Name="Use Default")]
 		[Description("ENUM_CAP_USEDEFAULT")]
 		UseDefault,
+		ComputeAutomatically = UseDefault,
 		[Display(Name = "Include in Where")]
 		[Description("ENUM_CAP_INCLUDEINWHERE")]
 		IncludeInWhere,

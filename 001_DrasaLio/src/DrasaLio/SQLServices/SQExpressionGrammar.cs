@@ -3496,15 +3496,15 @@ public class SQExpressionGrammarParser : Parser
         const string DFA11_eotS =
             "\x3f\uffff";
         const string DFA11_eofS =
-            "";
+            "\x3f\uffff";
         const string DFA11_minS =
-            "";
+            "\x3f\u0000";
         const string DFA11_maxS =
-            "";
+            "\x3f\u0000";
         const string DFA11_acceptS =
-            "";
+            "\u0002\uffff\u000a\u0001\u0001\u0002\u0001\u0003\u0002\u0004\u0002\uffff\u0003\u0004\u0006\uffff\u0001\u0005\u0001\u0007\u0001\u0008\u0007\u0004\u0019\u0006\u0001\u0009";
         const string DFA11_specialS =
-            "";
+            "\u0001\u0007\u0001\u0002\u000e\uffff\u0001\u0003\u0001\u0005\u0003\uffff\u0001\u0000\u0001\u0001\u0001\u0004\u0001\u0006\u0001\u0008\u0001\u0009\u0024\uffff";
         static readonly string[] DFA11_transitionS = {
         	"", "", "", "", "", "", "", "", "",
         	"", "", "", "", "", "", "", "", "",

@@ -335,7 +335,7 @@ namespace DrasaLio.DataEngine
             DataTable results = null;
             try
             {
-                results = connection.ExecuteSQLStatementAsync(SQLStatement, parameters, "Table").Result;
+                results = connection.ExecuteSQLStatementAsync(SQLStatement, parameters, "Table", null).Result;
                 if (results == null)
                 {
                     Error = connection.Error;
@@ -352,7 +352,7 @@ namespace DrasaLio.DataEngine
         {
             var connection = _connectionmanager.DataSources[datasourcename][database].CreateConnection();
             SQLStatement sqlStatement = (sql as SQLStatement);
-            sqlStatement.ParameterValues.AddRange(parameters);
+            sqlStatement.OutputOptions.ManualParameters.AddRange(parameters);
             if(database.ConnectionType == ConnectionTypes.ShareConnection)
             {
                 sqlStatement.NeedDatabasePrefix = true;

@@ -65,6 +65,7 @@ namespace DrasaLio.DataDictionary {
         [Display(Name = "Inner Join")]
         [Description("ENUM_CAP_JOINTYPE_INNERJOIN")]
         InnerJoin,
+        Standard = InnerJoin,
         [Display(Name = "Favor Child")]
         [Description("ENUM_CAP_JOINTYPE_FAVORCHILD")]
         FavorChild,

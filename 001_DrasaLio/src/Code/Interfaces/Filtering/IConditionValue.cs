@@ -6,6 +6,8 @@ namespace DrasaLio.Filtering {
     public enum ConditionValueTypes {
         [Description("ENUM_CAP_CONDITIONVALUETYPE_LITERAL")]
         Literal,
+        Value = Literal,
+        Constant = Literal,
         [Description("ENUM_CAP_CONDITIONVALUETYPE_FIELD")]
         Field,
         [Description("ENUM_CAP_CONDITIONVALUETYPE_EXPRESSION")]

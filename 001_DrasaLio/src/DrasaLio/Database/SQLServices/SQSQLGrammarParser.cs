@@ -246,7 +246,7 @@ public partial class SQSQLGrammarParser : Parser {
     			Match(input,DOT_STAR,Follow._DOT_STAR_in_tableColumns1458); if (state.failed) return result;
     			if ( state.backtracking == 0 )
     			{
-    			  (dbObject40!=null?((dbObject_return)dbObject40).result:default(DbObject)).Field.Name = ".*"; result = (dbObject40!=null?((dbObject_return)dbObject40).result:default(DbObject));
+    			  result = (dbObject40!=null?((dbObject_return)dbObject40).result:default(DbObject)); result.IsTable = false; result.Field = new Identifier("*", false);
     			}
 
     		}

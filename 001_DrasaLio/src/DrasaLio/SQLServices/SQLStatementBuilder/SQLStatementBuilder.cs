@@ -723,7 +723,7 @@ namespace DrasaLio.SQLServices
                 fcb.AddTables(t);
             }
             FromClause f = fcb.ToFromClause();
-            ((sql.QueryExpressions[0] as QueryExpression).From = f);
+            (sql.QueryExpressions[0] as QueryExpression).From = f;
         }
         private void CreateJoinFrom(SQLStatement sql)
         {
@@ -732,7 +732,7 @@ namespace DrasaLio.SQLServices
             fcb.AddTables(tablesinvolved.ToList());
 
             FromClause f = fcb.ToFromClause();
-            ((sql.QueryExpressions[0] as QueryExpression).From = f);
+            (sql.QueryExpressions[0] as QueryExpression).From = f;
         }
 
 

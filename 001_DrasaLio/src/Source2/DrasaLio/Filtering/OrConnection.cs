@@ -1,0 +1,10 @@
+namespace DrasaLio.Filtering;
+
+public class OrConnection: FilterConnection
+{
+    public OrConnection()
+    {
+        _name = "or";
+    }
+    
+}
