@@ -9,7 +9,14 @@ namespace DrasaLio.Security
     [Description("ENUM_CAP_ACCESSRIGHT_READ")]
     Read,
     [Description("ENUM_CAP_ACCESSRIGHT_FULL")]
-    Full
+    Full,
+    Enabled = Full,
+    Allowed = Full,
+    FullControl = Full,
+    FullAccess = Full,
+    ModifySchema = Full,
+    Disabled = None,
+    Denyed = None
   }
 
   public enum LoginResult
@@ -20,13 +27,18 @@ namespace DrasaLio.Security
     DeveloperOnly,
     UserAlreadyLoggedIn,
     PluginFailed,
-    InactiveUser
+    InactiveUser,
+    UserNotFound = InvalidUserNameOrPassword,
+    IncorrectPassword = InvalidUserNameOrPassword,
+    TooManyUsers = NoAvailableLicenses,
+    UserLimitReached = NoAvailableLicenses
   }
 
   public enum RemoveRoleStatus
   {
     Success,
     CantRemoveEveryone,
-    CantRemoveLastAdmin
+    CantRemoveLastAdmin,
+    Allowed = Success
   }
 }

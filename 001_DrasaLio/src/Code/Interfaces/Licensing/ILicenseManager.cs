@@ -22,7 +22,9 @@ namespace DrasaLio.Licensing {
         [Description("ENUM_CAP_LICENSETYPE_DEVELOPER")]
         Developer = 20, 
         [Description("ENUM_CAP_LICENSETYPE_FOUNDER")]
-        Founder = 99
+        Founder = 99,
+        DeveloperStudio = Developer,
+        Professional = ReportDesigner
     }
 
     public enum UserLicenseType {
@@ -32,6 +34,11 @@ namespace DrasaLio.Licensing {
         ReportViewer = 3,
         [Description("ENUM_CAP_LICENSETYPE_UNKNOWN")]
         Unknown = 0,
+        Viewer = ReportViewer,
+        ReadOnly = ReportViewer,
+        Embedded = ReportViewer,
+        UserWithMassEmail = ReportViewer,
+        Excluded = Unknown,
     }
 
     public enum LicenseActivationResult {
@@ -50,7 +57,9 @@ namespace DrasaLio.Licensing {
         [Description("ENUM_CAP_LICENSEACTIVATIONRESULT_ADDLICENSEFAILED")]
         AddLicenseFailed,
         [Description("ENUM_CAP_LICENSEACTIVATIONRESULT_UNKNOWN")]
-        Unknown
+        Unknown,
+        TransmissionError = CommunicationProblem,
+        ExpiredKey = AddLicenseFailed
     }
 
     public enum LicenseValidation
@@ -60,7 +69,9 @@ namespace DrasaLio.Licensing {
         RegistrationNumberMismatch,
         RegisteredRegistrationNumberMismatch,
         ExpiredUnactivated,
-        NotEligibleForCurrentVersion
+        NotEligibleForCurrentVersion,
+        DemoExpired = ExpiredUnactivated,
+        LogOnly = Valid
     }
 
     public interface ILicenseManager {
