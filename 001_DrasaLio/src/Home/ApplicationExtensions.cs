@@ -68,7 +68,7 @@ namespace Microsoft.Extensions.DependencyInjection
 			services.AddSingleton<ISecurity, DrasaLio.Security.Security>();
 			services.AddSingleton<ILicenseLockProvider, LicenseFileLocker>();
 			services.AddSingleton<ISubreportProvider, DictionarySubreportStorage>();
-			services.AddSingleton<ILicenseManager, LicenseManager>();
+			services.AddSingleton<ILicenseManager, DrasaLio.Licensing.LicenseManager>();
 			services.AddSingleton<ExportProvider, MEFExportProvider>();
 			services.AddSingleton<IDrasaLioAppService, HRApplication>();
 

@@ -371,8 +371,8 @@ namespace DrasaLio.Security
             }
         }
 
-        [NotMapped]
         public IUserRoleCollection Roles { get; internal set; }
+        [NotMapped]
         public List<Role> UserRoles
         {
             get => Roles.Select(x => x).ToList();

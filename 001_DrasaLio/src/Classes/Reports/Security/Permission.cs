@@ -3,7 +3,7 @@ using System.ComponentModel.DataAnnotations.Schema;
 
 namespace DrasaLio.Security
 {
-    public class Permission : SecurityObject
+    public class Permission : SecurityObject, IPermission
     {
         private Role _role;
 
