@@ -11,8 +11,23 @@ public enum PluginSource
 	Stock,
 
 	/// <summary>
+	/// Came with the product (same as Stock).
+	/// </summary>
+	BuiltIn = Stock,
+
+	/// <summary>
+	/// Part of the base product (same as Stock).
+	/// </summary>
+	Base = Stock,
+
+	/// <summary>
 	/// Custom plugins.
 	/// </summary>
-	Custom
+	Custom,
+
+	/// <summary>
+	/// Plugins that belong to a project.
+	/// </summary>
+	Project
 
 }

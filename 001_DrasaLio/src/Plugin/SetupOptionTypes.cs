@@ -16,6 +16,16 @@ public enum SetupOptionTypes
 	OptionList,
 
 	/// <summary>
+	/// A list of options to choose from (same as OptionList).
+	/// </summary>
+	List = OptionList,
+
+	/// <summary>
+	/// A list of options to choose one from (same as OptionList).
+	/// </summary>
+	SelectOne = OptionList,
+
+	/// <summary>
 	/// A Password (prompt with a TextBox and mask characters as they type).
 	/// </summary>
 	Password,
@@ -28,5 +38,15 @@ public enum SetupOptionTypes
 	/// <summary>
 	/// A connection string.
 	/// </summary>
-	ConnectionString
+	ConnectionString,
+
+	/// <summary>
+	/// Text over several lines (prompt with a multi-line TextBox).
+	/// </summary>
+	MultipleLineText,
+
+	/// <summary>
+	/// A caption only, with no value to enter.
+	/// </summary>
+	Label
 }

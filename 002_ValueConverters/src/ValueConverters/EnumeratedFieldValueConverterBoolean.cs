@@ -9,7 +9,7 @@ namespace DrasaLio.ValueConverters
     {
         protected override object ConvertValue(object value)
         {
-            return Convert.ToBoolean(value);
+            return System.Convert.ToBoolean(value);
         }
     }
 

@@ -9,7 +9,7 @@ namespace DrasaLio.ValueConverters
     {
         protected override object ConvertValue(object value)
         {
-            return Convert.ToByte(value);
+            return System.Convert.ToByte(value);
         }
     }
 

@@ -9,7 +9,7 @@ namespace DrasaLio.ValueConverters
     {
         protected override object ConvertValue(object value)
         {
-            return Convert.ToInt32(value);
+            return System.Convert.ToInt32(value);
         }
     }
 

@@ -2218,7 +2218,7 @@ namespace DrasaLio.DataEngine
         {
             AggregateFunctionType aggtype = summaryfunction.ToAggregateFunctionType();
             var expression = new DbObject() { Field = fieldname.ToIdentifier(bdelim, edelim) };
-            IExpression parsedexpression;
+            SQLServices.IExpression parsedexpression;
             if (aggtype == AggregateFunctionType.COUNT || aggtype == AggregateFunctionType.COUNTDISTINCT)
             {
                 parsedexpression = new CountFunction { HasDistinct = aggtype == AggregateFunctionType.COUNTDISTINCT, CountExpression = expression };

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using DrasaLio.Plugins;
-using DrasaLio.Utility;
-using DrasaLio.XmlSerializing;
 
 namespace DrasaLio.Plugins {
     public interface IUDFType {
