@@ -17,7 +17,6 @@ using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Html;
 using Microsoft.EntityFrameworkCore;
 using System.Collections.Generic;
-using DrasaLio.Application;
 
 using DevExpress.XtraCharts;
 using DevExpress.XtraReports.UI;

@@ -13,8 +13,6 @@ using System.Collections.Generic;
 using System.IO;
 using DrasaLio;
 using DrasaLio.ConfigurationManager;
-using DrasaLio.Helpers;
-using DrasaLio.Hubs;
 using DrasaLio.Scheduling;
 
 namespace DrasaLio.Web

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.ModelBinding;
 using System.Threading.Tasks;
 using DevExtreme.AspNet.Data.ResponseModel;
-using DrasaLio.Data;
 using DrasaLio.DataDictionary;
 using Microsoft.EntityFrameworkCore;
 using DevExtreme.AspNet.Data;

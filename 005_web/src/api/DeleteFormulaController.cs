@@ -3,7 +3,6 @@ using DrasaLio.Web.Services;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Linq;
-using DrasaLio.Business.Helpers;
 using Microsoft.Extensions.Caching.Distributed;
 using DrasaLio.Security;
 using Microsoft.Extensions.DependencyInjection;
@@ -12,7 +11,6 @@ using DrasaLio.ReportEngine;
 using DrasaLio.Localization;
 using DrasaLio.Licensing;
 using DrasaLio.ConnectionManagement;
-using DrasaLio.Datasources;
 
 namespace DrasaLio.Web
 {

@@ -2,7 +2,6 @@ using DrasaLio.ReportEngine;
 using DrasaLio.Web.Services;
 using Microsoft.AspNetCore.Mvc;
 using System;
-using DrasaLio.Business.Helpers;
 using Microsoft.Extensions.Caching.Distributed;
 using DrasaLio.Security;
 using Microsoft.Extensions.DependencyInjection;
@@ -10,7 +9,6 @@ using DrasaLio.ExpressionEvaluator;
 using DrasaLio.Localization;
 using DrasaLio.Licensing;
 using DrasaLio.ConnectionManagement;
-using DrasaLio.Datasources;
 
 namespace DrasaLio.Web
 {

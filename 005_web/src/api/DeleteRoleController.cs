@@ -2,7 +2,6 @@ using DrasaLio.Web.Services;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Linq;
-using DrasaLio.Data;
 using DrasaLio.Security;
 using DrasaLio.DataDictionary;
 using DrasaLio.ReportEngine;

@@ -1,4 +1,3 @@
-using DrasaLio.ConfigurationManager.Settings;
 using DrasaLio.DataDictionary;
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;

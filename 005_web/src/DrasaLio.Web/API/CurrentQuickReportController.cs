@@ -1,7 +1,5 @@
-using DrasaLio.ConfigurationManager.Settings;
 using DrasaLio.DataDictionary;
 using DrasaLio.ReportEngine;
-using DrasaLio.ReportEngine.Extensions;
 using DrasaLio.Security;
 using DrasaLio.Web.Models;
 using Microsoft.AspNetCore.Mvc;

@@ -1,5 +1,4 @@
 using DrasaLio.ConnectionManagement;
-using DrasaLio.ConfigurationManager.Settings;
 using DrasaLio.DataDictionary;
 using DrasaLio.ReportEngine;
 using DrasaLio.Web.Models;

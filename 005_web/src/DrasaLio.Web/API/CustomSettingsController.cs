@@ -1,7 +1,6 @@
 using DevExtreme.AspNet.Data;
 using DevExtreme.AspNet.Mvc;
 using DrasaLio.ConfigurationManager;
-using DrasaLio.ConfigurationManager.Settings;
 using Microsoft.AspNetCore.Authorization;
 using Newtonsoft.Json;
 using System.Collections;

@@ -2,7 +2,6 @@ using DrasaLio.ReportEngine;
 using DrasaLio.Web.Services;
 using Microsoft.AspNetCore.Mvc;
 using System;
-using DrasaLio.Business.Helpers;
 using Microsoft.Extensions.Caching.Distributed;
 
 using DrasaLio.ExpressionEvaluator;

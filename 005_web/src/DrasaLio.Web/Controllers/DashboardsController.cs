@@ -16,7 +16,6 @@ using DevExpress.XtraReports.Web.Extensions;
 using DevExpress.XtraReports.UI;
 using DrasaLio.ReportEngine;
 using DevExpress.AspNetCore.Reporting.QueryBuilder;
-using DrasaLio.ReportEngine.Dashboards;
 using DevExpress.XtraReports.Services;
 using DevExpress.XtraReports.Web.ReportDesigner;
 

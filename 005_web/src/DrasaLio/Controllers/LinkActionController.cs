@@ -1,7 +1,6 @@
 using DrasaLio.ReportEngine;
 using Microsoft.AspNetCore.Mvc;
 using DrasaLio.Security;
-using DrasaLio.ReportEngine.Linking;
 
 namespace DrasaLio.Web
 {

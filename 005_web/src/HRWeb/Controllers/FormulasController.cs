@@ -5,13 +5,11 @@ using Microsoft.AspNetCore.Http.Features;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
-using DrasaLio.Session;
 
 using DrasaLio.Security;
 using DrasaLio.Collections;
 using DrasaLio.ReportEngine;
 using DrasaLio.DataDictionary;
-using DrasaLio.FileManager;
 
 namespace DrasaLio.Web
 {

@@ -12,7 +12,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Configuration.UserSecrets;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
-using DrasaLio.Session;
 
 using DrasaLio.Security;
 using DrasaLio.EFModels;
@@ -36,7 +35,6 @@ using DevExpress.XtraReports.Web.DocumentViewer;
 using Microsoft.AspNetCore.Http;
 using DevExpress.DocumentServices.ServiceModel.DataContracts;
 using System.Net.Http;
-using DrasaLio.FileManager;
 using static DrasaLio.Constants.Constants;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Extensions.Hosting;

@@ -4,14 +4,12 @@ using Microsoft.AspNetCore.Http.Features;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
-using DrasaLio.Session;
 
 using DrasaLio.Security;
 using DrasaLio.Localization;
 using DrasaLio.ReportEngine;
 using System.IO;
 using static DrasaLio.Constants.Constants;
-using DrasaLio.FileManager;
 
 namespace DrasaLio.Web
 {

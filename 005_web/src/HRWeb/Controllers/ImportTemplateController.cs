@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Http.Features;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
-using DrasaLio.Session;
 
 using Microsoft.EntityFrameworkCore;
 
@@ -15,7 +14,6 @@ using System.Linq.Expressions;
 using DrasaLio.Security;
 using DrasaLio.Localization;
 using DrasaLio.Constants;
-using DrasaLio.FileManager;
 
 namespace DrasaLio.Web
 {

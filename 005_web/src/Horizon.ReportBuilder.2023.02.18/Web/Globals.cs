@@ -1,4 +1,3 @@
-using DrasaLio.LibraryClasses;
 
 namespace DrasaLio.Web;
 

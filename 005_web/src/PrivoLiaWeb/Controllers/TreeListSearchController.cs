@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using Microsoft.Extensions.Caching.Distributed;
 using DrasaLio.ExpressionEvaluator;
 using DrasaLio.Localization;
-using DrasaLio.Utils;
 
 namespace DrasaLio.Web.Controllers
 {

@@ -1,9 +1,6 @@
 using DrasaLio.Collections;
-using DrasaLio.Reorderable;
-using DrasaLio.XMLUtilities;
 using System.Runtime.Serialization;
 using DevExpress.XtraReports.UI;
-using DrasaLio.ReportingObjects;
 using Microsoft.Extensions.Caching.Distributed;
 
 namespace DrasaLio.Web

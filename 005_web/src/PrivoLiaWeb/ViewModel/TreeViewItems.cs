@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Mvc;
-using DrasaLio.Providers;
 using DrasaLio.Security;
 using DrasaLio.Collections;
 using DrasaLio.Localization;

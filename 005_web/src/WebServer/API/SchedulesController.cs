@@ -1,6 +1,5 @@
 using DrasaLio.ConnectionManagement;
 using DrasaLio.ReportEngine;
-using DrasaLio.ReportEngine.Common;
 using DrasaLio.Scheduling;
 using DrasaLio.Security;
 using Microsoft.AspNetCore.Http;

@@ -1,7 +1,6 @@
 namespace DrasaLio.Web;
 
 using DrasaLio.ConfigurationManager;
-using DrasaLio.Extensions;
 using DrasaLio.Security;
 using System;
 using System.Linq;

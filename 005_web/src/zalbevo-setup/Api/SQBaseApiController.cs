@@ -5,13 +5,10 @@ using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.DependencyInjection;
 using DrasaLio.ConfigurationManager;
 using DrasaLio.Localization;
-using DrasaLio.DataAccess;
 using DrasaLio.ExpressionEvaluator;
 using DrasaLio.DataDictionary;
-using DrasaLio.FormEngine;
 using DrasaLio.Licensing;
 using DrasaLio.ReportEngine;
-using DrasaLio.ReportEngine.Reports;
 using DrasaLio.Security;
 using System.IO;
 

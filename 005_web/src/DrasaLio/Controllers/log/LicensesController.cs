@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using DrasaLio.Security;
 using DrasaLio.Localization;
-using DrasaLio.Settings;
 using DrasaLio.Licensing;
 using DrasaLio.ReportEngine;
 using Microsoft.AspNetCore.Mvc;

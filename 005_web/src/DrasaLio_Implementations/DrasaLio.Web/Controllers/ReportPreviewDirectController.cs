@@ -1,5 +1,4 @@
 using DevExpress.Utils.Extensions;
-using DrasaLio.Cryptography;
 using DrasaLio.EFModels;
 using DrasaLio.Localization;
 using DrasaLio.ReportEngine;

@@ -1,7 +1,5 @@
 using DrasaLio.Library;
 using DrasaLio.Licensing;
-using DrasaLio.Log;
-using DrasaLio.Plugins.Controllers;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Logging;

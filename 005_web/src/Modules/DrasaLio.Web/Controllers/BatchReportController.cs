@@ -5,7 +5,6 @@ using DrasaLio.ReportEngine;
 using DrasaLio.Security;
 using DrasaLio.DataDictionary;
 using DrasaLio.Licensing;
-using DrasaLio.Log;
 using Microsoft.Extensions.Logging;
 
 namespace DrasaLio.Web

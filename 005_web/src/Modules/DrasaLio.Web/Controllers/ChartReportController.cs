@@ -2,7 +2,6 @@ using DrasaLio.ReportEngine;
 using Microsoft.AspNetCore.Mvc;
 using DrasaLio.DataDictionary;
 using DrasaLio.Security;
-using DrasaLio.Log;
 using Microsoft.Extensions.Logging;
 using DrasaLio.ConnectionManagement;
 

@@ -5,7 +5,6 @@ using DevExtreme.AspNet.Mvc;
 using DrasaLio.Collections;
 using DrasaLio.DataDictionary;
 using DrasaLio.EFModels;
-using DrasaLio.Extensions;
 using DrasaLio.Filtering;
 using DrasaLio.Localization;
 using DrasaLio.Plugins;

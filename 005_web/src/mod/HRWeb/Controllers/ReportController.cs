@@ -10,7 +10,6 @@ using Microsoft.AspNetCore.SignalR;
 
 using DrasaLio.Security;
 using DrasaLio.Collections;
-using DrasaLio.Configuration;
 using DrasaLio.DataDictionary;
 using DrasaLio.Filtering;
 using DrasaLio.Localization;

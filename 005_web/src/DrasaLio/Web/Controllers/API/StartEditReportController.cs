@@ -12,16 +12,9 @@ using DevExpress.Export;
 using DevExpress.XtraPrinting;
 
 using DrasaLio;
-using DrasaLio.Data;
-using DrasaLio.DocumentManagement;
-using DrasaLio.References;
 using DrasaLio.Collections;
 using DrasaLio.Localization;
-using DrasaLio.NotificationTemplating;
-using DrasaLio.NotificationTemplating.Services;
 using DrasaLio.ReportEngine;
-using DrasaLio.ReportSecurity;
-using DrasaLio.ConfigurationManager.Services;
 using DrasaLio.Scheduling;
 using DrasaLio.Security;
 using DevExpress.AspNetCore.Reporting.QueryBuilder;
@@ -34,7 +27,6 @@ using DevExpress.XtraReports.Web.QueryBuilder.Services;
 
 using System.Threading;
 using DevExpress.XtraReports.UI;
-using DrasaLio.LicensingManager;
 using DevExpress.XtraCharts.Native;
 using System.Net.Sockets;
 using DevExpress.Xpo.DB;

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Mvc;
 
 using DrasaLio.DataDictionary;
 using DrasaLio.Security;
-using DrasaLio.Configuration;
 using DrasaLio.ConnectionManagement;
 using DrasaLio.ReportEngine;
 using DrasaLio.Collections;

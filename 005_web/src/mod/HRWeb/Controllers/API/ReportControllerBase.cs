@@ -11,8 +11,6 @@ using DrasaLio;
 using DrasaLio.DataDictionary;
 using DrasaLio.Security;
 using DrasaLio.ReportEngine;
-using DrasaLio.Configuration;
-using DrasaLio.Configuration.Project;
 using DrasaLio.ConnectionManagement;
 using DrasaLio.Collections;
 

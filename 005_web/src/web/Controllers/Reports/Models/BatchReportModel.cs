@@ -2,7 +2,6 @@ using DrasaLio.Filtering;
 using DrasaLio.Library;
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;
-using DrasaLio.StructuredQuery;
 using System;
 using System.Collections.Generic;
 using System.Linq;
