@@ -180,8 +180,14 @@ namespace DrasaLio.Collections
 
 		public virtual TItem New(string name)
 		{
+			return New(name, Guid.NewGuid());
+		}
+
+		public virtual TItem New(string name, Guid id)
+		{
 			TItem item = CreateItem();
 			SetItemProperties(item);
+			item.ID = id;
 			item.Name = name;
 			Add(item);
 			return item;
