@@ -92,7 +92,7 @@ namespace DevExpress.Drawing
 		public void AddFont(string path) { _fonts.Add(path); }
 		public void AddFont(Stream stream) { _fonts.Add("stream"); }
 		public void AddFont(byte[] data) { _fonts.Add("data"); }
-		public IList<string> GetFonts() => _fonts;
+		public IList<DXFontData> GetFonts() => _fonts.Select(f => new DXFontData(Path.GetFileNameWithoutExtension(f), null)).ToList();
 		public void ClearFonts() => _fonts.Clear();
 	}
 
@@ -123,6 +123,8 @@ namespace DevExpress.Drawing
 		public Size Size => new Size(Width, Height);
 		public byte[] Data { get; protected set; }
 		public DXImageFormat ImageFormat { get; protected set; } = DXImageFormat.Png;
+		/// <summary>Pixels of a bitmap made in memory (drawn on through DXGraphics).</summary>
+		internal SixLabors.ImageSharp.Image<SixLabors.ImageSharp.PixelFormats.Rgba32> Pixels { get; set; }
 		public float HorizontalResolution { get; set; } = 96;
 		public float VerticalResolution { get; set; } = 96;
 
@@ -150,21 +152,30 @@ namespace DevExpress.Drawing
 		public void Save(Stream stream) => Save(stream, ImageFormat);
 		public void Save(Stream stream, DXImageFormat format)
 		{
+			if (Pixels != null)
+			{
+				using (var copy = Pixels.Clone())
+					Encode(copy, stream, format);
+				return;
+			}
 			if (Data != null && format == ImageFormat)
 			{
 				stream.Write(Data, 0, Data.Length);
 				return;
 			}
 			using (var img = Data != null ? SixLabors.ImageSharp.Image.Load(Data) : new SixLabors.ImageSharp.Image<SixLabors.ImageSharp.PixelFormats.Rgba32>(Math.Max(1, Width), Math.Max(1, Height), new SixLabors.ImageSharp.PixelFormats.Rgba32(255, 255, 255, 255)))
+				Encode(img, stream, format);
+		}
+
+		private static void Encode(SixLabors.ImageSharp.Image img, Stream stream, DXImageFormat format)
+		{
+			switch (format)
 			{
-				switch (format)
-				{
-					case DXImageFormat.Jpeg: SixLabors.ImageSharp.ImageExtensions.SaveAsJpeg(img, stream); break;
-					case DXImageFormat.Bmp: SixLabors.ImageSharp.ImageExtensions.SaveAsBmp(img, stream); break;
-					case DXImageFormat.Gif: SixLabors.ImageSharp.ImageExtensions.SaveAsGif(img, stream); break;
-					case DXImageFormat.Tiff: SixLabors.ImageSharp.ImageExtensions.SaveAsTiff(img, stream); break;
-					default: SixLabors.ImageSharp.ImageExtensions.SaveAsPng(img, stream); break;
-				}
+				case DXImageFormat.Jpeg: SixLabors.ImageSharp.ImageExtensions.SaveAsJpeg(img, stream); break;
+				case DXImageFormat.Bmp: SixLabors.ImageSharp.ImageExtensions.SaveAsBmp(img, stream); break;
+				case DXImageFormat.Gif: SixLabors.ImageSharp.ImageExtensions.SaveAsGif(img, stream); break;
+				case DXImageFormat.Tiff: SixLabors.ImageSharp.ImageExtensions.SaveAsTiff(img, stream); break;
+				default: SixLabors.ImageSharp.ImageExtensions.SaveAsPng(img, stream); break;
 			}
 		}
 		public void Save(string path, DXImageFormat format) { using (var fs = File.Create(path)) Save(fs, format); }
@@ -173,7 +184,14 @@ namespace DevExpress.Drawing
 
 	public class DXBitmap : DXImage
 	{
-		public DXBitmap(int width, int height) { Width = width; Height = height; }
+		public DXBitmap(int width, int height)
+		{
+			Width = width;
+			Height = height;
+			if ((long)width * height <= 16_000_000)
+				Pixels = new SixLabors.ImageSharp.Image<SixLabors.ImageSharp.PixelFormats.Rgba32>(Math.Max(1, width), Math.Max(1, height));
+		}
+		public override void Dispose() { Pixels?.Dispose(); Pixels = null; }
 		public DXBitmap(DXImage image, int width, int height) { Width = width; Height = height; }
 	}
 
@@ -197,7 +215,23 @@ namespace DevExpress.Drawing
 		public float DpiX => 96f;
 		public float DpiY => 96f;
 
-		public static DXGraphics FromImage(DXImage image) => new DXGraphics();
+		private DXImage _image;
+		public static DXGraphics FromImage(DXImage image) => new DXGraphics { _image = image };
+
+		public void Clear(Color color) => FillRectangle(new DXSolidBrush(color), 0, 0, _image?.Width ?? 0, _image?.Height ?? 0);
+		public void FillRectangle(DXBrush brush, RectangleF rect) => FillRectangle(brush, rect.X, rect.Y, rect.Width, rect.Height);
+		public void FillRectangle(DXBrush brush, float x, float y, float width, float height)
+		{
+			var px = _image?.Pixels;
+			if (px == null || brush == null) return;
+			var c = brush.Color;
+			var color = new SixLabors.ImageSharp.PixelFormats.Rgba32(c.R, c.G, c.B, c.A);
+			int x0 = Math.Max(0, (int)x), y0 = Math.Max(0, (int)y);
+			int x1 = Math.Min(px.Width, (int)(x + width)), y1 = Math.Min(px.Height, (int)(y + height));
+			for (int j = y0; j < y1; j++)
+				for (int i = x0; i < x1; i++)
+					px[i, j] = color;
+		}
 
 		public static float Convert(float value, DXGraphicsUnit from, DXGraphicsUnit to)
 		{

@@ -315,7 +315,11 @@ namespace DevExpress.XtraReports.UI
 			var w = (int)Math.Max(1, doc.PageWidth / 100f * dpi);
 			var h = (int)Math.Max(1, doc.PageHeight / 100f * dpi);
 			using (var bmp = new DXBitmap(w, h))
+			{
+				using (var g = DXGraphics.FromImage(bmp))
+					g.Clear(Color.White);
 				bmp.Save(stream, options.Format);
+			}
 		}
 
 		public static void WritePdf(RenderedDocument doc, Stream stream, PdfExportOptions options)

@@ -87,3 +87,9 @@ namespace DevExpress.XtraReports.UserDesigner
 	/// <summary>Commands of the report designer (no designer runs here).</summary>
 	public enum ReportCommand { None, NewReport, OpenFile, SaveFile, SaveFileAs, Undo, Redo, Cut, Copy, Paste, Delete }
 }
+
+namespace DevExpress.XtraReports.Design
+{
+	/// <summary>Kinds of designer panels (no designer runs here; the web imports the namespace).</summary>
+	public enum DesignDockPanelType { FieldList, PropertyGrid, ReportExplorer, ToolBox, GroupAndSort, ErrorList }
+}
