@@ -92,11 +92,11 @@ namespace DevExpress.XtraCharts
 	{
 		public string Text { get; set; } = "";
 		public DXFont DXFont { get; set; }
-		public DXFont Font { get => DXFont; set => DXFont = value; }
+		[DevExpress.XtraReports.UI.NotInLayout] public DXFont Font { get => DXFont; set => DXFont = value; }
 		public Color TextColor { get; set; } = Color.Empty;
 		public DefaultBoolean EnableAntialiasing { get; set; } = DefaultBoolean.Default;
 		public DefaultBoolean Visibility { get; set; } = DefaultBoolean.Default;
-		public bool Visible { get => Visibility != DefaultBoolean.False; set => Visibility = value ? DefaultBoolean.True : DefaultBoolean.False; }
+		[DevExpress.XtraReports.UI.NotInLayout] public bool Visible { get => Visibility != DefaultBoolean.False; set => Visibility = value ? DefaultBoolean.True : DefaultBoolean.False; }
 		public StringAlignment Alignment { get; set; } = StringAlignment.Center;
 		public bool WordWrap { get; set; }
 		public int MaxLineCount { get; set; }
@@ -123,10 +123,10 @@ namespace DevExpress.XtraCharts
 	public class Legend
 	{
 		public DefaultBoolean Visibility { get; set; } = DefaultBoolean.Default;
-		public bool Visible { get => Visibility != DefaultBoolean.False; set => Visibility = value ? DefaultBoolean.True : DefaultBoolean.False; }
+		[DevExpress.XtraReports.UI.NotInLayout] public bool Visible { get => Visibility != DefaultBoolean.False; set => Visibility = value ? DefaultBoolean.True : DefaultBoolean.False; }
 		public Shadow Shadow { get; } = new Shadow();
 		public DXFont DXFont { get; set; } = new DXFont("Tahoma", 8);
-		public DXFont Font { get => DXFont; set => DXFont = value; }
+		[DevExpress.XtraReports.UI.NotInLayout] public DXFont Font { get => DXFont; set => DXFont = value; }
 		public Color TextColor { get; set; } = Color.Black;
 		public Color BackColor { get; set; } = Color.Empty;
 		public LegendAlignmentHorizontal AlignmentHorizontal { get; set; } = LegendAlignmentHorizontal.RightOutside;
@@ -145,7 +145,7 @@ namespace DevExpress.XtraCharts
 		public int Angle { get; set; }
 		public bool Visible { get; set; } = true;
 		public DXFont DXFont { get; set; } = new DXFont("Tahoma", 8);
-		public DXFont Font { get => DXFont; set => DXFont = value; }
+		[DevExpress.XtraReports.UI.NotInLayout] public DXFont Font { get => DXFont; set => DXFont = value; }
 		public bool Staggered { get; set; }
 		public Color TextColor { get; set; } = Color.Empty;
 		public string TextPattern { get; set; } = "";
@@ -210,7 +210,7 @@ namespace DevExpress.XtraCharts
 		public Color Color { get; set; } = Color.Empty;
 		public int Thickness { get; set; } = 1;
 		public DefaultBoolean Visibility { get; set; } = DefaultBoolean.Default;
-		public bool Visible { get => Visibility != DefaultBoolean.False; set => Visibility = value ? DefaultBoolean.True : DefaultBoolean.False; }
+		[DevExpress.XtraReports.UI.NotInLayout] public bool Visible { get => Visibility != DefaultBoolean.False; set => Visibility = value ? DefaultBoolean.True : DefaultBoolean.False; }
 		public AxisAlignment Alignment { get; set; }
 	}
 
@@ -274,7 +274,7 @@ namespace DevExpress.XtraCharts
 		public Color TextColor { get; set; } = Color.Empty;
 		public Color BackColor { get; set; } = Color.Empty;
 		public DXFont DXFont { get; set; } = new DXFont("Tahoma", 8);
-		public DXFont Font { get => DXFont; set => DXFont = value; }
+		[DevExpress.XtraReports.UI.NotInLayout] public DXFont Font { get => DXFont; set => DXFont = value; }
 		public int Angle { get; set; }
 	}
 	public class BarSeriesLabel : SeriesLabelBase { public BarSeriesLabelPosition Position { get; set; } = BarSeriesLabelPosition.Top; }

@@ -181,6 +181,7 @@ namespace DevExpress.XtraReports.UI
 
 		public static XElement WriteReport(XtraReport report)
 		{
+			GraphXml.EnsureRegistered();
 			var el = new XElement("XtraReportsLayout", new XAttribute("Type", TypeName(report.GetType())), new XAttribute("FormatVersion", "1"));
 			WriteProperties(el, report, null);
 
@@ -242,6 +243,7 @@ namespace DevExpress.XtraReports.UI
 
 		public static void ReadReport(XtraReport report, XElement el)
 		{
+			GraphXml.EnsureRegistered();
 			report.Controls.Clear();
 			report.StyleSheet.Clear();
 			report.FormattingRuleSheet.Clear();
