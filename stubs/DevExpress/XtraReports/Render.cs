@@ -126,6 +126,7 @@ namespace DevExpress.XtraReports.UI
 		private readonly ReportData _data;
 		private readonly List<int> _order;
 		private readonly HashSet<string> _evaluating = new HashSet<string>();
+		private readonly Dictionary<XRControl, string> _lastValues = new Dictionary<XRControl, string>();
 
 		public ReportRenderer(XtraReportBase report, XtraReport root)
 		{
@@ -445,6 +446,17 @@ namespace DevExpress.XtraReports.UI
 				item.PageInfoFormat = pi.Format;
 				if (pi.PageInfo == PageInfo.DateTime) item.Text = ReportExpression.Format(string.IsNullOrEmpty(pi.Format) ? "{0}" : pi.Format, DateTime.Now);
 				else if (pi.PageInfo == PageInfo.UserName) item.Text = Environment.UserName;
+			}
+			if (c.ProcessDuplicatesMode != ProcessDuplicatesMode.Leave)
+			{
+				// a value equal to the one printed just before is suppressed (merged cells print once)
+				var key = c.ProcessDuplicatesTarget == ProcessDuplicatesTarget.Tag ? Convert.ToString(c.Tag) : item.Text;
+				if (_lastValues.TryGetValue(c, out var last) && last == key)
+				{
+					item.Text = "";
+					if (c.ProcessDuplicatesMode == ProcessDuplicatesMode.SuppressAndShrink) item.Bounds.Height = 0;
+				}
+				_lastValues[c] = key;
 			}
 			if (c is XRPictureBox || c is XRChart || c is XRBarCode || c is XRShape || c is XRZipCode)
 				item.IsPicture = true;
