@@ -159,28 +159,32 @@ namespace DevExpress.XtraReports.UI
 		}
 		private XRControlStyle EffectiveStyle => FindStyle(StyleName);
 
-		private T FromParents<T>(Func<XRControl, T> own, Func<XRControlStyle, T> style, Func<T, bool> isSet, T fallback)
+		/// <summary>
+		/// A style's value wins over the control's own where StylePriority says so; otherwise the control's own
+		/// value, then its style's, then the parent's.
+		/// </summary>
+		private T FromParents<T>(Func<XRControl, T> own, Func<XRControlStyle, T> style, Func<T, bool> isSet, Func<StylePriority, bool> priority, T fallback)
 		{
 			for (var c = this; c != null; c = c.Parent)
 			{
 				var st = c.EffectiveStyle;
-				if (st != null && isSet(style(st)))
-					return style(st);
 				var v = own(c);
+				if (st != null && isSet(style(st)) && (priority(c.StylePriority) || !isSet(v)))
+					return style(st);
 				if (isSet(v)) return v;
 			}
 			return fallback;
 		}
 
-		public DXFont GetEffectiveFont() => FromParents(c => c.Font, s => s.Font, f => f != null, new DXFont("Arial", 9.75f));
-		public Color GetEffectiveForeColor() => FromParents(c => c.ForeColor, s => s.ForeColor, c => !c.IsEmpty, Color.Black);
-		public Color GetEffectiveBackColor() => FromParents(c => c.BackColor, s => s.BackColor, c => !c.IsEmpty, Color.Transparent);
-		public Color GetEffectiveBorderColor() => FromParents(c => c.BorderColor, s => s.BorderColor, c => !c.IsEmpty, Color.Black);
-		public BorderSide GetEffectiveBorders() => EffectiveStyle?.Borders ?? Borders;
-		public float GetEffectiveBorderWidth() => EffectiveStyle?.BorderWidth ?? BorderWidth;
-		public BorderDashStyle GetEffectiveBorderDashStyle() => EffectiveStyle?.BorderDashStyle ?? BorderDashStyle;
-		public PaddingInfo GetEffectivePadding() => EffectiveStyle?.Padding ?? Padding;
-		public TextAlignment GetEffectiveTextAlignment() => EffectiveStyle?.TextAlignment ?? TextAlignment;
+		public DXFont GetEffectiveFont() => FromParents(c => c.Font, s => s.Font, f => f != null, p => p.UseFont, new DXFont("Arial", 9.75f));
+		public Color GetEffectiveForeColor() => FromParents(c => c.ForeColor, s => s.ForeColor, c => !c.IsEmpty, p => p.UseForeColor, Color.Black);
+		public Color GetEffectiveBackColor() => FromParents(c => c.BackColor, s => s.BackColor, c => !c.IsEmpty, p => p.UseBackColor, Color.Transparent);
+		public Color GetEffectiveBorderColor() => FromParents(c => c.BorderColor, s => s.BorderColor, c => !c.IsEmpty, p => p.UseBorderColor, Color.Black);
+		public BorderSide GetEffectiveBorders() => (StylePriority.UseBorders ? EffectiveStyle?.Borders : null) ?? Borders;
+		public float GetEffectiveBorderWidth() => (StylePriority.UseBorderWidth ? EffectiveStyle?.BorderWidth : null) ?? BorderWidth;
+		public BorderDashStyle GetEffectiveBorderDashStyle() => (StylePriority.UseBorderDashStyle ? EffectiveStyle?.BorderDashStyle : null) ?? BorderDashStyle;
+		public PaddingInfo GetEffectivePadding() => (StylePriority.UsePadding ? EffectiveStyle?.Padding : null) ?? Padding;
+		public TextAlignment GetEffectiveTextAlignment() => (StylePriority.UseTextAlignment ? EffectiveStyle?.TextAlignment : null) ?? TextAlignment;
 
 		public XRControl FindControl(string name, bool ignoreCase)
 		{
@@ -383,6 +387,14 @@ namespace DevExpress.XtraReports.UI
 
 	public class XRTableRow : XRControl
 	{
+		/// <summary>A row sits below the rows before it and is as wide as its table.</summary>
+		public override float TopF
+		{
+			get => Parent is XRTable t ? t.Controls.Cast<XRControl>().TakeWhile(r => r != this).Sum(r => r.HeightF) : base.TopF;
+			set => base.TopF = value;
+		}
+		public override float LeftF { get => Parent is XRTable ? 0 : base.LeftF; set => base.LeftF = value; }
+		public override float WidthF { get => Parent is XRTable t ? t.WidthF : base.WidthF; set => base.WidthF = value; }
 		[NotInLayout] public XRTableCellCollection Cells => new XRTableCellCollection(this);
 		[NotInLayout] public XRTable Table => Parent as XRTable;
 		[NotInLayout] public int Index => Parent == null ? -1 : Parent.Controls.IndexOf(this);
@@ -391,6 +403,14 @@ namespace DevExpress.XtraReports.UI
 
 	public class XRTableCell : XRLabel
 	{
+		/// <summary>A cell sits right of the cells before it and is as high as its row.</summary>
+		public override float LeftF
+		{
+			get => Parent is XRTableRow r ? r.Controls.Cast<XRControl>().TakeWhile(c => c != this).Sum(c => c.WidthF) : base.LeftF;
+			set => base.LeftF = value;
+		}
+		public override float TopF { get => Parent is XRTableRow ? 0 : base.TopF; set => base.TopF = value; }
+		public override float HeightF { get => Parent is XRTableRow r ? r.HeightF : base.HeightF; set { if (Parent is XRTableRow r) r.HeightF = value; else base.HeightF = value; } }
 		[NotInLayout] public XRTableRow Row => Parent as XRTableRow;
 		[NotInLayout] public int Index => Parent == null ? -1 : Parent.Controls.IndexOf(this);
 		public double Weight { get; set; } = 1;
@@ -405,7 +425,7 @@ namespace DevExpress.XtraReports.UI
 		public int Count => _table.Controls.Count;
 		public XRTableRow FirstRow => Count > 0 ? this[0] : null;
 		public XRTableRow LastRow => Count > 0 ? this[Count - 1] : null;
-		public void Add(XRTableRow row) { row.TopF = _table.Controls.Cast<XRControl>().Sum(r => r.HeightF); row.WidthF = _table.WidthF; _table.Controls.Add(row); }
+		public void Add(XRTableRow row) => _table.Controls.Add(row);
 		public void AddRange(XRTableRow[] rows) { foreach (var r in rows) Add(r); }
 		public void Remove(XRTableRow row) => _table.Controls.Remove(row);
 		public void Insert(int index, XRTableRow row) => _table.Controls.Insert(index, row);
@@ -418,7 +438,7 @@ namespace DevExpress.XtraReports.UI
 		internal XRTableCellCollection(XRTableRow row) { _row = row; }
 		public XRTableCell this[int index] => (XRTableCell)_row.Controls[index];
 		public int Count => _row.Controls.Count;
-		public void Add(XRTableCell cell) { cell.LeftF = _row.Controls.Cast<XRControl>().Sum(c => c.WidthF); _row.Controls.Add(cell); }
+		public void Add(XRTableCell cell) => _row.Controls.Add(cell);
 		public void AddRange(XRTableCell[] cells) { foreach (var c in cells) Add(c); }
 		public void Remove(XRTableCell cell) => _row.Controls.Remove(cell);
 		public void Insert(int index, XRTableCell cell) => _row.Controls.Insert(index, cell);

@@ -186,6 +186,7 @@ namespace DevExpress.XtraReports.UI
 			var baseName = band.GetType().Name.Replace("Band", "");
 			if (baseName.Length == 0) baseName = "Band";
 			var names = new HashSet<string>(AllBandNames());
+			if (!(band is GroupBand) && !names.Contains(baseName)) return baseName;
 			int i = 1;
 			while (names.Contains(baseName + i)) i++;
 			return baseName + i;
