@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using DrasaLio.Collections;
 using DrasaLio.Security;
-using DrasaLio.XmlSerializing;
 
 namespace DrasaLio.DataDictionary {
     [Description("Represents a table in the data dictionary.")]
@@ -65,6 +64,7 @@ namespace DrasaLio.DataDictionary {
         [Display(Name = "Inner Join")]
         [Description("ENUM_CAP_JOINTYPE_INNERJOIN")]
         InnerJoin,
+        Standard = InnerJoin,
         [Display(Name = "Favor Child")]
         [Description("ENUM_CAP_JOINTYPE_FAVORCHILD")]
         FavorChild,
