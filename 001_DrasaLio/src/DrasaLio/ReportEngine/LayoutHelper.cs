@@ -25,6 +25,7 @@ using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 using Parameter = DevExpress.XtraReports.Parameters.Parameter;
+using CalculatedField = DevExpress.XtraReports.UI.CalculatedField;
 
 namespace DrasaLio.ReportEngine
 {
