@@ -33,7 +33,7 @@ namespace DevExpress.DashboardAspNetCore
 		}
 
 		[HttpGet]
-		public IActionResult Dashboard(string id)
+		public IActionResult Dashboard([FromRoute] string id)
 		{
 			var layout = Configurator.DashboardStorage?.LoadDashboard(id);
 			if (layout == null)
@@ -42,7 +42,7 @@ namespace DevExpress.DashboardAspNetCore
 		}
 
 		[HttpPost]
-		public async Task<IActionResult> SaveDashboard(string id)
+		public async Task<IActionResult> SaveDashboard([FromRoute] string id)
 		{
 			if (Configurator.DashboardStorage == null)
 				return NotFound();
