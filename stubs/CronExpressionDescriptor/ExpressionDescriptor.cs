@@ -65,7 +65,9 @@ namespace CronExpressionDescriptor
 			// otherwise each part in turn: "Every 5 minutes, between 08:00 AM and 05:59 PM"
 			var texts = new List<string>();
 			AddIfAny(texts, DescribeSegment(seconds, 0, 59, "second", "seconds", "past the minute", true));
-			AddIfAny(texts, DescribeSegment(minutes, 0, 59, "minute", "minutes", "past the hour", hours != "*"));
+			// "every 10 seconds" already runs every minute
+			if (!(minutes == "*" && texts.Count > 0))
+				AddIfAny(texts, DescribeSegment(minutes, 0, 59, "minute", "minutes", "past the hour", hours != "*"));
 			AddIfAny(texts, DescribeHours(hours));
 			if (texts.Count == 0)
 				return "every second";
@@ -190,10 +192,10 @@ namespace CronExpressionDescriptor
 			{
 				var s = part.Split('#');
 				var nth = Number(s[1], 1, 5);
-				return "on the " + Ordinals[nth] + " " + DayName(s[0]) + " of the month";
+				return "on the " + Ordinals[nth] + " " + DayList(s[0]) + " of the month";
 			}
 			if (part.EndsWith("L") && part.Length > 1)
-				return "on the last " + DayName(part.Substring(0, part.Length - 1)) + " of the month";
+				return "on the last " + DayList(part.Substring(0, part.Length - 1)) + " of the month";
 			if (part.Contains('/'))
 			{
 				var s = part.Split('/');
@@ -247,8 +249,13 @@ namespace CronExpressionDescriptor
 			return "only in " + JoinAnd(items);
 		}
 
+		/// <summary>Days named before a # or L: one day, a list of days, or * for any day.</summary>
+		static string DayList(string tokens) => JoinAnd(tokens.Split(',').Select(DayName).ToList());
+
 		static string DayName(string token)
 		{
+			if (token == "*" || token == "?")
+				return "day";
 			var i = Array.IndexOf(DayAbbreviations, token.Length >= 3 ? token.Substring(0, 3) : token);
 			if (i >= 0)
 				return DayNames[i];
