@@ -510,7 +510,7 @@ namespace DrasaLio.DataDictionary
 
         public void DeleteDataGroup(DataGroup datagroup)
         {
-            var ss = Tables.GetTablesInDataGroup(datagroup);
+            var ss = Tables.GetTablesInDataGroup(datagroup, false, false);
             foreach (var s in ss)
             {
                 s.DataGroups.Remove(datagroup);
@@ -582,7 +582,7 @@ namespace DrasaLio.DataDictionary
         public void DeleteRole(MetaDataRole role)
         {
             // delete roles from tables
-            foreach (var t in Tables.GetTablesInRole(role.ID.ToString()))
+            foreach (var t in Tables.GetTablesInRole(role.ID.ToString(), false, false))
             {
                 var r = t.Roles.Where(r => r.ID == role.ID).FirstOrDefault();
                 t.Roles.Remove(r);

@@ -14,7 +14,6 @@ using System.Runtime.Serialization;
 using System.Runtime;
 using System.Reflection.Metadata;
 using System.Threading.Tasks;
-using DrasaLio.Exceptions;
 using System.ComponentModel.DataAnnotations;
 
 namespace DrasaLio.EFModels

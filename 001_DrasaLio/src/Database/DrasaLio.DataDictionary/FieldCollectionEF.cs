@@ -9,13 +9,11 @@ using DrasaLio.Security;
 using DrasaLio.ReportEngine;
 using DrasaLio.Storage;
 using DrasaLio.ExpressionEvaluator;
-using DrasaLio.Extensions;
 using Microsoft.EntityFrameworkCore;
 using DrasaLio.ConfigurationManager;
 using DrasaLio.Localization;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
 using DrasaLio.EFModels;
-using DrasaLio.Tools;
 
 namespace DrasaLio.DataDictionary
 {

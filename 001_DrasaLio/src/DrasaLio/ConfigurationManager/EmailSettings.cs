@@ -5,7 +5,6 @@ using System.Xml.Linq;
 using DrasaLio.Library;
 using DrasaLio.Mail;
 using DrasaLio.Security;
-using DrasaLio.Tasks;
 
 namespace DrasaLio.ConfigurationManager
 {

@@ -95,7 +95,6 @@ namespace DrasaLio.DataDictionary
 		[Description("True if any of the fields use role-based security.")]
 		bool		UsingRoles {get;}
 
-		new Field New(string Name, Guid ID);
 	}
 
 	#endregion

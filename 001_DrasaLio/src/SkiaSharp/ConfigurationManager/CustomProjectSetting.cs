@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Xml.Linq;
-using DrasaLio.Data;
 using DrasaLio.EFModels;
 using DrasaLio.Library;
 

@@ -6,16 +6,13 @@ using System.Data;
 using DrasaLio.Storage;
 using DrasaLio.Library;
 using DrasaLio.ReportEngine;
-using DrasaLio.DataSource;
 using System.Collections;
 using DrasaLio.ExpressionEvaluator;
 using DrasaLio.Security;
 using DrasaLio.Plugins;
 using DrasaLio.Localization;
 using Microsoft.Extensions.Logging;
-using DrasaLio.Extensions;
 using System.Collections.Concurrent;
-using DrasaLio.ExpressionEvaluator.CalculatedFields.ExpressionFieldFunctions.Dates;
 using DrasaLio.ConfigurationManager;
 using DrasaLio.Filtering;
 

@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using DrasaLio.Collections;
 using DrasaLio.Security;
-using DrasaLio.XmlSerializing;
 
 namespace DrasaLio.DataDictionary {
     [Description("Represents a table in the data dictionary.")]
@@ -58,7 +57,6 @@ namespace DrasaLio.DataDictionary {
 
         bool UsingRoles { [Description("True if any of the tables use role-based security.")] get; }
 
-        new Table New(string Name, Guid ID);
     }
 
     public enum JoinTypes {
