@@ -11,11 +11,10 @@ namespace DrasaLio.ConfigurationManager
     /// </summary>
     public class ConnectionSetting : IConnectionSetting
     {
-        private static readonly string _xmlKeyConnection       = "Connection";
-        private static readonly string _xmlKeyName             = "Name";
-        private static readonly string _xmlKeyConnectionString = "ConnectionString";
-        private static readonly string _xmlKeyProviderName     = "ProviderName";
-        private static readonly string _xmlKeyEncrypt          = "Encrypt";
+        private static readonly string _xmlKeyAdd              = "add";
+        private static readonly string _xmlKeyName             = "name";
+        private static readonly string _xmlKeyConnectionString = "connectionString";
+        private static readonly string _xmlKeyProviderName     = "providerName";
         private static readonly string _encryptedPrefix        = "enc";
 
         [Key]
@@ -43,6 +42,8 @@ namespace DrasaLio.ConfigurationManager
 
         #region Serialization/Deserialization
 
+        // Stored as an entry of a connectionStrings section, the way Storage.Provider reads it back:
+        // an encrypted connection string starts with "enc" and is encrypted with the connection name.
         public XElement Serialize()
         {
             string storedString = ConnectionString;
@@ -51,37 +52,20 @@ namespace DrasaLio.ConfigurationManager
                 storedString = _encryptedPrefix + StringFunctions.EncryptString(ConnectionString, Name);
             }
 
-            return new XElement(_xmlKeyConnection,
-                new XElement(_xmlKeyName, Name),
-                new XElement(_xmlKeyConnectionString, storedString),
-                new XElement(_xmlKeyProviderName, ProviderName),
-                new XElement(_xmlKeyEncrypt, Encrypt));
+            return new XElement(_xmlKeyAdd,
+                new XAttribute(_xmlKeyName, Name ?? string.Empty),
+                new XAttribute(_xmlKeyConnectionString, storedString ?? string.Empty),
+                new XAttribute(_xmlKeyProviderName, ProviderName ?? string.Empty));
         }
 
         public void Deserialize(XmlElement item)
         {
-            XmlNode nameNode = item.SelectSingleNode(_xmlKeyName);
-            if (nameNode != null)
-                Name = nameNode.InnerText;
+            Name = item.GetAttribute(_xmlKeyName);
+            ProviderName = item.GetAttribute(_xmlKeyProviderName);
 
-            XmlNode providerNode = item.SelectSingleNode(_xmlKeyProviderName);
-            if (providerNode != null)
-                ProviderName = providerNode.InnerText;
-
-            XmlNode encryptNode = item.SelectSingleNode(_xmlKeyEncrypt);
-            if (encryptNode != null)
-                Encrypt = bool.Parse(encryptNode.InnerText);
-
-            XmlNode connectionStringNode = item.SelectSingleNode(_xmlKeyConnectionString);
-            if (connectionStringNode != null)
-            {
-                string storedString = connectionStringNode.InnerText;
-                if (storedString.StartsWith(_encryptedPrefix, StringComparison.Ordinal))
-                {
-                    storedString = StringFunctions.DecryptString(storedString.Substring(_encryptedPrefix.Length), Name);
-                }
-                ConnectionString = storedString;
-            }
+            string storedString = item.GetAttribute(_xmlKeyConnectionString);
+            Encrypt = storedString.StartsWith(_encryptedPrefix, StringComparison.Ordinal);
+            ConnectionString = Encrypt ? StringFunctions.DecryptString(storedString.Substring(_encryptedPrefix.Length), Name) : storedString;
         }
 
         #endregion //Serialization/Deserialization
