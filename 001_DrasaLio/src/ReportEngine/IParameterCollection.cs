@@ -1,17 +1,13 @@
+using DrasaLio.Collections;
 using DrasaLio.DataDictionary;
-using System.Collections.Generic;
 using System.ComponentModel;
 
 namespace DrasaLio.ReportEngine;
 
 /// <summary>
-/// A collection of report parameters.
+/// A collection of report parameters, reachable by index, ID or name.
 /// </summary>
 [Description("A collection of report parameters.")]
-public interface IParameterCollection : IList<Parameter>
+public interface IParameterCollection : IKeyedCollection<Parameter>
 {
-	/// <summary>
-	/// The parameter with the specified name, or null if there is none.
-	/// </summary>
-	Parameter this[string name] { get; }
 }

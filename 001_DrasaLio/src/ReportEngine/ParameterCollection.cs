@@ -1,13 +1,11 @@
+using DrasaLio.Collections;
 using DrasaLio.DataDictionary;
-using System.Collections.Generic;
-using System.Linq;
 
 namespace DrasaLio.ReportEngine;
 
 /// <summary>
-/// A collection of report parameters.
+/// A collection of report parameters, reachable by index, ID or name.
 /// </summary>
-public class ParameterCollection : List<Parameter>, IParameterCollection
+public class ParameterCollection : BaseKeyedCollection<Parameter>, IParameterCollection
 {
-	public Parameter this[string name] => this.FirstOrDefault(x => x.Name == name);
 }

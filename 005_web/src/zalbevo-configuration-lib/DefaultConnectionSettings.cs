@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace DrasaLio.ConfigurationManager
+namespace DrasaLio.Web
 {
     /// <summary>
     /// The connection settings of the program (hrsettings.json): the project database, the app database,
