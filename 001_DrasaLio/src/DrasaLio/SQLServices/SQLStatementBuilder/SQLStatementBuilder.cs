@@ -49,9 +49,9 @@ namespace DrasaLio.SQLServices
 
                 FromClauseBuilder fcb = new FromClauseBuilder(true, _datadictionary, _filterbehavior);
                 fcb.AddTables(GetNativeTableList());
-                foreach(Field field in fcb.ToInvolvedFieldList())
+                foreach(Field @field in fcb.ToInvolvedFieldList())
                 {
-                    AddAlias(field, aliases);
+                    AddAlias(@field, aliases);
                 }
 
                 //if splitting the query, add the fields in the where conditions that are db parseable
