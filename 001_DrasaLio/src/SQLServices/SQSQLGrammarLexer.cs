@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Antlr.Runtime;
 
 namespace DrasaLio.SQLServices
@@ -454,7 +455,10 @@ namespace DrasaLio.SQLServices
 			int start = input.Index;
 			mStringRun();
 			string text = input.Substring(start, input.Index - start);
-			state.type = IsIsoDate(text.Substring(1, text.Length - 2)) ? Iso8601DateTime : AsciiStringLiteral;
+			string content = text.Substring(1, text.Length - 2);
+			DateTime date;
+			state.type = IsIsoDate(content) && DateTime.TryParse(content.Replace('T', ' ').Replace('t', ' '), CultureInfo.InvariantCulture, DateTimeStyles.None, out date)
+				? Iso8601DateTime : AsciiStringLiteral;
 		}
 
 		private static bool IsIsoDate(string s)
