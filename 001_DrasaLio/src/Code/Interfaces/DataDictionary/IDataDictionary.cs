@@ -57,7 +57,6 @@ namespace DrasaLio.DataDictionary {
 
         bool UsingRoles { [Description("True if any of the tables use role-based security.")] get; }
 
-        new Table New(string Name, Guid ID);
     }
 
     public enum JoinTypes {
