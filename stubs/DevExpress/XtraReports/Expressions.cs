@@ -14,7 +14,21 @@ namespace DevExpress.XtraReports.Native
 		object GetField(string name);
 		object GetParameter(string name);
 		IEnumerable<IExpressionScope> SummaryRows { get; }
+		/// <summary>All rows of the data source, for aggregates like <c>[][[Field] == [^.Field]].Sum([Amount])</c>.</summary>
+		IEnumerable<IExpressionScope> AllRows { get; }
 		int RecordNumber { get; }
+	}
+
+	/// <summary>A row seen from inside a collection aggregate: <c>^.</c> names reach the outer row.</summary>
+	internal sealed class NestedScope : IExpressionScope
+	{
+		private readonly IExpressionScope _inner, _outer;
+		public NestedScope(IExpressionScope inner, IExpressionScope outer) { _inner = inner; _outer = outer; }
+		public object GetField(string name) => name.StartsWith("^.") ? _outer?.GetField(name.Substring(2)) : _inner.GetField(name);
+		public object GetParameter(string name) => _inner.GetParameter(name);
+		public IEnumerable<IExpressionScope> SummaryRows => _inner.SummaryRows;
+		public IEnumerable<IExpressionScope> AllRows => _inner.AllRows;
+		public int RecordNumber => _inner.RecordNumber;
 	}
 
 	internal static class ReportExpression
@@ -210,13 +224,17 @@ namespace DevExpress.XtraReports.Native
 					_i = end + 1;
 					return d;
 				}
+				if (c == '[' && _i + 1 < _s.Length && _s[_i + 1] == ']')
+				{
+					_i += 2;
+					return CollectionAggregate();
+				}
 				if (c == '[')
 				{
 					var end = _s.IndexOf(']', _i + 1);
 					var name = _s.Substring(_i + 1, end - _i - 1);
 					_i = end + 1;
 					if (name.StartsWith("Parameters.", StringComparison.OrdinalIgnoreCase)) return _scope?.GetParameter(name.Substring(11));
-					if (name.StartsWith("^.")) name = name.Substring(2);
 					return _scope?.GetField(name);
 				}
 				if (c == '?')
@@ -253,6 +271,54 @@ namespace DevExpress.XtraReports.Native
 					return _scope?.GetField(name);
 				}
 				throw new FormatException("Unexpected '" + c + "' at " + _i);
+			}
+
+			/// <summary><c>[]</c>, an optional <c>[condition]</c>, then <c>.Sum(expr)</c> / Count / Avg / Min / Max / Exists over the rows.</summary>
+			private object CollectionAggregate()
+			{
+				string condition = null;
+				if (_i < _s.Length && _s[_i] == '[')
+				{
+					int depth = 0, st = _i + 1;
+					bool inStr = false;
+					for (; _i < _s.Length; _i++)
+					{
+						var ch = _s[_i];
+						if (inStr) { if (ch == '\'') inStr = false; continue; }
+						if (ch == '\'') inStr = true;
+						else if (ch == '[') depth++;
+						else if (ch == ']' && --depth == 0) break;
+					}
+					condition = _s.Substring(st, _i - st);
+					_i++;
+				}
+				Expect(".");
+				var fs = _i;
+				while (_i < _s.Length && char.IsLetter(_s[_i])) _i++;
+				var func = _s.Substring(fs, _i - fs).ToLowerInvariant();
+				Expect("(");
+				var raw = ReadRawArgs();
+				var rows = (_scope?.AllRows ?? Enumerable.Empty<IExpressionScope>()).Select(r => (IExpressionScope)new NestedScope(r, _scope));
+				if (condition != null)
+					rows = rows.Where(r => IsTrue(new Parser(condition, r).ParseAll()));
+				var list = rows.ToList();
+				if (func == "exists") return list.Count > 0;
+				if (func == "count" && raw.Count == 0) return list.Count;
+				var values = list.Select(r => raw.Count > 0 ? new Parser(raw[0], r).ParseAll() : 1).Where(v => v != null && !(v is DBNull)).ToList();
+				switch (func)
+				{
+					case "count": return values.Count;
+					case "sum": return values.Sum(v => ToDecimal(v));
+					case "avg": return values.Count == 0 ? (object)null : values.Average(v => ToDecimal(v));
+					case "max": return values.Count == 0 ? null : values.Aggregate((x, y) => Compare(x, y) >= 0 ? x : y);
+					case "min": return values.Count == 0 ? null : values.Aggregate((x, y) => Compare(x, y) <= 0 ? x : y);
+					default: throw new FormatException("Unknown aggregate " + func);
+				}
+			}
+
+			private static decimal ToDecimal(object v)
+			{
+				try { return Convert.ToDecimal(v, Cul); } catch (Exception) { return 0m; }
 			}
 
 			/// <summary>Reads the raw text of each argument so that summary functions can evaluate them per row.</summary>
@@ -315,12 +381,12 @@ namespace DevExpress.XtraReports.Native
 					case "count": return values.Count;
 					case "dcount": return values.Select(v => Convert.ToString(v, CultureInfo.InvariantCulture)).Distinct().Count();
 					case "recordnumber": return _scope?.RecordNumber ?? 0;
-					case "sum": return values.Count == 0 ? 0m : values.Sum(v => Convert.ToDecimal(v, Cul));
-					case "avg": return values.Count == 0 ? (object)null : values.Average(v => Convert.ToDecimal(v, Cul));
+					case "sum": return values.Count == 0 ? 0m : values.Sum(v => ToDecimal(v));
+					case "avg": return values.Count == 0 ? (object)null : values.Average(v => ToDecimal(v));
 					case "max": return values.Count == 0 ? null : values.Aggregate((x, y) => Compare(x, y) >= 0 ? x : y);
 					case "min": return values.Count == 0 ? null : values.Aggregate((x, y) => Compare(x, y) <= 0 ? x : y);
 					case "median":
-						var sorted = values.Select(v => Convert.ToDecimal(v, Cul)).OrderBy(v => v).ToList();
+						var sorted = values.Select(v => ToDecimal(v)).OrderBy(v => v).ToList();
 						return sorted.Count == 0 ? (object)null : sorted.Count % 2 == 1 ? sorted[sorted.Count / 2] : (sorted[sorted.Count / 2 - 1] + sorted[sorted.Count / 2]) / 2;
 					default: return null;
 				}

@@ -116,6 +116,7 @@ namespace DevExpress.XtraReports.UI
 		public object GetField(string name) => _r.GetField(Index, name);
 		public object GetParameter(string name) => _r.GetParameter(name);
 		public IEnumerable<IExpressionScope> SummaryRows => Summary ?? new[] { this };
+		public IEnumerable<IExpressionScope> AllRows => _r.AllRowScopes;
 		public int RecordNumber => Index + 1;
 	}
 
@@ -140,8 +141,12 @@ namespace DevExpress.XtraReports.UI
 				_order = _order.Where(i => ReportExpression.IsTrue(ReportExpression.Evaluate(report.FilterString, new RowScope(this, i, null)))).ToList();
 		}
 
+		private List<IExpressionScope> _allRowScopes;
+		public List<IExpressionScope> AllRowScopes => _allRowScopes ??= _order.Select(i => (IExpressionScope)new RowScope(this, i, null)).ToList();
+
 		public object GetField(int index, string name)
 		{
+			if (name.StartsWith("^.")) name = name.Substring(2);
 			if (index < 0 || index >= _data.Rows.Count) return null;
 			var row = _data.Rows[index];
 			if (_data.HasField(name) || row is DataRowView || row is DataRow || row is IDictionary)
