@@ -530,12 +530,12 @@ namespace DevExpress.XtraReports.UI
 			float top = doc.Margins.Top, bottom = doc.PageHeight - doc.Margins.Bottom, left = doc.Margins.Left;
 			RenderedPage page = null;
 			float y = 0;
-			void Place(RenderedBand b, float atY)
+			void Place(RenderedBand b, float atY, float atX = 0)
 			{
 				foreach (var it in b.Items)
 				{
 					var c = it.Clone();
-					c.Bounds.Offset(left, atY);
+					c.Bounds.Offset(left + atX, atY);
 					page.Items.Add(c);
 				}
 			}
@@ -551,10 +551,50 @@ namespace DevExpress.XtraReports.UI
 			}
 			NewPage();
 			var limit = bottom - (pageFooter?.Height ?? 0);
+			var usableWidth = doc.PageWidth - doc.Margins.Left - doc.Margins.Right;
 			for (int k = 0; k < doc.Bands.Count; k++)
 			{
 				var b = doc.Bands[k];
 				var pb = b.Band.PageBreak;
+				if (b.Band is DetailBand db && db.MultiColumn.Mode != MultiColumnMode.None)
+				{
+					// consecutive detail rows share the width in columns (labels)
+					var mc = db.MultiColumn;
+					var colWidth = mc.Mode == MultiColumnMode.UseColumnWidth && mc.ColumnWidth > 0 ? mc.ColumnWidth : (usableWidth - mc.ColumnSpacing * (Math.Max(1, mc.ColumnCount) - 1)) / Math.Max(1, mc.ColumnCount);
+					var cols = mc.Mode == MultiColumnMode.UseColumnWidth ? Math.Max(1, (int)((usableWidth + mc.ColumnSpacing) / (colWidth + mc.ColumnSpacing))) : Math.Max(1, mc.ColumnCount);
+					var run = new List<RenderedBand>();
+					while (k < doc.Bands.Count && doc.Bands[k].Band == db) run.Add(doc.Bands[k++]);
+					k--;
+					var rowHeight = run.Max(x => x.Height);
+					var pageTop = top + (pageHeader?.Height ?? 0);
+					if (mc.Layout == ColumnLayout.AcrossThenDown)
+					{
+						for (int i = 0; i < run.Count; i += cols)
+						{
+							if (y + rowHeight > limit && y > pageTop) NewPage();
+							for (int j = 0; j < cols && i + j < run.Count; j++)
+								Place(run[i + j], y, j * (colWidth + mc.ColumnSpacing));
+							y += rowHeight;
+						}
+					}
+					else
+					{
+						int col = 0;
+						var colTop = y;
+						foreach (var item in run)
+						{
+							if (y + rowHeight > limit && y > colTop)
+							{
+								if (++col >= cols) { NewPage(); col = 0; colTop = y; }
+								else y = colTop;
+							}
+							Place(item, y, col * (colWidth + mc.ColumnSpacing));
+							y += rowHeight;
+						}
+						if (col > 0) y = Math.Max(y, limit - 0.01f);
+					}
+					continue;
+				}
 				bool first = k == 0 || !doc.Bands.Take(k).Any(x => x.Band == b.Band);
 				if ((pb == PageBreak.BeforeBand || (pb == PageBreak.BeforeBandExceptFirstEntry && !first)) && y > top + (pageHeader?.Height ?? 0))
 					NewPage();
