@@ -203,10 +203,8 @@ namespace DevExpress.XtraReports.UI
 	{
 		public XtraReport()
 		{
+			// a report made in code starts with no bands: the builders add the ones they need
 			Name = "XtraReport";
-			Bands.Add(new TopMarginBand { Name = "TopMargin", HeightF = 100f });
-			Bands.Add(new DetailBand { Name = "Detail" });
-			Bands.Add(new BottomMarginBand { Name = "BottomMargin", HeightF = 100f });
 			PaperKind = DXPaperKind.Letter;
 		}
 

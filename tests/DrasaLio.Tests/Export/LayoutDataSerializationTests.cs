@@ -21,9 +21,11 @@ namespace DrasaLio.Tests.Export
 			table.Rows.Add("Beta plc", 7m);
 
 			var report = new XtraReport { DataSource = table };
+			var detail = new DetailBand();
+			report.Bands.Add(detail);
 			var label = new XRLabel { Name = "Customer" };
 			label.ExpressionBindings.Add(new ExpressionBinding("BeforePrint", "Text", "[Customer]"));
-			report.Bands.GetBandByType(typeof(DetailBand)).Controls.Add(label);
+			detail.Controls.Add(label);
 			report.Extensions["DataSerializationExtension"] = UntypedDataTableSerializer.Name;
 
 			using var layout = new MemoryStream();
