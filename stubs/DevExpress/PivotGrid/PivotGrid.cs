@@ -287,6 +287,17 @@ namespace DevExpress.XtraPivotGrid
 			return true;
 		}
 
+		private readonly Dictionary<AxisItem, HashSet<int>> _rowMatches = new Dictionary<AxisItem, HashSet<int>>();
+		private readonly Dictionary<AxisItem, HashSet<int>> _colMatches = new Dictionary<AxisItem, HashSet<int>>();
+
+		/// <summary>The data rows that fall under an axis item (kept, as every cell of the item asks again).</summary>
+		private HashSet<int> RowsOf(AxisItem item, List<object[]> keys, Dictionary<AxisItem, HashSet<int>> cache)
+		{
+			if (!cache.TryGetValue(item, out var set))
+				cache[item] = set = new HashSet<int>(Enumerable.Range(0, _rows.Count).Where(i => Matches(i, item, keys)));
+			return set;
+		}
+
 		private object Aggregate(PivotGridFieldBase f, IEnumerable<int> rowIndexes)
 		{
 			var name = !string.IsNullOrEmpty(f.FieldName) ? f.FieldName : f.UnboundFieldName;
@@ -320,8 +331,8 @@ namespace DevExpress.XtraPivotGrid
 		{
 			var key = col + ":" + row + ":" + f.GetHashCode();
 			if (_cache.TryGetValue(key, out var v)) return v;
-			var c = Columns[col]; var r = Rows[row];
-			var idx = Enumerable.Range(0, _rows.Count).Where(i => Matches(i, r, _rowKeys) && Matches(i, c, _colKeys)).ToList();
+			var rowSet = RowsOf(Rows[row], _rowKeys, _rowMatches);
+			var idx = RowsOf(Columns[col], _colKeys, _colMatches).Where(rowSet.Contains).ToList();
 			v = idx.Count == 0 ? null : Aggregate(f, idx);
 			_cache[key] = v;
 			return v;

@@ -503,6 +503,21 @@ namespace DevExpress.XtraReports.UI
 				WordWrap = c.WordWrap && !(c is XRLabel l && l.AutoWidth),
 				NavigateUrl = c.NavigateUrl,
 			};
+			foreach (var rule in c.FormattingRules)
+			{
+				// a rule kept by name in the report's sheet applies its formatting where its condition holds
+				var r = (string.IsNullOrEmpty(rule.Condition) ? _root?.FormattingRuleSheet[rule.Name] : null) ?? rule;
+				if (string.IsNullOrEmpty(r.Condition) || !ReportExpression.IsTrue(ReportExpression.Evaluate(r.Condition, scope))) continue;
+				var f = r.Formatting;
+				if (!f.ForeColor.IsEmpty) item.ForeColor = f.ForeColor;
+				if (!f.BackColor.IsEmpty) item.BackColor = f.BackColor;
+				if (!f.BorderColor.IsEmpty) item.BorderColor = f.BorderColor;
+				if (f.Font != null) item.Font = f.Font;
+				if (f.Borders.HasValue) item.Borders = f.Borders.Value;
+				if (f.BorderWidth > 0) item.BorderWidth = f.BorderWidth;
+				if (f.TextAlignment.HasValue) item.Alignment = f.TextAlignment.Value;
+				if (f.Visible == false) { item.Text = ""; item.Borders = BorderSide.None; item.BackColor = Color.Transparent; }
+			}
 			bool fb = false;
 			var fore = Bind(c, "ForeColor", scope, ref fb);
 			if (fb && fore is Color fc) item.ForeColor = fc;
