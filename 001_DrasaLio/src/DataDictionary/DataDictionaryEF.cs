@@ -266,6 +266,7 @@ namespace DrasaLio.DataDictionary
                 {
                     db.Remove(param);
                 }
+                db.SaveChanges();
         
                 StoredProcedures.Remove(sproc);
             }

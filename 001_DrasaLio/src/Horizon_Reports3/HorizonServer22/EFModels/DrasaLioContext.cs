@@ -68,7 +68,7 @@ namespace DrasaLio
         public static List<string> ListConvertFrom(string v)
         {
             if (string.IsNullOrEmpty(v))
-                return null;
+                return new List<string>();
 
             if (v.Contains(';'))
             {
@@ -87,7 +87,7 @@ namespace DrasaLio
         public static List<Guid> ListGuidConvertFrom(string v)
         {
             if (string.IsNullOrEmpty(v))
-                return null;
+                return new List<Guid>();
 
             if (v.Contains(';'))
             {
