@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Antlr.Runtime;
+using Microsoft.Data.Sqlite;
 using DrasaLio.SQLServices;
 using Xunit;
 
@@ -62,6 +63,33 @@ namespace DrasaLio.Tests.SQL
 		public void TopIsPrintedForEachDatabase(Dialect dialect, string expected)
 		{
 			Assert.Equal(expected, Print("select top 5 a, b || c from t where d like 'x%' || ?", dialect));
+		}
+
+		[Fact]
+		public void SqlPrintedForSQLiteRunsOnSQLite()
+		{
+			using (SqliteConnection connection = new SqliteConnection("Data Source=:memory:"))
+			{
+				connection.Open();
+				SqliteCommand create = connection.CreateCommand();
+				create.CommandText = "CREATE TABLE [Order Items] (name TEXT, qty INTEGER, shipped TEXT);"
+					+ "INSERT INTO [Order Items] VALUES ('a', 3, '2020-02-01'), ('b', 5, '2020-03-01'), ('b', 5, '2020-03-02'), ('c', 1, '2020-04-01'), ('x', 9, '2020-05-01'), ('d', 7, '2019-12-31');";
+				create.ExecuteNonQuery();
+
+				SqliteCommand query = connection.CreateCommand();
+				query.CommandText = Print("SELECT TOP 2 [name] || '-' || CAST(qty AS TEXT) AS label, COUNT(*) AS n FROM [Order Items] i "
+					+ "WHERE i.shipped >= '2020-01-01' AND name NOT LIKE 'x%' GROUP BY name, qty HAVING COUNT(*) > 0 ORDER BY qty DESC", Dialect.SQLite);
+
+				List<string> rows = new List<string>();
+				using (SqliteDataReader reader = query.ExecuteReader())
+				{
+					while (reader.Read())
+					{
+						rows.Add(reader.GetString(0) + ":" + reader.GetInt64(1));
+					}
+				}
+				Assert.Equal(new List<string> { "b-5:2", "a-3:1" }, rows);
+			}
 		}
 
 		[Fact]
