@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DrasaLio.ConfigurationManager;
+using DrasaLio.DataDictionary;
+using DrasaLio.EFModels;
+using DrasaLio.ExpressionEvaluator;
+using DrasaLio.Filtering;
+using DrasaLio.Library;
+using DrasaLio.Licensing;
+using DrasaLio.Localization;
+using DrasaLio.Plugins;
+using DrasaLio.Security;
+using DrasaLio.SQLServices;
+using Microsoft.Data.Sqlite;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Xunit;
+
+namespace DrasaLio.Tests.SQL
+{
+	/// <summary>
+	/// A report's fields, sort, top and filters given to SQLStatementBuilder over a data dictionary kept
+	/// in a real SQLite project database; the SQL it builds, printed for SQLite, is run on a SQLite data file.
+	/// </summary>
+	public class SQLStatementBuilderTests : IDisposable
+	{
+		private readonly string _folder;
+		private ServiceProvider _provider;
+
+		public SQLStatementBuilderTests()
+		{
+			_folder = Path.Combine(Path.GetTempPath(), "DrasaLioSQL" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(_folder);
+		}
+
+		private IServiceProvider Start()
+		{
+			var services = new ServiceCollection();
+			services.AddLogging();
+			services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["CurrentProject"] = "1" }).Build());
+			services.AddDbContextFactory<DrasaLioContext, DrasaLioContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(_folder, "project.db")));
+			services.AddDbContextFactory<DrasaLioAppContext, DrasaLioAppContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(_folder, "app.db")));
+			services.AddSingleton<IEnvironmentSettings>(new EnvironmentSettings(new[] { Defaults.ApplicationRootParameter + "=" + _folder }));
+			services.AddSingleton<IApplicationSettings, ApplicationSettings>();
+			services.AddSingleton<IUserContextSettings>(new UserContextSettings());
+			services.AddSingleton<IProjectSettings>(x => new ProjectInstance(x.GetRequiredService<IEnvironmentSettings>(), null, x.GetRequiredService<IDbContextFactory<DrasaLioContext>>(), null));
+			services.AddSingleton<ILocalizer, Localizer>();
+			services.AddSingleton<IPluginRepository>(x => new PluginRepository(x.GetRequiredService<IProjectSettings>(), x.GetRequiredService<IApplicationSettings>(), x.GetRequiredService<ILogger<PluginRepository>>(), null));
+			services.AddSingleton<IContextFactory, ContextFactory>();
+			services.AddSingleton<IEvaluatorFactory<string>, EvaluatorFactory<string>>();
+			services.AddSingleton<ILicenseLockProvider, LicenseFileLocker>();
+			services.AddSingleton<ILicenseManager, LicenseManager>();
+			services.AddSingleton<ITenantCollection, TenantCollection>();
+			services.AddSingleton<IRoleCollection, RoleCollection>();
+			services.AddSingleton<IUserCollection, UserCollection>();
+			services.AddSingleton<ISecurity, DrasaLio.Security.Security>();
+			services.AddSingleton<IDataDictionary, DataDictionaryEF>();
+			services.AddSingleton<IDatabaseCollection, DatabaseCollectionEF>();
+			services.AddSingleton<IDataGroupCollection, DataGroupCollectionEF>();
+			services.AddSingleton<IFieldCollection, FieldCollectionEF>();
+			services.AddSingleton<IJoinCollection, JoinCollectionEF>();
+			services.AddSingleton<IJoinTreeCollection, JoinTreeCollectionEF>();
+			services.AddSingleton<IMetaDataRoleCollection, MetaDataRoleCollectionEF>();
+			services.AddSingleton<IStoredProcedureCollection, StoredProcedureCollectionEF>();
+			services.AddSingleton<ITableCollection, TableCollectionEF>();
+			_provider = services.BuildServiceProvider();
+
+			using (var ctx = _provider.GetRequiredService<IDbContextFactory<DrasaLioAppContext>>().CreateDbContext())
+			{
+				ctx.Database.EnsureCreated();
+			}
+			using (var ctx = _provider.GetRequiredService<IDbContextFactory<DrasaLioContext>>().CreateDbContext())
+			{
+				if (ctx.Database.EnsureCreated())
+				{
+					ctx.Projects.Add(new ProjectInstance { ApplicationName = "Northwind reports" });
+					ctx.SaveChanges();
+				}
+			}
+			return _provider;
+		}
+
+		[Fact]
+		public void ReportFieldsAndFiltersBuildSqlThatSQLiteAnswers()
+		{
+			string data = Path.Combine(_folder, "northwind.db");
+			using (var connection = new SqliteConnection("Data Source=" + data))
+			{
+				connection.Open();
+				var create = connection.CreateCommand();
+				create.CommandText = "CREATE TABLE Customers (CustomerID INTEGER, Name TEXT);"
+					+ "CREATE TABLE Orders (OrderID INTEGER, CustomerID INTEGER, Amount INTEGER);"
+					+ "INSERT INTO Customers VALUES (1, 'Alfreds'), (2, 'Bottom-Dollar'), (3, 'Chop-suey');"
+					+ "INSERT INTO Orders VALUES (10, 1, 50), (11, 1, 300), (12, 2, 700), (13, 3, 120), (14, 3, 90);";
+				create.ExecuteNonQuery();
+			}
+
+			var services = Start();
+			var dd = services.GetRequiredService<IDataDictionary>();
+			var northwind = dd.Databases.New("Northwind");
+			northwind.ConnectionString = "Data Source=" + data;
+			northwind.BeginDelimiter = "\"";
+			northwind.EndDelimiter = "\"";
+			dd.Databases.SaveItem(northwind);
+			var customers = dd.Tables.New("Customers");
+			customers.Database = northwind;
+			dd.Tables.SaveItem(customers);
+			var orders = dd.Tables.New("Orders");
+			orders.Database = northwind;
+			dd.Tables.SaveItem(orders);
+			var customerID = dd.Fields.New("Customers.CustomerID");
+			customerID.Table = customers;
+			customerID.DataType = typeof(int);
+			dd.Fields.SaveItem(customerID);
+			var name = dd.Fields.New("Customers.Name");
+			name.Table = customers;
+			name.DataType = typeof(string);
+			dd.Fields.SaveItem(name);
+			var orderCustomer = dd.Fields.New("Orders.CustomerID");
+			orderCustomer.Table = orders;
+			orderCustomer.DataType = typeof(int);
+			dd.Fields.SaveItem(orderCustomer);
+			var amount = dd.Fields.New("Orders.Amount");
+			amount.Table = orders;
+			amount.DataType = typeof(int);
+			dd.Fields.SaveItem(amount);
+			var join = dd.Joins.New("CustomerOrders");
+			join.ParentTable = customers;
+			join.ChildTable = orders;
+			join.JoinType = JoinTypes.InnerJoin;
+			join.Expressions.Add(new JoinExpression(orderCustomer, customerID, join));
+			dd.Joins.SaveItem(join);
+
+			// the report: customer name and order amount, largest first, the first three, amounts over 100
+			var builder = new SQLStatementBuilder(dd, HowToFilterUnfavoredTable.IncludeInWhere);
+			builder.AddField(name, AggregateFunctionType.NONE);
+			builder.AddField(amount, AggregateFunctionType.NONE);
+			builder.AddOrderByField(amount, OrderType.DESC);
+			builder.AddTopClause(false, 3);
+			var filters = new FilterConditions(dd.Fields, services.GetRequiredService<ILocalizer>(), services.GetRequiredService<IContextFactory>(), dd.Tables);
+			var over100 = new FilterCondition(amount, new OperatorGreater());
+			over100.Values.Add(100);
+			filters.Add(over100);
+			Assert.True(builder.AddWhereCondition(filters));
+
+			SQLStatement sql = Assert.Single(builder.ToNativeSQLStatement()).Value;
+			// what the SQLite output helper sets for a single database
+			sql.OutputOptions.UseDatabasePrefix = false;
+			sql.OutputOptions.UseLimitKeyword = true;
+			sql.OutputOptions.UseStrConcatOperator = true;
+			sql.OutputOptions.UseNamedParameters = true;
+			string text = sql.ToString();
+
+			var rows = new List<string>();
+			using (var connection = new SqliteConnection("Data Source=" + data))
+			{
+				connection.Open();
+				var query = connection.CreateCommand();
+				query.CommandText = text;
+				var values = sql.ParameterValues;
+				for (int i = 0; i < values.Count; i++)
+				{
+					query.Parameters.AddWithValue("@" + i, values[i]);
+				}
+				using (var reader = query.ExecuteReader())
+				{
+					while (reader.Read())
+					{
+						rows.Add(reader.GetString(0) + ":" + reader.GetInt64(1));
+					}
+				}
+			}
+			Assert.Equal(new List<string> { "Bottom-Dollar:700", "Alfreds:300", "Chop-suey:120" }, rows);
+		}
+
+		public void Dispose()
+		{
+			_provider?.Dispose();
+			SqliteConnection.ClearAllPools();
+			try
+			{
+				Directory.Delete(_folder, true);
+			}
+			catch (IOException)
+			{
+			}
+		}
+	}
+}
