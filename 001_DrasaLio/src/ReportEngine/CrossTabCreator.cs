@@ -842,7 +842,7 @@ namespace DrasaLio.ReportEngine
                 bool pageBreakBefore = true;
                 pageBreakBefore = CheckPageBreakBefore(currentColumnWidth, remainingSpace, startingColumn, hasManyColumns);
                 // if the column doesn't fit on a portrait page, try landscape first
-                if (pageBreakBefore && !Subreport && !_reportLayout.Landscape && _report.Orientation == PageOrientation.Portrait && !turnedLandscape)
+                if (pageBreakBefore && !Subreport && !_reportLayout.Landscape && _report.Orientation == OrientationType.Portrait && !turnedLandscape)
                 {
                     // turn landscape
                     int temp = _reportLayout.PageWidth;
@@ -1083,7 +1083,7 @@ namespace DrasaLio.ReportEngine
             {
                 breakPage = true;
             }
-            if (breakPage && !Subreport && !_reportLayout.Landscape && _report.Orientation == PageOrientation.Portrait)
+            if (breakPage && !Subreport && !_reportLayout.Landscape && _report.Orientation == OrientationType.Portrait)
             {
                 int temp = _reportLayout.PageWidth;
                 _reportLayout.Landscape = true;

@@ -88,5 +88,36 @@ public enum FileTypes
 	/// <summary>
 	/// XML file - can be used with Visio.
 	/// </summary>
-	XML
+	XML,
+
+	/// <summary>
+	/// DOCX file – for Microsoft Word 2007 and newer.
+	/// </summary>
+	DOCX,
+
+	/// <summary>
+	/// Microsoft Word DOCX file with full formatting of the report.
+	/// </summary>
+	DOCXFullFormat,
+
+	/// <summary>
+	/// One image file per page of the report.
+	/// </summary>
+	ImageCollection,
+
+	// Names used by the web for the members above (same values).
+	Undefined = None,
+	Pdf = PDF,
+	Xlsx = XLSX,
+	xlsxFull = XLSXFullFormat,
+	docxFull = DOCXFullFormat,
+	Excel = XLSX,
+	Excel_97 = XLS,
+	Excel_2000 = XLS,
+	JPEG = JPG,
+	Tiff = TIFF,
+	HTML5 = HTML,
+	CSV_SingleFile = CSV,
+	xlsx = XLSX,
+	docx = DOCX
 }

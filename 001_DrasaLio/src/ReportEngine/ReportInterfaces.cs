@@ -23,7 +23,12 @@ namespace DrasaLio.ReportEngine
     Label,
     Chart,
     Dashboard,
-    BatchReport
+    BatchReport,
+    Quick = QuickReport,
+    CrossTab = CrossTabReport,
+    Crosstab = CrossTabReport,
+    LabelReport = Label,
+    Batch = BatchReport
   }
   public enum SQControlTypes
   {
@@ -65,7 +70,17 @@ namespace DrasaLio.ReportEngine
     Average,
     [Display(Name = "Concatenate")]
     [Description("ENUM_CAP_SUMMARYTYPE_CONCATENATE")]
-    Concatenate
+    Concatenate,
+    [Display(Name = "First")]
+    [Description("ENUM_CAP_SUMMARYTYPE_FIRST")]
+    First,
+    [Display(Name = "Last")]
+    [Description("ENUM_CAP_SUMMARYTYPE_LAST")]
+    Last,
+    DistinctCount = CountDistinct,
+    Minimum = Min,
+    Maximum = Max,
+    sum = Sum
   };
   public enum TotalLocations
   { 
@@ -109,7 +124,11 @@ namespace DrasaLio.ReportEngine
     [Description("ENUM_CAP_OUTPUTTYPE_FTP")]
     FTP,
     [Description("ENUM_CAP_OUTPUTTYPE_CUSTOMPLUGIN")]
-    Plugin
+    Plugin,
+    [Description("ENUM_CAP_OUTPUTTYPE_OPEN")]
+    OPEN,
+    EMAIL = Email,
+    Custom = Plugin
   }
   public enum TopTypes
   {
@@ -118,13 +137,17 @@ namespace DrasaLio.ReportEngine
     [Description("ENUM_CAP_TOPTYPE_COUNT")]
     Count, 
     [Description("ENUM_CAP_TOPTYPE_PERCENT")]
-    Percent
+    Percent,
+    Top = Count
   }
   public enum RenderPlatforms
   { 
     WinForms,
     WPF,
-    Web
+    Web,
+    Live = Web,
+    AspNetCore = Web,
+    Advanced = Web
   }
   public enum LegendDisplayTypes
   { 
@@ -135,14 +158,19 @@ namespace DrasaLio.ReportEngine
   public enum MessageReportTypes
   { 
     Information,
-    Error
+    Error,
+    Fail = Error
   }
   public enum LinkedReportLocation
   { 
     GroupHeader,
     GroupFooter,
     ReportHeader, 
-    ReportFooter
+    ReportFooter,
+    Above = ReportHeader,
+    Below = ReportFooter,
+    AboveChildren = GroupHeader,
+    BelowChildren = GroupFooter
   }
   public enum LinkedReportTypes
   { 
@@ -153,7 +181,9 @@ namespace DrasaLio.ReportEngine
     [Description("ENUM_CAP_LINKEDREPORTTYPE_DRILLTHROUGH")]
     Drillthrough,
     [Description("ENUM_CAP_LINKEDREPORTTYPE_SIDEBYSIDE")]
-    SideBySide
+    SideBySide,
+    [Description("ENUM_CAP_LINKEDREPORTTYPE_HEADERORFOOTER")]
+    HeaderOrFooter
   }
   public enum LinkedReportParameterTypes
   {

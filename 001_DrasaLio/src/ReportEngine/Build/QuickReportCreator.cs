@@ -114,7 +114,7 @@ namespace DrasaLio.ReportEngine
             }
 
             // Establish report header/footer banding for use by linked reports
-            if (_report.LinkedReports.All(x => x.Type == LinkedReportItemType.Report && (x.Location == LinkedReportLocation.ReportFooter || x.Location == LinkedReportLocation.ReportHeader)))
+            if (_report.LinkedReports.All(x => x.Type == LinkedReportTypes.HeaderOrFooter && (x.Location == LinkedReportLocation.ReportFooter || x.Location == LinkedReportLocation.ReportHeader)))
             {
                 if (_report.LinkedReports.Any(x => x.Location == LinkedReportLocation.ReportFooter))
                 {
@@ -485,7 +485,7 @@ namespace DrasaLio.ReportEngine
                 int reportWidth = Convert.ToInt32(_reportLayout.PageWidth - _reportLayout.Margins.Left - _reportLayout.Margins.Right);
                 bool changedToLandscape = false;
                 int intialwidth = reportWidth;
-                if (reportObject.LeftF + reportObject.WidthF > reportWidth && _report.Orientation == ReportOrientation.Portrait && !_reportLayout.Landscape)
+                if (reportObject.LeftF + reportObject.WidthF > reportWidth && _report.Orientation == OrientationType.Portrait && !_reportLayout.Landscape)
                 {
                     _reportLayout.Landscape = true;
                     reportWidth = Convert.ToInt32(_reportLayout.PageWidth - _reportLayout.Margins.Left - _reportLayout.Margins.Right);
@@ -823,7 +823,7 @@ namespace DrasaLio.ReportEngine
 
                 var changedToLandscape = false;
                 var intialwidth = reportWidth;
-                if (reportObject.LeftF + reportObject.WidthF > reportWidth && _report.Orientation == ReportOrientation.Portrait && !_reportLayout.Landscape)
+                if (reportObject.LeftF + reportObject.WidthF > reportWidth && _report.Orientation == OrientationType.Portrait && !_reportLayout.Landscape)
                 {
                     _reportLayout.Landscape = true;
                     reportWidth = Convert.ToInt32(_reportLayout.PageWidth - _reportLayout.Margins.Left - _reportLayout.Margins.Right);
