@@ -230,7 +230,9 @@ namespace DevExpress.XtraReports.UI
 					foreach (var side in new[] { (BorderSide.Left, "left"), (BorderSide.Top, "top"), (BorderSide.Right, "right"), (BorderSide.Bottom, "bottom") })
 						if ((i.Borders & side.Item1) != 0) sb.Append("border-").Append(side.Item2).Append(":").Append(Math.Max(1, (int)i.BorderWidth)).Append("px solid ").Append(Css(i.BorderColor)).Append(";");
 					sb.Append("\">");
-					var text = WebUtility.HtmlEncode(PlainText(i)).Replace("\n", "<br/>");
+					var text = i.Image != null
+						? "<img style=\"max-width:100%;max-height:100%\" src=\"data:image;base64," + Convert.ToBase64String(i.Image) + "\"/>"
+						: WebUtility.HtmlEncode(PlainText(i)).Replace("\n", "<br/>");
 					if (!string.IsNullOrEmpty(i.NavigateUrl)) text = "<a href=\"" + WebUtility.HtmlEncode(i.NavigateUrl) + "\">" + text + "</a>";
 					sb.Append(text).Append("</div>\n");
 				}
@@ -365,6 +367,11 @@ namespace DevExpress.XtraReports.UI
 								if ((i.Borders & BorderSide.Right) != 0) gfx.DrawLine(pen, rect.Right, rect.Top, rect.Right, rect.Bottom);
 								if ((i.Borders & BorderSide.Bottom) != 0) gfx.DrawLine(pen, rect.Left, rect.Bottom, rect.Right, rect.Bottom);
 							}
+							if (i.Image != null)
+							{
+								DrawPicture(gfx, i, rect);
+								continue;
+							}
 							var text = PlainText(i);
 							if (string.IsNullOrEmpty(text) || !SystemFontResolver.HasFonts) continue;
 							var f = i.Font ?? new DXFont("Arial", 9.75f);
@@ -383,6 +390,34 @@ namespace DevExpress.XtraReports.UI
 				if (pdf.PageCount == 0) pdf.AddPage();
 				pdf.Save(stream, false);
 			}
+		}
+
+		private static void DrawPicture(XGraphics gfx, RenderedItem i, XRect rect)
+		{
+			try
+			{
+				lock (FontLock)
+				{
+					if (MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.ImageSourceImpl == null)
+						MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.ImageSourceImpl = new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+				}
+				var data = i.Image;
+				using (var img = XImage.FromStream(() => new MemoryStream(data)))
+				{
+					var w = img.PointWidth; var h = img.PointHeight;
+					var target = rect;
+					if (i.Sizing == ImageSizeMode.ZoomImage || i.Sizing == ImageSizeMode.Squeeze || (i.Sizing == ImageSizeMode.Normal && (w > rect.Width || h > rect.Height)))
+					{
+						var scale = Math.Min(rect.Width / w, rect.Height / h);
+						if (i.Sizing == ImageSizeMode.Squeeze || i.Sizing == ImageSizeMode.Normal) scale = Math.Min(1, scale);
+						target = new XRect(rect.X, rect.Y, w * scale, h * scale);
+					}
+					else if (i.Sizing == ImageSizeMode.Normal || i.Sizing == ImageSizeMode.AutoSize)
+						target = new XRect(rect.X, rect.Y, w, h);
+					gfx.DrawImage(img, target);
+				}
+			}
+			catch (Exception) { }
 		}
 
 		private static void DrawText(XGraphics gfx, string text, XFont font, XBrush brush, XRect rect, RenderedItem i, DXFont f)

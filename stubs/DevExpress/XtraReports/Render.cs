@@ -31,6 +31,9 @@ namespace DevExpress.XtraReports.UI
 		public PageInfo PageInfo;
 		public string PageInfoFormat;
 		public bool IsPicture;
+		/// <summary>Encoded image of a picture box (PNG, JPEG, ...), when it has one.</summary>
+		public byte[] Image;
+		public ImageSizeMode Sizing;
 		public RenderedItem Clone() => (RenderedItem)MemberwiseClone();
 	}
 
@@ -465,6 +468,12 @@ namespace DevExpress.XtraReports.UI
 			}
 			if (c is XRPictureBox || c is XRChart || c is XRBarCode || c is XRShape || c is XRZipCode)
 				item.IsPicture = true;
+			if (c is XRPictureBox picture)
+			{
+				item.Sizing = picture.Sizing;
+				item.Text = "";
+				item.Image = PictureData(picture, scope);
+			}
 			bool b4 = false;
 			var url = Bind(c, "NavigateUrl", scope, ref b4);
 			if (b4) item.NavigateUrl = Convert.ToString(url);
@@ -478,6 +487,27 @@ namespace DevExpress.XtraReports.UI
 			}
 			items.Add(item);
 			c.RaiseAfterPrint();
+		}
+
+		/// <summary>The picture's bytes: from a bound image / URL (file path or data), else its own image source or URL.</summary>
+		private byte[] PictureData(XRPictureBox pb, RowScope scope)
+		{
+			bool bound = false;
+			var v = Bind(pb, "ImageSource", scope, ref bound) ?? Bind(pb, "Image", scope, ref bound) ?? Bind(pb, "ImageUrl", scope, ref bound);
+			if (!bound) v = pb.ImageSource?.Data ?? (object)pb.ImageSource?.Image ?? pb.ImageUrl;
+			try
+			{
+				switch (v)
+				{
+					case byte[] bytes: return bytes.Length > 0 ? bytes : null;
+					case DXImage img: { var ms = new MemoryStream(); img.Save(ms, DXImageFormat.Png); return ms.ToArray(); }
+					case ImageSource src: return src.Data ?? (src.Image == null ? null : PictureData(new XRPictureBox { ImageSource = src }, scope));
+					case string s when s.StartsWith("data:") && s.Contains("base64,"): return Convert.FromBase64String(s.Substring(s.IndexOf("base64,") + 7));
+					case string s when !string.IsNullOrWhiteSpace(s) && File.Exists(s): return File.ReadAllBytes(s);
+				}
+			}
+			catch (Exception) { }
+			return null;
 		}
 
 		private RenderedItem MakeItem(XRControl c, RectangleF bounds, RowScope scope, string text, object value)
