@@ -1,6 +1,7 @@
 // Stand-in for DevExpress.DashboardCommon (+.Native, .ViewModel) and DevExpress.Dashboard.Model: the
 // dashboard object model that ReportEngine/Dashboard.cs builds, saved and loaded as plain XML
 // (data sources, grid / pie / chart / pivot items with their dimensions and measures, layout).
+// DevExpress.DashboardCommon.ViewModel and DevExpress.Dashboard.Model are only imported by web files.
 using System.Collections.ObjectModel;
 using System.Xml.Linq;
 using DevExpress.DashboardCommon.Native;
@@ -289,12 +290,14 @@ namespace DevExpress.DashboardCommon
 
 namespace DevExpress.DashboardCommon.ViewModel
 {
-	/// <summary>Kinds of dashboard item views (the namespace is imported by the setup pages).</summary>
-	public enum DashboardItemViewType { Grid, Chart, Pie, Pivot }
+	internal static class NamespaceMarker
+	{
+	}
 }
 
 namespace DevExpress.Dashboard.Model
 {
-	/// <summary>Kinds of dashboard data members (the namespace is imported by some web controllers).</summary>
-	public enum DataMemberKind { Dimension, Measure }
+	internal static class NamespaceMarker
+	{
+	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.Export.Xl (IXlExporter and the streaming spreadsheet API that
-// CrossTabReport.CreateDataOnlyExportStream writes), backed by EPPlus; plus the namespaces
-// DevExpress.Export and DevExpress.XtraExport.Native.
+// CrossTabReport.CreateDataOnlyExportStream writes), backed by EPPlus; plus the namespace
+// DevExpress.XtraExport.Native, which a web file imports without using its types.
 using System.Drawing;
 using System.Globalization;
 using OfficeOpenXml;
@@ -190,22 +190,9 @@ namespace DevExpress.Export.Xl
 	}
 }
 
-namespace DevExpress.Export
-{
-	public enum ExportType { Default, DataAware, WYSIWYG }
-
-	public static class ExportSettings
-	{
-		public static ExportType DefaultExportType { get; set; } = ExportType.Default;
-	}
-}
-
 namespace DevExpress.XtraExport.Native
 {
-	/// <summary>Spreadsheet limits that the export respects.</summary>
-	public static class XlsxLimits
+	internal static class NamespaceMarker
 	{
-		public const int MaxRowCount = 1048576;
-		public const int MaxColumnCount = 16384;
 	}
 }

@@ -484,8 +484,6 @@ namespace DevExpress.XtraReports.UI
 		public Color BorderColor { get; set; } = Color.Empty;
 		public DXFont Font { get; set; }
 		public HorzAlignment TextHorizontalAlignment { get; set; }
-		public VertAlignment TextVerticalAlignment { get; set; }
-		public DevExpress.Utils.WordWrap WordWrap { get; set; }
 	}
 }
 

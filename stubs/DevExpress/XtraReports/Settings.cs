@@ -1,11 +1,10 @@
-// Stand-in for the smaller DevExpress.XtraReports parts: .Security (ScriptPermissionManager),
-// .Configuration (Settings), .Expressions, .Native.Parameters, and the namespace DevExpress.XtraReports itself.
+// Stand-in for the smaller DevExpress.XtraReports parts: .Security (ScriptPermissionManager), .Configuration
+// (Settings), and the namespaces that files import without using their types (DevExpress.XtraReports itself,
+// .Expressions, .Native.Parameters).
 namespace DevExpress.XtraReports
 {
-	/// <summary>Version of the report object model this stand-in writes into layouts.</summary>
-	public static class XtraReportsInfo
+	internal static class NamespaceMarker
 	{
-		public const string LayoutFormatVersion = "1";
 	}
 }
 
@@ -45,51 +44,14 @@ namespace DevExpress.XtraReports.Configuration
 
 namespace DevExpress.XtraReports.Expressions
 {
-	/// <summary>Names of the summary functions that report expressions understand.</summary>
-	public static class SummaryFunctionNames
+	internal static class NamespaceMarker
 	{
-		public static readonly string[] All = { "sumSum", "sumCount", "sumDCount", "sumAvg", "sumMax", "sumMin", "sumMedian", "sumRecordNumber" };
 	}
 }
 
 namespace DevExpress.XtraReports.Native.Parameters
 {
-	/// <summary>Turns parameter values into the invariant text that layouts and URLs carry.</summary>
-	public static class ParameterValueSerializer
+	internal static class NamespaceMarker
 	{
-		public static string Serialize(object value)
-		{
-			switch (value)
-			{
-				case null: return "";
-				case DateTime d: return d.ToString("o", System.Globalization.CultureInfo.InvariantCulture);
-				case IFormattable f: return f.ToString(null, System.Globalization.CultureInfo.InvariantCulture);
-				default: return value.ToString();
-			}
-		}
 	}
-}
-
-namespace DevExpress.XtraReports.Localization
-{
-	public enum ReportStringId { Msg_FileNotFound, Msg_WrongReportClassName, Msg_CreateReportInstance, Msg_InvalidReportSource }
-
-	/// <summary>Report engine texts; the stand-in gives the names of the string ids.</summary>
-	public class ReportLocalizer
-	{
-		public static ReportLocalizer Active { get; set; } = new ReportLocalizer();
-		public virtual string GetLocalizedString(ReportStringId id) => id.ToString();
-	}
-}
-
-namespace DevExpress.XtraReports.UserDesigner
-{
-	/// <summary>Commands of the report designer (no designer runs here).</summary>
-	public enum ReportCommand { None, NewReport, OpenFile, SaveFile, SaveFileAs, Undo, Redo, Cut, Copy, Paste, Delete }
-}
-
-namespace DevExpress.XtraReports.Design
-{
-	/// <summary>Kinds of designer panels (no designer runs here; the web imports the namespace).</summary>
-	public enum DesignDockPanelType { FieldList, PropertyGrid, ReportExplorer, ToolBox, GroupAndSort, ErrorList }
 }
