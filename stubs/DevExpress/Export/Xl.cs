@@ -41,7 +41,7 @@ namespace DevExpress.Export.Xl
 			if (string.IsNullOrWhiteSpace(netFormat)) return f;
 			var code = netFormat.Trim();
 			if (code.StartsWith("{0:") && code.EndsWith("}")) code = code.Substring(3, code.Length - 4);
-			else if (code.StartsWith("{0") ) return f;
+			if (code.Contains('{') || code.Contains('}')) return f;
 			switch (code.ToUpperInvariant())
 			{
 				case "C": case "C2": code = "#,##0.00"; break;

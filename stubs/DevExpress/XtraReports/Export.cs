@@ -172,7 +172,11 @@ namespace DevExpress.XtraReports.UI
 						if (options.TextExportMode == TextExportMode.Value && v != null && !(v is string) && !(v is DBNull) && (v is DateTime || v is bool || IsNumeric(v)))
 						{
 							cell.Value = v;
-							if (v is DateTime) cell.Style.Numberformat.Format = "yyyy-mm-dd hh:mm";
+							// the control's format, as a spreadsheet number format
+							var fmt = !string.IsNullOrEmpty(i.Control?.XlsxFormatString) ? i.Control.XlsxFormatString : i.Control?.TextFormatString;
+							var code = string.IsNullOrEmpty(fmt) ? null : DevExpress.Export.Xl.XlCellFormatting.FromNetFormat(fmt, v is DateTime).NumberFormat?.FormatCode;
+							if (code != null) cell.Style.Numberformat.Format = code;
+							else if (v is DateTime) cell.Style.Numberformat.Format = "yyyy-mm-dd hh:mm";
 						}
 						else
 							cell.Value = PlainText(i);
