@@ -181,6 +181,60 @@ namespace DrasaLio.Tests.DataDictionary
 			}
 		}
 
+		[Fact]
+		public void LegacyDictionaryOverProjectSettingsLoadsTheSame()
+		{
+			var projectFile = Path.Combine(_folder, Defaults.ProjectDataFolder, Defaults.ProjectFileName);
+			var settings = new ProjectSettings(projectFile);
+			settings.MetaDataConnectionSettings.Add(new ConnectionSetting("metadata", "Data Source=metadata.dat", "System.Data.SQLite", true));
+			settings.StoreSettings();
+
+			IDataDictionary Open()
+			{
+				var services = new ServiceCollection();
+				services.AddLogging();
+				services.AddSingleton<IEnvironmentSettings>(new EnvironmentSettings(new[] { Defaults.ApplicationRootParameter + "=" + _folder, Defaults.ProjectParameter + "=" + projectFile }));
+				services.AddSingleton<IApplicationSettings, ApplicationSettings>();
+				services.AddSingleton<IProjectSettings, ProjectSettings>();
+				var provider = services.BuildServiceProvider();
+				_providers.Add(provider);
+				return new DrasaLio.DataDictionary.DataDictionary(provider, null, null, null, null, provider.GetRequiredService<ILogger<DrasaLio.DataDictionary.DataDictionary>>());
+			}
+
+			var dd = Open();
+			var northwind = dd.Databases.New("Northwind");
+			dd.Databases.SaveItem(northwind);
+			var customers = dd.Tables.New("Customers");
+			customers.Database = northwind;
+			dd.Tables.SaveItem(customers);
+			var orders = dd.Tables.New("Orders");
+			orders.Database = northwind;
+			dd.Tables.SaveItem(orders);
+			var customerID = dd.Fields.New("Customers.CustomerID");
+			customerID.Table = customers;
+			dd.Fields.SaveItem(customerID);
+			var orderCustomer = dd.Fields.New("Orders.CustomerID");
+			orderCustomer.Table = orders;
+			dd.Fields.SaveItem(orderCustomer);
+			var join = dd.Joins.New("CustomerOrders");
+			join.ParentTable = customers;
+			join.ChildTable = orders;
+			join.Expressions.Add(new JoinExpression(orderCustomer, customerID, join));
+			dd.Joins.SaveItem(join);
+			var tree = dd.JoinTrees.New("Customers and orders");
+			tree.Tables.Add(customers);
+			tree.Tables.Add(orders);
+			tree.Joins.Add(join);
+			dd.JoinTrees.SaveItem(tree);
+
+			dd = Open();
+			Assert.Equal("Northwind", dd.Tables["Customers"].Database.Name);
+			join = Assert.Single(dd.Joins.GetJoinsForTable(dd.Tables["Orders"]));
+			Assert.Equal("Customers.CustomerID = Orders.CustomerID", join.GetJoinExpression());
+			Assert.Equal(new[] { "Customers", "Orders" }, Assert.Single(dd.JoinTrees).Tables.Select(t => t.Name));
+			Assert.Equal("Data Source=metadata.dat", Assert.Single(new ProjectSettings(projectFile).MetaDataConnectionSettings).ConnectionString);
+		}
+
 		public void Dispose()
 		{
 			foreach (var provider in _providers)

@@ -44,7 +44,7 @@ namespace DrasaLio.DataDictionary
                 + "TableName varchar(128), Caption varchar(60), Reportable bit, Virtual bit, SchemaName varchar(60), OriginalTable varchar(36), "
                 + "SubtableFilter text, NoRefresh bit, DataGroups text, Roles text, UserDefined text, Version varchar(20), Updated datetime, Plugin text, PluginData text)";
             _updateTable = "update Tables set Name=@Name, DatabaseID=@Database, TableName=@TableName, Caption=@Caption, Reportable=@Reportable, "
-                + "Virtual=@Virtual, SchemaName=@Schema, OriginalTable=@OriginalTable, SubtableFilter=@SubTableFilter, NoRefresh=@NoRefresh, "
+                + "Virtual=@Virtual, SchemaName=@Schema, OriginalTable=@OriginalTable, SubtableFilter=@SubtableFilter, NoRefresh=@NoRefresh, "
                 + "DataGroups=@DataGroups, Roles=@Roles, UserDefined=@UserDefined, Version=@Version, Updated=@Updated, Plugin=@Plugin, PluginData=@PluginData where ID=@ID";
 
             _tableName = "Tables";
