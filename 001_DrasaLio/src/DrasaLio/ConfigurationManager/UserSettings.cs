@@ -74,7 +74,7 @@ namespace DrasaLio.ConfigurationManager
         {
             using (DrasaLioAppContext context = _dbFactory.CreateDbContext())
             {
-                StoredUserSettings stored = context.UserSettings.FirstOrDefault(x => x.UserName == _username);
+                StoredUserSettings stored = context.UserSettings.FirstOrDefault(x => x.UserName.ToUpper() == _username.ToUpper());
                 if (stored == null || string.IsNullOrWhiteSpace(stored.SettingsXml))
                 {
                     return false;
@@ -90,7 +90,7 @@ namespace DrasaLio.ConfigurationManager
         {
             using (DrasaLioAppContext context = _dbFactory.CreateDbContext())
             {
-                StoredUserSettings stored = context.UserSettings.FirstOrDefault(x => x.UserName == _username);
+                StoredUserSettings stored = context.UserSettings.FirstOrDefault(x => x.UserName.ToUpper() == _username.ToUpper());
                 if (stored == null)
                 {
                     stored = new StoredUserSettings { UserName = _username };
