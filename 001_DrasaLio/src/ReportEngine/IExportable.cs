@@ -18,14 +18,14 @@ public interface IExportable
 	/// </summary>
 	/// <param name="ct">The cancellation token.</param>
 	/// <returns></returns>
-	ReportResult Email(CancellationToken ct);
+	ReportResult Email(CancellationToken ct = default);
 
 	/// <summary>
 	/// Exports the report to the specified format.
 	/// </summary>
 	/// <param name="ct">The cancellation token.</param>
 	/// <returns></returns>
-	Task<ReportResult> Export(CancellationToken ct);
+	Task<ReportResult> Export(CancellationToken ct = default);
 
 	/// <summary>
 	/// Exports the report to the stream (finds the export type from the export properties).
@@ -33,12 +33,12 @@ public interface IExportable
 	/// <param name="stream">The stream to export to.</param>
 	/// <param name="ct">The cancellation token.</param>
 	/// <returns></returns>
-	Task<ReportResult> Export(System.IO.Stream stream, CancellationToken ct);
+	Task<ReportResult> Export(System.IO.Stream stream, CancellationToken ct = default);
 
 	/// <summary>
 	/// Uploads the report to an FTP site.
 	/// </summary>
 	/// <param name="ct">The cancellation token.</param>
 	/// <returns></returns>
-	ReportResult UploadExport(CancellationToken ct);
+	ReportResult UploadExport(CancellationToken ct = default);
 }
