@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.Export.Xl (IXlExporter and the streaming spreadsheet API that
-// CrossTabReport.CreateDataOnlyExportStream writes), backed by EPPlus; plus the namespaces
-// DevExpress.Export and DevExpress.XtraExport.Native.
+// CrossTabReport.CreateDataOnlyExportStream writes), backed by EPPlus; plus the namespace
+// DevExpress.XtraExport.Native, which a web file imports without using its types.
 using System.Drawing;
 using System.Globalization;
 using OfficeOpenXml;
@@ -41,7 +41,7 @@ namespace DevExpress.Export.Xl
 			if (string.IsNullOrWhiteSpace(netFormat)) return f;
 			var code = netFormat.Trim();
 			if (code.StartsWith("{0:") && code.EndsWith("}")) code = code.Substring(3, code.Length - 4);
-			else if (code.StartsWith("{0") ) return f;
+			if (code.Contains('{') || code.Contains('}')) return f;
 			switch (code.ToUpperInvariant())
 			{
 				case "C": case "C2": code = "#,##0.00"; break;
@@ -190,22 +190,9 @@ namespace DevExpress.Export.Xl
 	}
 }
 
-namespace DevExpress.Export
-{
-	public enum ExportType { Default, DataAware, WYSIWYG }
-
-	public static class ExportSettings
-	{
-		public static ExportType DefaultExportType { get; set; } = ExportType.Default;
-	}
-}
-
 namespace DevExpress.XtraExport.Native
 {
-	/// <summary>Spreadsheet limits that the export respects.</summary>
-	public static class XlsxLimits
+	internal static class NamespaceMarker
 	{
-		public const int MaxRowCount = 1048576;
-		public const int MaxColumnCount = 16384;
 	}
 }
