@@ -8,6 +8,11 @@ namespace DrasaLio.ConnectionManagement
 		SqlServer,
 		MySql,
 		SQLite,
-		Plugin
+		Plugin,
+		DataSource = ODBC,
+		VCL_Components = ODBC,
+		VCL_Default_Odbc = OleDb,
+		VCL_Default_MSSQL = SqlServer,
+		VCL_Default_MySql = MySql
 	}
 }

@@ -649,6 +649,14 @@ namespace DrasaLio.ConnectionManagement
                     linqToMySQLFactory.Deserialize(node);
                     factory = linqToMySQLFactory;
                     break;
+                case ConnectionSource.SQLite:
+                    factory = new SQSQLiteConnectionFactory(_project, _security, _localizer, _logger, _plugins, this, _datadictionary);
+                    factory.Deserialize(node);
+                    break;
+                case ConnectionSource.Plugin:
+                    factory = new SQPluginConnectionFactory(_project, _security, _localizer, _logger, _plugins, this, _datadictionary);
+                    factory.Deserialize(node);
+                    break;
             }
             return factory;
         }

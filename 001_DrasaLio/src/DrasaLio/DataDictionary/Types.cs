@@ -20,7 +20,9 @@ namespace DrasaLio.DataDictionary
         [Display(Name = "Use Plugin")]
         Scripted = 0x00000003,
         [Display(Name = "User Can Manage Connection String")]
-        UserCanManageConnectionString = 0x00000004
+        UserCanManageConnectionString = 0x00000004,
+        ODBC = UserCanManage,
+        ADO_NET = UserCanManageConnectionString
 }
 
     #endregion

@@ -40,7 +40,7 @@ namespace DrasaLio.SchemaDiscovery
 		{
 			_db = db;
 			_db.CurrentProj = project.Id;
-			_logger = logger;
+			_logger = logger ?? Microsoft.Extensions.Logging.Abstractions.NullLogger.Instance;
 			this.BeginDelimiter = "[";
 			this.EndDelimiter = "]";
 			this.HandleSubtables = true;
