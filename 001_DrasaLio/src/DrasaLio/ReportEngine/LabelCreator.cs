@@ -83,7 +83,7 @@ public class LabelCreator : IReportCreator
         _reportFields = report.GetFields();
         if (_report.EvaluatorFactory != null) _evaluator = _report.EvaluatorFactory.GetEvaluator(LayoutHelper);
         LayoutHelper.ReportLayoutType = ReportLayoutType;
-        _reportLayout = LayoutHelper.CreateReport(report);
+        _reportLayout = LayoutHelper.CreateReport(report, false);
         _reportLayout.ReportPrintOptions.PrintOnEmptyDataSource = _report.AllowEmptyResultSet;
         SetDataBinding(_report, _report.ResultSet, _reportLayout);
         _detailBand = (DetailBand) LayoutHelper.CreateBand(_reportLayout, BandKind.Detail);
