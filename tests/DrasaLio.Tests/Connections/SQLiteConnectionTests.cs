@@ -15,7 +15,8 @@ using Xunit;
 namespace DrasaLio.Tests.Connections
 {
 	/// <summary>
-	/// A real SQLite reporting database: a query runs through the project's SQLite connection, and schema discovery
+	/// A real SQLite reporting database: a query runs through the project's SQLite connection and through ODBC (unixODBC's
+	/// SQLite3 driver), and schema discovery
 	/// (constructed with a null logger, as the web does) reads its tables and fields with their types into the project database.
 	/// </summary>
 	public class SQLiteConnectionTests : IDisposable
@@ -52,17 +53,21 @@ namespace DrasaLio.Tests.Connections
 			return db;
 		}
 
-		[Fact]
-		public void QueryRunsThroughTheConnectionAndReturnsRows()
+		[Theory]
+		[InlineData("SQLite")]
+		[InlineData("ODBC")]
+		public void QueryRunsThroughTheConnectionAndReturnsRows(string provider)
 		{
 			using (var db = CreateProjectDatabase())
 			{
 				var project = db.Projects.First();
-				IConnectionFactory factory = new SQSQLiteConnectionFactory(project, null, null, NullLogger.Instance, null, null, null) { ConnectionString = "Data Source=" + _datafile };
+				IConnectionFactory factory = provider == "SQLite"
+					? new SQSQLiteConnectionFactory(project, null, null, NullLogger.Instance, null, null, null) { ConnectionString = "Data Source=" + _datafile }
+					: new SQOdbcConnectionFactory(project, null, null, NullLogger.Instance, null, null, null) { Driver = "SQLite3", Database = _datafile };
 				IConnection connection = factory.CreateConnection();
 
-				Assert.True(connection.TestConnection());
-				DataTable dt = connection.ExecuteSQLStatement("SELECT Customers.Name, Orders.Amount FROM Orders JOIN Customers ON Customers.ID = Orders.CustomerID WHERE Orders.Amount > @0 ORDER BY Orders.Amount", new object[] { 10.0 }, "Orders", null);
+				Assert.True(connection.TestConnection(), connection.Error);
+				DataTable dt = connection.ExecuteSQLStatement("SELECT Customers.Name, Orders.Amount FROM Orders JOIN Customers ON Customers.ID = Orders.CustomerID WHERE Orders.Amount > " + (provider == "SQLite" ? "@0" : "?") + " ORDER BY Orders.Amount", new object[] { 10.0 }, "Orders", null);
 
 				Assert.Equal("Orders", dt.TableName);
 				Assert.Equal(new[] { "Alfreds 12.5", "Bottom-Dollar 40" }, dt.Rows.Cast<DataRow>().Select(r => r["Name"] + " " + Convert.ToDouble(r["Amount"])).ToArray());
