@@ -21,26 +21,26 @@ namespace DrasaLio.ReportEngine
 		}
 
 		/// <summary>
-		/// Returns the list of formats.
+		/// Returns the list of formats; the captions are language resource keys (a key with no resource shows as is).
 		/// </summary>
 		public List<IFieldFormat> GetFieldFormats()
 		{
 			List<IFieldFormat> formats = new List<IFieldFormat>
 			{
-				Create("CAP_FORMAT_NUMBER", "{0:#,##0}", NumericTypes),
-				Create("CAP_FORMAT_NUMBER_DECIMALS", "{0:#,##0.00}", NumericTypes),
-				Create("CAP_FORMAT_CURRENCY", "{0:c2}", NumericTypes),
-				Create("CAP_FORMAT_PERCENT", "{0:##0.0%}", NumericTypes),
-				Create("CAP_FORMAT_DATE", "{0:d}", DateTypes),
-				Create("CAP_FORMAT_DAY", "{0:dd}", DateTypes),
-				Create("CAP_FORMAT_DAYOFWEEK", "{0:dddd}", DateTypes),
-				Create("CAP_FORMAT_ABBREVIATEDDAYOFWEEK", "{0:ddd}", DateTypes),
-				Create("CAP_FORMAT_MONTH", "{0:MMMM}", DateTypes),
-				Create("CAP_FORMAT_ABBREVIATEDMONTH", "{0:MMM}", DateTypes),
-				Create("CAP_FORMAT_MONTHYEAR", "{0:y}", DateTypes),
-				Create("CAP_FORMAT_ABBREVIATEDMONTHYEAR", "{0:MMM yyyy}", DateTypes),
-				Create("CAP_FORMAT_YEAR", "{0:yyyy}", DateTypes),
-				Create("CAP_FORMAT_HOUR", "{0:HH}", DateTypes),
+				Create("Number", "{0:#,##0}", NumericTypes),
+				Create("Number with decimals", "{0:#,##0.00}", NumericTypes),
+				Create("Currency", "{0:c2}", NumericTypes),
+				Create("Percent", "{0:##0.0%}", NumericTypes),
+				Create("Date", "{0:d}", DateTypes),
+				Create("Day", "{0:dd}", DateTypes),
+				Create("Day of week", "{0:dddd}", DateTypes),
+				Create("Abbreviated day of week", "{0:ddd}", DateTypes),
+				Create("Month", "{0:MMMM}", DateTypes),
+				Create("Abbreviated month", "{0:MMM}", DateTypes),
+				Create("Month and year", "{0:y}", DateTypes),
+				Create("Abbreviated month and year", "{0:MMM yyyy}", DateTypes),
+				Create("Year", "{0:yyyy}", DateTypes),
+				Create("Hour", "{0:HH}", DateTypes),
 			};
 			return formats;
 		}
