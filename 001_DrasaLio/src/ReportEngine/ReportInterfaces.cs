@@ -113,7 +113,8 @@ namespace DrasaLio.ReportEngine
     [Description("ENUM_CAP_TEXTALIGNMENT_RIGHT")]
     Right,
     [Description("ENUM_CAP_TEXTALIGNMENT_JUSTIFIED")]
-    Justified
+    Justified,
+    TopJustify = Justified
   }
   public enum OutputTypes
   {
