@@ -48,19 +48,13 @@ namespace DrasaLio.Library
             _zip.AddFile(fileName, Path.GetFileName(fileName));
         }
 
-        public void AddFile(string fileName, string folder, string password)
+        public void AddFile(string fileName, string folder = "", string password = null)
         {
             _zip.Password = password;
             _zip.AddFile(fileName, folder);
         }
 
-        public void AddDirectory(string directory, string password)
-        {
-            _zip.Password = password;
-            _zip.AddDirectory(directory);
-        }
-
-        public void AddDirectory(string directory, string folder, string password)
+        public void AddDirectory(string directory, string folder, string password = null)
         {
             _zip.Password = password;
             _zip.AddDirectory(directory, folder);

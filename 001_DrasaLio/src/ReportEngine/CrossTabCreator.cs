@@ -865,7 +865,7 @@ namespace DrasaLio.ReportEngine
                     if (_report.Template != null)
                     {
                         // copy template objects to other pages
-                        Band templateHeaderBand = _report.Template.TemplateLayout.Bands.GetBandByType(typeof(PageHeaderBand));
+                        Band templateHeaderBand = ((ReportLayout)_report.Template.TemplateLayout).Bands.GetBandByType(typeof(PageHeaderBand));
                         if (templateHeaderBand != null)
                         {
                             foreach (XRControl control in templateHeaderBand.Controls)
@@ -916,7 +916,7 @@ namespace DrasaLio.ReportEngine
                                 _detailBand.Controls.Add(control1);
                             }
                         }
-                        Band templateFooterBand = _report.Template.TemplateLayout.Bands.GetBandByType(typeof(PageFooterBand));
+                        Band templateFooterBand = ((ReportLayout)_report.Template.TemplateLayout).Bands.GetBandByType(typeof(PageFooterBand));
                         if (templateFooterBand != null)
                         {
                             foreach (XRControl control in templateFooterBand.Controls)

@@ -6,5 +6,6 @@ namespace DrasaLio.Security
   [Description("The interface for the collection of roles a user belongs to.")]
   public interface IUserRoleCollection : ICollection<Role>
   {
+    Role this[int index] { get; }
   }
 }

@@ -6,6 +6,7 @@ using DevExpress.Drawing;
 namespace DevExpress.XtraPrinting
 {
 	[Flags]
+	public enum VerticalContentSplitting { Exact, Smart }
 	public enum BorderSide { None = 0, Left = 1, Top = 2, Right = 4, Bottom = 8, All = 15 }
 
 	public enum BorderDashStyle { Solid = 0, Dash = 1, Dot = 2, DashDot = 3, DashDotDot = 4, Double = 5 }

@@ -183,7 +183,7 @@ namespace DevExpress.XtraReports.UI
 		public BorderSide GetEffectiveBorders() => (StylePriority.UseBorders ? EffectiveStyle?.Borders : null) ?? Borders;
 		public float GetEffectiveBorderWidth() => (StylePriority.UseBorderWidth ? EffectiveStyle?.BorderWidth : null) ?? BorderWidth;
 		public BorderDashStyle GetEffectiveBorderDashStyle() => (StylePriority.UseBorderDashStyle ? EffectiveStyle?.BorderDashStyle : null) ?? BorderDashStyle;
-		public PaddingInfo GetEffectivePadding() => (StylePriority.UsePadding ? EffectiveStyle?.Padding : null) ?? Padding;
+		public PaddingInfo GetEffectivePadding() => StylePriority.UsePadding && EffectiveStyle != null && EffectiveStyle.Padding != PaddingInfo.Empty ? EffectiveStyle.Padding : Padding;
 		public TextAlignment GetEffectiveTextAlignment() => (StylePriority.UseTextAlignment ? EffectiveStyle?.TextAlignment : null) ?? TextAlignment;
 
 		public XRControl FindControl(string name, bool ignoreCase)
@@ -468,7 +468,7 @@ namespace DevExpress.XtraReports.UI
 		public BorderSide? Borders { get; set; }
 		public float? BorderWidth { get; set; }
 		public BorderDashStyle? BorderDashStyle { get; set; }
-		public PaddingInfo? Padding { get; set; }
+		public PaddingInfo Padding { get; set; }
 		public TextAlignment? TextAlignment { get; set; }
 		[LayoutObject] public StyleUsing StyleUsing { get; set; } = new StyleUsing();
 		public object Clone() => new XRControlStyle(this);

@@ -256,7 +256,7 @@ namespace DevExpress.XtraReports.UI
 		public string ScriptLanguage { get; set; } = "";
 		public string Watermark { get; set; } = "";
 		public bool RollPaper { get; set; }
-		public bool VerticalContentSplitting { get; set; }
+		public DevExpress.XtraPrinting.VerticalContentSplitting VerticalContentSplitting { get; set; }
 		public HorizontalContentSplitting HorizontalContentSplitting { get; set; } = HorizontalContentSplitting.Exact;
 		[NotInLayout] public XRControlStyleSheet StyleSheet { get; } = new XRControlStyleSheet();
 		[NotInLayout] public FormattingRuleSheet FormattingRuleSheet { get; } = new FormattingRuleSheet();
