@@ -149,4 +149,10 @@ public interface IReportBase : Collections.INamedItemPersistent
 	/// <returns></returns>
 	[Description("Gets the tags for the report that the current user can access.")]
 	List<ITag> GetTags();
+
+	/// <summary>
+	/// Whether the report is a part of another one (a task of a batch report) and so cannot be deleted.
+	/// </summary>
+	[Description("Whether the report is a part of another one and so cannot be deleted.")]
+	bool IsProtected();
 }

@@ -2,6 +2,7 @@ using DevExpress.Drawing;
 using DrasaLio.Collections;
 using DrasaLio.DataDictionary;
 using DrasaLio.ExpressionEvaluator;
+using DrasaLio.Library;
 using DrasaLio.Localization;
 using System;
 using System.ComponentModel;

@@ -792,6 +792,14 @@ namespace DrasaLio.ReportEngine
             return l;
         }
 
+        /// <summary>
+        /// Whether the report runs as a task of a batch report, which would break if the report were deleted.
+        /// </summary>
+        public bool IsProtected()
+        {
+            return _reports != null && _reports.OfType<BatchReport>().Any(b => b.ID != ID && b.BatchReportTasks != null && b.BatchReportTasks.Any(t => t.Report?.ID == ID));
+        }
+
         #endregion
 
         protected IContextFactory _contextFactory;
