@@ -87,7 +87,7 @@ namespace DrasaLio.Tests.Connections
 
 				Assert.True(await discovery.FillCollections(), discovery.ErrorMessage);
 
-				var fields = db.Fields.Include(x => x.Table).ToList().ToDictionary(x => x.Table.Name.Trim('[', ']') + "." + x.Name.Trim('[', ']'), x => x.DataType);
+				var fields = db.Fields.ToList().ToDictionary(x => x.Name.Replace("[", "").Replace("]", ""), x => x.DataType); // a field's name is "Table.Field"
 				Assert.Equal(new[] { "Customers", "Orders" }, db.Tables.ToList().Select(x => x.Name.Trim('[', ']')).OrderBy(x => x).ToArray());
 				Assert.Equal(typeof(string), fields["Customers.Name"]);
 				Assert.Equal(typeof(double), fields["Orders.Amount"]);
