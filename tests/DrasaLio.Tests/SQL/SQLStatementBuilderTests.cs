@@ -134,6 +134,10 @@ namespace DrasaLio.Tests.SQL
 			join.JoinType = JoinTypes.InnerJoin;
 			join.Expressions.Add(new JoinExpression(orderCustomer, customerID, join));
 			dd.Joins.SaveItem(join);
+			// saving a field swaps in the table record of its own save; read the dictionary back so fields and joins share its tables
+			dd.ReloadDataDictionary();
+			name = dd.Fields["Customers.Name"];
+			amount = dd.Fields["Orders.Amount"];
 
 			// the report: customer name and order amount, largest first, the first three, amounts over 100
 			var builder = new SQLStatementBuilder(dd, HowToFilterUnfavoredTable.IncludeInWhere);
