@@ -33,7 +33,7 @@ namespace DrasaLio.Scheduling
         public string _user = string.Empty;
 
         public List<IReportTask> ReportTasks { get; private set; }
-        private IScheduler _quartz;
+        private global::Quartz.IScheduler _quartz;
 
         #endregion variables
 
@@ -42,7 +42,7 @@ namespace DrasaLio.Scheduling
 
         #region constructors
 
-        public Schedule(IServiceProvider services, IUserContextSettings context, IScheduler quartz)
+        public Schedule(IServiceProvider services, IUserContextSettings context, global::Quartz.IScheduler quartz)
         {
             _context = context;
             SetReferences(services, quartz);
@@ -600,7 +600,7 @@ namespace DrasaLio.Scheduling
 
         #region NotifyPropertyChanged
 
-        internal virtual void SetReferences(IServiceProvider services, IScheduler quartz)
+        internal virtual void SetReferences(IServiceProvider services, global::Quartz.IScheduler quartz)
         {
             _services = services;
             _quartz = quartz;

@@ -23,7 +23,8 @@ namespace DrasaLio.Scheduling
     [Description("ENUM_CAP_SCHEDULEDAYOFWEEK_SATURDAY")]
     Saturday = 64,
     [Description("ENUM_CAP_SCHEDULEDAYOFWEEK_ALLDAYS")]
-    AllDays = 127
+    AllDays = 127,
+    All = AllDays
   }
 
   [Flags]
@@ -56,7 +57,8 @@ namespace DrasaLio.Scheduling
     [Description("ENUM_CAP_SCHEDULEMONTHOFYEAR_DECEMBER")]
     December = 2048,
     [Description("ENUM_CAP_SCHEDULEMONTHOFYEAR_ALLMONTHS")]
-    AllMonths = 4095
+    AllMonths = 4095,
+    All = AllMonths
   }
 
   public enum ScheduleTriggerType

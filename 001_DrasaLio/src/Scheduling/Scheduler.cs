@@ -37,7 +37,7 @@ namespace DrasaLio.Scheduling
             }
         }
 
-        public ISchedulerService Service { get; private set; }
+        public ISchedulerService Service { get; set; }
 
         public IKeyedCollection<ISchedule> Schedules { get; private set; }
 

@@ -18,6 +18,7 @@ namespace DrasaLio.Scheduling
         public async Task StartAsync(CancellationToken cancellationToken)
         {
             var scheduler = _services.GetService<IScheduler>();
+            scheduler.Service = this;
             await scheduler.Quartz.Start(cancellationToken);
         }
 

@@ -21,7 +21,7 @@ namespace DrasaLio.Scheduling
 	{
 		private readonly IServiceProvider _services;
 		private readonly IUserContextSettings _context;
-		public readonly IScheduler Quartz;
+		public readonly global::Quartz.IScheduler Quartz;
 		private readonly IDbContextFactory<DrasaLioAppContext> _dbContextFactory;
 
 		public ScheduleCollection(IServiceProvider services, IUserContextSettings context, IDbContextFactory<DrasaLioAppContext> dbContextFactory)
