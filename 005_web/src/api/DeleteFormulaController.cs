@@ -1,5 +1,4 @@
 using DrasaLio.DataDictionary;
-using DrasaLio.Web.Services;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Linq;

@@ -1,5 +1,4 @@
 using DrasaLio.ReportEngine;
-using DrasaLio.Web.Services;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using Microsoft.Extensions.Caching.Distributed;

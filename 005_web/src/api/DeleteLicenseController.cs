@@ -1,7 +1,6 @@
 using DrasaLio.Licensing;
 using DrasaLio.Localization;
 using DrasaLio.Security;
-using DrasaLio.Web.Services;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 

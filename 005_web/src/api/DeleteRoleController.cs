@@ -1,4 +1,3 @@
-using DrasaLio.Web.Services;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Linq;

@@ -90,7 +90,7 @@ namespace DrasaLio.Web
         public List<Guid> Roles { get; set; }
         public Guid ID { get; set; }
         public string Name { get; set; }
-        public UserLicenseType LicenseType { get; set; }
+        public Licensing.UserLicenseType LicenseType { get; set; }
         public string Email { get; set; }
         public bool CurrentlyLoggedIn { get; set; }
     }

@@ -4,7 +4,6 @@ using DrasaLio.Localization;
 using DrasaLio.Plugins;
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;
-using DrasaLio.Web.Hubs;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.AspNetCore.Mvc;

@@ -6,7 +6,6 @@ using DrasaLio.DataDictionary;
 using DrasaLio.DataEngine;
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;
-using DrasaLio.Web.Dashboard;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.AspNetCore.Mvc;

@@ -13,7 +13,6 @@ using DrasaLio.ReportEngine;
 using System.Linq.Expressions;
 using DrasaLio.Security;
 using DrasaLio.Localization;
-using DrasaLio.Constants;
 
 namespace DrasaLio.Web
 {

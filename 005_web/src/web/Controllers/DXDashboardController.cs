@@ -3,8 +3,6 @@ using Microsoft.AspNetCore.DataProtection;
 using DevExpress.DashboardAspNetCore;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;
-using DrasaLio.Web.Dashboard;
-using DrasaLio.Web.Dashboard.Extensions;
 using DrasaLio.ReportEngine;
 
 namespace DrasaLio.Web

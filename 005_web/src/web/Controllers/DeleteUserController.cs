@@ -1,6 +1,5 @@
 using DrasaLio.Localization;
 using DrasaLio.Security;
-using DrasaLio.Web.Json;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Linq;

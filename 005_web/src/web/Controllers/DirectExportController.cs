@@ -2,7 +2,6 @@ using DevExpress.XtraReports.UI;
 using DrasaLio.Collections;
 using DrasaLio.Filtering;
 using DrasaLio.Plugins;
-using DrasaLio.Web.Common;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using System;

@@ -3,7 +3,6 @@ using DrasaLio.Localization;
 using DrasaLio.Plugins;
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;
-using DrasaLio.Web.Json;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Collections.Generic;

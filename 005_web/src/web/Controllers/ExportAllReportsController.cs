@@ -1,7 +1,6 @@
 using DrasaLio.Collections;
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;
-using DrasaLio.Web.Extensions;
 using Microsoft.AspNetCore.Mvc;
 using System.IO;
 using System.IO.Compression;

@@ -1,6 +1,5 @@
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;
-using DrasaLio.Web.Extensions;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using System.IO;

@@ -2,7 +2,6 @@ using DrasaLio.Collections;
 using DrasaLio.Library;
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;
-using DrasaLio.Web.Extensions;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using System.IO;

@@ -1,7 +1,6 @@
 using DrasaLio.Licensing;
 using DrasaLio.Localization;
 using DrasaLio.Security;
-using DrasaLio.Web.Extensions;
 using Microsoft.AspNetCore.Mvc;
 using System;
 

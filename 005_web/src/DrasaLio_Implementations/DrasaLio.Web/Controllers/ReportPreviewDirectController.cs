@@ -3,7 +3,6 @@ using DrasaLio.EFModels;
 using DrasaLio.Localization;
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;
-using DrasaLio.Web.Helpers;
 using DrasaLio.Web.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;

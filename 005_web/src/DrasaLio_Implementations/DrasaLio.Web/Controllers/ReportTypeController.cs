@@ -1,6 +1,5 @@
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;
-using DrasaLio.Web.Helpers;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;

@@ -1,7 +1,6 @@
 using DrasaLio.Collections;
 using DrasaLio.EFModels;
 using DrasaLio.ReportEngine;
-using DrasaLio.Web.Helpers;
 using DrasaLio.Web.Models;
 using System;
 using Microsoft.AspNetCore.Mvc;

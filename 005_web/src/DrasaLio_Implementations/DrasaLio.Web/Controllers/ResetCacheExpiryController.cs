@@ -1,4 +1,3 @@
-using DrasaLio.Web.Helpers;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 

@@ -1,7 +1,6 @@
 using DevExpress.AspNetCore.Reporting.WebDocumentViewer;
 using DevExpress.AspNetCore.Reporting.WebDocumentViewer.Native.Services;
 using DevExpress.XtraReports.Web.WebDocumentViewer;
-using HorizonWeb_NetCore.Helpers;
 using Microsoft.AspNetCore.Mvc;
 using DrasaLio.ReportEngine;
 

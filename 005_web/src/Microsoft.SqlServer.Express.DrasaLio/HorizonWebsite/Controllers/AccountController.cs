@@ -1,17 +1,12 @@
 using DevExtreme.AspNet.Data;
 using DevExtreme.AspNet.Data.ResponseModel;
 using DrasaLio.ConnectionManagement;
-using HorizonReports.Core;
 using DrasaLio.EFModels;
 using DrasaLio.Library;
 using DrasaLio.Licensing;
 using DrasaLio.Localization;
 using DrasaLio.Mail;
-using HorizonReports.Query;
-using HorizonReports.Report.Filter;
 using DrasaLio.Security;
-using HorizonReports.Studio;
-using DrasaLio.Web.Util;
 using DrasaLio.Web.Models;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authorization;
@@ -54,13 +49,13 @@ namespace DrasaLio.Web
         private readonly DefaultConnectionSettings defaultConnectionSettings;
 
         private readonly IHostEnvironment _env;
-        private readonly HorizonReportsContext _db;
+        private readonly DrasaLioContext _db;
         private readonly ILogger<AccountController> _logger;
 
         public AccountController(IConfiguration aspConfiguration, 
             IOptions<DefaultConnectionSettings> connSettings,
             IHostEnvironment env,
-            HorizonReportsContext db,
+            DrasaLioContext db,
             ILogger<AccountController> logger)
         {
             _aspConfiguration= aspConfiguration;

@@ -2,7 +2,6 @@ using DrasaLio.Collections;
 using DrasaLio.Localization;
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;
-using DrasaLio.Web.Extensions;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;

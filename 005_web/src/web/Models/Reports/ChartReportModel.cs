@@ -14,6 +14,7 @@ using System;
 using Microsoft.AspNetCore.Authorization;
 using DrasaLio.Library;
 using System.Drawing.Drawing2D;
+using FillMode = DevExpress.XtraCharts.FillMode;
 
 namespace DrasaLio.Web
 {

@@ -31,7 +31,6 @@ using DevExpress.XtraCharts.Native;
 using System.Net.Sockets;
 using DevExpress.Xpo.DB;
 using DrasaLio.Logging;
-using DrasaLio.Web.Helpers;
 using DevExpress.DataAccess.Json;
 using System.Web;
 
