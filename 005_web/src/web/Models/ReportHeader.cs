@@ -1,3 +1,4 @@
+using DrasaLio.Filtering;
 using DrasaLio.Library;
 using DrasaLio.Localization;
 using DrasaLio.ReportEngine;
