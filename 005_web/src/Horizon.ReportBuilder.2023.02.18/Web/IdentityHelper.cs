@@ -11,7 +11,7 @@ public static class IdentityHelper
 {
 	public const string SessionIDKey = "SessionID";
 
-	public static void Signin(this Controller controller, string username, string sessionID, int timeout, string[] roles)
+	public static void Signin(this Controller controller, string username, string sessionID, int timeout, string[] roles = null)
 	{
 		if (controller == null)
 		{
@@ -25,7 +25,7 @@ public static class IdentityHelper
 				new Claim(SessionIDKey, sessionID)
 		};
 
-		foreach (string role in roles)
+		foreach (string role in roles ?? Array.Empty<string>())
 		{
 			claims.Add(new Claim(ClaimTypes.Role, role));
 		}
