@@ -154,7 +154,9 @@ namespace DrasaLio.ReportEngine
   { 
     Value,
     Category,
-    Both
+    Both,
+    LabelOnly = Category,
+    LabelAndTotals = Both
   }
   public enum MessageReportTypes
   { 

@@ -37,10 +37,10 @@ public class ReportPreviewController : SQBaseController
     {
         try
         {
-            RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => this.IdentityHelper.Signout(this));
+            RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => IdentityHelper.Signout(this));
             this.SetResources();
             IReportBase reportbase = null;
-            reportbase = this.RequestHelper.GetReportForContext(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, id);
+            reportbase = RequestHelper.GetReportForContext(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, id);
 
             if (reportbase == null)
             {
@@ -76,7 +76,7 @@ public class ReportPreviewController : SQBaseController
         
         try
         {
-            RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => this.IdentityHelper.Signout(this));
+            RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => IdentityHelper.Signout(this));
             this.SetResources();
             ViewBag.DashboardID = id;
             return View("DashboardManager");
@@ -91,7 +91,7 @@ public class ReportPreviewController : SQBaseController
 
     public async Task<ActionResult> Report(string id)
     {
-        RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => this.IdentityHelper.Signout(this));
+        RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => IdentityHelper.Signout(this));
         this.SetResources();
         _logger.InfoFormat("Report preview controller called for id {0}", id);
         ReportLayout layout = null;
@@ -100,7 +100,7 @@ public class ReportPreviewController : SQBaseController
             //If the user did customizations, those are apply on theirs instances of the reports.
             //In such cases we need to look for the report instance in different places.
             Guid guid = Guid.Parse(id);
-            IReport report = this.RequestHelper.GetReportForContext(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, guid) as IReport;
+            IReport report = RequestHelper.GetReportForContext(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, guid) as IReport;
             if (report != null)
             {
                 report = ((IReportBase)report).Clone() as IReport;
@@ -120,12 +120,12 @@ public class ReportPreviewController : SQBaseController
                 return this.BadRequest("Access Denied");
             }
 
-            if (this.RequestHelper.ContextPropertyValueExists(this.SessionCache, this.User.Identity,ContextPropertyTypes.AdvancedLayout, report.ID.ToString()))
+            if (RequestHelper.ContextPropertyValueExists(this.SessionCache, this.User.Identity,ContextPropertyTypes.AdvancedLayout, report.ID.ToString()))
             {
 
-                var newlayout = this.RequestHelper.GetContextPropertyValue<ReportLayout>(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, ContextPropertyTypes.AdvancedLayout, report.ID.ToString());
+                var newlayout = RequestHelper.GetContextPropertyValue<ReportLayout>(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, ContextPropertyTypes.AdvancedLayout, report.ID.ToString());
 
-                if (newlayout.Name == this.RequestHelper.Nulllayout.Name)
+                if (newlayout.Name == RequestHelper.Nulllayout.Name)
                 {
                     report.Layout = null;
                 }
@@ -135,17 +135,17 @@ public class ReportPreviewController : SQBaseController
                 }
             }
 
-            if(this.RequestHelper.ContextPropertyValueExists(this.SessionCache, this.User.Identity, ContextPropertyTypes.FilterSet, ""))
+            if(RequestHelper.ContextPropertyValueExists(this.SessionCache, this.User.Identity, ContextPropertyTypes.FilterSet, ""))
             {
                 var _report = report as Report;
                 if (_report != null)
-                    _report.FilterSet = this.RequestHelper.GetContextPropertyValue<string>(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, ContextPropertyTypes.FilterSet, "");
+                    _report.FilterSet = RequestHelper.GetContextPropertyValue<string>(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, ContextPropertyTypes.FilterSet, "");
             }
             
             try
             {                
                 //retrieve the drilldown values from the request context
-                var expandedvalues = this.RequestHelper.GetContextPropertyValue<List<String>>(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, ContextPropertyTypes.DrilldownValues, "");
+                var expandedvalues = RequestHelper.GetContextPropertyValue<List<String>>(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, ContextPropertyTypes.DrilldownValues, "");
                 if (expandedvalues != null && report is ReportWithLinkedReport)
                 {
                     var _report = report as ReportWithLinkedReport;
@@ -195,7 +195,7 @@ public class ReportPreviewController : SQBaseController
 
     public async Task<ActionResult> Dashboard(string id)
     {
-        RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => this.IdentityHelper.Signout(this));
+        RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => IdentityHelper.Signout(this));
         this.SetResources();
         _logger.InfoFormat("Dashboard preview controller called for id {0}", id);
         ReportLayout layout = null;
@@ -204,7 +204,7 @@ public class ReportPreviewController : SQBaseController
             //If the user did customizations, those are apply on theirs instances of the reports.
             //In such cases we need to look for the report instance in different places.
             Guid guid = Guid.Parse(id);
-            IReport report = this.RequestHelper.GetReportForContext(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, guid) as IReport;
+            IReport report = RequestHelper.GetReportForContext(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, guid) as IReport;
             if (report != null)
             {
                 var cachedparameters = report.Parameters.ToList();
@@ -233,7 +233,7 @@ public class ReportPreviewController : SQBaseController
                 return this.BadRequest("Access Denied");
             }
 
-            var rl = this.RequestHelper.GetContextPropertyValue<ReportLayout>(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, ContextPropertyTypes.AdvancedLayout, report.ID.ToString());
+            var rl = RequestHelper.GetContextPropertyValue<ReportLayout>(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, ContextPropertyTypes.AdvancedLayout, report.ID.ToString());
 
             report.Layout = rl;
 
@@ -259,7 +259,7 @@ public class ReportPreviewController : SQBaseController
 
     public async Task<ActionResult> Chart(string id)
     {
-        RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => this.IdentityHelper.Signout(this));
+        RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => IdentityHelper.Signout(this));
         this.SetResources();
         _logger.InfoFormat("Chart preview controller called for id {0}", id);
         DevExpress.XtraReports.UI.XRChart chart = null;
@@ -267,7 +267,7 @@ public class ReportPreviewController : SQBaseController
         try
         {
             Guid guid = Guid.Parse(id);
-            IReport report = this.RequestHelper.GetReportForContext(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, guid) as IReport;
+            IReport report = RequestHelper.GetReportForContext(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, guid) as IReport;
 
             if (report == null)
             {
@@ -285,9 +285,9 @@ public class ReportPreviewController : SQBaseController
                 var chartreport = report as ChartReport;
                 
                 // Check to see if the client has assigned an advanced layout for the report and, if so, set it
-                var newlayout = this.RequestHelper.GetContextPropertyValue<ReportLayout>(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, ContextPropertyTypes.AdvancedLayout, report.ID.ToString());
+                var newlayout = RequestHelper.GetContextPropertyValue<ReportLayout>(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, ContextPropertyTypes.AdvancedLayout, report.ID.ToString());
 
-                if (newlayout != null && newlayout.Name != this.RequestHelper.Nulllayout.Name)
+                if (newlayout != null && newlayout.Name != RequestHelper.Nulllayout.Name)
                 {
                     report.Layout = newlayout;
                 }
@@ -372,10 +372,10 @@ public class ReportPreviewController : SQBaseController
 
         try
         {
-            RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => this.IdentityHelper.Signout(this));
+            RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => IdentityHelper.Signout(this));
             this.SetResources();
             IReportBase reportbase = null;
-            reportbase = this.RequestHelper.GetReportForContext(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, id);
+            reportbase = RequestHelper.GetReportForContext(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, id);
 
             if (reportbase == null)
             {
@@ -415,7 +415,7 @@ public class ReportPreviewController : SQBaseController
     [HttpPost]
     public ActionResult ExportOptions(ReportExportOptionsModel model)
     {
-        RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => this.IdentityHelper.Signout(this));
+        RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => IdentityHelper.Signout(this));
         this.SetResources();
         try
         {
@@ -431,26 +431,26 @@ public class ReportPreviewController : SQBaseController
             }
 
             //check whether the current exportto type is IReport and exists in cache: i.e has been customised
-            IExportable Cachedreports = this.RequestHelper.GetReportForContext(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, id) as IExportable;
+            IExportable Cachedreports = RequestHelper.GetReportForContext(this.SessionCache, this.HttpContext.RequestServices, this.User.Identity, id) as IExportable;
 
             if (Cachedreports != null)
             {
                 model.SetModelProperties(Cachedreports.ExportOptions);
-                this.RequestHelper.SetContextPropertyValue(this.SessionCache, this.User.Identity, model, ContextPropertyTypes.ExportOptions, "", 300);
+                RequestHelper.SetContextPropertyValue(this.SessionCache, this.User.Identity, model, ContextPropertyTypes.ExportOptions, "", 300);
 
             }
             else
             {
                 model.SetModelProperties(exportto.ExportOptions);
-                this.RequestHelper.StoreReportForContext(this.SessionCache, this.User.Identity, exportto as IReportBase);
-                this.RequestHelper.SetContextPropertyValue<ReportExportOptionsModel>(this.SessionCache, this.User.Identity, model, ContextPropertyTypes.ExportOptions, "", 300);
+                RequestHelper.StoreReportForContext(this.SessionCache, this.User.Identity, exportto as IReportBase);
+                RequestHelper.SetContextPropertyValue<ReportExportOptionsModel>(this.SessionCache, this.User.Identity, model, ContextPropertyTypes.ExportOptions, "", 300);
             }
             
 
             if (model.NeedSave)
             {
                 model.SetModelProperties(exportto.ExportOptions);
-                this.RequestHelper.StoreReportForContext(this.SessionCache, this.User.Identity, exportto as IReportBase);
+                RequestHelper.StoreReportForContext(this.SessionCache, this.User.Identity, exportto as IReportBase);
                 if (exportto is IReport)
                 {
                     this._reportengine.Reports.SaveReport(exportto as IReport);
@@ -508,11 +508,9 @@ public class ReportPreviewController : SQBaseController
                 return "text/plain";
             case FileTypes.Tiff:
                 return "image/tiff";
-            case FileTypes.Excel_2000:                
             case FileTypes.Excel_97:
                 return "application/xls";
             case FileTypes.Xlsx:
-            case FileTypes.Excel:
                 return "application/xlsx";
             case FileTypes.XML:
                 return "text/xml";
