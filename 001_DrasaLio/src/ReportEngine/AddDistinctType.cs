@@ -18,6 +18,7 @@ public enum AddDistinctType
 	/// </summary>
 	[Description("ENUM_CAP_ADDDISTINCTTYPE_ALWAYS")]
 	Always,
+	AllFields = Always,
 
 	/// <summary>
 	/// Add the distinct clause when there's a filter on a non-favored table.

@@ -129,7 +129,7 @@ namespace DrasaLio.Web
                         return BadRequest();
                     }
                 } else {
-                    if(formulaModel.FormulaType == FormulaTypes.Calculated) {
+                    if(formulaModel.FormulaType == FormulaTypes.Formula) {
                         item = new CalculatedField()
                         {
                             ID = formulaModel.ID

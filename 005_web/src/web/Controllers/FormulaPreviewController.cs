@@ -46,7 +46,7 @@ namespace DrasaLio.Web
             formulaModel.ID = Guid.NewGuid();
             CalculatedField field;
 
-            if (formulaModel.FormulaType == FormulaModel.FormulaTypes.Calculation)
+            if (formulaModel.FormulaType == FormulaTypes.Formula)
                 field = new CalculatedField() { ID = formulaModel.ID };
             else
                 field = new GroupingCalculatedField() { ID = formulaModel.ID };
@@ -67,7 +67,7 @@ namespace DrasaLio.Web
                 previewreport.AddDistinct = AddDistinctType.AllFields;
 
                 // Only add fields that need to be, so not 'Group by' or 'Display in Report' fields
-                if (formulaModel.FormulaType == FormulaModel.FormulaTypes.Calculation)
+                if (formulaModel.FormulaType == FormulaTypes.Formula)
                 {
                     foreach (var f in field.FieldList)
                     {
