@@ -233,6 +233,7 @@ namespace DrasaLio.ReportEngine
     NoDataFields,
     ErrorDuringRun,
     ReportHalted,
-    ErrorUploading
+    ErrorUploading,
+    DeliveryFailed = ErrorUploading
   }
 }

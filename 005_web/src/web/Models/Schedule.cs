@@ -1,4 +1,5 @@
 using DrasaLio.Scheduling;
+using DrasaLio.ReportEngine;
 using System;
 using System.Text.Json;
 using System.Collections.Generic;
