@@ -235,6 +235,7 @@ namespace DrasaLio.ReportEngine
     NoDataFields,
     ErrorDuringRun,
     ReportHalted,
-    ErrorUploading
+    ErrorUploading,
+    DeliveryFailed = ErrorUploading
   }
 }
