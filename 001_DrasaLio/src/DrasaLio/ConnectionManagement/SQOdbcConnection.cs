@@ -21,7 +21,7 @@ namespace DrasaLio.ConnectionManagement
 	/// <summary>
 	/// A connection to ODBC (System.Data.Odbc)
 	/// </summary>
-	public class SQOdbcConnection : Connection
+	public class SQOdbcConnection : ProviderConnection
 	{
 		internal SQOdbcConnection(string connectionstring, ILocalizer localizer, ILogger logger, IProjectSettings project, IPluginRepository plugins, ISecurity security, IDataSource datasource, int commandtimeout, Dictionary<Database, string> aliases)
 			: base(new SQLOutputHelper() { DatabaseAliases = aliases }, connectionstring, localizer, logger, project, plugins, security, datasource, commandtimeout)
@@ -38,40 +38,6 @@ namespace DrasaLio.ConnectionManagement
 			return new System.Data.Odbc.OdbcDataAdapter(cmd as System.Data.Odbc.OdbcCommand);
 		}
 
-		/// <summary>
-		/// Executes a SQLStatement (or any other query object, by its text) against this connection
-		/// </summary>
-		public override async Task<DataTable> ExecuteSQLStatementAsync(object query, string tablename, IReport report, CancellationToken ct)
-		{
-			SQLStatement sql = query as SQLStatement;
-			if (sql == null)
-			{
-				return await this.ExecuteSQLStatementAsync(query.ToString(), null, tablename, report, ct);
-			}
-			this.SQLStatement = sql;
-			_outputhelper.SetOutputOptions(sql, _security, _project);
-			sql.OutputOptions.UseNamedParameters = false;
-			return await this.ExecuteSQLStatementAsync(sql.ToString(), sql.ParameterValues.ToArray(), tablename, report, ct);
-		}
-
-		public override async Task<DataTable> ExecuteSQLStatementAsync(string query, object[] parameters, string tablename, IReport report, CancellationToken ct)
-		{
-			using (IDbConnection conn = this.GetConnection())
-			using (IDbCommand cmd = this.GetCommand(conn))
-			{
-				return await this.ExecuteSQLStatementAsync(query, parameters, tablename, conn, cmd, report, ct);
-			}
-		}
-
-		public override async Task<DataTable> ExecuteStoredProcedureAsync(string name, List<Parameter> parameters, string tablename, IReport report, CancellationToken ct)
-		{
-			using (IDbConnection conn = this.GetConnection())
-			using (IDbCommand cmd = this.GetCommand(conn))
-			{
-				cmd.CommandType = CommandType.StoredProcedure;
-				cmd.CommandText = name;
-				return await this.ExecuteStoredProcedureAsync(name, parameters, tablename, conn, cmd, ct);
-			}
-		}
+		protected override bool UseNamedParameters => false;
 	}
 }

@@ -22,7 +22,7 @@ namespace DrasaLio.ConnectionManagement
 	/// A connection through a data provider plug-in: the connection string starts with "Plugin=name;", the rest is given to the
 	/// connection that the ICustomDataProviderPlugin of that name exports (an IDbConnection)
 	/// </summary>
-	public class SQPluginConnection : Connection
+	public class SQPluginConnection : ProviderConnection
 	{
 		internal SQPluginConnection(string connectionstring, ILocalizer localizer, ILogger logger, IProjectSettings project, IPluginRepository plugins, ISecurity security, IDataSource datasource, int commandtimeout, Dictionary<Database, string> aliases)
 			: base(new SQLOutputHelper() { DatabaseAliases = aliases }, connectionstring, localizer, logger, project, plugins, security, datasource, commandtimeout)
@@ -48,40 +48,6 @@ namespace DrasaLio.ConnectionManagement
 			return conn;
 		}
 
-		/// <summary>
-		/// Executes a SQLStatement (or any other query object, by its text) against this connection
-		/// </summary>
-		public override async Task<DataTable> ExecuteSQLStatementAsync(object query, string tablename, IReport report, CancellationToken ct)
-		{
-			SQLStatement sql = query as SQLStatement;
-			if (sql == null)
-			{
-				return await this.ExecuteSQLStatementAsync(query.ToString(), null, tablename, report, ct);
-			}
-			this.SQLStatement = sql;
-			_outputhelper.SetOutputOptions(sql, _security, _project);
-			sql.OutputOptions.UseNamedParameters = false;
-			return await this.ExecuteSQLStatementAsync(sql.ToString(), sql.ParameterValues.ToArray(), tablename, report, ct);
-		}
-
-		public override async Task<DataTable> ExecuteSQLStatementAsync(string query, object[] parameters, string tablename, IReport report, CancellationToken ct)
-		{
-			using (IDbConnection conn = this.GetConnection())
-			using (IDbCommand cmd = this.GetCommand(conn))
-			{
-				return await this.ExecuteSQLStatementAsync(query, parameters, tablename, conn, cmd, report, ct);
-			}
-		}
-
-		public override async Task<DataTable> ExecuteStoredProcedureAsync(string name, List<Parameter> parameters, string tablename, IReport report, CancellationToken ct)
-		{
-			using (IDbConnection conn = this.GetConnection())
-			using (IDbCommand cmd = this.GetCommand(conn))
-			{
-				cmd.CommandType = CommandType.StoredProcedure;
-				cmd.CommandText = name;
-				return await this.ExecuteStoredProcedureAsync(name, parameters, tablename, conn, cmd, ct);
-			}
-		}
+		protected override bool UseNamedParameters => false;
 	}
 }
