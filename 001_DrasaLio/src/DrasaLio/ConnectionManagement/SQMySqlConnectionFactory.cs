@@ -13,7 +13,7 @@ namespace DrasaLio.ConnectionManagement
 	/// <summary>
 	/// Creates connections to MySQL and MariaDB (MySqlConnector)
 	/// </summary>
-	public class SQMySqlConnectionFactory : ConnectionFactory
+	public class SQMySqlConnectionFactory : ConnectionStringFactory
 	{
 		public SQMySqlConnectionFactory(IProjectSettings project, ISecurity security, ILocalizer localizer, ILogger logger, IPluginRepository plugins, IDataSource datasource, IDataDictionary datadictionary)
 			: base(project, security, localizer, logger, plugins, datasource, datadictionary)
@@ -29,29 +29,6 @@ namespace DrasaLio.ConnectionManagement
 			}
 			var connection = new SQMySqlConnection(this.ConnectionString, _localizer, _logger, _project, _plugins, _security, this.Datasource, this.CommandTimeout, this.DatabaseAliases);
 			return connection;
-		}
-
-		/// <summary>
-		/// Writes the connection string (encrypted) after the common connection information
-		/// </summary>
-		public override void Serialize(XmlElement parent)
-		{
-			base.Serialize(parent);
-			XmlElement xe = parent.OwnerDocument.CreateElement("ConnectionString");
-			xe.InnerText = StringFunctions.EncryptString(this.ConnectionString ?? string.Empty, _project.ProjectID.ToString());
-			parent.AppendChild(xe);
-		}
-
-		public override void Deserialize(XmlNode node)
-		{
-			base.Deserialize(node);
-			this.Database = node.SelectSingleNode("Database")?.InnerText;
-			this.UserDefined = node.SelectSingleNode("UserDefined")?.InnerText;
-			XmlNode xn = node.SelectSingleNode("ConnectionString");
-			if (xn != null && !string.IsNullOrEmpty(xn.InnerText))
-			{
-				this.ConnectionString = StringFunctions.DecryptString(xn.InnerText, _project.ProjectID.ToString());
-			}
 		}
 	}
 }
