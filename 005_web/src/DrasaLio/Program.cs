@@ -51,7 +51,7 @@ namespace DrasaLio.Web
 						FileName = Path.Combine("${var:aspnet-appbasepath}", "Logs", "applog.txt"),
 						Layout = logLayout,
 						ArchiveFileName = Path.Combine("${var:aspnet-appbasepath}", "Logs", "applog.{#}.txt"),
-						ArchiveNumbering = ArchiveNumberingMode.Date,
+						ArchiveNumbering = "Date",
 						ArchiveEvery = FileArchivePeriod.Day,
 						ArchiveDateFormat = "yyyyMMdd",
 						MaxArchiveFiles = 3
@@ -62,7 +62,7 @@ namespace DrasaLio.Web
 						FileName = Path.Combine("${var:aspnet-appbasepath}", "Logs", "schedulelog.txt"),
 						Layout = logLayout,
 						ArchiveFileName = Path.Combine("${var:aspnet-appbasepath}", "Logs", "schedulelog.{#}.txt"),
-						ArchiveNumbering = ArchiveNumberingMode.Rolling,
+						ArchiveNumbering = "Rolling",
 						ArchiveAboveSize = 5000000L,
 						MaxArchiveFiles = 1
 					};
@@ -72,7 +72,7 @@ namespace DrasaLio.Web
 						FileName = Path.Combine("${var:aspnet-appbasepath}", "Logs", "reportlog.txt"),
 						Layout = logLayout,
 						ArchiveFileName = Path.Combine("${var:aspnet-appbasepath}", "Logs", "reportlog.{#}.txt"),
-						ArchiveNumbering = ArchiveNumberingMode.Rolling,
+						ArchiveNumbering = "Rolling",
 						ArchiveAboveSize = 5000000L,
 						MaxArchiveFiles = 1
 					};
@@ -82,7 +82,7 @@ namespace DrasaLio.Web
 						FileName = Path.Combine("${var:aspnet-appbasepath}", "Logs", "serverlog.txt"),
 						Layout = logLayout,
 						ArchiveFileName = Path.Combine("${var:aspnet-appbasepath}", "Logs", "serverlog.{#}.txt"),
-						ArchiveNumbering = ArchiveNumberingMode.Rolling,
+						ArchiveNumbering = "Rolling",
 						ArchiveAboveSize = 5000000L,
 						MaxArchiveFiles = 1
 					};

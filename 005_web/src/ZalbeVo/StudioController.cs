@@ -707,7 +707,7 @@ namespace DrasaLio.Web {
                 Table model = await db.Tables.FindAsync(id);
                 CalculatedField new_cfld = new CalculatedField($"{model.Name}.NewField") {
                     _dataType = "System.String", Format = string.Empty, 
-                    ExpressionType = ExpressionTypes.Concatenation, TableUId = model.UId, 
+                    ExpressionType = ExpressionTypes.Expression, TableUId = model.UId, 
                     Table = model, 
                     Project = await db.Projects.FindAsync(db.CurrentProj) 
                 };

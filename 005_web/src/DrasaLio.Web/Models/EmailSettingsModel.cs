@@ -37,5 +37,6 @@ public class EmailSettingsModel : WrapperBase<IEmailSettings>
     public string UserName { get; set; }
     public MailTransportType TransportType { get; set; }
     public string PasswordStore { get; set; }
+    public bool GlobalDefaultSettings { get; set; }
     public bool HasDefaultSettings { get; set; }
 }

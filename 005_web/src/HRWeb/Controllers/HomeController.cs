@@ -35,7 +35,6 @@ using DevExpress.XtraReports.Web.DocumentViewer;
 using Microsoft.AspNetCore.Http;
 using DevExpress.DocumentServices.ServiceModel.DataContracts;
 using System.Net.Http;
-using static DrasaLio.Constants.Constants;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Extensions.Hosting;
 

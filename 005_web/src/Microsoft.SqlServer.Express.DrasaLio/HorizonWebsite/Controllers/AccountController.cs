@@ -19,6 +19,7 @@ using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.AspNetCore.Mvc.Razor;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -432,7 +433,7 @@ namespace DrasaLio.Web
                         emailBody.AppendLine(Localizer.LanguageResources["usernameCaption"] + ": " + model.EmailAddress);
 
                         Mail.Mail mail = new Mail.Mail(ProjectSettings.DemoEmailFromAddress, ProjectSettings.DemoEmailFromName, ProjectSettings.DemoEmailSMTPServer, ProjectSettings.DemoEmailSMTPPort, ProjectSettings.DemoEmailUseSSL,
-                            ProjectSettings.DemoEmailUserName, ProjectSettings.DemoEmailPassword) { Body = emailBody.ToString(), Subject = Localizer.LanguageResources["userRegisteredEmailSubject"] + ProjectSettings.ApplicationName };
+                            ProjectSettings.DemoEmailUserName, ProjectSettings.DemoEmailPassword, MailTransportType.SMTP) { Body = emailBody.ToString(), Subject = Localizer.LanguageResources["userRegisteredEmailSubject"] + ProjectSettings.ApplicationName };
 
                         mail.To.Add(model.EmailAddress);
                         mail.Send();
@@ -448,7 +449,7 @@ namespace DrasaLio.Web
                             salesEmailBody.AppendLine(Localizer.LanguageResources["phoneNumberCaption"] + ": " + model.Phone);
 
                             Mail.Mail salesMail = new Mail.Mail(ProjectSettings.DemoEmailFromAddress, ProjectSettings.DemoEmailFromName, ProjectSettings.DemoEmailSMTPServer, ProjectSettings.DemoEmailSMTPPort, ProjectSettings.DemoEmailUseSSL,
-                                ProjectSettings.DemoEmailUserName, ProjectSettings.DemoEmailPassword)
+                                ProjectSettings.DemoEmailUserName, ProjectSettings.DemoEmailPassword, MailTransportType.SMTP)
                             {
                                 Body = salesEmailBody.ToString(),
                                 Subject = Localizer.LanguageResources["userRegisteredEmailSubject"] + ProjectSettings.ApplicationName
@@ -584,7 +585,7 @@ namespace DrasaLio.Web
                             string emailBody = "Click the following link to reset your password: " + returnUrl;
 
                             Mail.Mail mail = new Mail.Mail(ProjectSettings.DemoEmailFromAddress, ProjectSettings.DemoEmailFromName, ProjectSettings.DemoEmailSMTPServer, ProjectSettings.DemoEmailSMTPPort, ProjectSettings.DemoEmailUseSSL,
-                                ProjectSettings.DemoEmailUserName, ProjectSettings.DemoEmailPassword) { Body = emailBody, Subject = emailSubject };
+                                ProjectSettings.DemoEmailUserName, ProjectSettings.DemoEmailPassword, MailTransportType.SMTP) { Body = emailBody, Subject = emailSubject };
 
                             mail.To.Add(user.Email);
                             mail.Send();
