@@ -13,6 +13,7 @@ using DrasaLio.Security;
 using DrasaLio.ReportEngine;
 using DrasaLio.ConnectionManagement;
 using DrasaLio.Collections;
+using DrasaLio.ConfigurationManager;
 
 #endregion
 
@@ -49,7 +50,7 @@ public class ReportControllerBase<TReport, TReportModel> : SQBaseApiController
 	/// <summary>
 	/// Gets the report model for the current report context.
 	/// </summary>
-	public async Task<TReportModel> Get()
+	public TReportModel Get()
 	{
 		RequestHelper.SetRequestContext(SessionCache, Security, User.Identity, () =>
 		{
@@ -57,23 +58,40 @@ public class ReportControllerBase<TReport, TReportModel> : SQBaseApiController
 		});
 		//If there is no view, there is no report context, so create a temporary one.
 		IReport? report;
-		if (!RequestHelper.TryGetReportForContext(_reportengine, User!.Identity!.Name, out report))
+		if (!TryGetReportForContext(out report))
 		{
 			//No report in the session.  Probably called from client code but should not happen since the view would
 			//create one initially.
-			report = _reportengine.Reports.CreateReport(ReportType);
+			report = (IReport)_reportengine.Reports.New(ReportType);
 		}
-		//Update the report to reflect the incoming model
-		await report.RetrieveDataForReportAsync();
 
-		TReportModel reportModel = (TReportModel)report.GetReportModelFor(_security, UserSettings[User.Identity.Name]);
+		TReportModel reportModel = GetReportModelFor(report, UserSettings[User.Identity.Name]);
 		List<ITemplate> templates = [.. _reportengine.Templates];
-		RequestHelper.SetViewReportDataContext(ContextFactory, User.Identity, _security, () =>
-		{
-			IdentityHelper.Signout(this);
-		}, report.ID, report.ResultSet.ResultSetDefinition, report.ReportID, report.StoredProcedure);
+		RequestHelper.StoreReportForContext(SessionCache, User.Identity, report);
+		RequestHelper.SetContextPropertyValue(SessionCache, User.Identity, report.ID, ContextPropertyTypes.CurrentReport);
 
 		return reportModel;
+	}
+   #endregion
+
+   #region Private Methods
+
+	/// <summary>
+	/// Finds the current report of the user's report context when it is a report of this controller's kind.
+	/// </summary>
+	private bool TryGetReportForContext(out IReport? report)
+	{
+		Guid currentReportID = RequestHelper.GetContextPropertyValue<Guid>(SessionCache, HttpContext.RequestServices, User.Identity, ContextPropertyTypes.CurrentReport);
+		report = currentReportID == Guid.Empty ? null : RequestHelper.GetReportForContext(SessionCache, HttpContext.RequestServices, User.Identity, currentReportID) as TReport;
+		return report != null;
+	}
+
+	/// <summary>
+	/// Creates the editor model for the report; the model's constructor takes the report and the user's settings, and the services it names.
+	/// </summary>
+	private TReportModel GetReportModelFor(IReport report, IUserSettings config)
+	{
+		return ActivatorUtilities.CreateInstance<TReportModel>(HttpContext.RequestServices, report, config);
 	}
    #endregion
 }

@@ -39,6 +39,7 @@ namespace DrasaLio.ReportEngine
         private bool _generateLayoutOnEachRun = true;
         private object _layout;
         private bool _localizable;
+        private string _joinStatement;
         private OrientationType _orientation = OrientationType.Automatic;
         private DXPaperKind _paperKind = DXPaperKind.Letter;
         private HRPaperSize _paperSize;
@@ -268,7 +269,10 @@ namespace DrasaLio.ReportEngine
 
         public bool HasLayout => _layout != null;
 
-        public string JoinStatement => SQLStatements.Count > 1 && DataEngine != null ? DataEngine.GetJoinSQLStatementForReport(this) : "";
+        /// <summary>
+        /// The join statement the user wrote for a report with more than one SQL statement (empty: the data engine makes it).
+        /// </summary>
+        public string JoinStatement { get => _joinStatement; set => Set(ref _joinStatement, value, "JoinStatement"); }
 
         public object Layout { get => _layout; set { _layout = value; OnPropertyChanged("Layout"); } }
 
