@@ -195,7 +195,8 @@ namespace DrasaLio.ReportEngine
     [Description("ENUM_CAP_LINKEDREPORTPARAMETERTYPE_FIELD")]
     Field,
     [Description("ENUM_CAP_LINKEDREPORTPARAMETERTYPE_IGNORE")]
-    Ignore
+    Ignore,
+    ChartField = Field
   }
   public enum LinkedActionTypes
   { 

@@ -29,6 +29,10 @@ namespace DrasaLio.Web
 		/// </summary>
 		public void SetModelProperties(ReportField underlyingmodel, IDataDictionary datadictionary)
 		{
+			if (ID == Guid.Empty)
+			{
+				ID = underlyingmodel.ID;
+			}
 			if (underlyingmodel.Field == null || underlyingmodel.Field.ID != Field)
 			{
 				underlyingmodel.Field = datadictionary.Fields[Field];

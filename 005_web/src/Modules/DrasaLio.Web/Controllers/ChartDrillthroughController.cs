@@ -31,7 +31,7 @@ namespace DrasaLio.Web
                     {
                         if (parameter.Type == LinkedReportParameterTypes.ChartField)
                         {
-                            var chartField = parent.Fields[parameter.Value];
+                            var chartField = parent.Fields.FirstOrDefault(x => x.ID == parameter.Value);
                             var condition = child.FilterConditions[parameter.Condition.ID];
                             condition.Values.Clear();
                             if(parent.SeriesField == chartField)

@@ -224,7 +224,7 @@ namespace DrasaLio.Web
                 var fiu = existingfields.Where(x => x.ID == field.ID).SingleOrDefault();
                 if (fiu == null)
                 {
-                    fiu = underlyingmodel.Fields.New(field.ReportFieldCommon.Field);
+                    fiu = underlyingmodel.Fields.New(dataDictionary.Fields[field.ReportFieldCommon.Field]);
                 }
                 else
                 {

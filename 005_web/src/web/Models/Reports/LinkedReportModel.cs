@@ -1,5 +1,7 @@
 using DrasaLio.ReportEngine;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace DrasaLio.Web
 {
@@ -11,6 +13,7 @@ namespace DrasaLio.Web
     {
         public LinkedReportModel()
         {
+            this.Parameters = new List<LinkedReportParameterModel>();
         }
 
         public LinkedReportModel(LinkedReport underlyingmodel)
@@ -20,6 +23,25 @@ namespace DrasaLio.Web
             this.FieldID = underlyingmodel.Field?.ID.ToString();
             this.Location = underlyingmodel.Location;
             this.Type = underlyingmodel.Type;
+            this.Parameters = underlyingmodel.Parameters.Where(x => x.Condition != null).Select(x => new LinkedReportParameterModel(x)).ToList();
+        }
+
+        /// <summary>
+        /// Writes the model into the linked report; the field it hangs on is one of the given fields of the parent report
+        /// </summary>
+        public void SetModelProperties(LinkedReport underlyingmodel, List<IReportField> fields)
+        {
+            var reportID = Guid.Parse(this.ReportID);
+            underlyingmodel.SetReportID(reportID);
+            underlyingmodel.Field = string.IsNullOrEmpty(this.FieldID) ? null : fields.FirstOrDefault(x => x.ID.ToString() == this.FieldID);
+            underlyingmodel.Location = this.Location;
+            underlyingmodel.Type = this.Type;
+
+            underlyingmodel.Parameters.Clear();
+            foreach (var parameter in this.Parameters ?? new List<LinkedReportParameterModel>())
+            {
+                underlyingmodel.AddLinkedReportParameter(parameter.Condition, reportID, parameter.Value, parameter.Type);
+            }
         }
 
         public string ReportID { get; set; }
@@ -31,5 +53,10 @@ namespace DrasaLio.Web
         public LinkedReportLocation Location { get; set; }
 
         public LinkedReportTypes Type { get; set; }
+
+        /// <summary>
+        /// What each filter condition of the linked report takes from the parent report
+        /// </summary>
+        public List<LinkedReportParameterModel> Parameters { get; set; }
     }
 }
