@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using DrasaLio.Filtering;
+using DrasaLio.ReportEngine;
+using Xunit;
+
+namespace DrasaLio.Tests.Reports
+{
+	/// <summary>
+	/// A quick report made, saved, reloaded, run and exported through the report engine over the SQLite data source.
+	/// </summary>
+	public class QuickReportTests : IDisposable
+	{
+		private readonly ReportTestHost _host = new ReportTestHost();
+
+		[Fact]
+		public async Task GroupedSortedFilteredReportExportsItsRowsAndTotals()
+		{
+			var report = (QuickReport)_host.Engine.Reports.New(ReportTypes.QuickReport);
+			report.Name = "Orders by customer";
+			var name = (QuickReportField)report.AddField(_host["Customers.Name"]);
+			name.Group = 1;
+			var amount = (QuickReportField)report.AddField(_host["Orders.Amount"]);
+			amount.SummaryType = SummaryTypes.Sum;
+			amount.SortOrder = 1;
+			amount.SortDirection = SortDirection.Descending;
+			var over60 = new FilterCondition(_host["Orders.Amount"], new OperatorGreater());
+			over60.Values.Add(60);
+			report.FilterConditions.Add(over60);
+			_host.Engine.Reports.Add(report);
+
+			report = _host.SaveAndReload(report);
+			Assert.Equal(1, report.Fields[0].Group);
+			Assert.Single(report.FilterConditions);
+
+			Assert.True(await _host.Engine.RunReportAsync(report), _host.Engine.Error);
+			Assert.Equal(4, report.ResultSet.Rows.Count);
+			// the spreadsheet holds the data rows, the PDF the groups with their totals and the grand total
+			var rows = ReportTestHost.ReadXlsx(ReportTestHost.Export(report, FileTypes.XLSX));
+			Assert.Equal(new[] { "Alfreds|300", "Bottom-Dollar|700", "Chop-suey|120", "Chop-suey|90" }, rows);
+			var lines = ReportTestHost.ReadPdf(ReportTestHost.Export(report, FileTypes.PDF));
+			Assert.Equal(new[] { "Name:Alfreds", "300", "300", "Name:Bottom-Dollar", "700", "700", "Name:Chop-suey", "120", "90", "210", "1210" }, lines);
+		}
+
+		public void Dispose()
+		{
+			_host.Dispose();
+		}
+	}
+}
