@@ -68,7 +68,17 @@ namespace DrasaLio.Web
 
             if (mysecurity != null)
             {
-                List<string> names = mysecurity.GetLoggedInUsers().Select(x => x.ToUpper()).ToList();
+                List<string> names;
+                try
+                {
+                    names = mysecurity.GetLoggedInUsers().Select(x => x.ToUpper()).ToList();
+                }
+                catch (Exception ex)
+                {
+                    //a timer thread must not end the program: the next round tries again
+                    Logger?.Error("The logged in users could not be read: " + ex.Message);
+                    return;
+                }
                 foreach (string username in names)
                 {
                     byte[] storeprops = mycache.Get(username.ToUpper());

@@ -24,6 +24,9 @@ namespace DrasaLio.Web
         public QuickReportFieldModel()
         {
             this.ReportFieldCommon = new ReportFieldCommonModel();
+            //as a new field of the core starts
+            this.AutoFit = true;
+            this.VerticalPosition = -1;
         }
 
         #endregion

@@ -18,6 +18,9 @@ namespace DrasaLio.Web
 		public FilterConditionModel()
 		{
 			Values = new List<string>();
+			//as a new condition of the core starts
+			Visible = true;
+			DisplayCondition = true;
 		}
 
 		public FilterConditionModel(IFilterCondition underlyingmodel) : base(underlyingmodel)
