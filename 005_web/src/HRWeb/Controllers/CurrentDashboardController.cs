@@ -35,7 +35,7 @@ namespace DrasaLio.Web {
                     r = new ReportEngine.Dashboard();
                     r.SetReferences(_security, Localizer, this.Plugins, _reportengine.Templates, _reportengine.Reports, _reportengine.Tags, ContextFactory, null, this.DataDictionary, ProjectSettings, AppSettings, LicenseManager, this.ReportEngine, UserSettings);
                 } else {
-                    if(_security.GetCurrentUserAccess(r.Permissions, Security.AccessRights.Read) == Security.AccessRights.None)
+                    if(_security.GetCurrentUserAccess(r.Permissions, DrasaLio.Security.AccessRights.Read) == DrasaLio.Security.AccessRights.None)
                         return BadRequest();
 
                     r = r.Clone() as ReportEngine.Dashboard;
