@@ -133,6 +133,12 @@ namespace DrasaLio.ReportEngine
 				this.Legacy = true;
 			}
 
+			element = root.SelectSingleNode("refreshinterval");
+			if (element != null)
+			{
+				this.RefreshInterval = Convert.ToInt32(element.InnerText);
+			}
+
 			XmlNodeList nodeList = root.SelectNodes("dashboardreports/dashboardreport");
 			this.DashboardReports.Clear();
 			foreach (XmlNode node in nodeList)

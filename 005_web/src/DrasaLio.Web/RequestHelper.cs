@@ -19,7 +19,7 @@ namespace DrasaLio.Web
     public static class RequestHelper
     {   
         private const int _reportexpirationseconds = 300;
-        private static readonly int _sessionexpirationseconds;
+        private static readonly int _sessionexpirationseconds = 20 * 60;
         private const int _reportlockexpirationseconds = 30;
 
         private static Timer _loginsTimer;

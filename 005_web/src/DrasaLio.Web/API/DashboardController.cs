@@ -81,7 +81,8 @@ public class DashboardController : SQBaseApiController
             IDashboard dashb = _reportengine.Reports[dashboard.ID] as IDashboard;
             if (dashb is null)
             {
-                dashb = new Dashboard() { ID = dashboard.ID };
+                dashb = (IDashboard)_reportengine.Reports.New(ReportTypes.Dashboard);
+                dashb.ID = dashboard.ID;
                 _reportengine.Reports.Add(dashb);
             }
             else

@@ -1,5 +1,7 @@
 using DrasaLio.ReportEngine;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace DrasaLio.Web
 {
@@ -20,6 +22,17 @@ namespace DrasaLio.Web
             this.FieldID = underlyingmodel.Field?.ID.ToString();
             this.Location = underlyingmodel.Location;
             this.Type = underlyingmodel.Type;
+        }
+
+        /// <summary>
+        /// Writes the model into the linked report: the report it links to and the field of the parent report it is offered on
+        /// </summary>
+        public void SetModelProperties(LinkedReport underlyingmodel, List<IReportField> fields)
+        {
+            underlyingmodel.SetReportID(Guid.Parse(this.ReportID));
+            underlyingmodel.Field = string.IsNullOrEmpty(this.FieldID) ? null : fields.SingleOrDefault(x => x.ID.ToString() == this.FieldID);
+            underlyingmodel.Location = this.Location;
+            underlyingmodel.Type = this.Type;
         }
 
         public string ReportID { get; set; }
