@@ -24,7 +24,7 @@ namespace DrasaLio.Web
             FontFamily = (underlyingmodel.TemplateLayout as ReportLayout)!.Font.Name;
             FontSize = (underlyingmodel.TemplateLayout as ReportLayout)!.Font.SizeInPoints;
 
-            if (config.LengthUnits == LengthUnit.Metric)
+            if (config.LengthUnits == LengthUnit.Centimeters)
             {
                 LeftMargin = LeftMargin.InchesToCentimeters();
                 RightMargin = RightMargin.InchesToCentimeters();

@@ -33,7 +33,7 @@ namespace DrasaLio.Web {
                 return BadRequest();
             }
 
-            if(_security.GetCurrentUserAccess(r.Permissions, Security.AccessRights.Read) == Security.AccessRights.None)
+            if(_security.GetCurrentUserAccess(r.Permissions, DrasaLio.Security.AccessRights.Read) == DrasaLio.Security.AccessRights.None)
                 return BadRequest();
 
 

@@ -9,7 +9,6 @@ using DrasaLio.Security;
 using DrasaLio.Localization;
 using DrasaLio.ReportEngine;
 using System.IO;
-using static DrasaLio.Constants.Constants;
 
 namespace DrasaLio.Web
 {

@@ -39,7 +39,7 @@ namespace DrasaLio.Web
                 else
                     drillDownValues.Add(togglekey);
 
-                RequestHelper.SetContextPropertyValue<List<string>>(SessionCache, User.Identity, drillDownValues, ContextPropertyTypes.DrilldownValues, expireInSeconds: 300);
+                RequestHelper.SetContextPropertyValue<List<string>>(SessionCache, User.Identity, drillDownValues, ContextPropertyTypes.DrilldownValues, expiryseconds: 300);
 
                 return CreatedAtAction("Post", new { togglekey }, togglekey);
             }

@@ -65,7 +65,7 @@ namespace DrasaLio.Web
             {
                 report.RenderOnPlatform = RenderPlatforms.Live;
                 bool result = await _reportengine.RunReportAsync(report);
-                RequestHelper.SetContextPropertyValue<Guid>(SessionCache, User.Identity, report.ID, ContextPropertyTypes.CurrentReport, expireInSeconds: 300);
+                RequestHelper.SetContextPropertyValue<Guid>(SessionCache, User.Identity, report.ID, ContextPropertyTypes.CurrentReport, expiryseconds: 300);
             }
             return CreatedAtAction("Post", new { id = options.ParentID }, options);
         }

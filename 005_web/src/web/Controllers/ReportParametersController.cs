@@ -23,7 +23,7 @@ public class ReportParametersController(IDataDictionary datadictionary, IPluginR
     [HttpPost]
     public IEnumerable<ParameterModel> Post(ReportFieldsModel reportfields)
     {
-        _ = RequestHelper.SetRequestContext(SessionCache, Security, User.Identity, () => IdentityHelper.Signout(this));
+        RequestHelper.SetRequestContext(SessionCache, Security, User.Identity, () => IdentityHelper.Signout(this));
         var ret = new List<ParameterModel>();
         try
         {
@@ -114,8 +114,8 @@ public class ReportParametersController(IDataDictionary datadictionary, IPluginR
                         p.ID = Guid.NewGuid();
                         p.Type = filter.Values[v].ValueType;
                         p.Value = filter.Values[v].Value.ToString();
-                        var param = new ParameterModel(p) { IgnoreTimeComponent = filter.IgnoreTimeComponent };
-                        parameters.Add(param);
+                        var parammodel = new ParameterModel(p) { IgnoreTimeComponent = filter.IgnoreTimeComponent };
+                        parameters.Add(parammodel);
                     }
                 }
             }

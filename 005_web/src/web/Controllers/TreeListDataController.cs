@@ -170,7 +170,7 @@ namespace DrasaLio.Web.Controllers
                 {
                     var parentid = int.Parse(parent.Split("_")[1]);
                     // 获取所有有效的数据
-                    var ret = _db.Fields.Where(y => y is not CalculatedField && y.TableUId == parentid).Select(x => new TreeViewItem
+                    var ret = _db.Fields.Where(y => !(y is CalculatedField) && y.TableUId == parentid).Select(x => new TreeViewItem
                     {
                         Name = x.Name,
                         DisplayName = x.Name + (showcaptions ? " (" + x.Caption + ")" : ""),

@@ -139,7 +139,7 @@ public class ReportDesignerController : SQBaseController
 		ITemplate? template = _reportengine.Templates[templateID];
 		if (template != null)
 		{
-			return template.TemplateLayout;
+			return template.TemplateLayout as DevExpress.XtraReports.UI.XtraReport;
 		}
 		return null;
 	}
@@ -181,7 +181,7 @@ public class ReportDesignerController : SQBaseController
 					thereport.RenderOnPlatform = RenderPlatforms.Advanced;
 					thereport.AllowEmptyResultSet = true;
 					var ret = thereport.CreateLayout(CancellationToken.None);
-					report = thereport.ReportLayout;
+					report = thereport.ReportLayout as ReportLayout;
 				}
 				catch (Exception)
 				{
@@ -190,7 +190,7 @@ public class ReportDesignerController : SQBaseController
 			}
 			else
 			{
-				report = thereport.ReportLayout;
+				report = thereport.ReportLayout as ReportLayout;
 			}
 		}
 		return report;

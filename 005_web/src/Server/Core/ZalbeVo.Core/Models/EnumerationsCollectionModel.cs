@@ -269,10 +269,10 @@ public class EnumerationsCollectionModel
         custom.Types.Add(typeof(float).Name);
         custom.Types.Add(typeof(string).Name);
         custom.Types.Add(typeof(TimeSpan).Name);
-        custom.ReportTypes.Add(ReportTypes.LABEL);
-        custom.ReportTypes.Add(ReportTypes.FORM);
-        custom.ReportTypes.Add(ReportTypes.REPORT);
-        custom.ReportTypes.Add(ReportTypes.GROUP);
+        custom.ReportTypes.Add(ReportTypes.Label);
+        custom.ReportTypes.Add(ReportTypes.QuickReport);
+        custom.ReportTypes.Add(ReportTypes.QuickReport);
+        custom.ReportTypes.Add(ReportTypes.QuickReport);
         ffs.Add(custom);
         ffs.AddRange(fieldformats.GetFieldFormats().Select(x => new FieldFormatModel(x)).ToList());
         FieldFormats = ffs;
@@ -322,7 +322,7 @@ public class EnumerationsCollectionModel
         BarLabelPositions = localizer.GetLocalizedEnumMembers(typeof(BarSeriesLabelPosition));
         PieLabelPositions = localizer.GetLocalizedEnumMembers(typeof(PieSeriesLabelPosition));
         LegendDisplayTypes = localizer.GetLocalizedEnumMembers(typeof(LegendDisplayTypes));
-        ReportTypesSQLPassthrough = localizer.GetLocalizedEnumMembers(typeof(ReportTypes)).Where(x => (ReportTypes)x.Value != ReportTypes.CrosstabControl && (ReportTypes)x.Value != ReportTypes.Crosstab);
+        ReportTypesSQLPassthrough = localizer.GetLocalizedEnumMembers(typeof(ReportTypes)).Where(x => (ReportTypes)x.Value != ReportTypes.CrossTabReport && (ReportTypes)x.Value != ReportTypes.Crosstab);
 
         if (plugins != null)
         {
@@ -332,7 +332,7 @@ public class EnumerationsCollectionModel
                 LinkActionPlugins = linkactionplugins.OrderBy(x => x.Value);
                 if (!LinkActionPlugins.Any())
                 {
-                    LinkActions = LinkActions.Where(x => (LinkedActionTypes)x.Value != LinkedActionTypes.Plugin);
+                    LinkActions = LinkActions.Where(x => (LinkedActionTypes)x.Value != LinkedActionTypes.ActionPlugin);
                 }
             }
         }
