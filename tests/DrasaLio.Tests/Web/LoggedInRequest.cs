@@ -1,0 +1,88 @@
+using System.Reflection;
+using System.Security.Claims;
+using System.Text.Json;
+using DrasaLio.Security;
+using DrasaLio.Web;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace DrasaLio.Tests.Web
+{
+	/// <summary>
+	/// The request of a user who has logged in, as the API controllers read it: the user's claims, the session in the
+	/// distributed cache and the services the controllers take from the request
+	/// </summary>
+	public static class LoggedInRequest
+	{
+		public const string UserName = "ADMIN";
+
+		public static T For<T>(T controller, params object[] services) where T : ControllerBase
+		{
+			var collection = new ServiceCollection();
+			collection.AddDistributedMemoryCache();
+			foreach (object service in services)
+			{
+				foreach (Type type in service.GetType().GetInterfaces())
+				{
+					collection.AddSingleton(type, service);
+				}
+			}
+			ServiceProvider provider = collection.BuildServiceProvider();
+			// the session as logging in keeps it in the cache
+			var session = new RequestContextProperties { Datasource = "", SessionID = "session1", MainCulture = "en" };
+			provider.GetRequiredService<IDistributedCache>().Set(UserName, JsonSerializer.SerializeToUtf8Bytes(session));
+			var identity = new ClaimsIdentity(new[]
+			{
+				new Claim(ClaimTypes.NameIdentifier, UserName),
+				new Claim(ClaimTypes.Name, UserName),
+				new Claim(IdentityHelper.SessionIDKey, "session1")
+			}, "Cookies");
+			controller.ControllerContext = new ControllerContext { HttpContext = new DefaultHttpContext { RequestServices = provider, User = new ClaimsPrincipal(identity) } };
+			return controller;
+		}
+	}
+
+	/// <summary>
+	/// A stand-in for an interface of the program: answers the members named in the answers, an empty enumeration for
+	/// GetEnumerator, and the default value for any other member
+	/// </summary>
+	public class Fake : DispatchProxy
+	{
+		private Dictionary<string, Func<object[], object>> _answers;
+
+		public static T Of<T>(Dictionary<string, Func<object[], object>> answers = null)
+		{
+			T fake = Create<T, Fake>();
+			(fake as Fake)._answers = answers ?? new Dictionary<string, Func<object[], object>>();
+			return fake;
+		}
+
+		protected override object Invoke(MethodInfo method, object[] args)
+		{
+			if (_answers.TryGetValue(method.Name, out Func<object[], object> answer))
+			{
+				return answer(args);
+			}
+			if (method.Name == "GetEnumerator")
+			{
+				Type item = method.ReturnType.IsGenericType ? method.ReturnType.GetGenericArguments()[0] : typeof(object);
+				return typeof(IEnumerable<>).MakeGenericType(item).GetMethod("GetEnumerator").Invoke(Array.CreateInstance(item, 0), null);
+			}
+			return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+		}
+	}
+
+	public static class FakeSecurity
+	{
+		public static ISecurity LoggedIn()
+		{
+			return Fake.Of<ISecurity>(new()
+			{
+				["GetLoggedInUsers"] = _ => new List<string> { LoggedInRequest.UserName },
+				["get_CurrentUser"] = _ => new User()
+			});
+		}
+	}
+}
