@@ -66,7 +66,7 @@ namespace DevExpress.XtraReports.UI
 
 		public virtual string Name { get => _name; set => _name = value ?? ""; }
 		public virtual string Text { get; set; } = "";
-		[NotInLayout] public object Tag { get; set; }
+		[NotInLayout] public object Tag { get; set; } = "";
 		[NotInLayout] public XRControlCollection Controls => _controls;
 		[NotInLayout] public XRControl Parent { get; internal set; }
 		[NotInLayout] public virtual XtraReport Report
