@@ -30,6 +30,7 @@ namespace DrasaLio.ReportEngine
         private ISecurity _security;
         private IReportEngine _reportEngine;
         private ExpressionEvaluator.IContextFactory _contextFactory;
+        private DataDictionary.IDataDictionary _dataDictionary;
 
         public bool Subreport { get; set; }
 
@@ -40,8 +41,9 @@ namespace DrasaLio.ReportEngine
         /// <summary>
         /// Constructor
         /// </summary>
-        public ChartCreator(ILocalizer localizer, IApplicationSettings appsettings, IUserSettingsCollection users, ISecurity security, IReportEngine reportEngine, ExpressionEvaluator.IContextFactory contextFactory)
+        public ChartCreator(ILocalizer localizer, IApplicationSettings appsettings, IUserSettingsCollection users, ISecurity security, IReportEngine reportEngine, ExpressionEvaluator.IContextFactory contextFactory, DataDictionary.IDataDictionary dataDictionary)
         {
+            _dataDictionary = dataDictionary;
             this._localizer = localizer;
             this.ReportLayoutType = typeof(ReportLayout);
             _appsettings = appsettings;
@@ -59,7 +61,7 @@ namespace DrasaLio.ReportEngine
             ChartReport chartReport = (ChartReport)report;
 
             QuickReport quickReport = new QuickReport();
-            quickReport.SetReferences(_security, _localizer, null, null, null, null, _contextFactory, null, null, null, _appsettings, null, _reportEngine, _users);
+            quickReport.SetReferences(_security, _localizer, null, null, null, null, _contextFactory, null, _dataDictionary, null, _appsettings, null, _reportEngine, _users);
             quickReport.Summary = true;
             quickReport.DataEngine = chartReport.DataEngine;
             quickReport.Name = chartReport.Name;
@@ -108,7 +110,7 @@ namespace DrasaLio.ReportEngine
                 quickReport.Fields.Add(quickReportField);
             }
 
-            quickReport.CreateLayout(this.Subreport, ct);
+            quickReport.CreateDataOnlyLayout(ct);
             return quickReport.ReportLayoutDataOnly;
         }
 

@@ -1381,7 +1381,7 @@ namespace DrasaLio.ReportEngine
             {
                 if (_creator == null)
                 {
-                    _creator = new ChartCreator(_localizer, _appsettings, _users, _security, _reportEngine, _contextFactory);
+                    _creator = new ChartCreator(_localizer, _appsettings, _users, _security, _reportEngine, _contextFactory, _dataDictionary);
                 }
                 return _creator;
             }

@@ -1447,6 +1447,14 @@ namespace DrasaLio.DataEngine
                 builder.AddGroupByField(groupfield.Field);
                 builder.AddOrderByField(groupfield.Field, (groupfield.GroupDirection == SortDirection.Descending) ? OrderType.DESC : OrderType.ASC);
             }
+            // a chart is summed by its series and category
+            if (report is ChartReport chartreport)
+            {
+                foreach (var groupfield in new[] { chartreport.SeriesField, chartreport.CategoryField }.Where(x => x != null))
+                {
+                    builder.AddGroupByField(groupfield.Field);
+                }
+            }
 
             //Do the sorts
             foreach (var sortfield in report.GetFields().Where(f => (f.SortOrder > 0) && (!(f.Field is GroupingCalculatedField))).OrderBy(f => f.SortOrder))
