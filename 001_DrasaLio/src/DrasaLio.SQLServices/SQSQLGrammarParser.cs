@@ -985,15 +985,20 @@ namespace DrasaLio.SQLServices
 
 			                if (state.failed) return source;
 			                Match(input,RPAREN,Follow._RPAREN_in_subTableSource1237); if (state.failed) return source;
-			                PushFollow(Follow._alias1_in_subTableSource1239);
-			                a = alias1();
+			                // the alias is optional (SQLite takes a derived table without one)
+			                if (input.LA(1) == AS || input.LA(1) == NonQuotedIdentifier || input.LA(1) == QuotedIdentifier)
+			                {
+			                	PushFollow(Follow._alias1_in_subTableSource1239);
+			                	a = alias1();
 
-			                PopFollow();
+			                	PopFollow();
+			                }
 
 			                if (state.failed) return source;
 			                if ( state.backtracking == 0 ) 
 			                {
-			                	source = new TableSource(new AliasedExpression(queryExpression46, a != null ? ((SQSQLGrammarParser.alias1_return)a).result : null), null);
+			                	source = new TableSource(a != null ? new AliasedExpression(queryExpression46, ((SQSQLGrammarParser.alias1_return)a).result) : queryExpression46, null);
+			                	queryExpression46.Bracketed = a == null;
 			                }
 
 			            }

@@ -64,12 +64,19 @@ namespace DrasaLio.SQLServices
         private const string _msaccessdatetime = "\"#\"yyyy'-'MM'-'dd' 'HH':'mm':'ss\"#\"";
         private const string _odbcdate = "\"{d '\"yyyy'-'MM'-'dd\"'}\"";
         private const string _odbcdatetime = "\"{ts '\"yyyy'-'MM'-'dd' 'HH':'mm':'ss\"'}\"";
+        private const string _unionpartselect = "SELECT * FROM (";
+        private const string _unionpartalias = ") AS UnionPart";
 
         #endregion private constants
 
         #region private fields
 
         private readonly StringBuilder _limitText;
+
+        ///<summary>
+        /// Whether the statement being generated joins more than one part by UNION.
+        ///</summary>
+        private bool _unionParts;
 
         ///<summary>
         /// Counter used for generating the variable reference names used in SQL Server.
@@ -106,7 +113,7 @@ namespace DrasaLio.SQLServices
         public override void Visit( AliasedExpression aliasedexpression )
         {
             HandleExpressionOperator( aliasedexpression );
-            if( aliasedexpression.Expression is SQLStatement )
+            if( aliasedexpression.Expression is SQLStatement && !aliasedexpression.Expression.Bracketed )
             {
                 SQLText.Append( _lparen );
                 aliasedexpression.Expression.Accept( this );
@@ -661,6 +668,12 @@ namespace DrasaLio.SQLServices
                 SQLText.Append( queryexpression.UnionOperator.ToString() );
                 SQLText.Append( _space );
             }
+            // LIMIT may only end the whole statement: a part of a UNION with its own is read from a sub-query
+            var limitedpart = _unionParts && OutputOptions.UseLimitKeyword && queryexpression.Select.Top != null;
+            if( limitedpart )
+            {
+                SQLText.Append( _unionpartselect );
+            }
             queryexpression.Select.Accept( this );
             SQLText.Append( _space );
             queryexpression.From.Accept( this );
@@ -678,6 +691,13 @@ namespace DrasaLio.SQLServices
             {
                 SQLText.Append( _space );
                 queryexpression.Having.Accept( this );
+            }
+            if( limitedpart )
+            {
+                SQLText.Append( _space );
+                SQLText.Append( _limitText );
+                SQLText.Append( _unionpartalias );
+                _limitText.Clear();
             }
         }
 
@@ -719,6 +739,15 @@ namespace DrasaLio.SQLServices
         public override void Visit( SQLStatement sqlstatement )
         {
             HandleExpressionOperator( sqlstatement );
+            // a statement within another keeps its own LIMIT; the outer one's is put back after it
+            var outerlimit = _limitText.ToString();
+            var outerunionparts = _unionParts;
+            _limitText.Clear();
+            _unionParts = sqlstatement.QueryExpressions.Count > 1;
+            if( sqlstatement.Bracketed )
+            {
+                SQLText.Append( _lparen );
+            }
             foreach( var queryexpression in sqlstatement.QueryExpressions )
             {
                 HandleIQueryExpression( queryexpression );
@@ -740,6 +769,12 @@ namespace DrasaLio.SQLServices
                 SQLText.Append( _space );
                 SQLText.Append( _limitText );
             }
+            if( sqlstatement.Bracketed )
+            {
+                SQLText.Append( _rparen );
+            }
+            _limitText.Clear().Append( outerlimit );
+            _unionParts = outerunionparts;
         }
 
         /// <summary>
@@ -997,9 +1032,10 @@ namespace DrasaLio.SQLServices
                     SQLText.Append( sqlstatement.UnionOperator.ToString() );
                     SQLText.Append( _space );
                 }
-                SQLText.Append( _lparen );
+                // SQLite takes no bracketed part in a UNION: with LIMIT the part is read from a sub-query
+                SQLText.Append( OutputOptions.UseLimitKeyword ? _unionpartselect : _lparen.ToString() );
                 sqlstatement.Accept( this );
-                SQLText.Append( _rparen );
+                SQLText.Append( OutputOptions.UseLimitKeyword ? _unionpartalias : _rparen.ToString() );
             }
             //visit the expression
             if( expression is QueryExpression || expression is StoredProcedureExpression )
