@@ -50,7 +50,9 @@ public class GetParameterListSQLStatementVisitor : SQLStatementVisitor
   public override void Visit(LikePredicate likepredicate)
   {
 
-    if (OutputOptions.EmbedLikeWildcard && likepredicate.RHS is CompoundExpression)
+    // only a filter's pattern (its value joined to '%') is folded into one value
+    if (OutputOptions.EmbedLikeWildcard && likepredicate.RHS is CompoundExpression
+      && (likepredicate.RHS as CompoundExpression).SubExpressions.TrueForAll(x => x is VariableReferenceExpression v ? v.VariableValue != null : x is ConstantExpression c && "'%'".Equals(c.Constant)))
     {
       string starter = string.Empty, middle = string.Empty, end = string.Empty;
       for (int i=0;i<(likepredicate.RHS as CompoundExpression).SubExpressions.Count;i++)

@@ -14,8 +14,9 @@ public class HandleDbSpecificsSQLStatementVisitor : SQLStatementVisitor
       CompoundExpression? ce = like.RHS as CompoundExpression;
       if (ce != null && ce.SubExpressions.Count > 1)
       {
-        ConstantExpression? c = ce.SubExpressions[1] as ConstantExpression;
-        if (c != null)
+        // the value and the wildcard are joined either way round: ? + '%' or '%' + ?
+        IExpression c = ce.SubExpressions[1];
+        if (c is ConstantExpression || c is VariableReferenceExpression)
           c.Operator = OperatorType.STRCONCAT;
       }
     }

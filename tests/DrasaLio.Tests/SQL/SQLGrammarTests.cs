@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Antlr.Runtime;
 using Microsoft.Data.Sqlite;
 using DrasaLio.SQLServices;
@@ -40,6 +41,9 @@ namespace DrasaLio.Tests.SQL
 		// predicates: comparisons, BETWEEN, LIKE/ESCAPE, IS NULL, IN lists and sub-queries, EXISTS, quantifiers, NOT and brackets, (+)
 		[InlineData("SELECT a FROM t WHERE a <> 1 AND b != 2 AND c <= 3 AND d >= 4 AND NOT (e < 5 OR f > 6) AND g BETWEEN 1 AND 2 AND h NOT LIKE N'x%' ESCAPE '!' AND i IS NOT NULL AND j IN (1, 2) AND k NOT IN (SELECT k FROM u) AND EXISTS (SELECT 1 FROM v) AND l = ANY (SELECT l FROM w) AND t.m (+) = w.m",
 			"SELECT a FROM t WHERE (a<>1 AND b<>2 AND c<=3 AND d>=4 AND NOT (e<5 OR f>6) AND g BETWEEN 1 AND 2 AND h NOT LIKE N'x%' ESCAPE '!' AND i IS NOT NULL AND j IN (1,2) AND k NOT IN (SELECT k FROM u) AND EXISTS (SELECT 1 FROM v) AND l=ANY (SELECT l FROM w) AND t.m(+)=w.m)")]
+		// sub-queries in brackets without an alias: in the select list, in arithmetic, as a derived table, on the left of a comparison
+		[InlineData("SELECT (SELECT MAX(a) FROM u), b + (SELECT MIN(a) FROM u) FROM (SELECT a, b FROM t) WHERE (SELECT COUNT(*) FROM v) > 0",
+			"SELECT (SELECT MAX(a) FROM u), b + (SELECT MIN(a) FROM u) FROM (SELECT a, b FROM t) WHERE (SELECT COUNT(*) FROM v)>0")]
 		// grouping, having, ordering, unions
 		[InlineData("select a, count(*) from t group by all a having count(distinct b) > 1 union all select c, 1 from u union select d, 2 from v order by 1 desc, 2 asc",
 			"SELECT a, COUNT(*) FROM t GROUP BY ALL a HAVING COUNT(DISTINCT b)>1 UNION ALL SELECT c, 1 FROM u UNION SELECT d, 2 FROM v ORDER BY 1 DESC, 2")]
@@ -65,8 +69,16 @@ namespace DrasaLio.Tests.SQL
 			Assert.Equal(expected, Print("select top 5 a, b || c from t where d like 'x%' || ?", dialect));
 		}
 
-		[Fact]
-		public void SqlPrintedForSQLiteRunsOnSQLite()
+		[Theory]
+		[InlineData("SELECT TOP 2 [name] || '-' || CAST(qty AS TEXT) AS label, COUNT(*) AS n FROM [Order Items] i "
+			+ "WHERE i.shipped >= '2020-01-01' AND name NOT LIKE 'x%' GROUP BY name, qty HAVING COUNT(*) > 0 ORDER BY qty DESC", "b-5:2|a-3:1")]
+		// each part of a UNION keeps its own TOP, also in brackets with its own ORDER BY
+		[InlineData("SELECT TOP 2 name FROM [Order Items] WHERE qty = 5 UNION SELECT TOP 1 name FROM [Order Items] WHERE name = 'c' "
+			+ "UNION (SELECT TOP 1 name FROM [Order Items] ORDER BY qty DESC) ORDER BY name", "b|c|x")]
+		// a sub-query keeps its own TOP and its brackets, also as a derived table without an alias
+		[InlineData("SELECT TOP 1 name, (SELECT MAX(qty) FROM [Order Items]) FROM (SELECT TOP 3 name FROM [Order Items] ORDER BY qty) "
+			+ "WHERE name IN (SELECT name FROM [Order Items] WHERE qty < 5) ORDER BY name DESC", "c:9")]
+		public void SqlPrintedForSQLiteRunsOnSQLite(string sql, string expected)
 		{
 			using (SqliteConnection connection = new SqliteConnection("Data Source=:memory:"))
 			{
@@ -77,18 +89,17 @@ namespace DrasaLio.Tests.SQL
 				create.ExecuteNonQuery();
 
 				SqliteCommand query = connection.CreateCommand();
-				query.CommandText = Print("SELECT TOP 2 [name] || '-' || CAST(qty AS TEXT) AS label, COUNT(*) AS n FROM [Order Items] i "
-					+ "WHERE i.shipped >= '2020-01-01' AND name NOT LIKE 'x%' GROUP BY name, qty HAVING COUNT(*) > 0 ORDER BY qty DESC", Dialect.SQLite);
+				query.CommandText = Print(sql, Dialect.SQLite);
 
 				List<string> rows = new List<string>();
 				using (SqliteDataReader reader = query.ExecuteReader())
 				{
 					while (reader.Read())
 					{
-						rows.Add(reader.GetString(0) + ":" + reader.GetInt64(1));
+						rows.Add(string.Join(":", Enumerable.Range(0, reader.FieldCount).Select(reader.GetValue)));
 					}
 				}
-				Assert.Equal(new List<string> { "b-5:2", "a-3:1" }, rows);
+				Assert.Equal(expected, string.Join("|", rows));
 			}
 		}
 

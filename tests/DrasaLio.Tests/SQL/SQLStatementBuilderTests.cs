@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DrasaLio.ConfigurationManager;
+using DrasaLio.ConnectionManagement;
 using DrasaLio.DataDictionary;
 using DrasaLio.EFModels;
 using DrasaLio.ExpressionEvaluator;
@@ -95,7 +96,7 @@ namespace DrasaLio.Tests.SQL
 				create.CommandText = "CREATE TABLE Customers (CustomerID INTEGER, Name TEXT);"
 					+ "CREATE TABLE Orders (OrderID INTEGER, CustomerID INTEGER, Amount INTEGER);"
 					+ "INSERT INTO Customers VALUES (1, 'Alfreds'), (2, 'Bottom-Dollar'), (3, 'Chop-suey');"
-					+ "INSERT INTO Orders VALUES (10, 1, 50), (11, 1, 300), (12, 2, 700), (13, 3, 120), (14, 3, 90);";
+					+ "INSERT INTO Orders VALUES (10, 1, 50), (11, 1, 300), (12, 2, 700), (13, 3, 120), (14, 3, 90), (15, 2, 400);";
 				create.ExecuteNonQuery();
 			}
 
@@ -139,7 +140,8 @@ namespace DrasaLio.Tests.SQL
 			name = dd.Fields["Customers.Name"];
 			amount = dd.Fields["Orders.Amount"];
 
-			// the report: customer name and order amount, largest first, the first three, amounts over 100
+			// the report: customer name and order amount, largest first, the first three, amounts over 100 and under
+			// a value given as an expression (Len("Bottom") * 100 = 600), of customers whose name does not end in "y"
 			var builder = new SQLStatementBuilder(dd, HowToFilterUnfavoredTable.IncludeInWhere);
 			builder.AddField(name, AggregateFunctionType.NONE);
 			builder.AddField(amount, AggregateFunctionType.NONE);
@@ -149,6 +151,14 @@ namespace DrasaLio.Tests.SQL
 			var over100 = new FilterCondition(amount, new OperatorGreater());
 			over100.Values.Add(100);
 			filters.Add(over100);
+			var underExpression = (FilterCondition)filters.New();
+			underExpression.Field = amount;
+			underExpression.Operator = new OperatorLess();
+			underExpression.Type = ConditionValueTypes.Expression;
+			underExpression.Values.Add("Len(\"Bottom\") * 100");
+			var notEndingInY = new FilterCondition(name, new OperatorEnds()) { Not = true };
+			notEndingInY.Values.Add("y");
+			filters.Add(notEndingInY);
 			Assert.True(builder.AddWhereCondition(filters));
 
 			SQLStatement sql = Assert.Single(builder.ToNativeSQLStatement()).Value;
@@ -178,7 +188,12 @@ namespace DrasaLio.Tests.SQL
 					}
 				}
 			}
-			Assert.Equal(new List<string> { "Bottom-Dollar:700", "Alfreds:300", "Chop-suey:120" }, rows);
+			Assert.Equal(new List<string> { "Bottom-Dollar:400", "Alfreds:300" }, rows);
+
+			// MySQL reads + as a sum: the ends-with pattern is bound whole
+			new MysqlOutputHelper().SetOutputOptions(sql, null, services.GetRequiredService<IProjectSettings>());
+			Assert.EndsWith("Customers.Name NOT LIKE @2) ORDER BY Orders.Amount DESC LIMIT 3", sql.ToString());
+			Assert.Equal(new List<object> { 100, 600, "%y" }, sql.ParameterValues);
 		}
 
 		public void Dispose()

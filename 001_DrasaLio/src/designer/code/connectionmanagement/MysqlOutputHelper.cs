@@ -10,6 +10,8 @@ namespace DrasaLio.ConnectionManagement
         {
             base.SetOutputOptions(sqlstatement, security, projsettings);
             sqlstatement.OutputOptions.UseLimitKeyword = true;
+            // MySQL reads + as a sum, so a LIKE pattern is bound whole rather than joined to its wildcard
+            sqlstatement.OutputOptions.EmbedLikeWildcard = true;
         }
     }
 }
