@@ -14,8 +14,8 @@ using Xunit;
 namespace DrasaLio.Tests.Connections
 {
 	/// <summary>
-	/// A real MariaDB reporting database: it is added to a project as a MySQL data source by schema discovery (tables,
-	/// fields with their types, foreign keys as joins), its connection is tested and a query runs through it.
+	/// A real MariaDB reporting database: it is added to a project as a MySQL data source by schema discovery (tables, views,
+	/// stored procedures as virtual tables, fields with their types, foreign keys as joins), its connection is tested and a query runs through it.
 	/// The MariaDB server comes from DRASALIO_TEST_MYSQL (bash .ci/run starts one and sets it).
 	/// </summary>
 	public class MySqlConnectionTests : IDisposable
@@ -33,6 +33,7 @@ namespace DrasaLio.Tests.Connections
 				"INSERT INTO Customers VALUES (1, 'Alfreds'), (2, 'Bottom-Dollar');" +
 				"INSERT INTO Orders VALUES (10, 1, 12.5, '2024-01-02'), (11, 2, 40, '2024-02-03'), (12, 2, 7.25, '2024-03-04');" +
 				"CREATE VIEW BigOrders AS SELECT * FROM Orders WHERE Amount > 10;");
+			Execute(_connectionstring, "CREATE PROCEDURE OrdersOver(IN minimum DOUBLE) SELECT * FROM Orders WHERE Amount > minimum");
 		}
 
 		private string Database => new MySqlConnectionStringBuilder(_connectionstring).Database;
@@ -72,18 +73,21 @@ namespace DrasaLio.Tests.Connections
 					BeginDelimiter = "`",
 					EndDelimiter = "`",
 					Views = true,
+					StoredProcedures = true,
 				};
 
 				Assert.True(await discovery.FillCollections(), discovery.ErrorMessage);
 
 				Assert.Equal(Database, db.Databases.Single().Name);
 				var tables = db.Tables.ToList().ToDictionary(x => x.Name, x => x.ID);
-				Assert.Equal(new[] { "BigOrders", "Customers", "Orders" }, tables.Keys.OrderBy(x => x).ToArray());
+				Assert.Equal(new[] { "BigOrders", "Customers", "Orders", "OrdersOver" }, tables.Keys.OrderBy(x => x).ToArray());
 				var fields = db.Fields.ToList().ToDictionary(x => x.Name, x => x.DataType); // a field's name is "Table.Field"
 				Assert.Equal(typeof(int), fields["Customers.ID"]);
 				Assert.Equal(typeof(string), fields["Customers.Name"]);
 				Assert.Equal(typeof(double), fields["Orders.Amount"]);
 				Assert.Equal(typeof(DateTime), fields["Orders.OrderDate"]);
+				Assert.Equal(typeof(double), fields["OrdersOver.Amount"]); // the procedure's virtual table, with the fields of its result
+				Assert.Equal(new[] { "@minimum" }, db.StoredProcedures.Single().Parameters.Select(x => x.Name).ToArray());
 				var join = db.Joins.Single();
 				Assert.Equal(tables["Customers"], join.ParentTableID);
 				Assert.Equal(tables["Orders"], join.ChildTableID);

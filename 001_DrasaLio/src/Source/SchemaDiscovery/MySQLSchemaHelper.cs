@@ -262,9 +262,9 @@ namespace DrasaLio.SchemaDiscovery
             else
             {
                 // e.g. GetSchema("Procedures", ["database", "schema", "tableName"])
-                var restrictions = new string[4];
-                restrictions[3] = "PROCEDURE";
-                tableData = GetSchema("Procedures", restrictions);
+                // MySqlConnector takes no restrictions for "Procedures": keep the procedures of this database
+                tableData = GetSchema("Procedures", Array.Empty<string>());
+                tableData = tableData.Rows.Count == 0 ? tableData : new DataView(tableData, "ROUTINE_TYPE = 'PROCEDURE' AND ROUTINE_SCHEMA = '" + DatabaseName?.Replace("'", "''") + "'", "", DataViewRowState.CurrentRows).ToTable();
 
                 if (tableData.Rows.Count > 0)
                 {
