@@ -28,7 +28,7 @@ namespace DrasaLio.Tests.Connections
 			_folder = Path.Combine(Path.GetTempPath(), "DrasaLioConnections" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(_folder);
 			Execute(new MySqlConnectionStringBuilder(_connectionstring) { Database = "" }.ConnectionString, "CREATE DATABASE `" + Database + "`");
-			Execute(_connectionstring, "CREATE TABLE Customers (ID INT PRIMARY KEY, Name VARCHAR(40) NOT NULL);" +
+			Execute(_connectionstring, "CREATE TABLE Customers (ID INT PRIMARY KEY, Name VARCHAR(40) NOT NULL COMMENT 'Company name');" +
 				"CREATE TABLE Orders (ID INT PRIMARY KEY, CustomerID INT, Amount DOUBLE, OrderDate DATETIME, FOREIGN KEY (CustomerID) REFERENCES Customers(ID));" +
 				"INSERT INTO Customers VALUES (1, 'Alfreds'), (2, 'Bottom-Dollar');" +
 				"INSERT INTO Orders VALUES (10, 1, 12.5, '2024-01-02'), (11, 2, 40, '2024-02-03'), (12, 2, 7.25, '2024-03-04');" +
@@ -84,6 +84,7 @@ namespace DrasaLio.Tests.Connections
 				var fields = db.Fields.ToList().ToDictionary(x => x.Name, x => x.DataType); // a field's name is "Table.Field"
 				Assert.Equal(typeof(int), fields["Customers.ID"]);
 				Assert.Equal(typeof(string), fields["Customers.Name"]);
+				Assert.Equal("Company name", db.Fields.Single(x => x.Name == "Customers.Name").Caption); // from the column's comment
 				Assert.Equal(typeof(double), fields["Orders.Amount"]);
 				Assert.Equal(typeof(DateTime), fields["Orders.OrderDate"]);
 				Assert.Equal(typeof(double), fields["OrdersOver.Amount"]); // the procedure's virtual table, with the fields of its result
