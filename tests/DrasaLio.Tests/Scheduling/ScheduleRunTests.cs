@@ -1,24 +1,13 @@
-using System.Data.SQLite;
 using System.Text;
 using DrasaLio.ConfigurationManager;
 using DrasaLio.ConnectionManagement;
 using DrasaLio.DataDictionary;
-using DrasaLio.DataEngine;
-using DrasaLio.EFModels;
-using DrasaLio.ExpressionEvaluator;
-using DrasaLio.Library;
-using DrasaLio.Licensing;
-using DrasaLio.Localization;
 using DrasaLio.Mail;
-using DrasaLio.Plugins;
 using DrasaLio.ReportEngine;
 using DrasaLio.Scheduling;
 using DrasaLio.Security;
 using DrasaLio.Tests.Mail;
-using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
 using MimeKit;
 using Xunit;
 
@@ -30,81 +19,15 @@ namespace DrasaLio.Tests.Scheduling
 	/// </summary>
 	public class ScheduleRunTests : IDisposable
 	{
-		private readonly string _folder;
-		private readonly string _output;
+		private readonly ReportingProject _project = new ReportingProject("CREATE TABLE Orders (ID INTEGER PRIMARY KEY, Customer VARCHAR(40), Amount DOUBLE);" +
+			"INSERT INTO Orders VALUES (10, 'Alfreds', 12.5), (11, 'Bottom-Dollar', 40);");
 		private readonly SmtpTestServer _smtp = new SmtpTestServer();
-		private readonly List<ServiceProvider> _providers = new List<ServiceProvider>();
+		private readonly string _output;
 
 		public ScheduleRunTests()
 		{
-			_folder = Path.Combine(Path.GetTempPath(), "DrasaLioSchedules" + Guid.NewGuid().ToString("N"));
-			_output = Path.Combine(_folder, "out");
+			_output = Path.Combine(_project.Folder, "out");
 			Directory.CreateDirectory(_output);
-			ContextHelper.SetContextValue(ContextHelper.CurrentUser, null);
-			using (var conn = new SQLiteConnection("Data Source=" + Path.Combine(_folder, "northwind.db")))
-			{
-				conn.Open();
-				using (var cmd = conn.CreateCommand())
-				{
-					cmd.CommandText = "CREATE TABLE Orders (ID INTEGER PRIMARY KEY, Customer VARCHAR(40), Amount DOUBLE);" +
-						"INSERT INTO Orders VALUES (10, 'Alfreds', 12.5), (11, 'Bottom-Dollar', 40);";
-					cmd.ExecuteNonQuery();
-				}
-			}
-		}
-
-		private IServiceProvider Start()
-		{
-			var services = new ServiceCollection();
-			services.AddLogging();
-			services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["CurrentProject"] = "1", ["SchedulerEnabled"] = "true" }).Build());
-			services.AddDbContextFactory<DrasaLioContext, DrasaLioContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(_folder, "project.db")));
-			services.AddDbContextFactory<DrasaLioAppContext, DrasaLioAppContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(_folder, "app.db")));
-			services.AddSingleton<IEnvironmentSettings>(new EnvironmentSettings(new[] { Defaults.ApplicationRootParameter + "=" + _folder }));
-			services.AddSingleton<IApplicationSettings, ApplicationSettings>();
-			services.AddSingleton<IUserContextSettings>(new UserContextSettings { CurrentUser = () => ContextHelper.GetContextValue(ContextHelper.CurrentUser), CurrentDatasource = () => ContextHelper.GetContextValue(ContextHelper.CurrentDatasource) });
-			services.AddSingleton<IProjectSettings>(x => new ProjectInstance(x.GetRequiredService<IEnvironmentSettings>(), null, x.GetRequiredService<IDbContextFactory<DrasaLioContext>>(), null));
-			services.AddSingleton<ILocalizer, Localizer>();
-			services.AddSingleton<IPluginRepository>(x => new PluginRepository(x.GetRequiredService<IProjectSettings>(), x.GetRequiredService<IApplicationSettings>(), x.GetRequiredService<ILogger<PluginRepository>>(), null));
-			services.AddSingleton<IContextFactory, ContextFactory>();
-			services.AddSingleton<IEvaluatorFactory<string>, EvaluatorFactory<string>>();
-			services.AddSingleton<ILicenseLockProvider, LicenseFileLocker>();
-			services.AddSingleton<ILicenseManager, LicenseManager>();
-			services.AddSingleton<ITenantCollection, TenantCollection>();
-			services.AddSingleton<IRoleCollection, RoleCollection>();
-			services.AddSingleton<IUserCollection, UserCollection>();
-			services.AddSingleton<ISecurity, DrasaLio.Security.Security>();
-			services.AddSingleton<IDataDictionary, DataDictionaryEF>();
-			services.AddSingleton<IDatabaseCollection, DatabaseCollectionEF>();
-			services.AddSingleton<IDataGroupCollection, DataGroupCollectionEF>();
-			services.AddSingleton<IFieldCollection, FieldCollectionEF>();
-			services.AddSingleton<IJoinCollection, JoinCollectionEF>();
-			services.AddSingleton<IJoinTreeCollection, JoinTreeCollectionEF>();
-			services.AddSingleton<IMetaDataRoleCollection, MetaDataRoleCollectionEF>();
-			services.AddSingleton<IStoredProcedureCollection, StoredProcedureCollectionEF>();
-			services.AddSingleton<ITableCollection, TableCollectionEF>();
-			services.AddSingleton<IUserSettingsCollection, UserSettingsCollection>();
-			services.AddSingleton<IConnectionManager, ConnectionManager>();
-			services.AddSingleton<IDataEngineManager, DataEngineManager>();
-			services.AddSingleton<ISubreportProvider, DictionarySubreportStorage>();
-			services.AddSingleton<IReportEngine, DrasaLio.ReportEngine.ReportEngine>();
-			services.AddSingleton<IScheduler, Scheduler>();
-			var provider = services.BuildServiceProvider();
-			_providers.Add(provider);
-
-			using (var ctx = provider.GetRequiredService<IDbContextFactory<DrasaLioAppContext>>().CreateDbContext())
-			{
-				ctx.Database.EnsureCreated();
-			}
-			using (var ctx = provider.GetRequiredService<IDbContextFactory<DrasaLioContext>>().CreateDbContext())
-			{
-				if (ctx.Database.EnsureCreated())
-				{
-					ctx.Projects.Add(new ProjectInstance { ApplicationName = "Northwind reports" });
-					ctx.SaveChanges();
-				}
-			}
-			return provider;
 		}
 
 		// the administrator's mail server, the Orders table in the dictionary and a quick report of it
@@ -121,7 +44,7 @@ namespace DrasaLio.Tests.Scheduling
 
 			var dd = services.GetRequiredService<IDataDictionary>();
 			var northwind = dd.Databases.New("Northwind");
-			northwind.ConnectionString = "Provider=System.Data.SQLite;Data Source=" + Path.Combine(_folder, "northwind.db");
+			northwind.ConnectionString = "Provider=System.Data.SQLite;Data Source=" + _project.DataFile;
 			dd.Databases.SaveItem(northwind);
 			var orders = dd.Tables.New("Orders");
 			orders.Database = northwind;
@@ -160,8 +83,8 @@ namespace DrasaLio.Tests.Scheduling
 			var file = new ReportTask { ReportToRun = report, OutputType = OutputTypes.File };
 			file.ExportOptions.Type = FileTypes.CSV;
 			file.ExportOptions.FileName = Path.Combine(_output, "Orders");
-			schedule.ReportTasks.Add(mail);
 			schedule.ReportTasks.Add(file);
+			schedule.ReportTasks.Add(mail);
 			schedules.Add(schedule);
 			return schedule;
 		}
@@ -178,11 +101,8 @@ namespace DrasaLio.Tests.Scheduling
 				attachment.Content.DecodeTo(content);
 				Assert.Contains("Bottom-Dollar", Encoding.UTF8.GetString(content.ToArray()));
 			}
+			// the file task comes first in the schedule
 			string file = Path.Combine(_output, "Orders.csv");
-			for (int i = 0; i < 100 && !File.Exists(file); i++)
-			{
-				Thread.Sleep(100);
-			}
 			Assert.Contains("Alfreds", File.ReadAllText(file));
 			File.Delete(file);
 		}
@@ -190,42 +110,32 @@ namespace DrasaLio.Tests.Scheduling
 		[Fact]
 		public async Task ASavedScheduleRunsOnItsTriggerAndOnRunNow()
 		{
-			var services = Start();
+			var services = _project.Start();
 			Guid report = CreateReport(services);
 			var id = SaveSchedule(services, report, DateTime.Now.AddSeconds(3)).ID;
 
 			// the program starts again: the schedule comes back from the app database into Quartz
-			await _providers[0].GetRequiredService<IScheduler>().Quartz.Shutdown();
-			ContextHelper.SetContextValue(ContextHelper.CurrentUser, null);
-			services = Start();
-			var scheduler = services.GetRequiredService<IScheduler>();
-			Assert.Equal("Orders daily", scheduler.Schedules[id].Name);
-			await scheduler.Quartz.Start();
+			_project.StopScheduler();
+			var scheduler = _project.Start().GetRequiredService<IScheduler>();
+			try
+			{
+				Assert.Equal("Orders daily", scheduler.Schedules[id].Name);
+				await scheduler.Quartz.Start();
+				AssertReportDelivered();
 
-			AssertReportDelivered();
-
-			scheduler.RunScheduleByID(id);
-			AssertReportDelivered();
+				scheduler.RunScheduleByID(id);
+				AssertReportDelivered();
+			}
+			finally
+			{
+				_project.StopScheduler();
+			}
 		}
 
 		public void Dispose()
 		{
-			foreach (var provider in _providers)
-			{
-				provider.GetService<IScheduler>()?.Quartz.Shutdown().Wait();
-				provider.Dispose();
-			}
 			_smtp.Dispose();
-			ContextHelper.SetContextValue(ContextHelper.CurrentUser, null);
-			SQLiteConnection.ClearAllPools();
-			Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-			try
-			{
-				Directory.Delete(_folder, true);
-			}
-			catch (IOException)
-			{
-			}
+			_project.Dispose();
 		}
 	}
 }
