@@ -1,0 +1,131 @@
+using System.Data;
+using DrasaLio.ConnectionManagement;
+using DrasaLio.DataDictionary;
+using DrasaLio.Library;
+using DrasaLio.Plugins;
+using DrasaLio.ReportEngine;
+using DrasaLio.Security;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace DrasaLio.Tests.Plugins
+{
+	/// <summary>
+	/// The value converter, virtual table and sample plug-ins, built into the project's Plugins folder and loaded
+	/// by the program's plug-in repository on its next start.
+	/// </summary>
+	public class PluginTests : IDisposable
+	{
+		private readonly ReportingProject _project = new ReportingProject("CREATE TABLE Orders (ID INTEGER PRIMARY KEY, Customer VARCHAR(40), Paid CHAR(1), Amount DOUBLE);" +
+			"INSERT INTO Orders VALUES (10, 'Alfreds', 'Y', 12.5), (11, 'Bottom-Dollar', 'N', 40);");
+
+		// the Northwind dictionary (its Order Entry group, as the sample plug-ins expect), then the plug-ins and a restart
+		private IServiceProvider StartWithPlugins(Action<IDataDictionary, Database> describe)
+		{
+			var services = _project.Start();
+			var dd = services.GetRequiredService<IDataDictionary>();
+			var northwind = dd.Databases.New("Northwind");
+			northwind.ConnectionString = "Provider=System.Data.SQLite;Data Source=" + _project.DataFile;
+			dd.Databases.SaveItem(northwind);
+			dd.DataGroups.SaveItem(dd.DataGroups.New("Order Entry"));
+			describe(dd, northwind);
+
+			_project.InstallPlugins("DrasaLio.ValueConverters.dll", "SamplePlugins.dll");
+			services = _project.Start();
+			Assert.Equal(LoginResult.Success, services.GetRequiredService<ISecurity>().Login(SpecialNames.DefaultAdminUserName, "admin"));
+			ContextHelper.SetContextValue(ContextHelper.CurrentDatasource, services.GetRequiredService<IConnectionManager>().GetCurrentDatasourceForUser(SpecialNames.DefaultAdminUserName, null));
+			return services;
+		}
+
+		private static Field AddField(IDataDictionary dd, Table table, string name, Type type, string converter = null)
+		{
+			var field = dd.Fields.New(table.Name + "." + name);
+			field.Table = table;
+			field.DataType = type;
+			field.ValueConverter = converter;
+			dd.Fields.SaveItem(field);
+			return field;
+		}
+
+		private static async Task<DataTable> RunQuickReport(IServiceProvider services, params string[] fields)
+		{
+			var engine = services.GetRequiredService<IReportEngine>();
+			var dd = services.GetRequiredService<IDataDictionary>();
+			var report = (Report)engine.Reports.New(ReportTypes.QuickReport);
+			report.Name = "Orders";
+			foreach (string field in fields)
+			{
+				report.AddField(dd.Fields[field]);
+			}
+			Assert.True(await engine.RetrieveDataForReportAsync(report), engine.Error);
+			return report.ResultSet;
+		}
+
+		[Fact]
+		public async Task PluginsLoadFromThePluginsFolderAndTheSamplesAreCalled()
+		{
+			var services = StartWithPlugins((dd, northwind) => { });
+			var plugins = services.GetRequiredService<IPluginRepository>();
+
+			var converters = plugins.ValueConverters.Instances.Select(x => x.Metadata.Name).ToList();
+			Assert.Contains("YNToBoolValueConverter", converters);
+			Assert.Contains("StringToDateTimeValueConverter", converters);
+			Assert.Equal(new[] { "CombinedVirtualTablePlugin", "ExcelToTablePlugin", "SampleVirtualTablePlugin", "SQLStatementPlugin", "StoredProcedurePlugin" }, plugins.VirtualTables.Instances.Select(x => x.Metadata.Name).OrderBy(x => x));
+			Assert.Equal("SampleDataDictionaryPlugin", plugins.DataDictionary.Instances.Single().Metadata.Name);
+
+			// the data dictionary plug-in adds its table when the dictionary loads
+			var added = services.GetRequiredService<IDataDictionary>().Tables["AddedByPlugin"];
+			Assert.Equal("My new table", added.Caption);
+			Assert.Equal("Order Entry", added.DataGroups.Single().Name);
+
+			// a link in a report calls the link action plug-in with the clicked value
+			var engine = services.GetRequiredService<IReportEngine>();
+			var report = (IReport)engine.Reports.New(ReportTypes.QuickReport);
+			report.Name = "Orders";
+			engine.ExecuteLinkAction("ALFKI", report, "{47E55B8C-B7C8-4388-8D36-2A6F360E137D}");
+			Assert.Contains("Action link in report Orders was clicked and passed the value ALFKI", _project.Logged);
+		}
+
+		[Fact]
+		public async Task AValueConverterChangesAFieldsValuesInAReport()
+		{
+			var services = StartWithPlugins((dd, northwind) =>
+			{
+				var orders = dd.Tables.New("Orders");
+				orders.Database = northwind;
+				dd.Tables.SaveItem(orders);
+				AddField(dd, orders, "Customer", typeof(string));
+				AddField(dd, orders, "Paid", typeof(string), "YNToBoolValueConverter");
+			});
+
+			var rows = await RunQuickReport(services, "Orders.Customer", "Orders.Paid");
+
+			Assert.Equal(new object[] { "Alfreds", true, "Bottom-Dollar", false }, rows.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray).ToArray());
+		}
+
+		[Fact]
+		public async Task AVirtualTableFromSQLYieldsRows()
+		{
+			var services = StartWithPlugins((dd, northwind) =>
+			{
+				var big = dd.Tables.New("BigOrders");
+				big.Database = northwind;
+				big.Virtual = true;
+				big.Plugin = "SQLStatementPlugin";
+				big.PluginData = "<pluginData><SQL>SELECT Customer, Amount FROM Orders WHERE Amount &gt; 20</SQL><parameters /></pluginData>";
+				dd.Tables.SaveItem(big);
+				AddField(dd, big, "Customer", typeof(string));
+				AddField(dd, big, "Amount", typeof(double));
+			});
+
+			var rows = await RunQuickReport(services, "BigOrders.Customer", "BigOrders.Amount");
+
+			Assert.Equal(new object[] { "Bottom-Dollar", 40.0 }, rows.Rows.Cast<DataRow>().Single().ItemArray);
+		}
+
+		public void Dispose()
+		{
+			_project.Dispose();
+		}
+	}
+}
