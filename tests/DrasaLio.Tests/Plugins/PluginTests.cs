@@ -6,6 +6,7 @@ using DrasaLio.Plugins;
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;
 using Microsoft.Extensions.DependencyInjection;
+using MySqlConnector;
 using Xunit;
 
 namespace DrasaLio.Tests.Plugins
@@ -47,7 +48,7 @@ namespace DrasaLio.Tests.Plugins
 			return field;
 		}
 
-		private static async Task<DataTable> RunQuickReport(IServiceProvider services, params string[] fields)
+		private static async Task<DataTable> RunQuickReport(IServiceProvider services, string[] fields, Action<Report> prepare = null)
 		{
 			var engine = services.GetRequiredService<IReportEngine>();
 			var dd = services.GetRequiredService<IDataDictionary>();
@@ -57,6 +58,7 @@ namespace DrasaLio.Tests.Plugins
 			{
 				report.AddField(dd.Fields[field]);
 			}
+			prepare?.Invoke(report);
 			Assert.True(await engine.RetrieveDataForReportAsync(report), engine.Error);
 			return report.ResultSet;
 		}
@@ -98,7 +100,7 @@ namespace DrasaLio.Tests.Plugins
 				AddField(dd, orders, "Paid", typeof(string), "YNToBoolValueConverter");
 			});
 
-			var rows = await RunQuickReport(services, "Orders.Customer", "Orders.Paid");
+			var rows = await RunQuickReport(services, new[] { "Orders.Customer", "Orders.Paid" });
 
 			Assert.Equal(new object[] { "Alfreds", true, "Bottom-Dollar", false }, rows.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray).ToArray());
 		}
@@ -118,9 +120,62 @@ namespace DrasaLio.Tests.Plugins
 				AddField(dd, big, "Amount", typeof(double));
 			});
 
-			var rows = await RunQuickReport(services, "BigOrders.Customer", "BigOrders.Amount");
+			var rows = await RunQuickReport(services, new[] { "BigOrders.Customer", "BigOrders.Amount" });
 
 			Assert.Equal(new object[] { "Bottom-Dollar", 40.0 }, rows.Rows.Cast<DataRow>().Single().ItemArray);
+		}
+
+		private static void Execute(string server, string statements)
+		{
+			using (var conn = new MySqlConnection(server))
+			{
+				conn.Open();
+				using (var cmd = new MySqlCommand(statements, conn))
+				{
+					cmd.ExecuteNonQuery();
+				}
+			}
+		}
+
+		[Fact]
+		public async Task AStoredProcedureVirtualTableYieldsRows()
+		{
+			string database = "drasalio_procedures_" + Guid.NewGuid().ToString("N");
+			string server = Environment.GetEnvironmentVariable("DRASALIO_TEST_MYSQL");
+			Assert.False(string.IsNullOrEmpty(server), "DRASALIO_TEST_MYSQL is not set: it holds the connection string of a MariaDB server for the MySQL tests (bash .ci/run starts one and sets it)");
+			Execute(server, "CREATE DATABASE " + database + "; USE " + database + ";" +
+				"CREATE TABLE Orders (ID INT PRIMARY KEY, Customer VARCHAR(40), Amount DOUBLE);" +
+				"INSERT INTO Orders VALUES (10, 'Alfreds', 12.5), (11, 'Bottom-Dollar', 40);" +
+				"CREATE PROCEDURE BigOrders(IN minimum DOUBLE) SELECT Customer, Amount FROM Orders WHERE Amount > minimum;");
+			try
+			{
+				var services = StartWithPlugins((dd, northwind) =>
+				{
+					var sales = dd.Databases.New("Sales");
+					sales.ConnectionString = "Provider=MySql.Data.MySqlClient;" + new MySqlConnectionStringBuilder(server) { Database = database }.ConnectionString;
+					dd.Databases.SaveItem(sales);
+					var procedure = dd.StoredProcedures.New("BigOrders");
+					procedure.AddParameter("minimum", typeof(double), "Minimum amount");
+					dd.StoredProcedures.SaveItem(procedure);
+					var big = dd.Tables.New("BigOrders");
+					big.Database = sales;
+					big.Virtual = true;
+					big.Plugin = "StoredProcedurePlugin";
+					big.PluginData = "BigOrders";
+					dd.Tables.SaveItem(big);
+					AddField(dd, big, "Customer", typeof(string));
+					AddField(dd, big, "Amount", typeof(double));
+				});
+
+				// the report asks for the procedure's parameter
+				var rows = await RunQuickReport(services, new[] { "BigOrders.Customer", "BigOrders.Amount" }, report => report.Parameters["minimum"].Value = 20.0);
+
+				Assert.Equal(new object[] { "Bottom-Dollar", 40.0 }, rows.Rows.Cast<DataRow>().Single().ItemArray);
+			}
+			finally
+			{
+				Execute(server, "DROP DATABASE " + database);
+			}
 		}
 
 		public void Dispose()
