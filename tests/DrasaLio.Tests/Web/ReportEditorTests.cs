@@ -148,6 +148,32 @@ namespace DrasaLio.Tests.Web
 			Assert.Equal(new[] { 90L, 120L }, drilled.ResultSet.Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt64(r[0])).OrderBy(x => x));
 		}
 
+		[Fact]
+		public void BatchReportSavedFromTheEditorExportsItsReportWithTheTaskValues()
+		{
+			var report = (QuickReport)_host.Engine.Reports.New(ReportTypes.QuickReport);
+			report.Name = "Orders of a country";
+			report.AddField(_host["Customers.Name"]);
+			report.AddField(_host["Orders.Amount"]);
+			var country = report.FilterConditions.New(_host["Customers.Country"]);
+			country.AskAtRuntime = true;
+			country.Values.Add("Germany");
+			_host.Engine.Reports.Add(report);
+			_host.Engine.Reports.SaveReport(report);
+
+			BatchReportModel batch = Controller<BatchReportController>().Get();
+			batch.Name = "Canada";
+			var task = new BatchReportTaskModel { ReportID = report.ID, AskAtRuntimeFilterValues = Controller<ReportFilterController>().Get(report.ID).Where(x => x.AskAtRuntime).ToList() };
+			task.AskAtRuntimeFilterValues.Single().Values[0] = "Canada";
+			batch.BatchReportTasks.Add(task);
+			Assert.IsType<CreatedAtActionResult>(Controller<BatchReportController>().Post(ThroughJson(batch)));
+
+			BatchReportModel back = Controller<BatchReportController>().Get(batch.ID).Value;
+			Assert.Equal(new[] { "Canada" }, Assert.Single(Assert.Single(back.BatchReportTasks).AskAtRuntimeFilterValues).Values);
+			var saved = (IBatchReport)_host.Engine.Reports[batch.ID];
+			Assert.Equal(new[] { "Name|Amount", "Bottom-Dollar|700" }, ReportTestHost.ReadXlsx(ReportTestHost.Export(saved, FileTypes.XLSX)));
+		}
+
 		public void Dispose()
 		{
 			_host.Dispose();

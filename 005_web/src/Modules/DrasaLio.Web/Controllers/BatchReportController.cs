@@ -86,7 +86,8 @@ namespace DrasaLio.Web
                 // get this report from the collection, or if this is a new report add it to the colletion
                 if (!(_reportengine.Reports[report.ID] is IBatchReport batchReport))
                 {
-                    batchReport = new BatchReport() { ID = report.ID };
+                    batchReport = (IBatchReport)_reportengine.Reports.New(ReportTypes.Batch);
+                    batchReport.ID = report.ID;
 
                     _reportengine.Reports.Add(batchReport);
                 }

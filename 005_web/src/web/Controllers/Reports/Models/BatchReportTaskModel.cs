@@ -63,6 +63,9 @@ namespace DrasaLio.Web
         public BatchReportTaskModel() : base()
         {
             AskAtRuntimeFilterValues = new List<FilterConditionModel>();
+            AskAtRuntimeExcludeValues = new List<FilterConditionModel>();
+            AskAtRuntimeGroupValues = new List<FilterConditionModel>();
+            AskAtRuntimeParameterValues = new List<ParameterModel>();
         }
 
         public void SetModelProperties(IBatchReportTask underlyingmodel, DataDictionary.IDataDictionary dataDictionary)
