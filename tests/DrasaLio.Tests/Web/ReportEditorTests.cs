@@ -91,7 +91,7 @@ namespace DrasaLio.Tests.Web
 			var total = report.GroupFilterConditions.New(amount.ID, report);
 			new GroupFilterConditionModel { AggregateField = amount.ID, AggregateFunction = SummaryTypes.Sum, Operator = "OperatorGreater", Values = { "200" } }.SetModelProperties(total, _host.Dictionary, report);
 
-			var models = ThroughJson(new ReportCommonModel(report, _host.Services.GetRequiredService<IUserSettingsCollection>()[SpecialNames.DefaultAdminUserName], _host.Services.GetRequiredService<Plugins.IPluginRepository>()));
+			var models = ThroughJson(new ReportCommonModel(report, _host.Services.GetRequiredService<IUserSettingsCollection>()[SpecialNames.DefaultAdminUserName], _host.Services.GetRequiredService<DrasaLio.Plugins.IPluginRepository>()));
 			Assert.Equal(new[] { ("OperatorOneOf", true, "", "is not one of"), ("OperatorBegins", false, "OrConnection", "begins with") }, models.FilterConditions.Select(x => (x.Operator, x.Not, x.Connection, x.OperatorName)));
 			Assert.Equal(new[] { "Canada", "China" }, models.FilterConditions[0].Values);
 			Assert.Equal(("", "B customers"), (models.FilterConditions[0].Description, models.FilterConditions[1].Description));
