@@ -149,6 +149,21 @@ namespace DrasaLio.Tests.Web
 		}
 
 		[Fact]
+		public void ChartPreviewImageIsMadeForThePostedChart()
+		{
+			ChartReportModel chart = Controller<ChartReportController>().Get();
+			var category = new ChartReportFieldModel { ID = Guid.NewGuid(), ReportFieldCommon = { Field = _host["Customers.Name"].ID, Display = true, UseDefaultFont = true, UseDefaultFormat = true } };
+			chart.Fields.Add(category);
+			chart.CategoryField.Add(category.ID.ToString());
+			chart.ChartTypes[0] = "Pie";
+			Assert.IsType<CreatedAtActionResult>(Controller<ChartPreviewImageController>().Post(ThroughJson(chart)));
+
+			var image = Assert.IsType<FileContentResult>(Controller<ChartPreviewImageController>().Get(chart.ID, 1));
+			Assert.Equal("image/png", image.ContentType);
+			Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, image.FileContents.Take(4));
+		}
+
+		[Fact]
 		public void BatchReportSavedFromTheEditorExportsItsReportWithTheTaskValues()
 		{
 			var report = (QuickReport)_host.Engine.Reports.New(ReportTypes.QuickReport);
