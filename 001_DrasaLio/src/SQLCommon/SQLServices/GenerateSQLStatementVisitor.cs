@@ -1032,7 +1032,7 @@ namespace DrasaLio.SQLServices
                     SQLText.Append( sqlstatement.UnionOperator.ToString() );
                     SQLText.Append( _space );
                 }
-                // SQLite takes no bracketed part in a UNION: with LIMIT the part is read from a sub-query
+                // SQLite takes no bracketed part in a UNION: where LIMIT is used, the part is read from a sub-query
                 SQLText.Append( OutputOptions.UseLimitKeyword ? _unionpartselect : _lparen.ToString() );
                 sqlstatement.Accept( this );
                 SQLText.Append( OutputOptions.UseLimitKeyword ? _unionpartalias : _rparen.ToString() );
