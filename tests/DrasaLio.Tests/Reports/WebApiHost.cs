@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Security.Claims;
 using DrasaLio.ConfigurationManager;
+using DrasaLio.ConnectionManagement;
+using DrasaLio.DataDictionary;
 using DrasaLio.EFModels;
 using DrasaLio.Library;
 using DrasaLio.Security;
@@ -26,11 +28,13 @@ namespace DrasaLio.Tests.Reports
 	public sealed class WebApiHost : IDisposable
 	{
 		private const string SessionID = "session1";
+		private readonly string _folder;
 		private readonly ServiceProvider _services;
 		private readonly ClaimsPrincipal _user;
 
 		public WebApiHost(string folder)
 		{
+			_folder = folder;
 			ContextHelper.SetContextValue(ContextHelper.CurrentUser, null);
 			var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
 			{
@@ -45,7 +49,7 @@ namespace DrasaLio.Tests.Reports
 			services.AddDistributedMemoryCache();
 			services.AddDbContextFactory<DrasaLioContext, DrasaLioContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(folder, "project.db")));
 			services.AddDbContextFactory<DrasaLioAppContext, DrasaLioAppContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(folder, "app.db")));
-			services.AddDrasaLio(configuration.GetParams(), new UserContextSettings { CurrentUser = () => ContextHelper.GetContextValue(ContextHelper.CurrentUser), CurrentDatasource = () => ContextHelper.GetContextValue("CurrentDatasource") }, true);
+			services.AddDrasaLio(configuration.GetParams(), new UserContextSettings { CurrentUser = () => ContextHelper.GetContextValue(ContextHelper.CurrentUser), CurrentDatasource = () => ContextHelper.GetContextValue(ContextHelper.CurrentDatasource) }, true);
 			_services = services.BuildServiceProvider();
 
 			using (var ctx = _services.GetRequiredService<IDbContextFactory<DrasaLioAppContext>>().CreateDbContext())
@@ -64,7 +68,8 @@ namespace DrasaLio.Tests.Reports
 			// as the account controller does at log in
 			var security = Get<ISecurity>();
 			security.Login(SpecialNames.DefaultAdminUserName, "admin");
-			Get<IDistributedCache>().SetContextPropertiesForUser(SpecialNames.DefaultAdminUserName, string.Empty, SessionID, "en-us");
+			string datasource = Get<IConnectionManager>().GetCurrentDatasourceForUser(SpecialNames.DefaultAdminUserName, null);
+			Get<IDistributedCache>().SetContextPropertiesForUser(SpecialNames.DefaultAdminUserName, datasource, SessionID, "en-us");
 			_user = new ClaimsPrincipal(new ClaimsIdentity(new[]
 			{
 				new Claim(ClaimTypes.NameIdentifier, SpecialNames.DefaultAdminUserName),
@@ -77,6 +82,36 @@ namespace DrasaLio.Tests.Reports
 		/// The identity of the logged in user's requests.
 		/// </summary>
 		public System.Security.Principal.IIdentity Identity => _user.Identity;
+
+		/// <summary>
+		/// Describes a field (and its table, the first time) in the data dictionary, in a SQLite database of the folder.
+		/// </summary>
+		public Field AddField(string table, string name, Type type)
+		{
+			var dictionary = Get<IDataDictionary>();
+			var database = dictionary.Databases["Northwind"];
+			if (database == null)
+			{
+				database = dictionary.Databases.New("Northwind");
+				database.ConnectionString = "Provider=System.Data.SQLite;Data Source=" + Path.Combine(_folder, "northwind.db");
+				dictionary.Databases.SaveItem(database);
+			}
+			var owner = dictionary.Tables[table];
+			if (owner == null)
+			{
+				owner = dictionary.Tables.New(table);
+				owner.Database = database;
+				dictionary.Tables.SaveItem(owner);
+			}
+			var field = dictionary.Fields.New(table + "." + name);
+			field.Table = owner;
+			field.DataType = type;
+			field.Caption = name;
+			dictionary.Fields.SaveItem(field);
+			// saving a field swaps in the table record of its own save; read the dictionary back so the fields share its tables
+			dictionary.ReloadDataDictionary();
+			return dictionary.Fields[field.ID];
+		}
 
 		public T Get<T>()
 		{
@@ -97,6 +132,7 @@ namespace DrasaLio.Tests.Reports
 		{
 			_services.Dispose();
 			ContextHelper.SetContextValue(ContextHelper.CurrentUser, null);
+			ContextHelper.SetContextValue(ContextHelper.CurrentDatasource, null);
 		}
 
 		private sealed class TestHostEnvironment : IHostEnvironment

@@ -22,7 +22,7 @@ namespace DrasaLio.Web {
     [ResponseCache(Location = ResponseCacheLocation.None, NoStore = true)]
     public class CrossTabReportController : ReportControllerBase<CrossTabReport, CrossTabReportModel> {
         public CrossTabReportController(ReportEngine.IReportEngine reportengine, ISecurity security, IDataDictionary dataDictionary, ILogger<CrossTabReportController> logger, ConnectionManagement.IConnectionManager connectionManager, ReportEngine.FieldFormats fieldFormats) : base(reportengine, security, dataDictionary, logger, connectionManager, fieldFormats) {
-            ReportType = ReportEngine.ReportTypes.CrossTab;
+            ReportType = ReportTypes.CrossTab;
         }
     }
 }

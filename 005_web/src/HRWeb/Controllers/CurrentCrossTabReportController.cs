@@ -36,7 +36,7 @@ namespace DrasaLio.Web {
                     r = new ReportEngine.CrossTabReport();
                     r.SetReferences(_security, Localizer, this.Plugins, _reportengine.Templates, _reportengine.Reports, _reportengine.Tags, ContextFactory, _logger, this.DataDictionary, ProjectSettings, AppSettings, LicenseManager, this.ReportEngine, UserSettings);
                 } else {
-                    if(_security.GetCurrentUserAccess(r.Permissions, Security.AccessRights.Read) == Security.AccessRights.None)
+                    if(_security.GetCurrentUserAccess(r.Permissions, DrasaLio.Security.AccessRights.Read) == DrasaLio.Security.AccessRights.None)
                         return BadRequest();
 
                     r = r.Clone() as ReportEngine.CrossTabReport;
