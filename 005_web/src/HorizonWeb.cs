@@ -148,7 +148,7 @@ namespace DrasaLio.Web
             }
             services.AddSession(options =>
             {
-                options.IdleTimeout = TimeSpan.FromMinutes(authentication.Timeout);
+                options.IdleTimeout = TimeSpan.FromMinutes(authentication.Timeout > 0 ? authentication.Timeout : Configuration.GetValue<int>("logintimeout"));
                 options.Cookie.HttpOnly = true;
                 options.Cookie.IsEssential = true;
                 options.Cookie.Name = cookiename + "_session";
@@ -316,15 +316,16 @@ namespace DrasaLio.Web
                 var apcontext = scope.ServiceProvider.GetRequiredService<DrasaLioAppContext>();
                 try
                 {
+                    apcontext.Database.Migrate();
                     context.Database.Migrate();
                     if (connSettings.Value != null)
                     {
                         context.CurrentProj = connSettings.Value.CurrentProject;
                     }
-                    apcontext.Database.Migrate();
                 }
                 catch (Exception ex)
                 {
+                    logger.Error(ex.ToString());
                     dbupgraded = true;
                 }
             }
@@ -449,7 +450,7 @@ namespace DrasaLio.Web
             XmlSerializer deserializer = new XmlSerializer(typeof(List<Theme>));
             try
             {
-                string filepath = Path.Combine(env.WebRootPath, "css\\themes\\", "themes.xml");
+                string filepath = Path.Combine(env.WebRootPath, "css", "themes", "themes.xml");
                 
                 using (FileStream fileStream = new FileStream(filepath, FileMode.Open, FileAccess.Read))
                     Globals.Themes = (List<Theme>)deserializer.Deserialize(fileStream);

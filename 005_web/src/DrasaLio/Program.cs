@@ -24,7 +24,11 @@ namespace DrasaLio.Web
         {
             try
             {
-                while (true)
+                // the program restarts itself when it stops its own host (setup, reload); a stop signal ends it
+                bool stopSignalled = false;
+                using var sigterm = System.Runtime.InteropServices.PosixSignalRegistration.Create(System.Runtime.InteropServices.PosixSignal.SIGTERM, _ => stopSignalled = true);
+                using var sigint = System.Runtime.InteropServices.PosixSignalRegistration.Create(System.Runtime.InteropServices.PosixSignal.SIGINT, _ => stopSignalled = true);
+                while (!stopSignalled)
                 {
                     CreateHostBuilder(args).Build().RunAsync().GetAwaiter().GetResult();
                 }
@@ -33,6 +37,7 @@ namespace DrasaLio.Web
             {
                 Console.WriteLine(ex.ToString());
                 string exceptionLogPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs", "crashdump.txt");
+                Directory.CreateDirectory(Path.GetDirectoryName(exceptionLogPath));
                 File.WriteAllText(exceptionLogPath, ex.ToString());
             }
 		}

@@ -21,12 +21,12 @@ namespace DrasaLio.Web
         /// <summary>
         /// The connection string of the project database.
         /// </summary>
-        public string DefaultConnectionString { get; set; } = string.Empty;
+        public string DefaultConnectionString { get; set; } = "Data Source=Project_Data/drasalio.db";
 
         /// <summary>
         /// The connection string of the app database (users, reports, schedules).
         /// </summary>
-        public string AppDataConnectionString { get; set; } = string.Empty;
+        public string AppDataConnectionString { get; set; } = "Data Source=Project_Data/drasalioapp.db";
 
         /// <summary>
         /// The provider of the app database.

@@ -34,9 +34,9 @@ namespace DrasaLio.Web
         {
             ViewBag.Title = ProjectSettings.ApplicationName;
             if (!String.IsNullOrEmpty(ProjectSettings.ApplicationIcon))
-                ViewBag.Iconfile = "/Images/" + Path.GetFileName(ProjectSettings.ApplicationIcon);
+                ViewBag.Iconfile = "/images/" + Path.GetFileName(ProjectSettings.ApplicationIcon);
             else
-                ViewBag.Iconfile = "/Images/hr.ico";
+                ViewBag.Iconfile = "/images/hr.ico";
             return View();
         }
     }
