@@ -19,7 +19,7 @@ namespace DrasaLio.Web
     public static class RequestHelper
     {   
         private const int _reportexpirationseconds = 300;
-        private static readonly int _sessionexpirationseconds;
+        private static readonly int _sessionexpirationseconds = 20 * 60;
         private const int _reportlockexpirationseconds = 30;
 
         private static Timer _loginsTimer;
@@ -68,7 +68,17 @@ namespace DrasaLio.Web
 
             if (mysecurity != null)
             {
-                List<string> names = mysecurity.GetLoggedInUsers().Select(x => x.ToUpper()).ToList();
+                List<string> names;
+                try
+                {
+                    names = mysecurity.GetLoggedInUsers().Select(x => x.ToUpper()).ToList();
+                }
+                catch (Exception ex)
+                {
+                    //a timer thread must not end the program: the next round tries again
+                    Logger?.Error("The logged in users could not be read: " + ex.Message);
+                    return;
+                }
                 foreach (string username in names)
                 {
                     byte[] storeprops = mycache.Get(username.ToUpper());
