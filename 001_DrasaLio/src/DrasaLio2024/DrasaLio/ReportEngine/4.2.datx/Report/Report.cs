@@ -725,6 +725,28 @@ namespace DrasaLio.ReportEngine
                 parameters.AppendChild(node);
             }
 
+            Add("joinstatement", JoinStatement);
+            XmlElement joins = doc.CreateElement("customjoins");
+            root.AppendChild(joins);
+            foreach (ICustomJoin join in CustomJoins)
+            {
+                XmlElement node = doc.CreateElement("customjoin");
+                node.SetAttribute("joinid", join.Join.ID.ToString());
+                node.SetAttribute("jointype", join.JoinType.ToString());
+                node.SetAttribute("howtofilterunfavoredtable", join.HowToFilterUnfavoredTable.ToString());
+                node.SetAttribute("nestjoin", join.NestJoin.ToString().ToLower());
+                joins.AppendChild(node);
+            }
+            XmlElement statements = doc.CreateElement("sqlstatements");
+            root.AppendChild(statements);
+            foreach (ITableSQLStatement statement in SQLStatements)
+            {
+                XmlElement node = doc.CreateElement("sqlstatement");
+                node.SetAttribute("tableid", statement.Table?.ID.ToString());
+                node.InnerText = statement.SQLStatement ?? "";
+                statements.AppendChild(node);
+            }
+
             XmlElement sets = doc.CreateElement("filtersets");
             root.AppendChild(sets);
             foreach (KeyValuePair<string, IFilterConditions> set in _filterSets)
@@ -809,6 +831,27 @@ namespace DrasaLio.ReportEngine
                     Type = System.Type.GetType(node.GetAttribute("type")),
                     _deserializedValue = node.GetAttribute("value")
                 });
+            }
+
+            JoinStatement = string.IsNullOrEmpty(Get("joinstatement")) ? null : Get("joinstatement");
+            CustomJoins.Clear();
+            foreach (XmlElement node in root.SelectNodes("customjoins/customjoin"))
+            {
+                Join join = _dataDictionary.Joins[Guid.Parse(node.GetAttribute("joinid"))];
+                if (join != null)
+                {
+                    CustomJoins.Add(new CustomJoin(join)
+                    {
+                        JoinType = Enum.Parse<JoinTypes>(node.GetAttribute("jointype")),
+                        HowToFilterUnfavoredTable = Enum.Parse<FilterUnfavoredTableLocation>(node.GetAttribute("howtofilterunfavoredtable")),
+                        NestJoin = node.GetAttribute("nestjoin") == "true"
+                    });
+                }
+            }
+            SQLStatements.Clear();
+            foreach (XmlElement node in root.SelectNodes("sqlstatements/sqlstatement"))
+            {
+                SQLStatements.Add(new TableSQLStatement(_dataDictionary.Tables) { _tableID = node.GetAttribute("tableid"), SQLStatement = node.InnerText });
             }
 
             _filterSets.Clear();
