@@ -382,7 +382,7 @@ namespace DrasaLio.Web
         {
             if (!UsersCanRegister())
             {
-                return Forbid("This action is not available");
+                return Forbid();
             }
 
             ViewBag.Localizer = Localizer;
@@ -398,7 +398,7 @@ namespace DrasaLio.Web
 
             if (!UsersCanRegister())
             {
-                return Forbid("This action is not available");
+                return Forbid();
             }
 
             string errMsg = Localizer.LanguageResources["errorDuringRegistration"];

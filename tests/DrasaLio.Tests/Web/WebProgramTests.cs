@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace DrasaLio.Tests.Web
+{
+	/// <summary>
+	/// The first-run path on a new folder, as a new user takes it: the login page sends to the connection setup,
+	/// which writes the settings and restarts the program; the project is made from a SQLite data source by
+	/// schema discovery; then ADMIN / admin logs in.
+	/// </summary>
+	public sealed class FirstRun : IDisposable
+	{
+		public FirstRun()
+		{
+			Program = new WebProgram();
+			DataFile = Path.Combine(Program.Root, "northwind.db");
+			using (var connection = new SQLiteConnection("Data Source=" + DataFile))
+			{
+				connection.Open();
+				using (var command = connection.CreateCommand())
+				{
+					command.CommandText = "CREATE TABLE Customers (ID INTEGER PRIMARY KEY, Name TEXT, City TEXT);" +
+						"CREATE TABLE Orders (ID INTEGER PRIMARY KEY, CustomerID INTEGER REFERENCES Customers(ID), Amount REAL);" +
+						"INSERT INTO Customers VALUES (1, 'Alfreds', 'Berlin'), (2, 'Bottom-Dollar', 'Tsawassen');" +
+						"INSERT INTO Orders VALUES (1, 1, 10.5), (2, 1, 20), (3, 2, 7.25);";
+					command.ExecuteNonQuery();
+				}
+			}
+			SQLiteConnection.ClearAllPools();
+
+			var client = Program.Client;
+			var first = client.GetAsync("/").GetAwaiter().GetResult();
+			Steps.Add(first.RequestMessage.RequestUri.AbsolutePath);
+			string page = client.GetStringAsync("/SetupConnection/Index").GetAwaiter().GetResult();
+			Setup = Post("/SetupConnection/Index", page, new Dictionary<string, string>
+			{
+				["ConnectionType"] = "SQLite",
+				["DefaultConnectionString"] = "Data Source=Project_Data/drasalio.db",
+				["SchedulerEnabled"] = "false",
+			}, Program.NoRedirectClient);
+			// the setup stops the host, and the program starts it again with the settings it wrote
+			System.Threading.Thread.Sleep(3000);
+			Program.WaitUntilAnswering();
+
+			var create = client.GetAsync("/").GetAwaiter().GetResult();
+			Steps.Add(create.RequestMessage.RequestUri.AbsolutePath);
+			page = create.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+			NewProject = Post("/Projects/NewProject", page, new Dictionary<string, string>
+			{
+				["CreateProject"] = "true",
+				["FirstProject"] = "true",
+				["ProjectName"] = "Northwind",
+				["ShortName"] = "NW",
+				["ConnectionString"] = "Provider=System.Data.SQLite;Data Source=" + DataFile,
+				["Delimiters"] = "[]",
+				["AddAllTables"] = "true",
+				["RefreshAllTables"] = "true",
+			});
+
+			var loginPage = client.GetAsync("/Account/Login").GetAwaiter().GetResult();
+			page = loginPage.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+			LoggedIn = Post("/Account/Login", page, new Dictionary<string, string> { ["UserName"] = "ADMIN", ["Password"] = "admin" });
+			Steps.Add(LoggedIn.RequestMessage.RequestUri.AbsolutePath);
+		}
+
+		public WebProgram Program { get; }
+		public string DataFile { get; }
+		public List<string> Steps { get; } = new List<string>();
+		public HttpResponseMessage Setup { get; }
+		public HttpResponseMessage NewProject { get; }
+		public HttpResponseMessage LoggedIn { get; }
+
+		/// <summary>Posts a form as the browser does, with the anti-forgery token of the page that shows it.</summary>
+		public HttpResponseMessage Post(string url, string page, Dictionary<string, string> form, HttpClient client = null)
+		{
+			string token = WebProgram.FormToken(page);
+			if (token != null)
+				form["__RequestVerificationToken"] = token;
+			return (client ?? Program.Client).PostAsync(url, new FormUrlEncodedContent(form)).GetAwaiter().GetResult();
+		}
+
+		public void Dispose() => Program.Dispose();
+	}
+
+	public class WebProgramTests : IClassFixture<FirstRun>
+	{
+		private readonly FirstRun _run;
+
+		public WebProgramTests(FirstRun run) => _run = run;
+
+		private HttpClient Client => _run.Program.Client;
+
+		[Fact]
+		public void FirstStartSetsUpTheProjectAndAdminLogsIn()
+		{
+			Assert.Equal(new[] { "/SetupConnection/CreateProject", "/SetupConnection/CreateProject", "/" }, _run.Steps);
+			Assert.Equal(HttpStatusCode.Redirect, _run.Setup.StatusCode);
+			var settings = JObject.Parse(File.ReadAllText(Path.Combine(_run.Program.Root, "Project_Data", "hrsettings.json")));
+			Assert.Contains("Project_Data/drasalio.db", settings.ToString());
+			Assert.Equal(HttpStatusCode.Created, _run.NewProject.StatusCode);
+			Assert.Equal(HttpStatusCode.OK, _run.LoggedIn.StatusCode);
+			Assert.Contains("Account/LogOff", _run.LoggedIn.Content.ReadAsStringAsync().Result);
+			Assert.Contains("Northwind", Client.GetStringAsync("/Studio/Index").Result);
+			string tree = Client.GetStringAsync("/DatabaseTreeView/GetHierarchicalData").Result;
+			Assert.Contains("\"Customers\"", tree);
+			Assert.Contains("\"Orders\"", tree);
+		}
+
+		[Fact]
+		public void AWrongPasswordIsRefusedAndLogOffEndsTheSession()
+		{
+			var cookies = new CookieContainer();
+			using var client = new HttpClient(new HttpClientHandler { CookieContainer = cookies }) { BaseAddress = _run.Program.BaseAddress };
+			string page = client.GetStringAsync("/Account/Login").Result;
+			var form = new Dictionary<string, string> { ["UserName"] = "ADMIN", ["Password"] = "wrong", ["__RequestVerificationToken"] = WebProgram.FormToken(page) };
+			var refused = client.PostAsync("/Account/Login", new FormUrlEncodedContent(form)).Result;
+			Assert.Equal("/Account/Login", refused.RequestMessage.RequestUri.AbsolutePath);
+
+			page = refused.Content.ReadAsStringAsync().Result;
+			form = new Dictionary<string, string> { ["UserName"] = "ADMIN", ["Password"] = "admin", ["__RequestVerificationToken"] = WebProgram.FormToken(page) };
+			page = client.PostAsync("/Account/Login", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+			Assert.Equal(HttpStatusCode.OK, client.GetAsync("api/Users").Result.StatusCode);
+
+			client.PostAsync("/Account/LogOff", new FormUrlEncodedContent(new Dictionary<string, string> { ["__RequestVerificationToken"] = WebProgram.FormToken(page) })).Wait();
+			Assert.Equal("/Account/Login", client.GetAsync("/Studio/Index").Result.RequestMessage.RequestUri.AbsolutePath);
+		}
+
+		[Fact]
+		public void EveryPageOpens()
+		{
+			var pages = new[]
+			{
+				"/Home/Start", "/Account/Error", "/Setup/Setup",
+				"/Projects/ChangeProject", "/Projects/NewProject", "/Projects/ImportProject",
+				"/Studio/Index", "/Studio/Datagroups", "/Studio/Roles", "/Studio/Jointrees", "/Studio/Configuration", "/Studio/ConfigSettings",
+				"/Studio/UserResources", "/Studio/CustomSettings", "/Studio/Databases", "/Studio/BuildConnectionString",
+				"/Studio/DatabaseEditor/1", "/Studio/TableEditor/1", "/Studio/FieldEditor/1",
+				"/DatabaseTreeView/HierarchicalDataStructure", "/FileManager/BindingToFileSystem", "/ReportMonitor/Index",
+				"/ManageObjectsGrid/ManageObjects", "/ManageObjectsGrid/ManageReports", "/ManageObjectsGrid/ManageSchedules", "/ManageObjectsGrid/ManageTags",
+			};
+			var failed = new List<string>();
+			foreach (var page in pages)
+			{
+				var response = Client.GetAsync(page).Result;
+				if (response.StatusCode != HttpStatusCode.OK)
+					failed.Add(page + " " + (int)response.StatusCode);
+			}
+			Assert.Empty(failed);
+		}
+
+		[Fact]
+		public void EveryApiAnswersJsonForTheProject()
+		{
+			var apis = new[]
+			{
+				"api/QuickReport", "api/CrossTabReport", "api/ChartReport", "api/LabelReport", "api/Reports", "api/TagHeaders", "api/Tags",
+				"api/Schedules", "api/Formulas", "api/Users", "api/Roles", "api/Tenants", "api/Licenses", "api/Enumerations", "api/LanguageResources",
+			};
+			var failed = new List<string>();
+			foreach (var api in apis)
+			{
+				var response = Client.GetAsync(api).Result;
+				string body = response.Content.ReadAsStringAsync().Result;
+				if (response.StatusCode != HttpStatusCode.OK || !(body.TrimStart().StartsWith("{") || body.TrimStart().StartsWith("[")))
+					failed.Add(api + " " + (int)response.StatusCode + " " + body.Substring(0, Math.Min(200, body.Length)));
+			}
+			Assert.Empty(failed);
+			var users = JArray.Parse(Client.GetStringAsync("api/Users").Result);
+			Assert.Contains(users, x => (string)x["name"] == "ADMIN" && (bool)x["currentlyLoggedIn"]);
+		}
+	}
+}
