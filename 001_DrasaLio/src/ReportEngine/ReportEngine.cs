@@ -147,7 +147,7 @@ namespace DrasaLio.ReportEngine
 
             foreach (DataColumn column in schema.Columns)
             {
-                var field = new Field("PASSTHROUGHFIELD_" + column.ColumnName) { FieldName = column.ColumnName, Caption = column.ColumnName, DataType = column.DataType, Table = table };
+                var field = new Field(table.Name + ".PASSTHROUGHFIELD_" + column.ColumnName) { Caption = column.ColumnName, DataType = column.DataType, Table = table };
                 report.AddField(field);
             }
             return report;

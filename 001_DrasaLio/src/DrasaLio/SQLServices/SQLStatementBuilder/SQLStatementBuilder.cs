@@ -131,7 +131,8 @@ namespace DrasaLio.SQLServices
 
             FromClauseBuilder fcb = new FromClauseBuilder(true, _datadictionary, _filterbehavior);
 
-            if(!fcb.AddTables(GetNativeTableList()))
+            // a pass-through statement brings its own FROM clause: its table is in no join of the data dictionary
+            if(!Passthrough && !fcb.AddTables(GetNativeTableList()))
             {
                 FieldList.Remove(field);
                 AggregateList.Remove(field);
@@ -230,7 +231,7 @@ namespace DrasaLio.SQLServices
             var nativetables = GetNativeTableList().ToList();
             var filterTables = OriginalWhereCondition.Select(x => x.Field.Table).Distinct().ToList();
 
-            if (!fcb.AddTables(nativetables.Concat(filterTables).ToList()))
+            if (!Passthrough && !fcb.AddTables(nativetables.Concat(filterTables).ToList()))
             {
                 return false;
             }
