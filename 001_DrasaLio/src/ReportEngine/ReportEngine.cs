@@ -142,6 +142,14 @@ namespace DrasaLio.ReportEngine
             {
                 statement.Parameters.Add(parameter);
                 report.Parameters.Add(parameter);
+                // the statement's placeholders are filled, in order, with the values of the report's pass-through parameter filters
+                var condition = new Filtering.FilterCondition(new Field(table.Name + ".PASSTHROUGHPARAMETER_" + parameter.Name) { DataType = parameter.Type, Table = table },
+                    parameter.MultiValue ? new Filtering.OperatorOneOf() : new Filtering.OperatorEquals());
+                foreach (object value in parameter.MultiValue ? parameter.Value.ToString().Split(',') : new[] { parameter.Value })
+                {
+                    condition.Values.Add(value);
+                }
+                report.FilterConditions.Add(condition);
             }
             report.SQLStatements.Add(statement);
 

@@ -34,6 +34,13 @@ namespace DrasaLio.Tests.Reports
 			Assert.Equal(new[] { "Bottom-Dollar|700", "Alfreds|300", "Chop-suey|120" }, rows);
 			var lines = ReportTestHost.ReadPdf(ReportTestHost.Export((IExportable)report, FileTypes.PDF));
 			Assert.Equal(new[] { "Bottom-Dollar 700", "Alfreds 300", "Chop-suey 120" }, lines);
+
+			// the parameter is asked for as a filter of the report: a new value runs the statement with it
+			var filter = Assert.Single(report.FilterConditions);
+			filter.Values.Clear();
+			filter.Values.Add(500);
+			Assert.True(await _host.Engine.RunReportAsync(report), _host.Engine.Error);
+			Assert.Equal("Bottom-Dollar", Assert.Single(report.ResultSet.Rows.Cast<System.Data.DataRow>())["Name"]);
 		}
 
 		public void Dispose()

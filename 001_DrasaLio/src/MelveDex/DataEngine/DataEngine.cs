@@ -1530,8 +1530,6 @@ namespace DrasaLio.DataEngine
                     {
                         var manuallyparsedsql = statement.SQLStatement.ExpandMultiValueParameters(statement.Parameters.ToList());
                         parsedstatement = SQLStatement.CreatePassthroughStatement(manuallyparsedsql, _datadictionary);
-                        // the statement's own parameters fill its placeholders in order, a multi-value one as many as it has values
-                        parsedstatement.OutputOptions.ManualParameters.AddRange(statement.Parameters.SelectMany(p => p.MultiValue ? p.Value.ToString().Split(',') : new[] { p.Value }).ToArray());
                         parsedstatement.OutputOptions.ManualParameters.AddRange(parameters.Select(x => x.EvaluatedValue).ToArray());
                     }
                     else
