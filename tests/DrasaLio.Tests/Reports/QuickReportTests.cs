@@ -43,6 +43,25 @@ namespace DrasaLio.Tests.Reports
 			Assert.Equal(new[] { "Name:Alfreds", "300", "300", "Name:Bottom-Dollar", "700", "700", "Name:Chop-suey", "120", "90", "210", "1210" }, lines);
 		}
 
+		[Fact]
+		public async Task ReportWithNoRowsFailsUnlessEmptyResultsAreAllowed()
+		{
+			var report = (QuickReport)_host.Engine.Reports.New(ReportTypes.QuickReport);
+			report.Name = "Huge orders";
+			report.AddField(_host["Orders.Amount"]);
+			var huge = new FilterCondition(_host["Orders.Amount"], new OperatorGreater());
+			huge.Values.Add(10000);
+			report.FilterConditions.Add(huge);
+
+			Assert.False(await _host.Engine.RunReportAsync(report));
+			Assert.Equal(nameof(ReportResult.NoRecords), _host.Engine.Error);
+
+			report.AllowEmptyResultSet = true;
+			Assert.True(await _host.Engine.RunReportAsync(report), _host.Engine.Error);
+			Assert.Empty(report.ResultSet.Rows);
+			Assert.DoesNotContain(ReportTestHost.ReadPdf(ReportTestHost.Export(report, FileTypes.PDF)), line => line.Any(char.IsDigit));
+		}
+
 		public void Dispose()
 		{
 			_host.Dispose();
