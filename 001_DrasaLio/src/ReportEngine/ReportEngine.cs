@@ -142,12 +142,20 @@ namespace DrasaLio.ReportEngine
             {
                 statement.Parameters.Add(parameter);
                 report.Parameters.Add(parameter);
+                // the statement's placeholders are filled, in order, with the values of the report's pass-through parameter filters
+                var condition = new Filtering.FilterCondition(new Field(table.Name + ".PASSTHROUGHPARAMETER_" + parameter.Name) { DataType = parameter.Type, Table = table },
+                    parameter.MultiValue ? new Filtering.OperatorOneOf() : new Filtering.OperatorEquals());
+                foreach (object value in parameter.MultiValue ? parameter.Value.ToString().Split(',') : new[] { parameter.Value })
+                {
+                    condition.Values.Add(value);
+                }
+                report.FilterConditions.Add(condition);
             }
             report.SQLStatements.Add(statement);
 
             foreach (DataColumn column in schema.Columns)
             {
-                var field = new Field("PASSTHROUGHFIELD_" + column.ColumnName) { FieldName = column.ColumnName, Caption = column.ColumnName, DataType = column.DataType, Table = table };
+                var field = new Field(table.Name + ".PASSTHROUGHFIELD_" + column.ColumnName) { Caption = column.ColumnName, DataType = column.DataType, Table = table };
                 report.AddField(field);
             }
             return report;
