@@ -132,6 +132,56 @@ namespace DrasaLio.Tests.Scheduling
 			}
 		}
 
+		[Fact]
+		public async Task BatchMailsGoOncePerRecipientWithEachOfTheirReports()
+		{
+			Guid report = CreateReport(_project.Start());
+			var services = _project.Start();
+			var security = services.GetRequiredService<ISecurity>();
+			var admin = security.Users[SpecialNames.DefaultAdminUserName];
+			admin.Email = "admin@example.com";
+			security.Users.SaveItem(admin);
+			var scheduler = services.GetRequiredService<IScheduler>();
+			var schedule = scheduler.Schedules.New("Orders batch");
+			schedule.User = SpecialNames.DefaultAdminUserName;
+			schedule.Datasource = services.GetRequiredService<IConnectionManager>().GetCurrentDatasourceForUser(schedule.User, null);
+			schedule.Trigger = new ScheduleDailyTrigger(1, new TimeSpan(3, 0, 0), DateTime.Today, DateTime.MaxValue, false, 0, 0);
+			schedule.SendBatchEmails = true;
+			foreach (var (name, recipients) in new[] { ("Orders", new[] { "Administrator", "anna@example.com" }), ("Orders again", new[] { "anna@example.com" }) })
+			{
+				var task = new ReportTask { ReportToRun = report, OutputType = OutputTypes.Email };
+				task.ExportOptions.Type = FileTypes.CSV;
+				task.ExportOptions.FileName = name;
+				task.ExportOptions.Subject = "Orders";
+				foreach (string recipient in recipients)
+				{
+					task.ExportOptions.Recipients.Add(recipient);
+				}
+				schedule.ReportTasks.Add(task);
+			}
+			scheduler.Schedules.Add(schedule);
+			await scheduler.Quartz.Start();
+			try
+			{
+				scheduler.RunScheduleByID(schedule.ID);
+
+				var attachments = new Dictionary<string, string[]>();
+				for (int i = 0; i < 2; i++)
+				{
+					Assert.True(_smtp.Received.TryTake(out var message, 30000), "no mail arrived");
+					attachments.Add(message.To.Mailboxes.Single().Address, message.Attachments.Select(x => ((MimePart)x).FileName).OrderBy(x => x).ToArray());
+				}
+				// the role stands for the e-mail addresses of its users
+				Assert.Equal(new[] { "Orders.csv" }, attachments["admin@example.com"]);
+				Assert.Equal(new[] { "Orders again.csv", "Orders.csv" }, attachments["anna@example.com"]);
+				Assert.False(_smtp.Received.TryTake(out _, 500));
+			}
+			finally
+			{
+				_project.StopScheduler();
+			}
+		}
+
 		public void Dispose()
 		{
 			_smtp.Dispose();
