@@ -15,13 +15,14 @@ namespace DrasaLio.Tests.Scheduling
 {
 	/// <summary>
 	/// A schedule saved in the app database, run by Quartz on its trigger and by "run now": its quick report over a SQLite
-	/// database is e-mailed to an SMTP server on 127.0.0.1 and written to a folder.
+	/// database is written to a folder, uploaded to an FTP server and e-mailed to an SMTP server, both on 127.0.0.1.
 	/// </summary>
 	public class ScheduleRunTests : IDisposable
 	{
 		private readonly ReportingProject _project = new ReportingProject("CREATE TABLE Orders (ID INTEGER PRIMARY KEY, Customer VARCHAR(40), Amount DOUBLE);" +
 			"INSERT INTO Orders VALUES (10, 'Alfreds', 12.5), (11, 'Bottom-Dollar', 40);");
 		private readonly SmtpTestServer _smtp = new SmtpTestServer();
+		private readonly FtpTestServer _ftp = new FtpTestServer();
 		private readonly string _output;
 
 		public ScheduleRunTests()
@@ -83,7 +84,15 @@ namespace DrasaLio.Tests.Scheduling
 			var file = new ReportTask { ReportToRun = report, OutputType = OutputTypes.File };
 			file.ExportOptions.Type = FileTypes.CSV;
 			file.ExportOptions.FileName = Path.Combine(_output, "Orders");
+			var upload = new ReportTask { ReportToRun = report, OutputType = OutputTypes.FTP };
+			upload.ExportOptions.Type = FileTypes.CSV;
+			upload.ExportOptions.FileName = "Orders";
+			upload.ExportOptions.FTPServer = "ftp://127.0.0.1:" + _ftp.Port;
+			upload.ExportOptions.FTPUserName = "reports";
+			upload.ExportOptions.FTPPassword = "secret";
+			upload.ExportOptions.FTPFolder = "/reports";
 			schedule.ReportTasks.Add(file);
+			schedule.ReportTasks.Add(upload);
 			schedule.ReportTasks.Add(mail);
 			schedules.Add(schedule);
 			return schedule;
@@ -101,7 +110,10 @@ namespace DrasaLio.Tests.Scheduling
 				attachment.Content.DecodeTo(content);
 				Assert.Contains("Bottom-Dollar", Encoding.UTF8.GetString(content.ToArray()));
 			}
-			// the file task comes first in the schedule
+			// the file and upload tasks come before the mail in the schedule
+			Assert.True(_ftp.Stored.TryTake(out var uploaded, 0), "nothing was uploaded");
+			Assert.Equal("/reports/Orders.csv", uploaded.Key);
+			Assert.Contains("Bottom-Dollar", Encoding.UTF8.GetString(uploaded.Value));
 			string file = Path.Combine(_output, "Orders.csv");
 			Assert.Contains("Alfreds", File.ReadAllText(file));
 			File.Delete(file);
@@ -185,6 +197,7 @@ namespace DrasaLio.Tests.Scheduling
 		public void Dispose()
 		{
 			_smtp.Dispose();
+			_ftp.Dispose();
 			_project.Dispose();
 		}
 	}
