@@ -147,8 +147,9 @@ namespace DrasaLio.Tests.Scheduling
 		[Fact]
 		public async Task BatchMailsGoOncePerRecipientWithEachOfTheirReports()
 		{
-			Guid report = CreateReport(_project.Start());
+			// run in the same run of the program that described the table and made the report
 			var services = _project.Start();
+			Guid report = CreateReport(services);
 			var security = services.GetRequiredService<ISecurity>();
 			var admin = security.Users[SpecialNames.DefaultAdminUserName];
 			admin.Email = "admin@example.com";

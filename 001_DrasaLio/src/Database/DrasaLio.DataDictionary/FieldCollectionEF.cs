@@ -331,6 +331,7 @@ namespace DrasaLio.DataDictionary
                 item.Project = (DrasaLio.EFModels.ProjectInstance)proj!;
 
                 //check if table exists, if not, create one
+                var table = item.Table;
                 var t = dbContext.Tables!.FirstOrDefault(x => x.UId == item.Table.UId);
                 if (t != null)
                 {
@@ -355,6 +356,8 @@ namespace DrasaLio.DataDictionary
                 item.Updated = item.Updated.AddMilliseconds(-item.Updated.Millisecond);
                 dbContext.Update(item);
                 dbContext.SaveChanges();
+                // the field keeps the dictionary's table, not the copy this context loaded
+                item.Table = table;
             }
             return true;
         }
