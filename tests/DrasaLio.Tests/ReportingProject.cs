@@ -59,12 +59,12 @@ namespace DrasaLio.Tests
 			}
 		}
 
-		public IServiceProvider Start()
+		public IServiceProvider Start(bool schedulerEnabled = true)
 		{
 			ContextHelper.SetContextValue(ContextHelper.CurrentUser, null);
 			var services = new ServiceCollection();
 			services.AddLogging(x => x.AddProvider(_log));
-			services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["CurrentProject"] = "1", ["SchedulerEnabled"] = "true" }).Build());
+			services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["CurrentProject"] = "1", ["SchedulerEnabled"] = schedulerEnabled.ToString() }).Build());
 			services.AddDistributedMemoryCache();
 			services.AddDbContextFactory<DrasaLioContext, DrasaLioContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(Folder, "project.db")));
 			services.AddDbContextFactory<DrasaLioAppContext, DrasaLioAppContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(Folder, "app.db")));

@@ -74,6 +74,7 @@ namespace DrasaLio.Tests.Plugins
 			Assert.Contains("StringToDateTimeValueConverter", converters);
 			Assert.Equal(new[] { "CombinedVirtualTablePlugin", "ExcelToTablePlugin", "SampleVirtualTablePlugin", "SQLStatementPlugin", "StoredProcedurePlugin" }, plugins.VirtualTables.Instances.Select(x => x.Metadata.Name).OrderBy(x => x));
 			Assert.Equal("SampleDataDictionaryPlugin", plugins.DataDictionary.Instances.Single().Metadata.Name);
+			Assert.Equal(new[] { "ConnectionStringManagerPlugin", "DSNManagerPlugin" }, plugins.Setup.Instances.Select(x => x.Metadata.Name).OrderBy(x => x));
 
 			// the data dictionary plug-in adds its table when the dictionary loads
 			var added = services.GetRequiredService<IDataDictionary>().Tables["AddedByPlugin"];

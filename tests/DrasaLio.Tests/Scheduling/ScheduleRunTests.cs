@@ -195,6 +195,28 @@ namespace DrasaLio.Tests.Scheduling
 			}
 		}
 
+		[Fact]
+		public async Task WhileTheSchedulerIsDisabledQuartzSkipsTheSchedule()
+		{
+			var services = _project.Start();
+			Guid report = CreateReport(services);
+			var id = SaveSchedule(services, report, DateTime.Now.AddHours(1)).ID;
+			_project.StopScheduler();
+			var scheduler = _project.Start(schedulerEnabled: false).GetRequiredService<IScheduler>();
+			await scheduler.Quartz.Start();
+			try
+			{
+				scheduler.RunScheduleByID(id);
+
+				Assert.False(_smtp.Received.TryTake(out _, 3000));
+				Assert.Contains("Scheduler is disabled, so skipping job with id " + id, _project.Logged);
+			}
+			finally
+			{
+				_project.StopScheduler();
+			}
+		}
+
 		public void Dispose()
 		{
 			_smtp.Dispose();
