@@ -7,13 +7,18 @@ using MimeKit;
 namespace DrasaLio.Tests.Mail
 {
 	/// <summary>
-	/// A plain SMTP server on 127.0.0.1 (no TLS, no authentication) that keeps every message it receives.
+	/// A plain SMTP server on 127.0.0.1 (no TLS; AUTH PLAIN takes any user) that keeps every message it receives.
 	/// </summary>
 	public sealed class SmtpTestServer : IDisposable
 	{
 		private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
 
 		public BlockingCollection<MimeMessage> Received { get; } = new BlockingCollection<MimeMessage>();
+
+		/// <summary>
+		/// The user:password of each AUTH PLAIN.
+		/// </summary>
+		public ConcurrentQueue<string> Logins { get; } = new ConcurrentQueue<string>();
 
 		public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
@@ -56,7 +61,19 @@ namespace DrasaLio.Tests.Mail
 					{
 						case "EHLO":
 						case "HELO":
-							writer.WriteLine("250 localhost");
+							writer.WriteLine("250-localhost");
+							writer.WriteLine("250 AUTH PLAIN");
+							break;
+						case "AUTH":
+							// AUTH PLAIN, the credentials on the line or after a 334 challenge: \0user\0password in base64
+							string[] words = line.Split(' ');
+							if (words.Length < 3)
+							{
+								writer.WriteLine("334 ");
+								words = new[] { "AUTH", "PLAIN", reader.ReadLine() };
+							}
+							Logins.Enqueue(Encoding.UTF8.GetString(Convert.FromBase64String(words[2])).TrimStart('\0').Replace('\0', ':'));
+							writer.WriteLine("235 authenticated");
 							break;
 						case "DATA":
 							writer.WriteLine("354 end data with <CR><LF>.<CR><LF>");

@@ -64,7 +64,7 @@ namespace DrasaLio.Tests.Plugins
 		}
 
 		[Fact]
-		public async Task PluginsLoadFromThePluginsFolderAndTheSamplesAreCalled()
+		public void PluginsLoadFromThePluginsFolderAndTheSamplesAreCalled()
 		{
 			var services = StartWithPlugins((dd, northwind) => { });
 			var plugins = services.GetRequiredService<IPluginRepository>();

@@ -41,6 +41,8 @@ namespace DrasaLio.Tests.Scheduling
 			email.Email.ServerAddress = "127.0.0.1";
 			email.Email.Port = _smtp.Port;
 			email.Email.TransportType = MailTransportType.SMTP;
+			email.Email.UserName = "reports";
+			email.Email.Password = "secret";
 			email.StoreSettings();
 
 			var dd = services.GetRequiredService<IDataDictionary>();
@@ -103,6 +105,9 @@ namespace DrasaLio.Tests.Scheduling
 			Assert.True(_smtp.Received.TryTake(out var message, 30000), "no mail arrived");
 			Assert.Equal("Orders", message.Subject);
 			Assert.Equal("anna@example.com", message.To.Mailboxes.Single().Address);
+			// the password is kept encrypted in the app database and sent in clear to the server
+			Assert.True(_smtp.Logins.TryDequeue(out var login));
+			Assert.Equal("reports:secret", login);
 			var attachment = (MimePart)message.Attachments.Single();
 			Assert.Equal("Orders.csv", attachment.FileName);
 			using (var content = new MemoryStream())
