@@ -95,7 +95,7 @@ namespace DrasaLio.Tests
 		/// </summary>
 		public void StopScheduler()
 		{
-			_providers.Last().GetRequiredService<IScheduler>().Quartz.Shutdown().Wait();
+			_providers.Last().GetRequiredService<IScheduler>().Quartz.Shutdown(true).Wait();
 		}
 
 		public void Dispose()
