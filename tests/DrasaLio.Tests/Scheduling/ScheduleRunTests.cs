@@ -222,6 +222,35 @@ namespace DrasaLio.Tests.Scheduling
 			}
 		}
 
+		[Fact]
+		public void ADeletedScheduleIsGoneAfterARestart()
+		{
+			var services = _project.Start();
+			var schedules = services.GetRequiredService<IScheduler>().Schedules;
+			var schedule = SaveSchedule(services, CreateReport(services), DateTime.Now.AddHours(1));
+			var kept = SaveSchedule(services, schedule.ReportTasks[0].ReportToRun, DateTime.Now.AddHours(2));
+
+			try
+			{
+				Assert.True(schedules.Remove(schedules[schedule.ID]));
+				Assert.Null(schedules[schedule.ID]);
+			}
+			finally
+			{
+				_project.StopScheduler();
+			}
+
+			schedules = _project.Start().GetRequiredService<IScheduler>().Schedules;
+			try
+			{
+				Assert.Equal(new[] { kept.ID }, schedules.Select(x => x.ID));
+			}
+			finally
+			{
+				_project.StopScheduler();
+			}
+		}
+
 		public void Dispose()
 		{
 			_smtp.Dispose();
