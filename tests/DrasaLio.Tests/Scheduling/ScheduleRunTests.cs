@@ -15,13 +15,14 @@ namespace DrasaLio.Tests.Scheduling
 {
 	/// <summary>
 	/// A schedule saved in the app database, run by Quartz on its trigger and by "run now": its quick report over a SQLite
-	/// database is e-mailed to an SMTP server on 127.0.0.1 and written to a folder.
+	/// database is written to a folder, uploaded to an FTP server and e-mailed to an SMTP server, both on 127.0.0.1.
 	/// </summary>
 	public class ScheduleRunTests : IDisposable
 	{
 		private readonly ReportingProject _project = new ReportingProject("CREATE TABLE Orders (ID INTEGER PRIMARY KEY, Customer VARCHAR(40), Amount DOUBLE);" +
 			"INSERT INTO Orders VALUES (10, 'Alfreds', 12.5), (11, 'Bottom-Dollar', 40);");
 		private readonly SmtpTestServer _smtp = new SmtpTestServer();
+		private readonly FtpTestServer _ftp = new FtpTestServer();
 		private readonly string _output;
 
 		public ScheduleRunTests()
@@ -40,6 +41,8 @@ namespace DrasaLio.Tests.Scheduling
 			email.Email.ServerAddress = "127.0.0.1";
 			email.Email.Port = _smtp.Port;
 			email.Email.TransportType = MailTransportType.SMTP;
+			email.Email.UserName = "reports";
+			email.Email.Password = "secret";
 			email.StoreSettings();
 
 			var dd = services.GetRequiredService<IDataDictionary>();
@@ -83,7 +86,15 @@ namespace DrasaLio.Tests.Scheduling
 			var file = new ReportTask { ReportToRun = report, OutputType = OutputTypes.File };
 			file.ExportOptions.Type = FileTypes.CSV;
 			file.ExportOptions.FileName = Path.Combine(_output, "Orders");
+			var upload = new ReportTask { ReportToRun = report, OutputType = OutputTypes.FTP };
+			upload.ExportOptions.Type = FileTypes.CSV;
+			upload.ExportOptions.FileName = "Orders";
+			upload.ExportOptions.FTPServer = "ftp://127.0.0.1:" + _ftp.Port;
+			upload.ExportOptions.FTPUserName = "reports";
+			upload.ExportOptions.FTPPassword = "secret";
+			upload.ExportOptions.FTPFolder = "/reports";
 			schedule.ReportTasks.Add(file);
+			schedule.ReportTasks.Add(upload);
 			schedule.ReportTasks.Add(mail);
 			schedules.Add(schedule);
 			return schedule;
@@ -94,6 +105,9 @@ namespace DrasaLio.Tests.Scheduling
 			Assert.True(_smtp.Received.TryTake(out var message, 30000), "no mail arrived");
 			Assert.Equal("Orders", message.Subject);
 			Assert.Equal("anna@example.com", message.To.Mailboxes.Single().Address);
+			// the password is kept encrypted in the app database and sent in clear to the server
+			Assert.True(_smtp.Logins.TryDequeue(out var login));
+			Assert.Equal("reports:secret", login);
 			var attachment = (MimePart)message.Attachments.Single();
 			Assert.Equal("Orders.csv", attachment.FileName);
 			using (var content = new MemoryStream())
@@ -101,7 +115,10 @@ namespace DrasaLio.Tests.Scheduling
 				attachment.Content.DecodeTo(content);
 				Assert.Contains("Bottom-Dollar", Encoding.UTF8.GetString(content.ToArray()));
 			}
-			// the file task comes first in the schedule
+			// the file and upload tasks come before the mail in the schedule
+			Assert.True(_ftp.Stored.TryTake(out var uploaded, 0), "nothing was uploaded");
+			Assert.Equal("/reports/Orders.csv", uploaded.Key);
+			Assert.Contains("Bottom-Dollar", Encoding.UTF8.GetString(uploaded.Value));
 			string file = Path.Combine(_output, "Orders.csv");
 			Assert.Contains("Alfreds", File.ReadAllText(file));
 			File.Delete(file);
@@ -132,9 +149,112 @@ namespace DrasaLio.Tests.Scheduling
 			}
 		}
 
+		[Fact]
+		public async Task BatchMailsGoOncePerRecipientWithEachOfTheirReports()
+		{
+			// run in the same run of the program that described the table and made the report
+			var services = _project.Start();
+			Guid report = CreateReport(services);
+			var security = services.GetRequiredService<ISecurity>();
+			var admin = security.Users[SpecialNames.DefaultAdminUserName];
+			admin.Email = "admin@example.com";
+			security.Users.SaveItem(admin);
+			var scheduler = services.GetRequiredService<IScheduler>();
+			var schedule = scheduler.Schedules.New("Orders batch");
+			schedule.User = SpecialNames.DefaultAdminUserName;
+			schedule.Datasource = services.GetRequiredService<IConnectionManager>().GetCurrentDatasourceForUser(schedule.User, null);
+			schedule.Trigger = new ScheduleDailyTrigger(1, new TimeSpan(3, 0, 0), DateTime.Today, DateTime.MaxValue, false, 0, 0);
+			schedule.SendBatchEmails = true;
+			foreach (var (name, recipients) in new[] { ("Orders", new[] { "Administrator", "anna@example.com" }), ("Orders again", new[] { "anna@example.com" }) })
+			{
+				var task = new ReportTask { ReportToRun = report, OutputType = OutputTypes.Email };
+				task.ExportOptions.Type = FileTypes.CSV;
+				task.ExportOptions.FileName = name;
+				task.ExportOptions.Subject = "Orders";
+				foreach (string recipient in recipients)
+				{
+					task.ExportOptions.Recipients.Add(recipient);
+				}
+				schedule.ReportTasks.Add(task);
+			}
+			scheduler.Schedules.Add(schedule);
+			await scheduler.Quartz.Start();
+			try
+			{
+				scheduler.RunScheduleByID(schedule.ID);
+
+				var attachments = new Dictionary<string, string[]>();
+				for (int i = 0; i < 2; i++)
+				{
+					Assert.True(_smtp.Received.TryTake(out var message, 30000), "no mail arrived");
+					attachments.Add(message.To.Mailboxes.Single().Address, message.Attachments.Select(x => ((MimePart)x).FileName).OrderBy(x => x).ToArray());
+				}
+				// the role stands for the e-mail addresses of its users
+				Assert.Equal(new[] { "Orders.csv" }, attachments["admin@example.com"]);
+				Assert.Equal(new[] { "Orders again.csv", "Orders.csv" }, attachments["anna@example.com"]);
+				Assert.False(_smtp.Received.TryTake(out _, 500));
+			}
+			finally
+			{
+				_project.StopScheduler();
+			}
+		}
+
+		[Fact]
+		public async Task WhileTheSchedulerIsDisabledQuartzSkipsTheSchedule()
+		{
+			var services = _project.Start();
+			Guid report = CreateReport(services);
+			var id = SaveSchedule(services, report, DateTime.Now.AddHours(1)).ID;
+			_project.StopScheduler();
+			var scheduler = _project.Start(schedulerEnabled: false).GetRequiredService<IScheduler>();
+			await scheduler.Quartz.Start();
+			try
+			{
+				scheduler.RunScheduleByID(id);
+
+				Assert.False(_smtp.Received.TryTake(out _, 3000));
+				Assert.Contains("Scheduler is disabled, so skipping job with id " + id, _project.Logged);
+			}
+			finally
+			{
+				_project.StopScheduler();
+			}
+		}
+
+		[Fact]
+		public void ADeletedScheduleIsGoneAfterARestart()
+		{
+			var services = _project.Start();
+			var schedules = services.GetRequiredService<IScheduler>().Schedules;
+			var schedule = SaveSchedule(services, CreateReport(services), DateTime.Now.AddHours(1));
+			var kept = SaveSchedule(services, schedule.ReportTasks[0].ReportToRun, DateTime.Now.AddHours(2));
+
+			try
+			{
+				Assert.True(schedules.Remove(schedules[schedule.ID]));
+				Assert.Null(schedules[schedule.ID]);
+			}
+			finally
+			{
+				_project.StopScheduler();
+			}
+
+			schedules = _project.Start().GetRequiredService<IScheduler>().Schedules;
+			try
+			{
+				Assert.Equal(new[] { kept.ID }, schedules.Select(x => x.ID));
+			}
+			finally
+			{
+				_project.StopScheduler();
+			}
+		}
+
 		public void Dispose()
 		{
 			_smtp.Dispose();
+			_ftp.Dispose();
 			_project.Dispose();
 		}
 	}
