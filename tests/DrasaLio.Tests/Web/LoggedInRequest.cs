@@ -1,6 +1,5 @@
 using System.Reflection;
 using System.Security.Claims;
-using System.Text.Json;
 using DrasaLio.Security;
 using DrasaLio.Web;
 using Microsoft.AspNetCore.Http;
@@ -30,9 +29,7 @@ namespace DrasaLio.Tests.Web
 				}
 			}
 			ServiceProvider provider = collection.BuildServiceProvider();
-			// the session as logging in keeps it in the cache
-			var session = new RequestContextProperties { Datasource = "", SessionID = "session1", MainCulture = "en" };
-			provider.GetRequiredService<IDistributedCache>().Set(UserName, JsonSerializer.SerializeToUtf8Bytes(session));
+			provider.GetRequiredService<IDistributedCache>().SetContextPropertiesForUser(UserName, "", "session1", "en");
 			var identity = new ClaimsIdentity(new[]
 			{
 				new Claim(ClaimTypes.NameIdentifier, UserName),
