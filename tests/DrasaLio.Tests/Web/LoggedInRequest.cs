@@ -17,19 +17,25 @@ namespace DrasaLio.Tests.Web
 	{
 		public const string UserName = "ADMIN";
 
+		/// <summary>
+		/// Gives the controller the request; the services are the given objects, and a given service provider (the program's) for the rest
+		/// </summary>
 		public static T For<T>(T controller, params object[] services) where T : ControllerBase
 		{
 			var collection = new ServiceCollection();
 			collection.AddDistributedMemoryCache();
-			foreach (object service in services)
+			IServiceProvider program = services.OfType<IServiceProvider>().FirstOrDefault();
+			foreach (object service in services.Where(x => x != program))
 			{
 				foreach (Type type in service.GetType().GetInterfaces())
 				{
 					collection.AddSingleton(type, service);
 				}
 			}
-			ServiceProvider provider = collection.BuildServiceProvider();
-			provider.GetRequiredService<IDistributedCache>().SetContextPropertiesForUser(UserName, "", "session1", "en");
+			var provider = new RequestServices(collection.BuildServiceProvider(), program);
+			// logging in keeps the user's data source in the session
+			string datasource = DrasaLio.Library.ContextHelper.GetContextValue(DrasaLio.Library.ContextHelper.CurrentDatasource) ?? "";
+			provider.GetRequiredService<IDistributedCache>().SetContextPropertiesForUser(UserName, datasource, "session1", "en");
 			var identity = new ClaimsIdentity(new[]
 			{
 				new Claim(ClaimTypes.NameIdentifier, UserName),
@@ -38,6 +44,23 @@ namespace DrasaLio.Tests.Web
 			}, "Cookies");
 			controller.ControllerContext = new ControllerContext { HttpContext = new DefaultHttpContext { RequestServices = provider, User = new ClaimsPrincipal(identity) } };
 			return controller;
+		}
+
+		private sealed class RequestServices : IServiceProvider
+		{
+			private readonly IServiceProvider _request;
+			private readonly IServiceProvider _program;
+
+			public RequestServices(IServiceProvider request, IServiceProvider program)
+			{
+				_request = request;
+				_program = program;
+			}
+
+			public object GetService(Type serviceType)
+			{
+				return _request.GetService(serviceType) ?? _program?.GetService(serviceType);
+			}
 		}
 	}
 
