@@ -1,6 +1,5 @@
 using System.Reflection;
 using System.Security.Claims;
-using System.Text.Json;
 using DrasaLio.Security;
 using DrasaLio.Web;
 using Microsoft.AspNetCore.Http;
@@ -18,21 +17,25 @@ namespace DrasaLio.Tests.Web
 	{
 		public const string UserName = "ADMIN";
 
+		/// <summary>
+		/// Gives the controller the request; the services are the given objects, and a given service provider (the program's) for the rest
+		/// </summary>
 		public static T For<T>(T controller, params object[] services) where T : ControllerBase
 		{
 			var collection = new ServiceCollection();
 			collection.AddDistributedMemoryCache();
-			foreach (object service in services)
+			IServiceProvider program = services.OfType<IServiceProvider>().FirstOrDefault();
+			foreach (object service in services.Where(x => x != program))
 			{
 				foreach (Type type in service.GetType().GetInterfaces())
 				{
 					collection.AddSingleton(type, service);
 				}
 			}
-			ServiceProvider provider = collection.BuildServiceProvider();
-			// the session as logging in keeps it in the cache
-			var session = new RequestContextProperties { Datasource = "", SessionID = "session1", MainCulture = "en" };
-			provider.GetRequiredService<IDistributedCache>().Set(UserName, JsonSerializer.SerializeToUtf8Bytes(session));
+			var provider = new RequestServices(collection.BuildServiceProvider(), program);
+			// logging in keeps the user's data source in the session
+			string datasource = DrasaLio.Library.ContextHelper.GetContextValue(DrasaLio.Library.ContextHelper.CurrentDatasource) ?? "";
+			provider.GetRequiredService<IDistributedCache>().SetContextPropertiesForUser(UserName, datasource, "session1", "en");
 			var identity = new ClaimsIdentity(new[]
 			{
 				new Claim(ClaimTypes.NameIdentifier, UserName),
@@ -41,6 +44,23 @@ namespace DrasaLio.Tests.Web
 			}, "Cookies");
 			controller.ControllerContext = new ControllerContext { HttpContext = new DefaultHttpContext { RequestServices = provider, User = new ClaimsPrincipal(identity) } };
 			return controller;
+		}
+
+		private sealed class RequestServices : IServiceProvider
+		{
+			private readonly IServiceProvider _request;
+			private readonly IServiceProvider _program;
+
+			public RequestServices(IServiceProvider request, IServiceProvider program)
+			{
+				_request = request;
+				_program = program;
+			}
+
+			public object GetService(Type serviceType)
+			{
+				return _request.GetService(serviceType) ?? _program?.GetService(serviceType);
+			}
 		}
 	}
 
