@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata;
 using MySqlConnector;
 using Xunit;
 
@@ -45,6 +46,11 @@ namespace DrasaLio.Tests.Migrations
 				var needed = context.Model.GetEntityTypes().Select(x => x.GetTableName()).Distinct().ToList();
 				Assert.Contains("Projects", needed);
 				Assert.Empty(needed.Except(tables, StringComparer.OrdinalIgnoreCase));
+
+				var columns = context.Database.SqlQueryRaw<string>("SELECT CONCAT(TABLE_NAME, '.', COLUMN_NAME) AS Value FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE()").ToList();
+				var neededcolumns = context.Model.GetEntityTypes().Where(x => x.GetTableName() != null)
+					.SelectMany(x => x.GetProperties().Select(p => x.GetTableName() + "." + p.GetColumnName(StoreObjectIdentifier.Table(x.GetTableName(), x.GetSchema())))).Distinct();
+				Assert.Empty(neededcolumns.Except(columns, StringComparer.OrdinalIgnoreCase));
 			}
 		}
 

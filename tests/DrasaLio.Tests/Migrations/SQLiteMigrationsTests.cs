@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata;
 using Xunit;
 
 namespace DrasaLio.Tests.Migrations
@@ -36,7 +37,7 @@ namespace DrasaLio.Tests.Migrations
 					connection.Open();
 					using (var command = connection.CreateCommand())
 					{
-						command.CommandText = "SELECT name FROM sqlite_master WHERE type = 'table'";
+						command.CommandText = "SELECT m.name || '.' || c.name FROM sqlite_master m JOIN pragma_table_info(m.name) c WHERE m.type = 'table'";
 						using (var reader = command.ExecuteReader())
 						{
 							while (reader.Read())
@@ -44,8 +45,9 @@ namespace DrasaLio.Tests.Migrations
 						}
 					}
 
-					var needed = context.Model.GetEntityTypes().Select(x => x.GetTableName()).Distinct().ToList();
-					Assert.Contains("Projects", needed);
+					var needed = context.Model.GetEntityTypes().Where(x => x.GetTableName() != null)
+						.SelectMany(x => x.GetProperties().Select(p => x.GetTableName() + "." + p.GetColumnName(StoreObjectIdentifier.Table(x.GetTableName(), x.GetSchema())))).Distinct().ToList();
+					Assert.Contains("Projects.ApplicationName", needed);
 					Assert.Empty(needed.Except(tables));
 				}
 			}

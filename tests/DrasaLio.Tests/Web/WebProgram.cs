@@ -56,7 +56,7 @@ namespace DrasaLio.Tests.Web
 			while (DateTime.UtcNow < deadline)
 			{
 				if (_process.HasExited)
-					throw new InvalidOperationException("The web program ended: " + Log);
+					throw new InvalidOperationException("The web program ended: " + Log.ToString().Substring(Math.Max(0, Log.Length - 4000)));
 				try
 				{
 					using (var probe = new HttpClient { Timeout = TimeSpan.FromSeconds(10) })

@@ -66,7 +66,9 @@ namespace DrasaLio.MigrationsMySql.Migrations
                     DemoEmailUserName = table.Column<string>(type: "longtext", nullable: true)
                         .Annotation("MySql:CharSet", "utf8mb4"),
                     DemoVersionDays = table.Column<int>(type: "int", nullable: false),
+                    DisableSlideToggles = table.Column<bool>(type: "tinyint(1)", nullable: false),
                     DisplayAllDataGroup = table.Column<bool>(type: "tinyint(1)", nullable: false),
+                    DisplaySourceDatabaseField = table.Column<bool>(type: "tinyint(1)", nullable: false),
                     EnableFavorites = table.Column<bool>(type: "tinyint(1)", nullable: false),
                     EncryptConnectionStrings = table.Column<bool>(type: "tinyint(1)", nullable: false),
                     EndUserHelpURL = table.Column<string>(type: "longtext", nullable: true)
@@ -496,6 +498,8 @@ namespace DrasaLio.MigrationsMySql.Migrations
                     ProjectId = table.Column<int>(type: "int", nullable: true),
                     TableUId = table.Column<int>(type: "int", nullable: false),
                     AllowValues = table.Column<bool>(type: "tinyint(1)", nullable: false),
+                    AppearsInTableIDs = table.Column<string>(type: "longtext", nullable: true)
+                        .Annotation("MySql:CharSet", "utf8mb4"),
                     Caption = table.Column<string>(type: "longtext", nullable: true)
                         .Annotation("MySql:CharSet", "utf8mb4"),
                     Changed = table.Column<bool>(type: "tinyint(1)", nullable: false),

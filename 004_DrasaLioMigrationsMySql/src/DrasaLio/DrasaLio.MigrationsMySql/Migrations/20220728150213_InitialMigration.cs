@@ -251,6 +251,9 @@ namespace DrasaLio.MigrationsMySql.Migrations
                     b.Property<bool>("AllowValues")
                         .HasColumnType("tinyint(1)");
 
+                    b.Property<string>("AppearsInTableIDs")
+                        .HasColumnType("longtext");
+
                     b.Property<string>("Caption")
                         .HasColumnType("longtext");
 
@@ -796,7 +799,13 @@ namespace DrasaLio.MigrationsMySql.Migrations
                     b.Property<int>("DemoVersionDays")
                         .HasColumnType("int");
 
+                    b.Property<bool>("DisableSlideToggles")
+                        .HasColumnType("tinyint(1)");
+
                     b.Property<bool>("DisplayAllDataGroup")
+                        .HasColumnType("tinyint(1)");
+
+                    b.Property<bool>("DisplaySourceDatabaseField")
                         .HasColumnType("tinyint(1)");
 
                     b.Property<bool>("EnableFavorites")
