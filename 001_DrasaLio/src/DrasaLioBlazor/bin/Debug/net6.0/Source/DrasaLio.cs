@@ -66,7 +66,7 @@ namespace DrasaLio
         {
             List<IHelpMapping> mappings = new List<IHelpMapping>();
             Stream stream = System.Reflection.Assembly.GetAssembly(typeof(HRApplication)).GetManifestResourceStream("DrasaLio.Resources.helpmapping.xml");
-            if (stream != null && stream.Length > 0)
+            if (stream.Length > 0)
             {
                 XmlDocument doc = new System.Xml.XmlDocument();
                 doc.Load(stream);
@@ -172,12 +172,7 @@ namespace DrasaLio
             Type type = typeof(HRApplication);
             string xml;
             string functionsResource = "DrasaLio.Resources.commfunc.xml";
-            Stream stream = type.Assembly.GetManifestResourceStream(functionsResource);
-            if (stream == null)
-            {
-                return items;
-            }
-            using (var reader = new StreamReader(stream))
+            using (var reader = new StreamReader(type.Assembly.GetManifestResourceStream(functionsResource)))
             {
                 xml = reader.ReadToEnd();
             }
