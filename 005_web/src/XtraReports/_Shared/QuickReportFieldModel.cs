@@ -65,7 +65,7 @@ namespace DrasaLio.Web
             return id == Guid.Empty ? null : fields.FirstOrDefault(x => x.ID == id);
         }
 
-        private static SQControlTypes GetControlType(Type controlType)
+        internal static SQControlTypes GetControlType(Type controlType)
         {
             if (controlType == typeof(XRBarCode)) return SQControlTypes.BarCode;
             if (controlType == typeof(XRCheckBox)) return SQControlTypes.CheckBox;
@@ -75,7 +75,7 @@ namespace DrasaLio.Web
             return SQControlTypes.Label;
         }
 
-        private static Type GetControlType(SQControlTypes controlType)
+        internal static Type GetControlType(SQControlTypes controlType)
         {
             switch (controlType)
             {

@@ -17,7 +17,7 @@ namespace DrasaLio.Web
         public LabelReportFieldModel(LabelField underlyingmodel, IReportEngine reportengine, DrasaLio.Security.ISecurity security, FieldFormats fieldFormats) : base(underlyingmodel)
         {
             this.ReportFieldCommon = new ReportFieldCommonModel(underlyingmodel, reportengine, security, fieldFormats);
-            this.ControlType = GetControlType(underlyingmodel.ControlType);
+            this.ControlType = QuickReportFieldModel.GetControlType(underlyingmodel.ControlType);
             this.BarcodeShowText = underlyingmodel.BarcodeOptions.ShowText;
             this.BarcodeHeight = underlyingmodel.BarcodeOptions.Size.Height;
             this.BarcodeWidth = underlyingmodel.BarcodeOptions.Size.Width;
@@ -48,7 +48,7 @@ namespace DrasaLio.Web
             this.ReportFieldCommon.SetModelProperties(underlyingmodel, datadictionary);
             base.SetModelProperties(underlyingmodel);
 
-            underlyingmodel.ControlType = GetControlType(this.ControlType);
+            underlyingmodel.ControlType = QuickReportFieldModel.GetControlType(this.ControlType);
             underlyingmodel.BarcodeOptions.ShowText = this.BarcodeShowText;
             underlyingmodel.BarcodeOptions.Size = new SizeF(this.BarcodeWidth, this.BarcodeHeight);
             if (underlyingmodel.BarcodeOptions.Style.GetType().Name != this.BarcodeType.ToString())
@@ -59,35 +59,6 @@ namespace DrasaLio.Web
                     throw new NotSupportedException($"The barcode type {this.BarcodeType} is not available.");
                 }
                 underlyingmodel.BarcodeOptions.Style = (BarCodeGeneratorBase)Activator.CreateInstance(style);
-            }
-        }
-
-        private static SQControlTypes GetControlType(Type controltype)
-        {
-            if (controltype == typeof(XRCheckBox)) return SQControlTypes.CheckBox;
-            if (controltype == typeof(XRBarCode)) return SQControlTypes.BarCode;
-            if (controltype == typeof(XRPictureBox)) return SQControlTypes.PictureBox;
-            if (controltype == typeof(XRRichText)) return SQControlTypes.RichText;
-            if (controltype == typeof(XRZipCode)) return SQControlTypes.ZipCode;
-            return SQControlTypes.Label;
-        }
-
-        private static Type GetControlType(SQControlTypes controltype)
-        {
-            switch (controltype)
-            {
-                case SQControlTypes.CheckBox:
-                    return typeof(XRCheckBox);
-                case SQControlTypes.BarCode:
-                    return typeof(XRBarCode);
-                case SQControlTypes.PictureBox:
-                    return typeof(XRPictureBox);
-                case SQControlTypes.RichText:
-                    return typeof(XRRichText);
-                case SQControlTypes.ZipCode:
-                    return typeof(XRZipCode);
-                default:
-                    return typeof(XRLabel);
             }
         }
 
