@@ -144,6 +144,9 @@ namespace DrasaLio.Tests.Web
 				"/Studio/DatabaseEditor/1", "/Studio/TableEditor/1", "/Studio/FieldEditor/1",
 				"/DatabaseTreeView/HierarchicalDataStructure", "/FileManager/BindingToFileSystem", "/ReportMonitor/Index",
 				"/ManageObjectsGrid/ManageObjects", "/ManageObjectsGrid/ManageReports", "/ManageObjectsGrid/ManageSchedules", "/ManageObjectsGrid/ManageTags",
+				"/Account/ResetPassword?rt=x&user=ADMIN", "/Studio/JoinEditor/1",
+				"/ReportDesigner/Index", "/ReportDesigner/ErrorLoading", "/Dashboards/Designer",
+				"/ReportPreview/PreviewManager", "/ReportPreview/DashboardManager", "/ReportPreview/ExportOptions",
 			};
 			var failed = new List<string>();
 			foreach (var page in pages)
