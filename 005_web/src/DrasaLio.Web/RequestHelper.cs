@@ -25,7 +25,7 @@ namespace DrasaLio.Web
         private static Timer _loginsTimer;
         private static readonly object _timerLock = new object();
 
-        public static ReportLayout Nulllayout { get; set; }
+        public static ReportLayout Nulllayout { get; set; } = new ReportLayout { Name = "NullLayout" };
         public static ILogger Logger { get; set; }
         
         public static void SetManualRequestContext(this IDistributedCache SessionCache, ISecurity security, string username, string userdata, Action? signout)

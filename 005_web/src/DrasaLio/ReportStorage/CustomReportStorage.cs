@@ -130,6 +130,7 @@ namespace DrasaLio.Web
                 MemoryStream ms = new MemoryStream();
                 ReportLayout layout = new ReportLayout();
                 report.SaveLayoutToXml(ms);
+                ms.Position = 0;
                 layout.LoadLayoutFromXml(ms, false);
                 var template = reportEngine.Templates[Guid.Parse(reportID)];
                 if (template != null)

@@ -104,7 +104,7 @@ namespace DrasaLio.Web
             }
             finally
             {
-                this._reportMonitor.CancelRunningReport(id, this.User.Identity.Name);
+                this._reportMonitor.RemoveRunningReport(id, this.User.Identity.Name);
             }
         }
     }

@@ -11,9 +11,9 @@ namespace DrasaLio.Web
     public class CancelReportController : SQBaseApiController
     {
         private readonly IReportEngine _reportengine;
-        private readonly ReportMonitor _reportMonitor;
+        private readonly IReportMonitor _reportMonitor;
 
-        public CancelReportController(IReportEngine reportengine, ReportMonitor reportMonitor)
+        public CancelReportController(IReportEngine reportengine, IReportMonitor reportMonitor)
         {
             _reportengine = reportengine;
             _reportMonitor = reportMonitor;

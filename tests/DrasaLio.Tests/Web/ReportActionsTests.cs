@@ -1,0 +1,185 @@
+using DevExpress.XtraReports.UI;
+using DrasaLio.ConfigurationManager;
+using DrasaLio.Localization;
+using DrasaLio.Mail;
+using DrasaLio.ReportEngine;
+using DrasaLio.Security;
+using DrasaLio.Tests.Mail;
+using DrasaLio.Tests.Reports;
+using DrasaLio.Web;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
+using MimeKit;
+using Xunit;
+
+namespace DrasaLio.Tests.Web
+{
+	/// <summary>
+	/// What a logged in user does with a saved report through the API of the web program: watching and cancelling it
+	/// in the report monitor, locking it for the designer and saving or dropping its layout, filing it in tags,
+	/// exporting it; and testing the e-mail settings. The controllers are made from services registered as Startup
+	/// registers them, and share one session cache as the requests of one user do.
+	/// </summary>
+	public class ReportActionsTests : IDisposable
+	{
+		private readonly ReportTestHost _host = new ReportTestHost();
+		private readonly IDistributedCache _session = new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()));
+		private readonly ServiceProvider _program;
+		private readonly IReport _report;
+
+		public ReportActionsTests()
+		{
+			// the services Startup adds beside AddDrasaLio
+			var services = new ServiceCollection();
+			services.AddLogging();
+			services.AddSignalR();
+			services.AddSingleton<IReportMonitor, ReportMonitor>();
+			services.AddSingleton<IHttpContextAccessor, HttpContextAccessor>();
+			services.AddSingleton(_host.Engine);
+			services.AddSingleton(_host.Security);
+			services.AddSingleton(_host.Services.GetRequiredService<ILocalizer>());
+			services.AddSingleton(_session);
+			_program = services.BuildServiceProvider();
+
+			var report = (QuickReport)_host.Engine.Reports.New(ReportTypes.QuickReport);
+			report.Name = "Customers";
+			report.AddField(_host["Customers.Name"]);
+			_host.Engine.Reports.Add(report);
+			_host.Engine.Reports.SaveReport(report);
+			_report = report;
+		}
+
+		public void Dispose()
+		{
+			_program.Dispose();
+			_host.Dispose();
+		}
+
+		/// <summary>
+		/// The controller as the program makes it, with the request of the logged in user.
+		/// </summary>
+		private T Controller<T>() where T : ControllerBase
+		{
+			return LoggedInRequest.For(ActivatorUtilities.CreateInstance<T>(_program), _session, _host.Services);
+		}
+
+		private static byte[] Read(IActionResult result)
+		{
+			var file = Assert.IsType<FileStreamResult>(result);
+			using var bytes = new MemoryStream();
+			file.FileStream.CopyTo(bytes);
+			return bytes.ToArray();
+		}
+
+		[Fact]
+		public void ARunningReportShowsInTheMonitorAndCancelStopsIt()
+		{
+			var monitor = _program.GetRequiredService<IReportMonitor>();
+			var token = new CancellationTokenSource();
+			monitor.AddRunningReport(_report.ID, LoggedInRequest.UserName, _report.Name, token);
+
+			var running = Assert.Single(ActivatorUtilities.CreateInstance<ReportMonitorHub>(_program).GetRunningReports());
+			Assert.Equal((_report.ID, "Customers", LoggedInRequest.UserName, false), (running.ReportID, running.Name, running.User, running.Cancelled));
+
+			var cancel = Controller<CancelReportController>();
+			// the report the user opened is the current one of the session
+			_session.StoreReportForContext(cancel.User.Identity, _report);
+			_session.SetContextPropertyValue(cancel.User.Identity, _report.ID, ContextPropertyTypes.CurrentReport);
+			Assert.IsType<CreatedAtActionResult>(cancel.Post());
+			Assert.True(token.IsCancellationRequested);
+			Assert.True(running.Cancelled);
+		}
+
+		[Fact]
+		public void TheDesignerLocksTheReportAndItsLayoutIsSavedAndDropped()
+		{
+			Assert.IsType<OkObjectResult>(Controller<StartEditReportController>().Get(_report.ID));
+			// a second designer is refused while the lock holds, and is let in once the first one cancels
+			Assert.IsType<BadRequestResult>(Controller<StartEditReportController>().Get(_report.ID));
+			Assert.IsType<OkResult>(Controller<LockReportController>().Get(_report.ID));
+			Assert.IsType<CreatedAtActionResult>(Controller<CancelEditReportController>().Post(_report.ID));
+			Assert.IsType<OkObjectResult>(Controller<StartEditReportController>().Get(_report.ID));
+
+			// the designer saves its layout into the session, and the delete layout call marks it dropped
+			var user = Controller<LockReportController>();
+			_program.GetRequiredService<IHttpContextAccessor>().HttpContext = user.HttpContext;
+			var storage = ActivatorUtilities.CreateInstance<CustomReportStorage>(_program);
+			storage.SetData(new XtraReport { Name = "Customers layout" }, _report.ID.ToString());
+			ReportLayout Layout() => _session.GetContextPropertyValue<ReportLayout>(_host.Services, user.User.Identity, ContextPropertyTypes.AdvancedLayout, _report.ID.ToString());
+			Assert.Equal("Customers layout", Layout().Name);
+
+			Assert.IsType<CreatedAtActionResult>(Controller<DeleteLayoutController>().Post(_report.ID));
+			Assert.Equal(RequestHelper.Nulllayout.Name, Layout().Name);
+		}
+
+		[Fact]
+		public void ATagIsMadeRenamedFilledAndDeleted()
+		{
+			string id = Guid.NewGuid().ToString();
+			Assert.IsType<CreatedAtActionResult>(Controller<TagsController>().Post(new TagModel { ID = id, Name = "Sales" }));
+			Assert.IsType<CreatedAtActionResult>(Controller<TagsController>().Post(new TagModel { ID = id, Name = "Sales 2025" }));
+			Assert.Equal("Sales 2025", Controller<TagsController>().Get(Guid.Parse(id)).Value.Name);
+
+			// the report moves into the tag as the report editors file it, on its save
+			_report.Tags.Add(_host.Engine.Tags[Guid.Parse(id)]);
+			_host.Engine.Reports.SaveReport(_report);
+			Assert.Equal(new[] { _report.ID }, Controller<TagHeadersController>().Get().Single(x => x.ID == id).ReportsInThisTag);
+			Assert.Equal(new[] { "Customers" }, Controller<TagTreeController>().Get().Single(x => x.ID == id).ReportObjectsForThisTag.Select(x => x.Name));
+			Assert.Equal(new[] { "Customers" }, Controller<TagsController>().Get().Single(x => x.ID == id).ContainingReports);
+
+			Assert.IsType<CreatedAtActionResult>(Controller<DeleteTagController>().Post(Guid.Parse(id)));
+			Assert.IsType<NotFoundResult>(Controller<TagsController>().Get(Guid.Parse(id)).Result);
+			Assert.IsType<NotFoundResult>(Controller<DeleteTagController>().Post(Guid.Parse(id)));
+		}
+
+		[Fact]
+		public async Task ASavedReportExportsDirectlyToPdfAndXlsx()
+		{
+			var options = Controller<ReportExportOptionsController>().Get(_report.ID).Value;
+			Assert.Equal((_report.ID.ToString(), "Customers"), (options.ReportID, options.ReportName));
+
+			async Task<byte[]> Export(string type)
+			{
+				var export = Controller<DirectExportController>();
+				options.Type = type;
+				export.HttpContext.RequestServices.GetRequiredService<IDistributedCache>().SetContextPropertyValue(export.User.Identity, options, ContextPropertyTypes.ExportOptions);
+				return Read(await export.Get(_report.ID));
+			}
+
+			Assert.Equal(new[] { "Alfreds", "Bottom-Dollar", "Chop-suey" }, ReportTestHost.ReadXlsx(await Export("XLSX")).Where(x => x != "Name"));
+			Assert.Equal(new[] { "Alfreds", "Bottom-Dollar", "Chop-suey" }, ReportTestHost.ReadPdf(await Export("PDF")).Where(x => x != "Name"));
+			// the export has ended: it no longer shows as running
+			Assert.Empty(_program.GetRequiredService<IReportMonitor>().GetRunningReports());
+		}
+
+		[Fact]
+		public void TheQRImageIsAPng()
+		{
+			var image = Assert.IsType<FileContentResult>(Controller<QRImageController>().Get("JBSWY3DPEHPK3PXP"));
+			Assert.Equal("image/png", image.ContentType);
+			Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, image.FileContents.Take(4));
+		}
+
+		[Fact]
+		public void TestEmailSettingsSendATestMessageWithTheGivenOrTheStoredPassword()
+		{
+			using var smtp = new SmtpTestServer();
+			_host.Services.GetRequiredService<IUserSettingsCollection>()[LoggedInRequest.UserName].Email.Password = "stored";
+			var settings = new EmailSettingsModel { Address = "reports@example.com", Name = "Reports", ServerAddress = "127.0.0.1", Port = smtp.Port, TransportType = MailTransportType.SMTP, UserName = "reports", PasswordStore = "typed" };
+
+			Assert.IsType<CreatedAtActionResult>(Controller<TestEmailSettingsController>().Post(settings));
+			Assert.True(smtp.Received.TryTake(out MimeMessage message, 5000));
+			Assert.Equal("reports@example.com", message.To.Mailboxes.Single().Address);
+			settings.PasswordStore = EmailSettingsModel.PasswordPlaceholder;
+			Assert.IsType<CreatedAtActionResult>(Controller<TestEmailSettingsController>().Post(settings));
+			Assert.Equal(new[] { "reports:typed", "reports:stored" }, smtp.Logins);
+			// no server answers: the call says why
+			settings.Port = 1;
+			Assert.IsType<BadRequestObjectResult>(Controller<TestEmailSettingsController>().Post(settings));
+		}
+	}
+}
