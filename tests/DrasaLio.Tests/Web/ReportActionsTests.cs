@@ -127,12 +127,18 @@ namespace DrasaLio.Tests.Web
 			// the report moves into the tag as the report editors file it, on its save
 			_report.Tags.Add(_host.Engine.Tags[Guid.Parse(id)]);
 			_host.Engine.Reports.SaveReport(_report);
+			string child = Guid.NewGuid().ToString();
+			Assert.IsType<CreatedAtActionResult>(Controller<TagsController>().Post(new TagModel { ID = child, Name = "Europe", ParentTag = id }));
 			Assert.Equal(new[] { _report.ID }, Controller<TagHeadersController>().Get().Single(x => x.ID == id).ReportsInThisTag);
-			Assert.Equal(new[] { "Customers" }, Controller<TagTreeController>().Get().Single(x => x.ID == id).ReportObjectsForThisTag.Select(x => x.Name));
 			Assert.Equal(new[] { "Customers" }, Controller<TagsController>().Get().Single(x => x.ID == id).ContainingReports);
+			var sales = Controller<TagTreeController>().Get().Single(x => x.ID == id);
+			Assert.Equal(("Customers", "Europe"), (sales.ReportObjectsForThisTag.Single().Name, sales.ChildTags.Single().Name));
 
+			// a deleted tag hands its child tags up and lets its reports go
 			Assert.IsType<CreatedAtActionResult>(Controller<DeleteTagController>().Post(Guid.Parse(id)));
 			Assert.IsType<NotFoundResult>(Controller<TagsController>().Get(Guid.Parse(id)).Result);
+			Assert.Contains(Controller<TagTreeController>().Get(), x => x.ID == child);
+			Assert.DoesNotContain(_host.Engine.Reports[_report.ID].Tags, x => x.ID.ToString() == id);
 			Assert.IsType<NotFoundResult>(Controller<DeleteTagController>().Post(Guid.Parse(id)));
 		}
 

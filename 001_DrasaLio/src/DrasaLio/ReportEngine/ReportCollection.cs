@@ -135,6 +135,7 @@ namespace DrasaLio.ReportEngine
             _reportEngine = reportEngine;
             _templates = templates;
             _tags = tags;
+            _tags.Reports = this;
             _security = security;
             _dataDictionary = dataDictionary;
             _localizer = localizer;
