@@ -82,7 +82,8 @@ namespace DrasaLio.Tests.Web
 			var token = new CancellationTokenSource();
 			monitor.AddRunningReport(_report.ID, LoggedInRequest.UserName, _report.Name, token);
 
-			var running = Assert.Single(ActivatorUtilities.CreateInstance<ReportMonitorHub>(_program).GetRunningReports());
+			var hub = ActivatorUtilities.CreateInstance<ReportMonitorHub>(_program);
+			var running = Assert.Single(hub.GetRunningReports());
 			Assert.Equal((_report.ID, "Customers", LoggedInRequest.UserName, false), (running.ReportID, running.Name, running.User, running.Cancelled));
 
 			var cancel = Controller<CancelReportController>();
@@ -92,6 +93,12 @@ namespace DrasaLio.Tests.Web
 			Assert.IsType<CreatedAtActionResult>(cancel.Post());
 			Assert.True(token.IsCancellationRequested);
 			Assert.True(running.Cancelled);
+
+			// an administrator cancels another user's report from the monitor page
+			var other = new CancellationTokenSource();
+			monitor.AddRunningReport(_report.ID, "SALES", _report.Name, other);
+			hub.CancelReport(new RunningReport { ReportID = _report.ID, User = "SALES" });
+			Assert.True(other.IsCancellationRequested);
 		}
 
 		[Fact]
@@ -151,9 +158,11 @@ namespace DrasaLio.Tests.Web
 			async Task<byte[]> Export(string type)
 			{
 				var export = Controller<DirectExportController>();
-				options.Type = type;
+				(options.Type, options.FileNameNoType) = (type, "Our customers");
 				export.HttpContext.RequestServices.GetRequiredService<IDistributedCache>().SetContextPropertyValue(export.User.Identity, options, ContextPropertyTypes.ExportOptions);
-				return Read(await export.Get(_report.ID));
+				var file = Assert.IsType<FileStreamResult>(await export.Get(_report.ID));
+				Assert.Equal("Our customers." + type.ToLowerInvariant(), file.FileDownloadName);
+				return Read(file);
 			}
 
 			Assert.Equal(new[] { "Alfreds", "Bottom-Dollar", "Chop-suey" }, ReportTestHost.ReadXlsx(await Export("XLSX")).Where(x => x != "Name"));
