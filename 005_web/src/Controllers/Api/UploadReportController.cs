@@ -74,7 +74,7 @@ namespace DrasaLio.Web
                 }
                 finally
                 {
-                    _reportMonitor.CancelRunningReport(currentReportID,User.Identity.Name);
+                    _reportMonitor.RemoveRunningReport(currentReportID,User.Identity.Name);
                 }
             }
             return BadRequest(_localizer.LanguageResources["NO_FTPINFO_SPECIFIED"]);

@@ -78,7 +78,7 @@ namespace DrasaLio.Web
                 return BadRequest(_localizer.LanguageResources["EMAIL_ERROR"] + ": " + e.Message);
             }finally
             {
-                this._reportMonitor.CancelRunningReport(currentReportID, this.User.Identity.Name);
+                this._reportMonitor.RemoveRunningReport(currentReportID, this.User.Identity.Name);
             }
         }
     }

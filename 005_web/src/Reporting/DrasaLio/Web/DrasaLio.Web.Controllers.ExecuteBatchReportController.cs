@@ -75,7 +75,7 @@ namespace DrasaLio.Web
             }
             finally
             {
-                _reportMonitor.CancelRunningReport(id, User.Identity.Name);
+                _reportMonitor.RemoveRunningReport(id, User.Identity.Name);
             }
         }
 
