@@ -80,7 +80,15 @@ namespace DrasaLio.Tests.Web
 			};
 			request.Connection.RemoteIpAddress = IPAddress.Loopback;
 			request.Request.QueryString = new QueryString(query);
-			request.Features.Set(Fake.Of<ISessionFeature>(new() { ["get_Session"] = _ => Fake.Of<ISession>(new() { ["get_Id"] = _ => "session2" }) }));
+			var session = Fake.Of<ISession>(new()
+			{
+				["get_Id"] = _ => "session2",
+				["get_IsAvailable"] = _ => true,
+				["Set"] = args => _session[(string)args[0]] = (byte[])args[1],
+				["TryGetValue"] = args => { bool found = _session.TryGetValue((string)args[0], out byte[] value); args[1] = value; return found; },
+				["Remove"] = args => _session.Remove((string)args[0])
+			});
+			request.Features.Set(Fake.Of<ISessionFeature>(new() { ["get_Session"] = _ => session }));
 			account.ControllerContext = new ControllerContext { HttpContext = request };
 			account.TempData = new TempDataDictionary(request, Fake.Of<ITempDataProvider>());
 			account.Url = Fake.Of<IUrlHelper>(new()
@@ -95,6 +103,11 @@ namespace DrasaLio.Tests.Web
 		}
 
 		private string SignedIn { get; set; }
+
+		/// <summary>
+		/// The session of the browser, kept from one request to the next.
+		/// </summary>
+		private readonly Dictionary<string, byte[]> _session = new Dictionary<string, byte[]>();
 
 		private User AddUser(string name, string password, string email = null)
 		{
@@ -171,15 +184,25 @@ namespace DrasaLio.Tests.Web
 			// the address is the user name
 			AssertRedirect(Account().Login(new LoginModel { UserName = "new@example.com", Password = "New-User-Pass-77" }, null), "Home", "Start");
 
-			var again = Assert.IsType<ViewResult>(Account().Register(new RegisterModel { EmailAddress = "new@example.com", Password = "New-User-Pass-77" }));
-			Assert.False(again.ViewData.ModelState.IsValid);
+			// the same address again, in any case, is refused and mails nothing
+			foreach (string address in new[] { "new@example.com", "NEW@Example.com" })
+			{
+				var again = Assert.IsType<ViewResult>(Account().Register(new RegisterModel { EmailAddress = address, Password = "Other-User-Pass-78" }));
+				Assert.False(again.ViewData.ModelState.IsValid);
+			}
+			Assert.Empty(_smtp.Received);
+			AssertRedirect(Account().Login(new LoginModel { UserName = "new@example.com", Password = "New-User-Pass-77" }, null), "Home", "Start");
 		}
 
 		[Fact]
 		public void AForgottenPasswordIsResetThroughTheMailedLink()
 		{
 			AddUser("JANE", "Jane-Pass-2024", "jane@example.com");
+			// with the mail settings but without resets allowed, no link is mailed
+			MailSettings(usersCanRegister: false, allowPasswordResets: false);
 			Assert.ThrowsAny<Exception>(() => Account().ForgotPassword());
+			Assert.IsType<ViewResult>(Account().ForgotPassword(new ForgotPasswordModel { Username = "JANE" }));
+			Assert.Empty(_smtp.Received);
 
 			MailSettings(usersCanRegister: false, allowPasswordResets: true);
 			Assert.IsType<ViewResult>(Account().ForgotPassword());
@@ -205,6 +228,8 @@ namespace DrasaLio.Tests.Web
 
 			Assert.IsType<ViewResult>(Account().Login(new LoginModel { UserName = "JANE", Password = "Jane-Pass-2024" }, null));
 			AssertRedirect(Account().Login(new LoginModel { UserName = "JANE", Password = "Jane-New-Pass-99" }, null), "Home", "Start");
+			// the link serves once
+			Assert.IsType<ViewResult>(Account().ResetPassword(new ResetPasswordModel { User = query["user"], ReturnToken = query["rt"], Password = "Jane-Third-Pass-7", ConfirmPassword = "Jane-Third-Pass-7" }));
 		}
 
 		[Fact]
@@ -232,6 +257,9 @@ namespace DrasaLio.Tests.Web
 			Assert.True(Assert.IsType<TwoFactorAuthModel>(Assert.IsType<OkObjectResult>(api.Get()).Value).Enabled);
 
 			// the password alone leads to the code step, not in
+			// the code alone, without the password step, does not log in
+			AssertRedirect(Account().MFA(new MFAModel { User = "ADMIN", TwoFactorAuthToken = code }), null, "Login");
+			Assert.Null(SignedIn);
 			var step = Assert.IsType<ViewResult>(Account().Login(new LoginModel { UserName = "ADMIN", Password = "admin" }, null));
 			Assert.Equal("MFA", step.ViewName);
 			Assert.Null(SignedIn);

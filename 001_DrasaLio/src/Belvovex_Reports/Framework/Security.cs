@@ -485,6 +485,7 @@ namespace DrasaLio.Security
         {
             string newHashedPassword = HashFunctions.ComputeHash(password, "SHA256");
             _password = HASH_LEAD.ToString() + newHashedPassword;
+            _resettoken = string.Empty;
         }
 
         public void SetHashedPassword(string password)

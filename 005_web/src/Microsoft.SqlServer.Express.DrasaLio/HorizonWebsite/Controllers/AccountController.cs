@@ -12,6 +12,7 @@ using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.AspNetCore.Http.Features;
 using Microsoft.AspNetCore.Mvc;
@@ -276,6 +277,7 @@ namespace DrasaLio.Web
 
                     if (user is not null && !string.IsNullOrEmpty(user.TwoFactorAuthPSK))
                     {
+                        HttpContext.Session.SetString("MFAUser", model.UserName);
                         return MFA(model.UserName);
                     }
 
@@ -564,7 +566,7 @@ namespace DrasaLio.Web
 
             model.Username = model.Username.ToUpper();
 
-            if (ModelState.IsValid)
+            if (ModelState.IsValid && ProjectSettings.AllowPasswordResets)
             {
                 User user = Security.Users[model.Username];
 
@@ -695,7 +697,7 @@ namespace DrasaLio.Web
 
             User user = Security.Users[model.User];
 
-            if (user is not null && TimeSensitivePassCode.GetListOfOTPs(user.TwoFactorAuthPSK).Contains(model.TwoFactorAuthToken))
+            if (user is not null && HttpContext.Session.GetString("MFAUser") == user.Name && TimeSensitivePassCode.GetListOfOTPs(user.TwoFactorAuthPSK).Contains(model.TwoFactorAuthToken))
             {
                 CreateUserAuthCookie(new LoginModel { UserName = model.User }, user.Roles.Select(x => x.Name).ToArray());
                 return RedirectToAction("Start", "Home");
@@ -806,6 +808,7 @@ namespace DrasaLio.Web
             User user = Security.Users[lm.UserName];
             if (user is not null && !string.IsNullOrEmpty(user.TwoFactorAuthPSK))
             {
+                HttpContext.Session.SetString("MFAUser", user.Name);
                 return MFA(user.Name);
             }
 
