@@ -43,6 +43,8 @@ namespace DrasaLio.Tests.Web
 		private readonly string _folder;
 		private WebApiHost _host;
 		private readonly SmtpTestServer _smtp = new SmtpTestServer();
+		// the routes of the program, for the way back to the login page
+		private readonly ServiceProvider _routing = new ServiceCollection().AddLogging().AddRouting().BuildServiceProvider();
 
 		public AccountTests()
 		{
@@ -56,6 +58,7 @@ namespace DrasaLio.Tests.Web
 		{
 			_host.Dispose();
 			_smtp.Dispose();
+			_routing.Dispose();
 			try { Directory.Delete(_folder, true); } catch (IOException) { }
 		}
 
@@ -66,8 +69,6 @@ namespace DrasaLio.Tests.Web
 		{
 			var account = _host.Controller<AccountController>();
 			var program = _host.Get<IServiceProvider>();
-			// the routes of the program, for the way back to the login page
-			var routing = new ServiceCollection().AddLogging().AddRouting().BuildServiceProvider();
 			var authentication = Fake.Of<IAuthenticationService>(new()
 			{
 				["SignInAsync"] = args => { SignedIn = ((ClaimsPrincipal)args[2]).Identity.Name; return Task.CompletedTask; },
@@ -75,7 +76,7 @@ namespace DrasaLio.Tests.Web
 			});
 			var request = new DefaultHttpContext
 			{
-				RequestServices = Fake.Of<IServiceProvider>(new() { ["GetService"] = args => (Type)args[0] == typeof(IAuthenticationService) ? authentication : program.GetService((Type)args[0]) ?? routing.GetService((Type)args[0]) }),
+				RequestServices = Fake.Of<IServiceProvider>(new() { ["GetService"] = args => (Type)args[0] == typeof(IAuthenticationService) ? authentication : program.GetService((Type)args[0]) ?? _routing.GetService((Type)args[0]) }),
 				User = new ClaimsPrincipal(new ClaimsIdentity())
 			};
 			request.Connection.RemoteIpAddress = IPAddress.Loopback;
