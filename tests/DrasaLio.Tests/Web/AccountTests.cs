@@ -257,10 +257,10 @@ namespace DrasaLio.Tests.Web
 			Assert.IsType<CreatedAtActionResult>(api.Post(new TwoFactorAuthModel { Psk = offered.Psk, Otp = code, Enabled = true }));
 			Assert.True(Assert.IsType<TwoFactorAuthModel>(Assert.IsType<OkObjectResult>(api.Get()).Value).Enabled);
 
-			// the password alone leads to the code step, not in
 			// the code alone, without the password step, does not log in
 			AssertRedirect(Account().MFA(new MFAModel { User = "ADMIN", TwoFactorAuthToken = code }), null, "Login");
 			Assert.Null(SignedIn);
+			// the password alone leads to the code step, not in
 			var step = Assert.IsType<ViewResult>(Account().Login(new LoginModel { UserName = "ADMIN", Password = "admin" }, null));
 			Assert.Equal("MFA", step.ViewName);
 			Assert.Null(SignedIn);
