@@ -14,6 +14,10 @@ namespace DrasaLio.EFModels
         public static ProjectInstance ImportProject(string appSettingsFile, string projectFile, DrasaLioContext context, IDbContextFactory<DrasaLioAppContext> appContextFactory)
         {
             // the project settings become a project of the project database
+            if (!File.Exists(projectFile))
+            {
+                throw new FileNotFoundException("The project file was not found.", projectFile);
+            }
             ProjectSettings settings = new ProjectSettings(projectFile);
             ProjectInstance project = ProjectInstance.FromOldSettings(new ServiceCollection().BuildServiceProvider(), settings);
             project.EndUserHelpURL = settings.EndUserHelpURL;

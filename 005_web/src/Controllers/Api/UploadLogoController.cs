@@ -82,7 +82,7 @@ namespace DrasaLio.Web
             _logger.Info("Starting logo upload");
             //put the logos directly in the data direcotry
 
-            string targetDirectory = AppSettings.ApplicationDataDirectory + "\\Logos";
+            string targetDirectory = Path.Combine(AppSettings.ApplicationDataDirectory, "Logos");
             if (!System.IO.Directory.Exists(targetDirectory))
             {
                 System.IO.Directory.CreateDirectory(targetDirectory);
