@@ -179,10 +179,10 @@ namespace DrasaLio.Tests.Web
 		public void DataSourceIsSwitchedForTheUser()
 		{
 			Execute(Path.Combine(_folder, "northwind.db"), "CREATE TABLE Customers (Name TEXT)");
-			var database = _host.AddField("Customers", "Name", typeof(string)).Table.Database;
+			_host.AddField("Customers", "Name", typeof(string));
 			var connections = _host.Get<IConnectionManager>();
 			var second = connections.DataSources.New("Second");
-			second[database] = connections.DataSources.CurrentDatasource[database];
+			second.AddConnection("Northwind", ConnectionSource.SQLite).ConnectionString = "Data Source=" + Path.Combine(_folder, "northwind.db");
 			connections.DataSources.SaveDataSource(second);
 			var switcher = Request(new CurrentDatasourceController(_host.Get<ISecurity>(), Hub(), connections, _host.Get<IPluginRepository>(), NullLogger<CurrentDatasourceController>.Instance));
 
