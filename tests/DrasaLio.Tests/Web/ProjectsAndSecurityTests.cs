@@ -2,6 +2,7 @@ using System.Data.SQLite;
 using DrasaLio.ConfigurationManager;
 using DrasaLio.ConnectionManagement;
 using DrasaLio.EFModels;
+using DrasaLio.Library;
 using DrasaLio.Plugins;
 using DrasaLio.Security;
 using DrasaLio.Tests.Reports;
@@ -9,6 +10,7 @@ using DrasaLio.Web;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.ModelBinding.Validation;
 using Microsoft.AspNetCore.Mvc.ViewFeatures;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.EntityFrameworkCore;
@@ -138,11 +140,13 @@ namespace DrasaLio.Tests.Web
 			var posted = new RoleModel { ID = Guid.NewGuid(), Name = "Clerks", DatagroupsInRole = new(), DatasourcesInRole = new(), UserResourceAccess = new() { new UserResourceModel { Name = SecurityResources.SchedulerResourceName, Access = false } } };
 			Assert.IsType<CreatedAtActionResult>(roles.Post(posted));
 			Role role = security.Roles.Single(x => x.Name == "Clerks");
-			Assert.False(SecurityResources.RoleHasAccess(SecurityResources.SchedulerResourceName, role.ID, security, AccessRights.Enabled));
+			_host.Controller<UsersController>().Post(new UserModel { Name = "CLERK", Password = "Clerk#2025", Active = true, Roles = new List<Guid> { role.ID }, Tenants = new List<Guid>() });
+			Assert.False(ClerkHasAccess(SecurityResources.SchedulerResourceName));
 
 			posted.UserResourceAccess[0].Access = true;
 			Assert.IsType<CreatedAtActionResult>(_host.Controller<RolesController>().Post(posted));
-			Assert.True(SecurityResources.RoleHasAccess(SecurityResources.SchedulerResourceName, role.ID, security, AccessRights.Disabled));
+			Assert.True(ClerkHasAccess(SecurityResources.SchedulerResourceName));
+			Assert.True(_host.Controller<RolesController>().Get(role.ID).Value.CurrentUserCanEdit);
 
 			Assert.IsType<CreatedAtActionResult>(_host.Controller<DeleteRoleController>().Post(role.ID));
 			Assert.IsType<NotFoundResult>(_host.Controller<RolesController>().Get(role.ID).Result);
@@ -169,6 +173,26 @@ namespace DrasaLio.Tests.Web
 
 			Assert.IsType<CreatedAtActionResult>(_host.Controller<DeleteTenantController>().Post(id));
 			Assert.IsType<NotFoundResult>(_host.Controller<TenantsController>().Get(id).Result);
+		}
+
+		[Fact]
+		public async Task ProjectResourceIsAddedChangedAndRemoved()
+		{
+			using var db = _host.Get<IDbContextFactory<DrasaLioContext>>().CreateDbContext();
+			var resources = Request(new UserResourcesController(db, _host.Get<IDistributedCache>()));
+			// the grid's values pass the MVC validation of the program
+			resources.ObjectValidator = Fake.Of<IObjectModelValidator>();
+
+			Assert.IsType<JsonResult>(await resources.Post("{\"Name\":\"Export\",\"DefaultAccess\":false}"));
+			var resource = db.UserResources.AsNoTracking().Single(x => x.Name == "Export");
+			Assert.Equal((AccessRights.Denyed, 1), (resource.Rights, resource.ProjectId));
+
+			Assert.IsType<OkResult>(await resources.Put(resource.Id, "{\"DefaultAccess\":true}"));
+			Assert.Equal(AccessRights.Allowed, db.UserResources.AsNoTracking().Single(x => x.Name == "Export").Rights);
+			Assert.IsType<ObjectResult>(await resources.Put(resource.Id + 1, "{}"));
+
+			await resources.Delete(resource.Id);
+			Assert.DoesNotContain(db.UserResources.AsNoTracking(), x => x.Name == "Export");
 		}
 
 		#endregion
@@ -208,6 +232,17 @@ namespace DrasaLio.Tests.Web
 			// the pages keep their messages in the temp data, as MVC gives it
 			controller.TempData = new TempDataDictionary(controller.HttpContext, Fake.Of<ITempDataProvider>());
 			return db;
+		}
+
+		/// <summary>
+		/// The access of a request of the clerk to the resource
+		/// </summary>
+		private bool ClerkHasAccess(string resource)
+		{
+			ContextHelper.SetContextValue(ContextHelper.CurrentUser, "CLERK");
+			bool access = SecurityResources.CurrentUserHasAccess(resource, _host.Get<ISecurity>(), AccessRights.Enabled);
+			ContextHelper.SetContextValue(ContextHelper.CurrentUser, LoggedInRequest.UserName);
+			return access;
 		}
 
 		private T Request<T>(T controller) where T : ControllerBase
