@@ -128,6 +128,8 @@ namespace DrasaLio.Tests.Web
 			Assert.IsType<CreatedAtActionResult>(_host.Controller<LogoutUserController>().Post(model));
 			Assert.DoesNotContain("CLERK", _host.Get<ISecurity>().GetLoggedInUsers());
 
+			// the logged in administrator cannot remove himself
+			Assert.IsType<BadRequestObjectResult>(_host.Controller<DeleteUserController>().Post(_host.Get<ISecurity>().Users.Single(x => x.Name == LoggedInRequest.UserName).ID));
 			Assert.IsType<CreatedAtActionResult>(_host.Controller<DeleteUserController>().Post(user.ID));
 			Assert.IsType<NotFoundResult>(_host.Controller<UsersController>().Get(user.ID).Result);
 		}
@@ -148,6 +150,7 @@ namespace DrasaLio.Tests.Web
 			Assert.True(ClerkHasAccess(SecurityResources.SchedulerResourceName));
 			Assert.True(_host.Controller<RolesController>().Get(role.ID).Value.CurrentUserCanEdit);
 
+			Assert.IsType<BadRequestResult>(_host.Controller<DeleteRoleController>().Post(security.EveryoneRole.ID));
 			Assert.IsType<CreatedAtActionResult>(_host.Controller<DeleteRoleController>().Post(role.ID));
 			Assert.IsType<NotFoundResult>(_host.Controller<RolesController>().Get(role.ID).Result);
 		}
