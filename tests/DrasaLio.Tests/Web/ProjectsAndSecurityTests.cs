@@ -164,6 +164,8 @@ namespace DrasaLio.Tests.Web
 			Assert.IsType<ForbidResult>(tenants.Post(new TenantModel { ID = Guid.Empty, Name = "None" }));
 			Assert.IsType<CreatedAtActionResult>(_host.Controller<TenantsController>().Post(new TenantModel { ID = id, Name = "North East", TenantID = "N1", LicenseLimit = 3 }));
 			Assert.Equal("North East", _host.Controller<TenantsController>().Get(id).Value.Name);
+			// the list ends with the choice of no tenant
+			Assert.Equal(new[] { id, Guid.Empty }, _host.Controller<TenantsController>().Get().Select(x => x.ID).ToArray());
 
 			var upload = _host.Controller<UploadLogoController>();
 			using var png = new MemoryStream();
@@ -172,7 +174,8 @@ namespace DrasaLio.Tests.Web
 			Assert.IsType<CreatedAtActionResult>(await upload.PostFormData());
 			string logo = _host.Get<IApplicationSettings>().LogoPath;
 			Assert.Equal(Path.Combine(_host.Get<IApplicationSettings>().ApplicationDataDirectory, "Logos"), Path.GetDirectoryName(logo));
-			Assert.True(File.Exists(logo));
+			var served = Assert.IsType<FileStreamResult>(_host.Controller<UploadLogoController>().Get(1));
+			Assert.Equal((Path.GetFileName(logo), new FileInfo(logo).Length), (served.FileDownloadName, served.FileStream.Length));
 
 			Assert.IsType<CreatedAtActionResult>(_host.Controller<DeleteTenantController>().Post(id));
 			Assert.IsType<NotFoundResult>(_host.Controller<TenantsController>().Get(id).Result);
