@@ -93,6 +93,12 @@ namespace DrasaLio.Tests.Web
 
 			Assert.IsType<CreatedResult>(await projects.NewProject(refresh));
 			Assert.Contains("Customers.City", db.Fields.AsNoTracking().ToList().Select(x => x.Name.Replace("[", "").Replace("]", "")));
+
+			// a database that cannot be opened is refused and leaves the project as it was
+			using var failed = Projects(out ProjectsController again);
+			var missing = await again.NewProject(new NewProjectModel { ConnectionString = "Provider=System.Data.SQLite;Data Source=" + Path.Combine(_folder, "none", "none.db"), Delimiters = "[]" });
+			Assert.IsType<BadRequestObjectResult>(missing);
+			Assert.Equal(1, failed.Databases.AsNoTracking().Count());
 		}
 
 		[Fact]
