@@ -9,10 +9,8 @@ namespace DrasaLio.Tests.Mail
 	/// <summary>
 	/// A plain SMTP server on 127.0.0.1 (no TLS; AUTH PLAIN takes any user) that keeps every message it receives.
 	/// </summary>
-	public sealed class SmtpTestServer : IDisposable
+	public sealed class SmtpTestServer : LoopbackTestServer
 	{
-		private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
-
 		public BlockingCollection<MimeMessage> Received { get; } = new BlockingCollection<MimeMessage>();
 
 		/// <summary>
@@ -20,32 +18,7 @@ namespace DrasaLio.Tests.Mail
 		/// </summary>
 		public ConcurrentQueue<string> Logins { get; } = new ConcurrentQueue<string>();
 
-		public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
-
-		public SmtpTestServer()
-		{
-			_listener.Start();
-			Task.Run(AcceptAsync);
-		}
-
-		private async Task AcceptAsync()
-		{
-			while (true)
-			{
-				TcpClient client;
-				try
-				{
-					client = await _listener.AcceptTcpClientAsync();
-				}
-				catch (Exception)
-				{
-					return;
-				}
-				_ = Task.Run(() => Converse(client));
-			}
-		}
-
-		private void Converse(TcpClient client)
+		protected override void Converse(TcpClient client)
 		{
 			using (client)
 			using (var stream = client.GetStream())
@@ -94,11 +67,6 @@ namespace DrasaLio.Tests.Mail
 					}
 				}
 			}
-		}
-
-		public void Dispose()
-		{
-			_listener.Stop();
 		}
 	}
 }

@@ -8,38 +8,11 @@ namespace DrasaLio.Tests.Scheduling
 	/// <summary>
 	/// A plain FTP server on 127.0.0.1 (passive mode, any user) that keeps every file stored on it by its path.
 	/// </summary>
-	public sealed class FtpTestServer : IDisposable
+	public sealed class FtpTestServer : Mail.LoopbackTestServer
 	{
-		private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
-
 		public BlockingCollection<KeyValuePair<string, byte[]>> Stored { get; } = new BlockingCollection<KeyValuePair<string, byte[]>>();
 
-		public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
-
-		public FtpTestServer()
-		{
-			_listener.Start();
-			Task.Run(AcceptAsync);
-		}
-
-		private async Task AcceptAsync()
-		{
-			while (true)
-			{
-				TcpClient client;
-				try
-				{
-					client = await _listener.AcceptTcpClientAsync();
-				}
-				catch (Exception)
-				{
-					return;
-				}
-				_ = Task.Run(() => Converse(client));
-			}
-		}
-
-		private void Converse(TcpClient client)
+		protected override void Converse(TcpClient client)
 		{
 			TcpListener passive = null;
 			using (client)
@@ -110,11 +83,6 @@ namespace DrasaLio.Tests.Scheduling
 				}
 			}
 			passive?.Stop();
-		}
-
-		public void Dispose()
-		{
-			_listener.Stop();
 		}
 	}
 }
