@@ -37,12 +37,23 @@ namespace DrasaLio.Tests.DataDictionary
 
 		private IServiceProvider Start()
 		{
+			var provider = Start(_folder);
+			_providers.Add(provider);
+			return provider;
+		}
+
+		/// <summary>
+		/// The services of the EF data dictionary over the project and app databases in the folder, made on first use
+		/// with one project.
+		/// </summary>
+		internal static ServiceProvider Start(string folder)
+		{
 			var services = new ServiceCollection();
 			services.AddLogging();
 			services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["CurrentProject"] = "1" }).Build());
-			services.AddDbContextFactory<DrasaLioContext, DrasaLioContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(_folder, "project.db")));
-			services.AddDbContextFactory<DrasaLioAppContext, DrasaLioAppContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(_folder, "app.db")));
-			services.AddSingleton<IEnvironmentSettings>(new EnvironmentSettings(new[] { Defaults.ApplicationRootParameter + "=" + _folder }));
+			services.AddDbContextFactory<DrasaLioContext, DrasaLioContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(folder, "project.db")));
+			services.AddDbContextFactory<DrasaLioAppContext, DrasaLioAppContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(folder, "app.db")));
+			services.AddSingleton<IEnvironmentSettings>(new EnvironmentSettings(new[] { Defaults.ApplicationRootParameter + "=" + folder }));
 			services.AddSingleton<IApplicationSettings, ApplicationSettings>();
 			services.AddSingleton<IUserContextSettings>(new UserContextSettings());
 			services.AddSingleton<IProjectSettings>(x => new ProjectInstance(x.GetRequiredService<IEnvironmentSettings>(), null, x.GetRequiredService<IDbContextFactory<DrasaLioContext>>(), null));
@@ -66,7 +77,6 @@ namespace DrasaLio.Tests.DataDictionary
 			services.AddSingleton<IStoredProcedureCollection, StoredProcedureCollectionEF>();
 			services.AddSingleton<ITableCollection, TableCollectionEF>();
 			var provider = services.BuildServiceProvider();
-			_providers.Add(provider);
 
 			using (var ctx = provider.GetRequiredService<IDbContextFactory<DrasaLioAppContext>>().CreateDbContext())
 			{

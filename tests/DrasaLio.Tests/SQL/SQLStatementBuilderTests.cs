@@ -40,48 +40,7 @@ namespace DrasaLio.Tests.SQL
 
 		private IServiceProvider Start()
 		{
-			var services = new ServiceCollection();
-			services.AddLogging();
-			services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["CurrentProject"] = "1" }).Build());
-			services.AddDbContextFactory<DrasaLioContext, DrasaLioContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(_folder, "project.db")));
-			services.AddDbContextFactory<DrasaLioAppContext, DrasaLioAppContextFactory>(o => o.UseSqlite("Data Source=" + Path.Combine(_folder, "app.db")));
-			services.AddSingleton<IEnvironmentSettings>(new EnvironmentSettings(new[] { Defaults.ApplicationRootParameter + "=" + _folder }));
-			services.AddSingleton<IApplicationSettings, ApplicationSettings>();
-			services.AddSingleton<IUserContextSettings>(new UserContextSettings());
-			services.AddSingleton<IProjectSettings>(x => new ProjectInstance(x.GetRequiredService<IEnvironmentSettings>(), null, x.GetRequiredService<IDbContextFactory<DrasaLioContext>>(), null));
-			services.AddSingleton<ILocalizer, Localizer>();
-			services.AddSingleton<IPluginRepository>(x => new PluginRepository(x.GetRequiredService<IProjectSettings>(), x.GetRequiredService<IApplicationSettings>(), x.GetRequiredService<ILogger<PluginRepository>>(), null));
-			services.AddSingleton<IContextFactory, ContextFactory>();
-			services.AddSingleton<IEvaluatorFactory<string>, EvaluatorFactory<string>>();
-			services.AddSingleton<ILicenseLockProvider, LicenseFileLocker>();
-			services.AddSingleton<ILicenseManager, LicenseManager>();
-			services.AddSingleton<ITenantCollection, TenantCollection>();
-			services.AddSingleton<IRoleCollection, RoleCollection>();
-			services.AddSingleton<IUserCollection, UserCollection>();
-			services.AddSingleton<ISecurity, DrasaLio.Security.Security>();
-			services.AddSingleton<IDataDictionary, DataDictionaryEF>();
-			services.AddSingleton<IDatabaseCollection, DatabaseCollectionEF>();
-			services.AddSingleton<IDataGroupCollection, DataGroupCollectionEF>();
-			services.AddSingleton<IFieldCollection, FieldCollectionEF>();
-			services.AddSingleton<IJoinCollection, JoinCollectionEF>();
-			services.AddSingleton<IJoinTreeCollection, JoinTreeCollectionEF>();
-			services.AddSingleton<IMetaDataRoleCollection, MetaDataRoleCollectionEF>();
-			services.AddSingleton<IStoredProcedureCollection, StoredProcedureCollectionEF>();
-			services.AddSingleton<ITableCollection, TableCollectionEF>();
-			_provider = services.BuildServiceProvider();
-
-			using (var ctx = _provider.GetRequiredService<IDbContextFactory<DrasaLioAppContext>>().CreateDbContext())
-			{
-				ctx.Database.EnsureCreated();
-			}
-			using (var ctx = _provider.GetRequiredService<IDbContextFactory<DrasaLioContext>>().CreateDbContext())
-			{
-				if (ctx.Database.EnsureCreated())
-				{
-					ctx.Projects.Add(new ProjectInstance { ApplicationName = "Northwind reports" });
-					ctx.SaveChanges();
-				}
-			}
+			_provider = DataDictionary.DataDictionaryEFTests.Start(_folder);
 			return _provider;
 		}
 
