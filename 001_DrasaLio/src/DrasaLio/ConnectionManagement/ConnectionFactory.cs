@@ -88,6 +88,17 @@ namespace DrasaLio.ConnectionManagement
 		}
 
 		/// <summary>
+		/// Refuses a connection to a user who is in none of the roles of this connection
+		/// </summary>
+		protected void CheckCanConnect()
+		{
+			if (!this.CanConnect())
+			{
+				throw new UnauthorizedAccessException("The current user is in none of the roles of this connection.");
+			}
+		}
+
+		/// <summary>
 		/// This method is the base method for handling custom connection string properties. This can be overridden by deriving connection factories, 
 		/// however all the custom properties should still be applied in this base function
 		///  This method allows us to include {ProjectPath} in the connection string - and replaces that string with the directory location of the project

@@ -29,10 +29,7 @@ namespace DrasaLio.ConnectionManagement
 
 		public override IConnection CreateConnection()
 		{
-			if (!this.CanConnect())
-			{
-				throw new UnauthorizedAccessException("The current user is in none of the roles of this connection.");
-			}
+			this.CheckCanConnect();
 			var connection = new SQOleDbConnection(this.ConnectionString, _localizer, _logger, _project, _plugins, _security, this.Datasource, this.CommandTimeout, this.DatabaseAliases);
 			connection.ConnectionTimeout = this.ConnectionTimeout;
 			return connection;
