@@ -198,15 +198,7 @@ namespace DrasaLio.Web
 
             this.ReportCommon.SetModelProperties(underlyingmodel, templates, dataDictionary, permissions, tags, security, config);
 
-            underlyingmodel.LinkedReports.Clear();
-            var linkedreportallfields = underlyingmodel.Fields.Select(x => x as IReportField).ToList();
-
-            foreach(var linkedreport in this.LinkedReports)
-            {
-                LinkedReport liu = new LinkedReport();
-                underlyingmodel.LinkedReports.Add(liu);
-                linkedreport.SetModelProperties(liu, linkedreportallfields);
-            }
+            LinkedReportModel.SetModelProperties(this.LinkedReports, underlyingmodel.LinkedReports, underlyingmodel.Fields.Select(x => x as IReportField).ToList());
 
             underlyingmodel.ChartTypes.Clear();
             underlyingmodel.ChartTypes.AddRange(this.ChartTypes.Where(x => x != "None").Select(y => (ViewType)Enum.Parse(typeof(ViewType), y)).ToList());

@@ -114,14 +114,7 @@ namespace DrasaLio.Web
             AddFields(underlyingmodel.ColumnFields, this.ColumnFields, fields);
             AddFields(underlyingmodel.DataFields, this.DataFields, fields);
 
-            underlyingmodel.LinkedReports.Clear();
-            var linkedreportallfields = underlyingmodel.Fields.Select(x => x as IReportField).ToList();
-            foreach (var linkedreport in this.LinkedReports)
-            {
-                LinkedReport liu = new LinkedReport();
-                underlyingmodel.LinkedReports.Add(liu);
-                linkedreport.SetModelProperties(liu, linkedreportallfields);
-            }
+            LinkedReportModel.SetModelProperties(this.LinkedReports, underlyingmodel.LinkedReports, underlyingmodel.Fields.Select(x => x as IReportField).ToList());
 
             underlyingmodel.TopOptions.Type = this.TopType;
             underlyingmodel.TopOptions.Value = this.TopValue;

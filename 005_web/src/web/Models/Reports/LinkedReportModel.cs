@@ -27,6 +27,20 @@ namespace DrasaLio.Web
         }
 
         /// <summary>
+        /// Writes the models as the linked reports of a report, in place of those it had; fields are the report's fields
+        /// </summary>
+        public static void SetModelProperties(List<LinkedReportModel> models, LinkedReportCollection linkedreports, List<IReportField> fields)
+        {
+            linkedreports.Clear();
+            foreach (var linkedreport in models)
+            {
+                LinkedReport liu = new LinkedReport();
+                linkedreports.Add(liu);
+                linkedreport.SetModelProperties(liu, fields);
+            }
+        }
+
+        /// <summary>
         /// Writes the model into the linked report; the field it hangs on is one of the given fields of the parent report
         /// </summary>
         public void SetModelProperties(LinkedReport underlyingmodel, List<IReportField> fields)
