@@ -18,6 +18,9 @@ namespace DrasaLio.Tests.Web
 	{
 		private readonly Process _process;
 
+		/// <summary>The process of the program (its ID to signal it).</summary>
+		public Process Process => _process;
+
 		public WebProgram()
 		{
 			Root = Path.Combine(Path.GetTempPath(), "DrasaLioWeb" + Guid.NewGuid().ToString("N"));
