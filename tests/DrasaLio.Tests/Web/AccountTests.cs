@@ -271,6 +271,20 @@ namespace DrasaLio.Tests.Web
 		}
 
 		[Fact]
+		public void TwoFactorLogInServesAUserWithALowerCaseName()
+		{
+			User bob = AddUser("bob@shop.example", "Bob-Pass-2024");
+			bob.TwoFactorAuthPSK = DrasaLio.Library.TimeSensitivePassCode.GeneratePresharedKey();
+			Assert.True(_host.Get<ISecurity>().Users.SaveItem(bob));
+
+			var step = Assert.IsType<ViewResult>(Account().Login(new LoginModel { UserName = "bob@shop.example", Password = "Bob-Pass-2024" }, null));
+			Assert.Equal("MFA", step.ViewName);
+			string code = new Totp(Base32Encoding.ToBytes(bob.TwoFactorAuthPSK)).ComputeTotp();
+			AssertRedirect(Account().MFA(new MFAModel { User = ((MFAModel)step.Model).User, TwoFactorAuthToken = code }), "Home", "Start");
+			Assert.Equal("BOB@SHOP.EXAMPLE", SignedIn);
+		}
+
+		[Fact]
 		public void TheUserTokenLogsInFromTheLink()
 		{
 			AddUser("JANE", "Jane-Pass-2024");

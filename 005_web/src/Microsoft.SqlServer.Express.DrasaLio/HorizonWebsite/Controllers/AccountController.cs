@@ -697,7 +697,7 @@ namespace DrasaLio.Web
 
             User user = Security.Users[model.User];
 
-            if (user is not null && HttpContext.Session.GetString("MFAUser") == user.Name && TimeSensitivePassCode.GetListOfOTPs(user.TwoFactorAuthPSK).Contains(model.TwoFactorAuthToken))
+            if (user is not null && string.Equals(HttpContext.Session.GetString("MFAUser"), user.Name, StringComparison.OrdinalIgnoreCase) && TimeSensitivePassCode.GetListOfOTPs(user.TwoFactorAuthPSK).Contains(model.TwoFactorAuthToken))
             {
                 CreateUserAuthCookie(new LoginModel { UserName = model.User }, user.Roles.Select(x => x.Name).ToArray());
                 return RedirectToAction("Start", "Home");
