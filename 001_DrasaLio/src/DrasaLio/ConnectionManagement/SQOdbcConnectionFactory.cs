@@ -101,7 +101,7 @@ namespace DrasaLio.ConnectionManagement
 		private void AddElement(XmlElement parent, string name, string value)
 		{
 			XmlElement xe = parent.OwnerDocument.CreateElement(name);
-			xe.InnerText = StringFunctions.EncryptString(value ?? string.Empty, _project.ProjectID.ToString());
+			xe.InnerText = string.IsNullOrEmpty(value) ? string.Empty : StringFunctions.EncryptString(value, _project.ProjectID.ToString());
 			parent.AppendChild(xe);
 		}
 
