@@ -39,7 +39,7 @@ namespace DrasaLio.Web {
                 return BadRequest();
             }
 
-            Stream archiveContent = SupportFileHelper.CreateSupportZip(currentlog);
+            Stream archiveContent = SupportFileHelper.CreateSupportZip(currentlog, crashlog);
 
             MemoryStream ms = new MemoryStream();
             archiveContent.CopyTo(ms);
