@@ -28,6 +28,7 @@ namespace DrasaLio.Web
                 bool stopSignalled = false;
                 using var sigterm = System.Runtime.InteropServices.PosixSignalRegistration.Create(System.Runtime.InteropServices.PosixSignal.SIGTERM, _ => stopSignalled = true);
                 using var sigint = System.Runtime.InteropServices.PosixSignalRegistration.Create(System.Runtime.InteropServices.PosixSignal.SIGINT, _ => stopSignalled = true);
+                ConfigureNLog();
                 while (!stopSignalled)
                 {
                     CreateHostBuilder(args).Build().RunAsync().GetAwaiter().GetResult();
@@ -42,7 +43,10 @@ namespace DrasaLio.Web
             }
 		}
 
-		public static IHostBuilder CreateHostBuilder(string[] args)
+		/// <summary>
+		/// Sets NLog up, once for all the hosts of the restart loop
+		/// </summary>
+		private static void ConfigureNLog()
 		{
 			//Configure NLog
 			Logger logger = LogManager.Setup()
@@ -104,7 +108,10 @@ namespace DrasaLio.Web
 					logConfig.AddRule(NLog.LogLevel.Info, NLog.LogLevel.Fatal, logfile, "*");
 				})
 				.GetCurrentClassLogger();
+		}
 
+		public static IHostBuilder CreateHostBuilder(string[] args)
+		{
 			ScopeContext.PushProperty("CurrentUser", "SYSTEM");
 
 			return Host.CreateDefaultBuilder(args)

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -130,6 +131,24 @@ namespace DrasaLio.Tests.Web
 
 			client.PostAsync("/Account/LogOff", new FormUrlEncodedContent(new Dictionary<string, string> { ["__RequestVerificationToken"] = WebProgram.FormToken(page) })).Wait();
 			Assert.Equal("/Account/Login", client.GetAsync("/Studio/Index").Result.RequestMessage.RequestUri.AbsolutePath);
+		}
+
+		[Fact]
+		public void AfterTheRestartOfTheSetupEachEventIsLoggedOnceAndWhole()
+		{
+			string log;
+			using (var reader = new StreamReader(new FileStream(Path.Combine(_run.Program.Root, "Logs", "applog.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+				log = reader.ReadToEnd();
+			string output;
+			lock (_run.Program.Log)
+				output = _run.Program.Log.ToString();
+			// the first start and the start after the setup, in the log file and on the console: once each, a line of its own
+			foreach (string written in new[] { log, output })
+			{
+				var starts = written.Split('\n').Where(x => x.Contains("Startup finished")).ToList();
+				Assert.Equal(2, starts.Count);
+				Assert.All(starts, x => Assert.Single(Regex.Matches(x, @"\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}\.\d{4}")));
+			}
 		}
 
 		[Fact]
