@@ -74,11 +74,11 @@ public class ReportExportOptions : IReportExportOptions
 	}
 
 	/// <summary>
-	/// The file name without extension (the web edits it this way).
+	/// The file name, with its folder, without extension (the web edits it this way).
 	/// </summary>
 	public string FileNameNoType
 	{
-		get => string.IsNullOrEmpty(FileName) ? FileName : Path.GetFileNameWithoutExtension(FileName);
+		get => string.IsNullOrEmpty(FileName) ? FileName : Path.ChangeExtension(FileName, null);
 		set => FileName = value;
 	}
 

@@ -191,7 +191,7 @@ namespace DrasaLio.Scheduling
 
         public void RunScheduleByID(Guid id)
         {
-            Quartz.TriggerJob(new JobKey(id.ToString(), ScheduleGroup));
+            Quartz.TriggerJob(new JobKey(id.ToString(), ScheduleGroup)).Wait();
         }
 
         public void HandleRenamedUser(string oldname, string newname)

@@ -21,10 +21,39 @@ namespace DrasaLio.Web
         public ScheduleModel(ISchedule underlyingmodel, List<IReportBase> reportsInSchedule, ISecurity security) : base(underlyingmodel)
         {
             this.ReportTasks = underlyingmodel.ReportTasks.Select(x => new ReportTaskModel(x, reportsInSchedule, security)).ToList();
+
+            IScheduleTrigger trigger = underlyingmodel.Trigger;
+            this.TriggerType = trigger.GetTriggerType();
+            this.TriggerTime = trigger.TriggerTime;
+            this.StartDate = trigger.StartDate;
+            this.EndDate = trigger.EndDate;
+            switch (trigger)
+            {
+                case ScheduleDailyTrigger daily:
+                    this.Interval = daily.Interval;
+                    this.HasRepeat = daily.HasRepeat;
+                    this.RepeatInterval = daily.RepeatInterval;
+                    this.RepeatDuration = daily.RepeatDuration;
+                    break;
+                case ScheduleWeeklyTrigger weekly:
+                    this.Interval = weekly.Interval;
+                    this.DaysOfWeek = weekly.DaysOfWeek;
+                    break;
+                case ScheduleMonthlyTrigger monthly:
+                    this.DayOfMonth = monthly.DayOfMonth;
+                    this.MonthsOfYear = monthly.MonthsOfYear;
+                    this.RunOnLastDayOfMonth = monthly.RunOnLastDayOfMonth;
+                    this.WeekOfMonth = monthly.WeekOfMonth;
+                    this.DaysOfWeek = monthly.DaysOfWeek;
+                    break;
+                case ScheduleCronTrigger cron:
+                    this.CronExpression = cron.CronExpression;
+                    break;
+            }
         }
 
         /// <summary>
-        /// Writes the model into the schedule: its own properties, its user, its data source and its report tasks
+        /// Writes the model into the schedule: its own properties, its user, its data source, its trigger and its report tasks
         /// </summary>
         public void SetModelProperties(ISchedule underlyingmodel, IConnectionManager connectionmanager, ISecurity security)
         {
@@ -39,6 +68,15 @@ namespace DrasaLio.Web
                 underlyingmodel.User = security.CurrentUser?.Name;
             }
             underlyingmodel.Datasource = connectionmanager.GetCurrentDatasourceForUser(underlyingmodel.User, this.Datasource);
+
+            underlyingmodel.Trigger = this.TriggerType switch
+            {
+                ScheduleTriggerType.Daily => new ScheduleDailyTrigger(this.Interval, this.TriggerTime, this.StartDate, this.EndDate, this.HasRepeat, this.RepeatInterval, this.RepeatDuration),
+                ScheduleTriggerType.Weekly => new ScheduleWeeklyTrigger(this.Interval, this.TriggerTime, this.StartDate, this.EndDate, this.DaysOfWeek),
+                ScheduleTriggerType.Monthly => new ScheduleMonthlyTrigger(this.WeekOfMonth, this.DaysOfWeek, this.TriggerTime, this.StartDate, this.EndDate, this.MonthsOfYear),
+                ScheduleTriggerType.MonthlyDayOfMonth => new ScheduleMonthlyTrigger(this.DayOfMonth, this.TriggerTime, this.StartDate, this.EndDate, this.MonthsOfYear, this.RunOnLastDayOfMonth),
+                _ => new ScheduleCronTrigger(this.CronExpression, this.TriggerTime, this.StartDate, this.EndDate)
+            };
 
             underlyingmodel.ReportTasks.Clear();
             foreach (ReportTaskModel taskmodel in this.ReportTasks)
@@ -60,5 +98,39 @@ namespace DrasaLio.Web
         public bool SendBatchEmails { get; set; }
 
         public List<ReportTaskModel> ReportTasks { get; set; }
+
+        /// <summary>
+        /// The kind of the trigger; the settings below are those its kind's trigger is made with
+        /// </summary>
+        public ScheduleTriggerType TriggerType { get; set; }
+
+        public TimeSpan TriggerTime { get; set; }
+
+        public DateTime StartDate { get; set; }
+
+        public DateTime EndDate { get; set; }
+
+        /// <summary>
+        /// Every how many days (daily) or weeks (weekly) the schedule runs
+        /// </summary>
+        public short Interval { get; set; }
+
+        public bool HasRepeat { get; set; }
+
+        public int RepeatInterval { get; set; }
+
+        public int RepeatDuration { get; set; }
+
+        public ScheduleDaysOfWeek DaysOfWeek { get; set; }
+
+        public int DayOfMonth { get; set; }
+
+        public ScheduleMonthsOfYear MonthsOfYear { get; set; }
+
+        public bool RunOnLastDayOfMonth { get; set; }
+
+        public ScheduleWeeksOfMonth WeekOfMonth { get; set; }
+
+        public string CronExpression { get; set; }
     }
 }
