@@ -7,6 +7,10 @@ using DrasaLio.ReportEngine;
 using DrasaLio.Scheduling;
 using DrasaLio.Security;
 using DrasaLio.Tests.Mail;
+using DrasaLio.Tests.Web;
+using DrasaLio.Web;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.DependencyInjection;
 using MimeKit;
 using Xunit;
@@ -140,6 +144,61 @@ namespace DrasaLio.Tests.Scheduling
 				await scheduler.Quartz.Start();
 				AssertReportDelivered();
 
+				scheduler.RunScheduleByID(id);
+				AssertReportDelivered();
+			}
+			finally
+			{
+				_project.StopScheduler();
+			}
+		}
+
+		// the schedules API as the logged-in ADMIN calls it
+		private static SchedulesController SchedulesApi(IServiceProvider services)
+		{
+			return LoggedInRequest.For(ActivatorUtilities.CreateInstance<SchedulesController>(services, Fake.Of<IHubContext<MessageHub>>()), services);
+		}
+
+		[Fact]
+		public void AScheduleKeepsTheTriggerPostedThroughTheApi()
+		{
+			var services = _project.Start();
+			Guid report = CreateReport(services);
+			var posted = new ScheduleModel { Name = "Orders weekly", TriggerType = ScheduleTriggerType.Weekly, Interval = 1, TriggerTime = new TimeSpan(8, 30, 0), StartDate = new DateTime(2026, 12, 1), EndDate = DateTime.MaxValue, DaysOfWeek = ScheduleDaysOfWeek.Monday | ScheduleDaysOfWeek.Friday };
+			posted.ReportTasks.Add(new ReportTaskModel { ReportToRun = report, OutputType = "Email", ExportOptions = { Type = "CSV", FileNameNoType = "Orders", Recipients = { "anna@example.com" } } });
+			try
+			{
+				var id = (Guid)Assert.IsType<CreatedAtActionResult>(SchedulesApi(services).Post(ReportEditorTests.ThroughJson(posted))).Value;
+
+				var back = ReportEditorTests.ThroughJson(SchedulesApi(services).Get(id).Value);
+				Assert.Equal((ScheduleTriggerType.Weekly, (short)1, new TimeSpan(8, 30, 0), ScheduleDaysOfWeek.Monday | ScheduleDaysOfWeek.Friday), (back.TriggerType, back.Interval, back.TriggerTime, back.DaysOfWeek));
+				var header = SchedulesApi(services).Get().Single();
+				Assert.Equal("At 08:30 AM, only on Monday and Friday", header.TriggerText);
+				Assert.Contains(DateTime.Parse(header.NextRun).DayOfWeek, new[] { DayOfWeek.Monday, DayOfWeek.Friday });
+
+				back.TriggerType = ScheduleTriggerType.Cron;
+				back.CronExpression = "0 15 6 ? * TUE";
+				SchedulesApi(services).Post(ReportEditorTests.ThroughJson(back));
+				Assert.Equal("0 15 6 ? * TUE", SchedulesApi(services).Get(id).Value.CronExpression);
+				Assert.Equal("At 06:15 AM, only on Tuesday", SchedulesApi(services).Get().Single().TriggerText);
+			}
+			finally
+			{
+				_project.StopScheduler();
+			}
+		}
+
+		[Fact]
+		public async Task AScheduleReadAndPostedBackWritesItsFileIntoItsFolder()
+		{
+			var services = _project.Start();
+			var scheduler = services.GetRequiredService<IScheduler>();
+			var id = SaveSchedule(services, CreateReport(services), DateTime.Now.AddHours(1)).ID;
+			try
+			{
+				Assert.IsType<CreatedAtActionResult>(SchedulesApi(services).Post(ReportEditorTests.ThroughJson(SchedulesApi(services).Get(id).Value)));
+
+				await scheduler.Quartz.Start();
 				scheduler.RunScheduleByID(id);
 				AssertReportDelivered();
 			}

@@ -46,7 +46,7 @@ namespace DrasaLio.Tests.Web
 		}
 
 		// the JSON settings of the program's MVC
-		private static T ThroughJson<T>(T model)
+		internal static T ThroughJson<T>(T model)
 		{
 			var settings = new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore };
 			settings.Converters.Add(new Newtonsoft.Json.Converters.StringEnumConverter());
