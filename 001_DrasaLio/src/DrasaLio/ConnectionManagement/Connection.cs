@@ -564,6 +564,19 @@ namespace DrasaLio.ConnectionManagement
                 using (DataSet ds = new DataSet { EnforceConstraints = false })
                 {
                     ds.Tables.Add(dt);
+                    if (rd is System.Data.SQLite.SQLiteDataReader)
+                    {
+                        //SQLite types a computed column (e.g. a sum) from its first row, so a whole number there would cut the fractions of the rows after it:
+                        //such a column of numbers is read as SQLite's REAL
+                        foreach (DataRow row in rd.GetSchemaTable().Rows)
+                        {
+                            string columnName = Convert.ToString(row["ColumnName"]);
+                            if (!dt.Columns.Contains(columnName))
+                            {
+                                dt.Columns.Add(columnName, (bool)row["IsExpression"] && (Type)row["DataType"] == typeof(long) ? typeof(double) : (Type)row["DataType"]);
+                            }
+                        }
+                    }
                     dt.Load(rd, LoadOption.OverwriteChanges);
                     //remove all the constraints from the dataset since that causes errors when we load dataroews to rfere
                     dt.Constraints.Clear();
