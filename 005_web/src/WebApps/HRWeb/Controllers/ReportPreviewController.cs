@@ -79,7 +79,7 @@ public class ReportPreviewController : SQBaseController
             RequestHelper.SetRequestContext(this.SessionCache, this.Security, this.User.Identity, () => IdentityHelper.Signout(this));
             this.SetResources();
             ViewBag.DashboardID = id;
-            return View("DashboardManager");
+            return View("DashboardManager", _reportengine.Reports[id] as IDashboard);
         }
         catch (Exception e)
         {
