@@ -268,6 +268,7 @@ namespace DevExpress.XtraReports.UI
 			if (_order.Count == 0 && detail != null && _report is XtraReport && printEmpty)
 			{
 				// a report with no rows still prints its static detail controls once
+				Emit(result, new[] { detail }, reportScope);
 			}
 
 			Emit(result, bands.OfType<ReportFooterBand>(), reportScope);
