@@ -176,9 +176,11 @@ namespace DrasaLio.Web {
                 await HubContext.Clients.All.SendAsync("WarnAuthChanges");
             }
             using (DrasaLioContext db = GetDbContext()) {
+                model._userResources.RemoveAll(x => x.Id == 0);
                 db.Projects.Update(model);
                 await db.SaveChangesAsync();
             }
+            _services.GetService<IProjectSettings>().LoadSettings();
             return Created(model.Id.ToString(), model);
         }
         /// <summary>
@@ -337,6 +339,7 @@ namespace DrasaLio.Web {
                 UpdateModelChangeDate(model);
                 db.Databases.Update(model);
                 await db.SaveChangesAsync();
+                _services.GetService<IDataDictionary>().ReloadDataDictionary();
                 IConnectionManager conns = _services.GetService<IConnectionManager>();
                 conns.ReloadDataSources();
                 return Created(model.UId.ToString(), model);
@@ -429,6 +432,7 @@ namespace DrasaLio.Web {
                     }
                 }
                 await db.SaveChangesAsync();
+                _services.GetService<IDataDictionary>().ReloadDataDictionary();
                 return Created(model.UId.ToString(), model);
             }
         }
@@ -692,6 +696,7 @@ namespace DrasaLio.Web {
                 UpdateModelChangeDate(model);
                 db.Fields.Update(model);
                 await db.SaveChangesAsync();
+                _services.GetService<IDataDictionary>().ReloadDataDictionary();
                 return Created(model.UId.ToString(), model);
             }
         }
@@ -813,6 +818,7 @@ namespace DrasaLio.Web {
                 UpdateModelChangeDate(model);
                 db.CalculatedFields.Update(model);
                 await db.SaveChangesAsync();
+                _services.GetService<IDataDictionary>().ReloadDataDictionary();
                 return Created(model.UId.ToString(), model);
             }
         }
@@ -940,6 +946,7 @@ namespace DrasaLio.Web {
                 UpdateModelChangeDate(model);
                 db.Joins.Update(model);
                 await db.SaveChangesAsync();
+                _services.GetService<IDataDictionary>().ReloadDataDictionary();
                 return Created(model.UId.ToString(), model);
             }
         }

@@ -28,14 +28,16 @@ namespace DrasaLio.Web
         ILocalizer _localizer { get; set; }
         IEvaluatorFactory<string> _evaluatorFactory { get; set; }
         ISecurity _security { get; set; }
+        IDataDictionary _dataDictionary { get; set; }
 
-        public DataGroupsGridController(DrasaLioContext context, IDistributedCache distributedCache, ILocalizer localizer, IEvaluatorFactory<string> evaluatorFactory, ISecurity security)
+        public DataGroupsGridController(DrasaLioContext context, IDistributedCache distributedCache, ILocalizer localizer, IEvaluatorFactory<string> evaluatorFactory, ISecurity security, IDataDictionary dataDictionary)
 		{
 			_context = context;
 			_context.CurrentProj = int.Parse(distributedCache.GetString("CurrentProject"));
 			_localizer = localizer;
 			_evaluatorFactory = evaluatorFactory;
 			_security = security;
+			_dataDictionary = dataDictionary;
 		}
 
 		[HttpGet]
@@ -70,6 +72,7 @@ namespace DrasaLio.Web
 			await _context.SaveChangesAsync();
 
 			await AddDatagroupToTable(model);
+			_dataDictionary.ReloadDataDictionary();
 
 			return Json(new { result.Entity.UId });
 		}
@@ -91,6 +94,7 @@ namespace DrasaLio.Web
 
 			// Add this dataGroup to the Table
 			await AddDatagroupToTable(model);
+			_dataDictionary.ReloadDataDictionary();
 
 			return Ok();
 		}

@@ -22,10 +22,12 @@ namespace DrasaLio.Web
     public class JoinTreeGridController : Controller
     {
         private readonly DrasaLioContext _context;
+        private readonly IDataDictionary _dataDictionary;
 
-        public JoinTreeGridController(DrasaLioContext context, Microsoft.Extensions.Caching.Distributed.IDistributedCache distributedCache)
+        public JoinTreeGridController(DrasaLioContext context, Microsoft.Extensions.Caching.Distributed.IDistributedCache distributedCache, IDataDictionary dataDictionary)
         {
             _context = context;
+            _dataDictionary = dataDictionary;
             _context.CurrentProj = Int32.Parse(distributedCache.GetString("CurrentProject"));
         }
 
@@ -55,6 +57,7 @@ namespace DrasaLio.Web
             model.Project = _context.Projects.Find(_context.CurrentProj);
             var result = _context.JoinTrees.Add(model);
             await _context.SaveChangesAsync();
+            _dataDictionary.ReloadDataDictionary();
 
             return Json(new { result.Entity.UId });
         }
@@ -70,6 +73,7 @@ namespace DrasaLio.Web
             PopulateModel(model, valuesDict);
 
             await _context.SaveChangesAsync();
+            _dataDictionary.ReloadDataDictionary();
 
             return Ok();
         }

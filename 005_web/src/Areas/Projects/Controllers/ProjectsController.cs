@@ -17,6 +17,7 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using DrasaLio.ConnectionManagement;
+using DrasaLio.DataDictionary;
 using DrasaLio.EFModels;
 using DrasaLio.SchemaDiscovery;
 using DevExtreme.AspNet.Data;
@@ -109,7 +110,8 @@ namespace DrasaLio.Web
         public async Task<IActionResult> DeleteProject(ChangeProjectModel model)
         {
             int projectID = int.Parse(model.SelectedProject);
-            var proj = _db.Projects.Find(projectID);
+            var proj = _db.Projects.Include(x => x._metaDataConnectionSettings).First(x => x.Id == projectID);
+            _db.RemoveRange(proj._metaDataConnectionSettings);
             _db.Projects.Remove(proj);
             await _db.SaveChangesAsync();
             int currentProject = int.Parse(SessionCache.GetString("CurrentProject"));
@@ -194,7 +196,6 @@ namespace DrasaLio.Web
                     newProj.ShortApplicationName = model.ShortName == null ? model.ProjectName : model.ShortName;
                     await _db.Projects.AddAsync(newProj);
                     await _db.SaveChangesAsync();
-                    this.SessionCache.SetString("CurrentProject", newProj.Id.ToString());
                     project = newProj;
                 }
                 else
@@ -244,12 +245,17 @@ namespace DrasaLio.Web
                     return this.BadRequest(discovery.ErrorMessage);
                 }
                 transaction.Commit();
+                if (model.CreateProject)
+                {
+                    this.SessionCache.SetString("CurrentProject", project.Id.ToString());
+                }
                 if (string.IsNullOrEmpty(project.DefaultTable) && _db.Tables.Any())
                 {
                     project.DefaultTable = _db.Tables.First().ID.ToString();
                     _db.Update(project);
                     await _db.SaveChangesAsync();
                 }
+                _services.GetService<IDataDictionary>().ReloadDataDictionary();
                 var cm = _services.GetService<IConnectionManager>();
                 cm.ReloadDataSources();
                 string baseUrl = this.Request.PathBase + "/";
