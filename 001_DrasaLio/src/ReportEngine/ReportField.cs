@@ -120,7 +120,7 @@ public class ReportField : IReportField, IItem
 		}
 	}
 
-	public string EffectiveFormat => UseDefaultFormat && Field != null ? Field.Format : Format;
+	public string EffectiveFormat => UseDefaultFormat && Field != null ? Field.Format ?? string.Empty : Format;
 
 	public Field Field
 	{

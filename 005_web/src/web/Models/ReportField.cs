@@ -40,7 +40,7 @@ namespace DrasaLio.Web
 
             if (underlyingmodel.UseDefaultFormat)
             {
-                Format = underlyingmodel.Field.Format.Replace("{0:", "").Replace("}", "");
+                Format = (underlyingmodel.Field.Format ?? string.Empty).Replace("{0:", "").Replace("}", "");
             }
             else
             {
@@ -50,7 +50,7 @@ namespace DrasaLio.Web
             Name = underlyingmodel.Field.Name;
             Caption = underlyingmodel.Field.DisplayCaption;
             FieldOutputDataType = underlyingmodel.Field.DataType.Name;
-            FieldFormat = underlyingmodel.Field.Format.Replace("{0:", "").Replace("}", "");
+            FieldFormat = (underlyingmodel.Field.Format ?? string.Empty).Replace("{0:", "").Replace("}", "");
             TableDisplayCaption = underlyingmodel.Field.Table.DisplayCaption;
             TableID = underlyingmodel.Field.Table.ID;
         }
