@@ -55,7 +55,7 @@ namespace Microsoft.Extensions.DependencyInjection
 			services.AddSingleton<IContextFactory, ContextFactory>();
 			services.AddSingleton<IConnectionManager, ConnectionManager>();
 			services.AddSingleton<IEvaluatorFactory<string>, EvaluatorFactory<string>>();
-			services.AddSingleton<ILocalizer, Localizer>();
+			services.AddSingleton<ILocalizer>(x => { Localizer localizer = new Localizer(); localizer.AddResourcePath(new ResourcePath(new ResourceFile(Defaults.MainCulture, "DrasaLio.Resources." + Defaults.ResourcePrefix + ".resx", ResourceFileSource.Stream))); return localizer; });
 			services.AddSingleton<IDataEngineManager, DataEngineManager>();
 			services.AddSingleton<IPluginRepository, PluginRepository>();
 			services.AddSingleton<FieldFormats, FieldFormats>();

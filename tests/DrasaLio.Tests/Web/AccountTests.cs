@@ -171,6 +171,16 @@ namespace DrasaLio.Tests.Web
 		}
 
 		[Fact]
+		public void AWrongPasswordIsAnsweredWithTheEnglishTextNotTheKey()
+		{
+			AddUser("JANE", "Jane-Pass-2024");
+
+			var account = Account();
+			Assert.IsType<ViewResult>(account.Login(new LoginModel { UserName = "jane", Password = "wrong" }, null));
+			Assert.Equal("The user name or password is incorrect.", Assert.Single(account.ModelState[""].Errors).ErrorMessage);
+		}
+
+		[Fact]
 		public void RegisteringNeedsTheSettingAndMailsTheNewUser()
 		{
 			Assert.IsType<ForbidResult>(Account().Register());
