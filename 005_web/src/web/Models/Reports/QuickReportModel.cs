@@ -58,8 +58,6 @@ namespace DrasaLio.Web
 
             this.ReportCommon.SetModelProperties(underlyingmodel, templates, dataDictionary, permissions, tags, security, config);
 
-            LinkedReportModel.SetModelProperties(this.LinkedReports, underlyingmodel.LinkedReports, underlyingmodel.Fields.Select(x => x as IReportField).ToList());
-
             var existingfields = underlyingmodel.Fields.ToList();
 
             underlyingmodel.Fields.Clear();
@@ -86,6 +84,8 @@ namespace DrasaLio.Web
             {
                 field.Key.SetFieldReferences(field.Value, underlyingmodel.Fields);
             }
+
+            LinkedReportModel.SetModelProperties(this.LinkedReports, underlyingmodel.LinkedReports, underlyingmodel.Fields.Select(x => x as IReportField).ToList());
 
             if (this.GroupSorting != null && this.GroupSorting.Field != Guid.Empty)
             {
