@@ -43,8 +43,8 @@ public interface ILinkedReport
 	/// Sets the field to filter the linked report on.
 	/// </summary>
 	/// <param name="fieldID">The filter ID.</param>
-	/// <param name="parentReportID">The ID of the report containing the field.</param>
-	void SetFieldID(Guid fieldID, Guid parentReportID);
+	/// <param name="parentReport">The report containing the field.</param>
+	void SetFieldID(Guid fieldID, IReport parentReport);
 
 	/// <summary>
 	/// Adds a field to the 'Parameters' collection using the default condition ID (the location of the filter matching the field). If the field doesn't have a default filter, use AddLinkedReportParameter(Guid, Guid, Guid, LinkedReportParameterTypes)

@@ -15,7 +15,7 @@ public class LinkedReport : ILinkedReport
 	private Report _report;
 	private IReportField _field;
 	private Guid _fieldID;
-	private Guid _parentReportID;
+	private IReport _parentReport;
 
 	public LinkedReport()
 	{
@@ -33,9 +33,9 @@ public class LinkedReport : ILinkedReport
 	{
 		get
 		{
-			if (_field == null && _fieldID != Guid.Empty && _reports != null)
+			if (_field == null && _fieldID != Guid.Empty)
 			{
-				_field = (_reports[_parentReportID] as IReport)?.GetField(_fieldID);
+				_field = _parentReport?.GetField(_fieldID);
 			}
 			return _field;
 		}
@@ -84,10 +84,10 @@ public class LinkedReport : ILinkedReport
 		_report = null;
 	}
 
-	public void SetFieldID(Guid fieldID, Guid parentReportID)
+	public void SetFieldID(Guid fieldID, IReport parentReport)
 	{
 		_fieldID = fieldID;
-		_parentReportID = parentReportID;
+		_parentReport = parentReport;
 		_field = null;
 	}
 

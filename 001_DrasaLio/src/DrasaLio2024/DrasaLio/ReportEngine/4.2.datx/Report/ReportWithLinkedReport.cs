@@ -124,7 +124,7 @@ namespace DrasaLio.ReportEngine
                 string fieldID = n.SelectSingleNode("field").InnerText;
                 if (!string.IsNullOrWhiteSpace(fieldID))
                 {
-                    current.SetFieldID(System.Guid.Parse(fieldID), ID);
+                    current.SetFieldID(System.Guid.Parse(fieldID), this);
                 }
                 XmlNode n2 = n.SelectSingleNode("showinfooter");
                 if (n2 != null)
