@@ -163,7 +163,8 @@ namespace DrasaLio.ReportEngine
 
         public void ExecuteLinkAction(object value, IReport report, string linkPluginID)
         {
-            var plugin = _plugins.LinkActions.Instances.FirstOrDefault(x => string.Equals(x.Metadata.Guid, linkPluginID, StringComparison.OrdinalIgnoreCase));
+            var pluginID = Guid.Parse(linkPluginID);
+            var plugin = _plugins.LinkActions.Instances.FirstOrDefault(x => Guid.TryParse(x.Metadata.Guid, out Guid guid) && guid == pluginID);
             if (plugin == null)
             {
                 _logger.ErrorFormat("Link action plugin {0} was not found", linkPluginID);

@@ -5,6 +5,9 @@ using DrasaLio.Library;
 using DrasaLio.Plugins;
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;
+using DrasaLio.Tests.Web;
+using DrasaLio.Web;
+using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;
 using MySqlConnector;
 using Xunit;
@@ -81,11 +84,14 @@ namespace DrasaLio.Tests.Plugins
 			Assert.Equal("My new table", added.Caption);
 			Assert.Equal("Order Entry", added.DataGroups.Single().Name);
 
-			// a link in a report calls the link action plug-in with the clicked value
+			// a link in a report calls the link action plug-in with the clicked value, through the API the link posts to
 			var engine = services.GetRequiredService<IReportEngine>();
 			var report = (IReport)engine.Reports.New(ReportTypes.QuickReport);
 			report.Name = "Orders";
-			engine.ExecuteLinkAction("ALFKI", report, "{47E55B8C-B7C8-4388-8D36-2A6F360E137D}");
+			engine.Reports.Add(report);
+			engine.Reports.SaveReport(report);
+			var clicked = new LinkActionOptions { ParentID = report.ID, PluginID = new Guid("47E55B8C-B7C8-4388-8D36-2A6F360E137D"), Value = "ALFKI" };
+			Assert.IsType<OkResult>(LoggedInRequest.For(new LinkActionController(engine), services).Get(clicked));
 			Assert.Contains("Action link in report Orders was clicked and passed the value ALFKI", _project.Logged);
 		}
 
