@@ -18,15 +18,8 @@ namespace DrasaLio.Tests.Reports
 		public async Task EmbeddedReportRunsForEachCustomerWithThatCustomersOrders()
 		{
 			// the linked report: the orders of one customer, by a filter on the customer's name
-			var orders = (QuickReport)_host.Engine.Reports.New(ReportTypes.QuickReport);
-			orders.Name = "Orders of a customer";
-			orders.AddField(_host["Orders.OrderID"]);
-			orders.AddField(_host["Orders.Amount"]);
-			var customer = new FilterCondition(_host["Customers.Name"], new OperatorEquals());
-			customer.Values.Add("nobody");
-			orders.FilterConditions.Add(customer);
-			_host.Engine.Reports.Add(orders);
-			_host.Engine.Reports.SaveReport(orders);
+			var orders = _host.SaveOrdersOfACustomer();
+			var customer = orders.FilterConditions.Single();
 
 			var customers = (QuickReport)_host.Engine.Reports.New(ReportTypes.QuickReport);
 			customers.Name = "Customers and their orders";

@@ -9,6 +9,7 @@ using DrasaLio.DataDictionary;
 using DrasaLio.DataEngine;
 using DrasaLio.EFModels;
 using DrasaLio.ExpressionEvaluator;
+using DrasaLio.Filtering;
 using DrasaLio.Library;
 using DrasaLio.Licensing;
 using DrasaLio.Localization;
@@ -164,6 +165,23 @@ namespace DrasaLio.Tests.Reports
 			field.Caption = name;
 			Dictionary.Fields.SaveItem(field);
 			return field;
+		}
+
+		/// <summary>
+		/// Saves the report of the orders of one customer, chosen by a filter on the customer's name: the report a customer links to.
+		/// </summary>
+		public QuickReport SaveOrdersOfACustomer()
+		{
+			var orders = (QuickReport)Engine.Reports.New(ReportTypes.QuickReport);
+			orders.Name = "Orders of a customer";
+			orders.AddField(this["Orders.OrderID"]);
+			orders.AddField(this["Orders.Amount"]);
+			var customer = new FilterCondition(this["Customers.Name"], new OperatorEquals());
+			customer.Values.Add("nobody");
+			orders.FilterConditions.Add(customer);
+			Engine.Reports.Add(orders);
+			Engine.Reports.SaveReport(orders);
+			return orders;
 		}
 
 		/// <summary>

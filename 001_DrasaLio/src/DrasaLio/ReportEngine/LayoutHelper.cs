@@ -774,6 +774,9 @@ namespace DrasaLio.ReportEngine
                             {
                                 // use expanded custom field to load the Subreport if the group is not expanded.
                                 var propertyName = lr.Report.ID + "_Expanded";
+                                // the custom field is true in the rows whose linked field holds one of the clicked values
+                                var expanded = report.ExpandedValues.Select(x => "ToStr([" + refField + "]) = '" + x.Replace("'", "''") + "'").ToList();
+                                reportLayout.CalculatedFields.Add(new CalculatedField(reportLayout.DataSource, "") { Name = propertyName, FieldType = FieldType.Boolean, Expression = expanded.Any() ? string.Join(" Or ", expanded) : "False" });
                                 var expression = "[" + propertyName + "]";
                                 var binding = new ExpressionBinding("BeforePrint", "Visible", expression);
                                 sub.ExpressionBindings.Add(binding);
