@@ -198,8 +198,6 @@ namespace DrasaLio.Web
 
             this.ReportCommon.SetModelProperties(underlyingmodel, templates, dataDictionary, permissions, tags, security, config);
 
-            LinkedReportModel.SetModelProperties(this.LinkedReports, underlyingmodel.LinkedReports, underlyingmodel.Fields.Select(x => x as IReportField).ToList());
-
             underlyingmodel.ChartTypes.Clear();
             underlyingmodel.ChartTypes.AddRange(this.ChartTypes.Where(x => x != "None").Select(y => (ViewType)Enum.Parse(typeof(ViewType), y)).ToList());
 
@@ -241,6 +239,7 @@ namespace DrasaLio.Web
                 }  
             }
 
+            LinkedReportModel.SetModelProperties(this.LinkedReports, underlyingmodel.LinkedReports, underlyingmodel.Fields.Select(x => x as IReportField).ToList());
 
             underlyingmodel.TopOptions.Type = this.TopType;
             underlyingmodel.TopOptions.Value = this.TopValue;
