@@ -384,6 +384,12 @@ public class ReportField : IReportField, IItem
 			{
 				Field = _dataDictionary.Fields[Guid.Parse(fieldID)];
 			}
+			// the fields of an SQL pass-through report are made for the statement's columns, not kept in the data dictionary: the report puts them on its table
+			string fieldName = Get("fieldname");
+			if (Field == null && fieldName != null && fieldName.Contains(".PASSTHROUGHFIELD_"))
+			{
+				Field = new Field(fieldName) { ID = Guid.Parse(fieldID), Caption = fieldName.Split(".PASSTHROUGHFIELD_")[1] };
+			}
 			string tableID = Get("selectedtable");
 			if (!string.IsNullOrEmpty(tableID) && _dataDictionary != null)
 			{

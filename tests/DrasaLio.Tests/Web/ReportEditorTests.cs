@@ -80,6 +80,44 @@ namespace DrasaLio.Tests.Web
 		}
 
 		[Fact]
+		public async Task QuickReportSavedFromTheEditorIsListedAndRunsFromTheList()
+		{
+			QuickReportModel model = Controller<QuickReportController>().Get();
+			model.ReportCommon.Name = "Orders of the customers";
+			model.Fields.Add(new QuickReportFieldModel { ID = Guid.NewGuid(), ReportFieldCommon = { Field = _host["Customers.Name"].ID, Display = true, UseDefaultFont = true, UseDefaultFormat = true } });
+			model.Fields.Add(new QuickReportFieldModel { ID = Guid.NewGuid(), ReportFieldCommon = { Field = _host["Orders.Amount"].ID, Display = true, UseDefaultFont = true, UseDefaultFormat = true } });
+			Assert.IsType<CreatedAtActionResult>(Controller<CurrentQuickReportController>().Post(ThroughJson(model)));
+
+			Assert.IsType<CreatedAtActionResult>(Controller<SaveReportController>().Post(model.ID));
+
+			Assert.Equal("Orders of the customers", Assert.Single(Controller<ReportsController>().Get(), x => x.ID == model.ID).Name);
+			// the list opens the report of the report collection, as POST api/Reports/{id} does for a new session
+			var report = (QuickReport)_host.Engine.Reports[model.ID].Clone();
+			Assert.True(await _host.Engine.RunReportAsync(report), _host.Engine.Error);
+			Assert.Equal(new[] { "Alfreds:300", "Alfreds:50", "Bottom-Dollar:700", "Chop-suey:120", "Chop-suey:90" }, report.ResultSet.Rows.Cast<System.Data.DataRow>().Select(r => r[report.Fields[0].ResultSetFieldName] + ":" + r[report.Fields[1].ResultSetFieldName]).OrderBy(x => x));
+		}
+
+		[Fact]
+		public async Task PassthroughReportWithAParameterIsTheCurrentReportAndRunsWhenSaved()
+		{
+			var options = new SQLPassthruOptions
+			{
+				sql = "SELECT Customers.Name, SUM(Orders.Amount) AS Total FROM Customers JOIN Orders ON Orders.CustomerID = Customers.CustomerID WHERE Orders.Amount > @0 GROUP BY Customers.Name ORDER BY Total DESC",
+				reportType = ReportTypes.QuickReport,
+				Parameters = { new ParameterModel { Name = "minimum", SerializedType = typeof(int).ToString(), Value = "100" } }
+			};
+			var created = Assert.IsType<CreatedAtActionResult>(await Controller<CurrentSQLPassthruController>().Post(options));
+			var id = Guid.Parse((string)created.Value);
+			Assert.Equal(id, Controller<QuickReportController>().Get().ID);
+
+			Assert.IsType<CreatedAtActionResult>(Controller<SaveReportController>().Post(id));
+
+			var report = (QuickReport)_host.Engine.Reports[id].Clone();
+			Assert.True(await _host.Engine.RunReportAsync(report), _host.Engine.Error);
+			Assert.Equal(new[] { "Bottom-Dollar|700", "Alfreds|300", "Chop-suey|120" }, report.ResultSet.Rows.Cast<System.Data.DataRow>().Select(r => r["Name"] + "|" + r["Total"]));
+		}
+
+		[Fact]
 		public void FilterModelsKeepNotConnectionsAndGroupFiltersAndRefuseUnknownOperators()
 		{
 			var report = (QuickReport)_host.Engine.Reports.New(ReportTypes.QuickReport);

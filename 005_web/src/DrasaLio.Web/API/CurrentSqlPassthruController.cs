@@ -31,7 +31,6 @@ public class CurrentSQLPassthruController : SQBaseApiController
     public async Task<IActionResult> Post(SQLPassthruOptions options)
     {
         RequestHelper.SetRequestContext(SessionCache, Security, User.Identity, () => IdentityHelper.Signout(this));
-        RequestHelper.SetContextPropertyValue(SessionCache, User.Identity, "", ContextPropertyTypes.CurrentReport, "");
 
         try
         {
@@ -54,7 +53,8 @@ public class CurrentSQLPassthruController : SQBaseApiController
             }
             else
             {
-                RequestHelper.SetContextPropertyValue(SessionCache, User.Identity, rpt, ContextPropertyTypes.CurrentReport, rpt.ID.ToString());
+                RequestHelper.StoreReportForContext(SessionCache, User.Identity, rpt);
+                RequestHelper.SetContextPropertyValue(SessionCache, User.Identity, rpt.ID, ContextPropertyTypes.CurrentReport, "");
                 return CreatedAtAction(nameof(Post), new { id = rpt.ID.ToString() }, rpt.ID.ToString());
             }
         }

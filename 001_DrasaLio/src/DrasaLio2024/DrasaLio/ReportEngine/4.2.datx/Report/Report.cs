@@ -853,6 +853,21 @@ namespace DrasaLio.ReportEngine
             {
                 SQLStatements.Add(new TableSQLStatement(_dataDictionary.Tables) { _tableID = node.GetAttribute("tableid"), SQLStatement = node.InnerText });
             }
+            if (Passthrough && SQLStatements.Count > 0)
+            {
+                // the statement's table and the fields made for its columns and parameters are in no data dictionary: make them again as ReportEngine made them
+                var table = new Table("SQLPassthrough") { Database = _dataDictionary.Databases.OrderBy(x => x.Order).First() };
+                SQLStatements[0].Table = table;
+                foreach (IReportField field in GetFields().Where(x => x.Field.Table == null))
+                {
+                    field.Field.Table = table;
+                }
+                var conditions = _filterConditions.Where(x => x.Field == null).ToList();
+                for (int i = 0; i < conditions.Count && i < Parameters.Count; i++)
+                {
+                    conditions[i].Field = new Field(table.Name + ".PASSTHROUGHPARAMETER_" + Parameters[i].Name) { DataType = Parameters[i].Type, Table = table };
+                }
+            }
 
             _filterSets.Clear();
             foreach (XmlElement setNode in root.SelectNodes("filtersets/filterset"))
