@@ -114,12 +114,12 @@ namespace DrasaLio.ReportEngine
                             _templateLayout = new ReportLayout();
                             string saveData = this.TemplateXml;
                             int start = saveData.IndexOf(TEMPLATE_START);
-                            int trimEnd = saveData.IndexOf(TEMPLATE_END) + TEMPLATE_END.Length + 2;
+                            int trimEnd = saveData.IndexOf(TEMPLATE_END) + TEMPLATE_END.Length;
 
                             if (start != -1 && trimEnd != -1)
                             {
                                 string extractedSaveData = saveData.Substring(start, trimEnd - start);
-                                saveData = saveData.Replace(extractedSaveData, "");
+                                saveData = saveData.Replace(extractedSaveData, "").TrimStart('\r', '\n');
 
                                 MemoryStream memoryStream = new MemoryStream(Encoding.Default.GetBytes(saveData));
                                 ((ReportLayout)_templateLayout).LoadLayoutFromXml(memoryStream, false);
