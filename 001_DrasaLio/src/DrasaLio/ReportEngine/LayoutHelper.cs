@@ -1294,7 +1294,7 @@ namespace DrasaLio.ReportEngine
                         if (table.Rows.Count > 0)
                         {
                             // changed to reflect nulls to match the data functions
-                            var o = table.Compute("sum(" + field.ResultSetFieldName + ")", field.ResultSetFieldName + " IS NOT NULL");
+                            var o = table.Compute("sum([" + field.ResultSetFieldName + "])", "[" + field.ResultSetFieldName + "] IS NOT NULL");
                             if (o != DBNull.Value)
                             {
                                 dec = System.Convert.ToDecimal(o);

@@ -36,7 +36,7 @@ namespace DrasaLio.Web
                 report.SetReferences(_security, Localizer, Plugins, _reportengine.Templates, _reportengine.Reports, _reportengine.Tags, ContextFactory, null, DataDictionary, ProjectSettings, AppSettings, LicenseManager, ReportEngine, UserSettings);
                 report.Title = "Template Sample";
                 var stringfield = _dataDictionary.Fields.First(x => x.DataType == typeof(string));
-                var intfield = _dataDictionary.Fields.First(x => x.DataType == typeof(int));
+                var intfield = _dataDictionary.Fields.First(x => x.DataType == typeof(int) || x.DataType == typeof(long));
                 var stringquickreportfield = new QuickReportField(stringfield);
                 stringquickreportfield.Heading = "Group";
                 stringquickreportfield.Group = 1;
