@@ -23,6 +23,7 @@ namespace DrasaLio.Web
         {
             this.TableID = underlyingmodel.Table?.ID ?? Guid.Empty;
             this.FormulaType = underlyingmodel is GroupingCalculatedField ? FormulaTypes.GroupingFormula : FormulaTypes.Formula;
+            this.DataType = underlyingmodel.DataType?.Name;
             this.FieldList = underlyingmodel.FieldList.Where(x => x != null).Select(x => x.ID).ToList();
             this.GroupingFields = new List<Guid>();
             if (underlyingmodel is GroupingCalculatedField grouping)
@@ -40,6 +41,10 @@ namespace DrasaLio.Web
             CalculatedField field = (CalculatedField)underlyingmodel;
             base.SetModelProperties(field);
             field.UserDefinedFormula = true;
+            if (!string.IsNullOrEmpty(DataType))
+            {
+                field.DataType = Type.GetType("System." + DataType);
+            }
             field.Table = dataDictionary.Tables.Where(x => x.ID == TableID).SingleOrDefault();
 
             field.FieldList.Clear();
@@ -75,6 +80,11 @@ namespace DrasaLio.Web
         public string Expression { get; set; }
 
         public string Format { get; set; }
+
+        /// <summary>
+        /// The name of the data type of the result, one of the available data types of the editor
+        /// </summary>
+        public string DataType { get; set; }
 
         public Guid TableID { get; set; }
 
