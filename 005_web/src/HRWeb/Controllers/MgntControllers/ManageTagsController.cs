@@ -100,7 +100,7 @@ namespace DrasaLio.Web
             }
 
             var item = _reportengine.Tags[key];
-            _reportengine.Tags.DeleteItem(item);
+            _reportengine.Tags.Remove(item);
         }
 
         [HttpGet]
