@@ -1,9 +1,14 @@
 using System.Data;
+using System.Net;
+using System.Net.Http;
 using DrasaLio.ConfigurationManager;
 using DrasaLio.DataEngine;
 using DrasaLio.ExpressionEvaluator;
 using DrasaLio.Plugins;
+using DrasaLio.Tests.Reports;
+using DrasaLio.Tests.Web;
 using Microsoft.Extensions.Logging.Abstractions;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace DrasaLio.Tests.Formulas
@@ -62,6 +67,35 @@ namespace DrasaLio.Tests.Formulas
 			}
 
 			Assert.Equal(new[] { "12209 Berlin OR", "Portland, OR 97219" }, table.Rows.Cast<DataRow>().Select(r => (string)r["Address"]).ToArray());
+		}
+
+		[Fact]
+		public void NumericFormulaOfTheFormulaEditorPreviewsAndSumsInAQuickReport()
+		{
+			using var run = new FirstRun();
+			var client = run.Program.Client;
+			// the program reads the new project's data dictionary when it starts again
+			run.Program.NoRedirectClient.GetAsync("/Home/Reload").Wait();
+			Thread.Sleep(3000);
+			run.Program.WaitUntilAnswering();
+			run.Post("/Account/Login", client.GetStringAsync("/Account/Login").Result, new Dictionary<string, string> { ["UserName"] = "ADMIN", ["Password"] = "admin" });
+			var fields = JArray.Parse(client.GetStringAsync("api/Fields").Result).ToDictionary(x => (string)x["name"]);
+			var formula = new JObject { ["id"] = Guid.NewGuid(), ["name"] = "OrderLines.Total", ["caption"] = "Total", ["expression"] = "OrderLines.Quantity * OrderLines.Price", ["format"] = "",
+				["tableID"] = fields["OrderLines.Price"]["tableID"], ["formulaType"] = "Formula", ["dataType"] = "Decimal" };
+
+			var preview = client.PostAsync("api/FormulaPreview", new StringContent(formula.ToString(), System.Text.Encoding.UTF8, "application/json")).Result;
+			Assert.Equal(HttpStatusCode.OK, preview.StatusCode);
+			Assert.Equal(new[] { 36m, 58.5m, 23.25m }, JArray.Parse(preview.Content.ReadAsStringAsync().Result).Select(x => (decimal)x["total"]));
+			Assert.Equal(HttpStatusCode.Created, client.PostAsync("api/Formulas", new StringContent(formula.ToString(), System.Text.Encoding.UTF8, "application/json")).Result.StatusCode);
+
+			var report = JObject.Parse(client.GetStringAsync("api/QuickReport").Result);
+			report["reportCommon"]["title"] = "Order lines";
+			report["fields"] = new JArray(new JObject { ["id"] = Guid.NewGuid(), ["reportFieldCommon"] = new JObject { ["field"] = fields["OrderLines.Quantity"]["id"], ["display"] = true, ["useDefaultFont"] = true, ["useDefaultFormat"] = true } },
+				new JObject { ["id"] = Guid.NewGuid(), ["reportFieldCommon"] = new JObject { ["field"] = formula["id"], ["summaryType"] = "Sum", ["display"] = true, ["useDefaultFont"] = true, ["useDefaultFormat"] = true } });
+			Assert.Equal(HttpStatusCode.Created, client.PostAsync("api/CurrentQuickReport", new StringContent(report.ToString(), System.Text.Encoding.UTF8, "application/json")).Result.StatusCode);
+			var lines = ReportTestHost.ReadPdf(client.GetByteArrayAsync("api/DirectExport/" + report["id"]).Result);
+			// the title and the column headings (side by side, read as one word) of the shipped template, each line's product and their sum
+			Assert.Equal(new[] { "Order lines", "QuantityTotal", "2 36", "3 58.5", "1 23.25", "117.75" }, lines.Take(6));
 		}
 	}
 }

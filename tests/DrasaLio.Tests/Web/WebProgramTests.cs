@@ -29,7 +29,9 @@ namespace DrasaLio.Tests.Web
 					command.CommandText = "CREATE TABLE Customers (ID INTEGER PRIMARY KEY, Name TEXT, City TEXT);" +
 						"CREATE TABLE Orders (ID INTEGER PRIMARY KEY, CustomerID INTEGER REFERENCES Customers(ID), Amount REAL);" +
 						"INSERT INTO Customers VALUES (1, 'Alfreds', 'Berlin'), (2, 'Bottom-Dollar', 'Tsawassen');" +
-						"INSERT INTO Orders VALUES (1, 1, 10.5), (2, 1, 20), (3, 2, 7.25);";
+						"CREATE TABLE OrderLines (ID INTEGER PRIMARY KEY, OrderID INTEGER REFERENCES Orders(ID), Quantity INTEGER, Price DECIMAL(10,2));" +
+						"INSERT INTO Orders VALUES (1, 1, 10.5), (2, 1, 20), (3, 2, 7.25);" +
+						"INSERT INTO OrderLines VALUES (1, 1, 2, 18), (2, 1, 3, 19.5), (3, 3, 1, 23.25);";
 					command.ExecuteNonQuery();
 				}
 			}
