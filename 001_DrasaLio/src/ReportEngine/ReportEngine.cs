@@ -35,7 +35,10 @@ namespace DrasaLio.ReportEngine
             _dataEngineManager = dataEngineManager;
             SubreportStorage = subreportStorage;
             Templates = new TemplateCollection(contextFactory, environment, appsettings);
-            Tags = new TagCollection(security, localizer, contextFactory);
+            var tags = new TagCollection(security, localizer, contextFactory);
+            tags.LoadCollection();
+            tags.CreateDefaultTags(localizer);
+            Tags = tags;
             // The reports are loaded on first use: loading a report sets references back to this engine.
             _reports = new Lazy<IReportCollection>(() => new ReportCollection(dataDictionary, security, localizer, plugins, Templates, Tags, context, logger,
                 projsettings, appsettings, licenseManager, this, users, contextFactory));
