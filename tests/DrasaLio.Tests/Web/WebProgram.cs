@@ -11,7 +11,7 @@ namespace DrasaLio.Tests.Web
 {
 	/// <summary>
 	/// The web program as a user starts it: the built DrasaLio.Web started on 127.0.0.1 in a new folder of its own
-	/// (its content root, holding only its web root), driven over HTTP with a cookie-keeping client. The port stays
+	/// (its content root, holding only its web root and the templates the program ships), driven over HTTP with a cookie-keeping client. The port stays
 	/// the same when the program restarts itself after setup.
 	/// </summary>
 	public sealed class WebProgram : IDisposable
@@ -25,6 +25,9 @@ namespace DrasaLio.Tests.Web
 		{
 			Root = Path.Combine(Path.GetTempPath(), "DrasaLioWeb" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(Root, "wwwroot"));
+			Directory.CreateDirectory(Path.Combine(Root, "Templates"));
+			foreach (string template in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Templates")))
+				File.Copy(template, Path.Combine(Root, "Templates", Path.GetFileName(template)));
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
 			int port = ((IPEndPoint)listener.LocalEndpoint).Port;

@@ -18,7 +18,7 @@ namespace DrasaLio.ReportEngine
         {
             _contextFactory = contextFactory;
             LoadLegacyTemplates(appSettings.TemplatesDataFolder);
-            string appRoot = env is null ? AppDomain.CurrentDomain.BaseDirectory : env.ApplicationExecutableDirectory;
+            string appRoot = env is null ? AppDomain.CurrentDomain.BaseDirectory : env.ApplicationDirectory;
             ImportUpdatedTemplates(Path.Combine(appRoot, "Templates"));
             LoadTemplates();
             LoadTemplateLayouts();
