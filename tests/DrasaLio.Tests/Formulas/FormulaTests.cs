@@ -74,11 +74,6 @@ namespace DrasaLio.Tests.Formulas
 		{
 			using var run = new FirstRun();
 			var client = run.Program.Client;
-			// the program reads the new project's data dictionary when it starts again
-			run.Program.NoRedirectClient.GetAsync("/Home/Reload").Wait();
-			Thread.Sleep(3000);
-			run.Program.WaitUntilAnswering();
-			run.Post("/Account/Login", client.GetStringAsync("/Account/Login").Result, new Dictionary<string, string> { ["UserName"] = "ADMIN", ["Password"] = "admin" });
 			var fields = JArray.Parse(client.GetStringAsync("api/Fields").Result).ToDictionary(x => (string)x["name"]);
 			var formula = new JObject { ["id"] = Guid.NewGuid(), ["name"] = "OrderLines.Total", ["caption"] = "Total", ["expression"] = "OrderLines.Quantity * OrderLines.Price", ["format"] = "",
 				["tableID"] = fields["OrderLines.Price"]["tableID"], ["formulaType"] = "Formula", ["dataType"] = "Decimal" };
@@ -94,8 +89,8 @@ namespace DrasaLio.Tests.Formulas
 				new JObject { ["id"] = Guid.NewGuid(), ["reportFieldCommon"] = new JObject { ["field"] = formula["id"], ["summaryType"] = "Sum", ["display"] = true, ["useDefaultFont"] = true, ["useDefaultFormat"] = true } });
 			Assert.Equal(HttpStatusCode.Created, client.PostAsync("api/CurrentQuickReport", new StringContent(report.ToString(), System.Text.Encoding.UTF8, "application/json")).Result.StatusCode);
 			var lines = ReportTestHost.ReadPdf(client.GetByteArrayAsync("api/DirectExport/" + report["id"]).Result);
-			// the title and the column headings (side by side, read as one word) of the shipped template, each line's product and their sum
-			Assert.Equal(new[] { "Order lines", "QuantityTotal", "2 36", "3 58.5", "1 23.25", "117.75" }, lines.Take(6));
+			// the title and the column headings (side by side, read as one word) of the shipped template, each line's product and their sum under its caption
+			Assert.Equal(new[] { "Order lines", "QuantityTotal", "2 36", "3 58.5", "1 23.25", "Grand total", "117.75" }, lines.Take(7));
 		}
 	}
 }
