@@ -101,7 +101,7 @@ public enum FileTypes
 	DOCXFullFormat,
 
 	/// <summary>
-	/// One image file per page of the report.
+	/// The pages of the report in one image file, of the image format of the export options.
 	/// </summary>
 	ImageCollection,
 

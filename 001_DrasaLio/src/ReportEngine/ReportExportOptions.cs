@@ -51,14 +51,14 @@ public class ReportExportOptions : IReportExportOptions
 	#region properties
 
 	/// <summary>
-	/// The file name to write: FileName with the timestamp (if AddTimestamp) and the extension of Type.
+	/// The file name to write: FileName with the timestamp (if AddTimestamp) and the extension of Type (of ImageFormat for an image collection).
 	/// </summary>
 	public string ActualFileName
 	{
 		get
 		{
 			string name = string.IsNullOrWhiteSpace(FileName) ? "Report" : FileName;
-			string extension = GetExtension(Type);
+			string extension = Type == FileTypes.ImageCollection ? "." + ImageFormat.ToString().ToLower() : GetExtension(Type);
 			if (!string.IsNullOrEmpty(extension) && string.Equals(Path.GetExtension(name), extension, StringComparison.OrdinalIgnoreCase))
 			{
 				name = name.Substring(0, name.Length - extension.Length);
@@ -161,7 +161,6 @@ public class ReportExportOptions : IReportExportOptions
 			case FileTypes.XML: return ".xml";
 			case FileTypes.DOCX:
 			case FileTypes.DOCXFullFormat: return ".docx";
-			case FileTypes.ImageCollection: return ".zip";
 			default: return "";
 		}
 	}

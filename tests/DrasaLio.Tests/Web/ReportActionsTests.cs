@@ -1,4 +1,5 @@
 using DevExpress.XtraReports.UI;
+using DevExpress.XtraReports.Web.Extensions;
 using DrasaLio.ConfigurationManager;
 using DrasaLio.Localization;
 using DrasaLio.Mail;
@@ -9,6 +10,7 @@ using DrasaLio.Tests.Reports;
 using DrasaLio.Web;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.ViewFeatures;
 using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
@@ -20,7 +22,7 @@ namespace DrasaLio.Tests.Web
 {
 	/// <summary>
 	/// What a logged in user does with a saved report through the API of the web program: watching and cancelling it
-	/// in the report monitor, locking it for the designer and saving or dropping its layout, filing it in tags,
+	/// in the report monitor, locking it for the designer, saving its layout there and previewing or dropping it, filing it in tags,
 	/// exporting it; and testing the e-mail settings. The controllers are made from services registered as Startup
 	/// registers them, and share one session cache as the requests of one user do.
 	/// </summary>
@@ -102,7 +104,7 @@ namespace DrasaLio.Tests.Web
 		}
 
 		[Fact]
-		public void TheDesignerLocksTheReportAndItsLayoutIsSavedAndDropped()
+		public async Task TheDesignerLocksTheReportAndTheLayoutItSavesIsWhatTheNextPreviewShows()
 		{
 			Assert.IsType<OkObjectResult>(Controller<StartEditReportController>().Get(_report.ID));
 			// a second designer is refused while the lock holds, and is let in once the first one cancels
@@ -111,16 +113,34 @@ namespace DrasaLio.Tests.Web
 			Assert.IsType<CreatedAtActionResult>(Controller<CancelEditReportController>().Post(_report.ID));
 			Assert.IsType<OkObjectResult>(Controller<StartEditReportController>().Get(_report.ID));
 
-			// the designer saves its layout into the session, and the delete layout call marks it dropped
-			var user = Controller<LockReportController>();
-			_program.GetRequiredService<IHttpContextAccessor>().HttpContext = user.HttpContext;
-			var storage = ActivatorUtilities.CreateInstance<CustomReportStorage>(_program);
-			storage.SetData(new XtraReport { Name = "Customers layout" }, _report.ID.ToString());
-			ReportLayout Layout() => _session.GetContextPropertyValue<ReportLayout>(_host.Services, user.User.Identity, ContextPropertyTypes.AdvancedLayout, _report.ID.ToString());
-			Assert.Equal("Customers layout", Layout().Name);
+			// the designer opens the layout of the report the user has open, a caption is added to the page header, and
+			// the layout is saved through the designer's controller into the report storage that Startup registers
+			var designer = LoggedInRequest.For(new CustomReportDesignerController(null), _session, _host.Services);
+			_session.StoreReportForContext(designer.User.Identity, _report);
+			var page = Controller<ReportDesignerController>();
+			page.TempData = new TempDataDictionary(page.HttpContext, Fake.Of<ITempDataProvider>());
+			var layout = ((ReportDesignerModel)Assert.IsType<ViewResult>(page.Index(_report.ID.ToString(), null)).Model).Report;
+			layout.Bands[BandKind.PageHeader].Controls.Add(new XRLabel { Text = "Our customers", WidthF = 300, HeightF = 20 });
+			designer.Request.Body = new MemoryStream();
+			layout.SaveLayoutToXml(designer.Request.Body);
+			designer.Request.Body.Position = 0;
+			_program.GetRequiredService<IHttpContextAccessor>().HttpContext = designer.HttpContext;
+			ReportStorageWebExtension.RegisterExtensionGlobal(ActivatorUtilities.CreateInstance<CustomReportStorage>(_program));
+			Assert.IsType<OkObjectResult>(await designer.SetData(_report.ID.ToString()));
 
+			async Task<List<string>> Preview()
+			{
+				var preview = LoggedInRequest.For(ActivatorUtilities.CreateInstance<ReportPreviewController>(_host.Services), _session, _host.Services);
+				preview.TempData = new TempDataDictionary(preview.HttpContext, Fake.Of<ITempDataProvider>());
+				using var pdf = new MemoryStream();
+				((XtraReport)Assert.IsType<ViewResult>(await preview.Report(_report.ID.ToString())).Model).ExportToPdf(pdf);
+				return ReportTestHost.ReadPdf(pdf.ToArray());
+			}
+			Assert.Equal(new[] { "Our customers", "Alfreds", "Bottom-Dollar", "Chop-suey" }, await Preview());
+
+			// the delete layout call drops it: the report makes its own layout again
 			Assert.IsType<CreatedAtActionResult>(Controller<DeleteLayoutController>().Post(_report.ID));
-			Assert.Equal(RequestHelper.Nulllayout.Name, Layout().Name);
+			Assert.Equal(new[] { "Alfreds", "Bottom-Dollar", "Chop-suey" }, await Preview());
 		}
 
 		[Fact]

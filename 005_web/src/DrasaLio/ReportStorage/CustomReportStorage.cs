@@ -74,7 +74,7 @@ namespace DrasaLio.Web
             using (MemoryStream ms = new MemoryStream())
             {
                 report.SaveLayoutToXml(ms);
-                return ms.GetBuffer();
+                return ms.ToArray();
             }
 
         }

@@ -461,6 +461,13 @@ namespace DrasaLio.ReportEngine
             }
 
             Creator.Subreport = subreport;
+            if (Layout is ReportLayout advanced)
+            {
+                // the advanced layout (from the designer) is bound to the report's data instead of making one
+                Creator.SetDataBinding(this, ResultSet, advanced);
+                ReportLayout = advanced;
+                return ReportResult.Success;
+            }
             ReportLayout = (ReportLayout)Creator.CreateLayout(this, ct);
             if (ct.IsCancellationRequested)
             {
