@@ -1,4 +1,3 @@
-using DrasaLio.Filtering;
 using DrasaLio.ReportEngine;
 using DrasaLio.Tests.Reports;
 using DrasaLio.Web;
@@ -21,15 +20,8 @@ namespace DrasaLio.Tests.Web
 		[Fact]
 		public async Task TheLinkedReportRunsWithTheClickedValuesInItsFiltersAndBecomesTheCurrentReport()
 		{
-			var orders = (QuickReport)_host.Engine.Reports.New(ReportTypes.QuickReport);
-			orders.Name = "Orders of a customer";
-			orders.AddField(_host["Customers.Name"]);
-			orders.AddField(_host["Orders.Amount"]);
-			var customer = new FilterCondition(_host["Customers.Name"], new OperatorEquals());
-			customer.Values.Add("Alfreds");
-			orders.FilterConditions.Add(customer);
-			_host.Engine.Reports.Add(orders);
-			_host.Engine.Reports.SaveReport(orders);
+			var orders = _host.SaveOrdersOfACustomer();
+			var customer = orders.FilterConditions.Single();
 			var controller = LoggedInRequest.For(new DrillthroughController(_host.Engine), _host.Services);
 
 			var options = new DrillthroughOptions { ParentID = Guid.NewGuid(), ChildID = orders.ID, ParsedValues = { [customer.ID] = new List<string> { "Chop-suey" } } };
@@ -43,7 +35,7 @@ namespace DrasaLio.Tests.Web
 			var report = (QuickReport)session.GetReportForContext(services, controller.User.Identity, current);
 			Assert.Equal(new object[] { "Chop-suey" }, report.FilterConditions.Single().Values.Select(x => x.Value));
 			// the saved report keeps its own filter value
-			Assert.Equal(new object[] { "Alfreds" }, ((QuickReport)_host.Engine.Reports[orders.ID]).FilterConditions.Single().Values.Select(x => x.Value));
+			Assert.Equal(new object[] { "nobody" }, ((QuickReport)_host.Engine.Reports[orders.ID]).FilterConditions.Single().Values.Select(x => x.Value));
 		}
 	}
 }
