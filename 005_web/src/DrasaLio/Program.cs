@@ -156,6 +156,7 @@ namespace DrasaLio.Web
 				{ "logintimeout", "20" },
 				{ "forcehttps", "false" },
 				{ Defaults.ApplicationRootParameter, context.HostingEnvironment.ContentRootPath },
+				{ "CurrentProject", new DefaultConnectionSettings().CurrentProject.ToString() },
 			};
 
 			return ret;

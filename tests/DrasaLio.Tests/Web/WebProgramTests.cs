@@ -12,9 +12,9 @@ using Xunit;
 namespace DrasaLio.Tests.Web
 {
 	/// <summary>
-	/// The first-run path on a new folder, as a new user takes it: the login page sends to the connection setup,
-	/// which writes the settings and restarts the program; the project is made from a SQLite data source by
-	/// schema discovery; then ADMIN / admin logs in.
+	/// The first-run path on a new folder, as a new user takes it: the login page sends to project setup, where
+	/// the project is made from a SQLite data source by schema discovery, on the default connection settings;
+	/// then ADMIN / admin logs in.
 	/// </summary>
 	public sealed class FirstRun : IDisposable
 	{
@@ -38,23 +38,11 @@ namespace DrasaLio.Tests.Web
 			}
 			SQLiteConnection.ClearAllPools();
 
+			// the project is made straight from project setup, on the default connection settings
 			var client = Program.Client;
-			var first = client.GetAsync("/").GetAwaiter().GetResult();
-			Steps.Add(first.RequestMessage.RequestUri.AbsolutePath);
-			string page = client.GetStringAsync("/SetupConnection/Index").GetAwaiter().GetResult();
-			Setup = Post("/SetupConnection/Index", page, new Dictionary<string, string>
-			{
-				["ConnectionType"] = "SQLite",
-				["DefaultConnectionString"] = "Data Source=Project_Data/drasalio.db",
-				["SchedulerEnabled"] = "false",
-			}, Program.NoRedirectClient);
-			// the setup stops the host, and the program starts it again with the settings it wrote
-			System.Threading.Thread.Sleep(3000);
-			Program.WaitUntilAnswering();
-
 			var create = client.GetAsync("/").GetAwaiter().GetResult();
 			Steps.Add(create.RequestMessage.RequestUri.AbsolutePath);
-			page = create.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+			string page = create.Content.ReadAsStringAsync().GetAwaiter().GetResult();
 			NewProject = Post("/Projects/NewProject", page, new Dictionary<string, string>
 			{
 				["CreateProject"] = "true",
@@ -67,16 +55,37 @@ namespace DrasaLio.Tests.Web
 				["RefreshAllTables"] = "true",
 			});
 
-			var loginPage = client.GetAsync("/Account/Login").GetAwaiter().GetResult();
-			page = loginPage.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-			LoggedIn = Post("/Account/Login", page, new Dictionary<string, string> { ["UserName"] = "ADMIN", ["Password"] = "admin" });
+			LoggedIn = LogIn();
 			Steps.Add(LoggedIn.RequestMessage.RequestUri.AbsolutePath);
+		}
+
+		/// <summary>ADMIN / admin logs in on the login page</summary>
+		public HttpResponseMessage LogIn()
+		{
+			string page = Program.Client.GetStringAsync("/Account/Login").GetAwaiter().GetResult();
+			return Post("/Account/Login", page, new Dictionary<string, string> { ["UserName"] = "ADMIN", ["Password"] = "admin" });
+		}
+
+		/// <summary>Reloads the program as Home/Reload does (it stops the host and starts it again), then logs in again</summary>
+		public void Restart()
+		{
+			int starts = Starts();
+			Program.Client.GetAsync("/Home/Reload").GetAwaiter().GetResult();
+			for (var deadline = DateTime.UtcNow.AddMinutes(2); Starts() == starts && DateTime.UtcNow < deadline;)
+				System.Threading.Thread.Sleep(200);
+			Program.WaitUntilAnswering();
+			LogIn();
+		}
+
+		private int Starts()
+		{
+			lock (Program.Log)
+				return Regex.Matches(Program.Log.ToString(), "Application started").Count;
 		}
 
 		public WebProgram Program { get; }
 		public string DataFile { get; }
 		public List<string> Steps { get; } = new List<string>();
-		public HttpResponseMessage Setup { get; }
 		public HttpResponseMessage NewProject { get; }
 		public HttpResponseMessage LoggedIn { get; }
 
@@ -103,10 +112,7 @@ namespace DrasaLio.Tests.Web
 		[Fact]
 		public void FirstStartSetsUpTheProjectAndAdminLogsIn()
 		{
-			Assert.Equal(new[] { "/SetupConnection/CreateProject", "/SetupConnection/CreateProject", "/" }, _run.Steps);
-			Assert.Equal(HttpStatusCode.Redirect, _run.Setup.StatusCode);
-			var settings = JObject.Parse(File.ReadAllText(Path.Combine(_run.Program.Root, "Project_Data", "hrsettings.json")));
-			Assert.Contains("Project_Data/drasalio.db", settings.ToString());
+			Assert.Equal(new[] { "/SetupConnection/CreateProject", "/" }, _run.Steps);
 			Assert.Equal(HttpStatusCode.Created, _run.NewProject.StatusCode);
 			Assert.Equal(HttpStatusCode.OK, _run.LoggedIn.StatusCode);
 			Assert.Contains("Account/LogOff", _run.LoggedIn.Content.ReadAsStringAsync().Result);
@@ -136,15 +142,18 @@ namespace DrasaLio.Tests.Web
 		}
 
 		[Fact]
-		public void AfterTheRestartOfTheSetupEachEventIsLoggedOnceAndWhole()
+		public void AfterAReloadTheProjectKeepsItsFieldsAndEachEventIsLoggedOnceAndWhole()
 		{
+			_run.Restart();
+			Assert.Contains("Customers.City", JArray.Parse(Client.GetStringAsync("api/Fields").Result).Select(x => (string)x["name"]));
+
 			string log;
 			using (var reader = new StreamReader(new FileStream(Path.Combine(_run.Program.Root, "Logs", "applog.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
 				log = reader.ReadToEnd();
 			string output;
 			lock (_run.Program.Log)
 				output = _run.Program.Log.ToString();
-			// the first start and the start after the setup, in the log file and on the console: once each, a line of its own
+			// the first start and the start after the reload, in the log file and on the console: once each, a line of its own
 			foreach (string written in new[] { log, output })
 			{
 				var starts = written.Split('\n').Where(x => x.Contains("Startup finished")).ToList();
