@@ -7,6 +7,7 @@ using System.ComponentModel;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -304,6 +305,8 @@ namespace DrasaLio.Web {
                 if (model != null) {
                     db.Databases.Remove(model);
                     await db.SaveChangesAsync();
+                    _services.GetService<IDataDictionary>().ReloadDataDictionary();
+                    _services.GetService<IConnectionManager>().ReloadDataSources();
                     return Ok();
                 }
             }
@@ -607,6 +610,7 @@ namespace DrasaLio.Web {
                     ViewBag.ValueMethods = GetValueMethods();
                     ViewBag.DataTypes = GetDataTypes().Select(x => new { value = x.FullName, text = x.Name });
                     ViewBag.RelatedFields = await GetRelatedFieldsForTable(model.TableUId); // returns fields for referential lookups
+                    ViewBag.Fields = (await db.Fields.OrderBy(x => x.Name).ToListAsync()).Select(x => new SelectListItem(x.Name, x.ID.ToString(), model.FieldRefIDs.Contains(x.ID))).ToList();
                     ViewBag.TableID = model.TableUId;
                     ViewBag.FieldCaption = model.Name;
                     ViewBag.FieldUpdated = model.Updated == DateTime.MinValue ? "Never" : model.Updated.ToLocalTime().ToString("G");
@@ -757,6 +761,7 @@ namespace DrasaLio.Web {
                     ViewBag.DataTypes = GetDataTypes().Select(x => new { value = x.FullName, text = x.Name });
                     ViewBag.ValueMethods = GetValueMethods();
                     ViewBag.RelatedFields = await GetRelatedFieldsForTable(model.TableUId);
+                    ViewBag.Fields = (await db.Fields.OrderBy(x => x.Name).ToListAsync()).Select(x => new SelectListItem(x.Name, x.ID.ToString(), model.FieldRefIDs.Contains(x.ID))).ToList();
                     ViewBag.TableID = model.TableUId;
                     ViewBag.FieldCaption = model.Name;
                     ViewBag.FieldUpdated = model.Updated == DateTime.MinValue ? "Never" : model.Updated.ToLocalTime().ToString("G");
@@ -872,6 +877,7 @@ namespace DrasaLio.Web {
                 if (model != null) {
                     db.Joins.Remove(model);
                     await db.SaveChangesAsync();
+                    _services.GetService<IDataDictionary>().ReloadDataDictionary();
                     return Ok();
                 }
             }
@@ -1050,6 +1056,7 @@ namespace DrasaLio.Web {
                 if (model != null) {
                     db.CalculatedFields.Remove(model);
                     await db.SaveChangesAsync();
+                    _services.GetService<IDataDictionary>().ReloadDataDictionary();
                     return Ok();
                 }
             }
@@ -1066,6 +1073,7 @@ namespace DrasaLio.Web {
                 if (model != null) {
                     db.Fields.Remove(model);
                     await db.SaveChangesAsync();
+                    _services.GetService<IDataDictionary>().ReloadDataDictionary();
                     return Ok();
                 }
             }
@@ -1088,6 +1096,7 @@ namespace DrasaLio.Web {
                         db.Joins.Remove(join);
                     }
                     await db.SaveChangesAsync();
+                    _services.GetService<IDataDictionary>().ReloadDataDictionary();
                     return Ok();
                 }
             }
