@@ -70,7 +70,7 @@ namespace DrasaLio.Tests.Web
 		public void Restart()
 		{
 			int starts = Starts();
-			Program.Client.GetAsync("/Home/Reload").GetAwaiter().GetResult();
+			Program.NoRedirectClient.GetAsync("/Home/Reload").GetAwaiter().GetResult();
 			for (var deadline = DateTime.UtcNow.AddMinutes(2); Starts() == starts && DateTime.UtcNow < deadline;)
 				System.Threading.Thread.Sleep(200);
 			Program.WaitUntilAnswering();
