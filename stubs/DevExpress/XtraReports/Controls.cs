@@ -466,7 +466,7 @@ namespace DevExpress.XtraReports.UI
 		public Color BackColor { get; set; } = Color.Empty;
 		public Color BorderColor { get; set; } = Color.Empty;
 		public BorderSide? Borders { get; set; }
-		public float? BorderWidth { get; set; }
+		public float BorderWidth { get; set; } = 1f;
 		public BorderDashStyle? BorderDashStyle { get; set; }
 		public PaddingInfo Padding { get; set; }
 		public TextAlignment? TextAlignment { get; set; }

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using DrasaLio.ReportEngine;
 using Xunit;
@@ -6,7 +8,8 @@ using Xunit;
 namespace DrasaLio.Tests.Reports
 {
 	/// <summary>
-	/// A cross-tab made, saved, reloaded, run and exported through the report engine over the SQLite data source.
+	/// A cross-tab made, saved, reloaded, run and exported through the report engine over the SQLite data source, on the
+	/// standard template the program ships.
 	/// </summary>
 	public class CrossTabReportTests : IDisposable
 	{
@@ -15,6 +18,9 @@ namespace DrasaLio.Tests.Reports
 		[Fact]
 		public async Task CrossTabExportsItsCellsAndTotals()
 		{
+			var standard = new Template();
+			standard.Load(new StoredTemplate { Name = "Standard.sqt", TemplateData = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Templates", "Standard.sqt")) });
+			_host.Engine.Templates.Add(standard);
 			var report = (CrossTabReport)_host.Engine.Reports.New(ReportTypes.CrossTabReport);
 			report.Name = "Amount by customer and quarter";
 			report.RowFields.Add((CrossTabField)report.AddField(_host["Customers.Name"]));
@@ -26,14 +32,16 @@ namespace DrasaLio.Tests.Reports
 
 			report = _host.SaveAndReload(report);
 			Assert.Single(report.ColumnFields);
+			Assert.Equal(standard.ID, report.Template.ID);
 
 			Assert.True(await _host.Engine.RunReportAsync(report), _host.Engine.Error);
 			var rows = ReportTestHost.ReadXlsx(ReportTestHost.Export(report, FileTypes.XLSX));
 			Assert.Equal(new[] { "Name|Q1|Q2|Grand total", "Alfreds|50|300|350", "Bottom-Dollar|700|700", "Chop-suey|120|90|210", "Grand total|870|390|1260" }, rows);
-			var lines = ReportTestHost.ReadPdf(ReportTestHost.Export(report, FileTypes.PDF));
-			Assert.Contains("Alfreds 50 300 350", lines);
-			Assert.Contains("Chop-suey 120 90 210", lines);
-			Assert.Contains("Grand total 870 390 1260", lines);
+			// the template's narrow cells leave too small a gap between the numbers of a row for the PDF reader to split them into words
+			var lines = ReportTestHost.ReadPdf(ReportTestHost.Export(report, FileTypes.PDF)).Select(x => x.Replace(" ", ""));
+			Assert.Contains("Alfreds50300350", lines);
+			Assert.Contains("Chop-suey12090210", lines);
+			Assert.Contains("Grandtotal8703901260", lines);
 		}
 
 		public void Dispose()

@@ -1,60 +1,62 @@
-using DrasaLio.ConfigurationManager;
-using DrasaLio.Localization;
-using DrasaLio.Mail;
-using DrasaLio.Plugins;
-using DrasaLio.ReportEngine;
+using System.Net;
+using System.Net.Http;
 using DrasaLio.Tests.Mail;
 using DrasaLio.Tests.Reports;
-using DrasaLio.Web;
-using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.Caching.Distributed;
-using Microsoft.Extensions.DependencyInjection;
 using MimeKit;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace DrasaLio.Tests.Web
 {
 	public class EmailReportTests : IDisposable
 	{
-		private readonly ReportTestHost _host = new ReportTestHost();
 		private readonly SmtpTestServer _smtp = new SmtpTestServer();
 
 		public void Dispose()
 		{
 			_smtp.Dispose();
-			_host.Dispose();
 		}
 
 		[Fact]
-		public async Task TheCurrentReportIsMailedToItsRecipientsWithItsRowsAttached()
+		public void TheCurrentReportIsMailedToTheRecipientsOfTheExportOptionsPageWithItsRowsAttached()
 		{
-			IEmailSettings email = _host.Services.GetRequiredService<IUserSettingsCollection>()[LoggedInRequest.UserName].Email;
-			(email.Address, email.Name, email.ServerAddress, email.Port, email.TransportType) = ("reports@example.com", "Reports", "127.0.0.1", _smtp.Port, MailTransportType.SMTP);
-			var report = (QuickReport)_host.Engine.Reports.New(ReportTypes.QuickReport);
-			report.Name = "Customers";
-			report.AddField(_host["Customers.Name"]);
-			_host.Engine.Reports.Add(report);
-			_host.Engine.Reports.SaveReport(report);
+			using var run = new FirstRun();
+			var client = run.Program.Client;
+			var settings = JObject.Parse(client.GetStringAsync("api/ConfigurationSettings").Result);
+			var email = settings["user"]["email"];
+			(email["address"], email["name"], email["serverAddress"], email["port"], email["transportType"]) = ("reports@example.com", "Reports", "127.0.0.1", _smtp.Port, "SMTP");
+			Assert.Equal(HttpStatusCode.Created, client.PostAsync("api/ConfigurationSettings", new StringContent(settings.ToString(), System.Text.Encoding.UTF8, "application/json")).Result.StatusCode);
+			var fields = JArray.Parse(client.GetStringAsync("api/Fields").Result).ToDictionary(x => (string)x["name"]);
+			var report = JObject.Parse(client.GetStringAsync("api/QuickReport").Result);
+			report["reportCommon"]["name"] = "Customers";
+			report["fields"] = new JArray(new JObject { ["id"] = Guid.NewGuid(), ["reportFieldCommon"] = new JObject { ["field"] = fields["Customers.Name"]["id"], ["display"] = true, ["useDefaultFont"] = true, ["useDefaultFormat"] = true } });
+			Assert.Equal(HttpStatusCode.Created, client.PostAsync("api/CurrentQuickReport", new StringContent(report.ToString(), System.Text.Encoding.UTF8, "application/json")).Result.StatusCode);
 
-			EmailReportController Controller(params string[] recipients)
+			HttpResponseMessage Mail(params string[] recipients)
 			{
-				var controller = LoggedInRequest.For(new EmailReportController(_host.Engine, _host.Services.GetRequiredService<ILocalizer>(), _host.Services.GetRequiredService<IPluginRepository>(), Fake.Of<IReportMonitor>()), _host.Services);
-				var session = controller.HttpContext.RequestServices.GetRequiredService<IDistributedCache>();
-				session.SetContextPropertyValue(controller.User.Identity, report.ID, ContextPropertyTypes.CurrentReport);
-				session.SetContextPropertyValue(controller.User.Identity, new ReportExportOptionsModel { ReportID = report.ID.ToString(), Type = "XLSX", FileNameNoType = "Customers", Subject = "Our customers", Recipients = recipients.ToList() }, ContextPropertyTypes.ExportOptions);
-				return controller;
+				// the export options page's own form, filled as a user fills it
+				string page = client.GetStringAsync("/ReportPreview/ExportOptions/" + report["id"]).Result;
+				var form = new Dictionary<string, string> { ["ReportID"] = (string)report["id"], ["FileType"] = "XLSX", ["FileNameNoType"] = "Customers", ["Subject"] = "Our customers" };
+				foreach (string recipient in recipients)
+				{
+					string name = recipient.Split('=')[0];
+					Assert.Contains("name=\"" + name + "\"", page);
+					form[name] = recipient.Split('=')[1];
+				}
+				Assert.Equal(HttpStatusCode.OK, run.Post("/ReportPreview/ExportOptions", page, form).StatusCode);
+				return client.PostAsync("api/EmailReport", null).Result;
 			}
 
-			Assert.IsType<CreatedAtActionResult>(await Controller("sales@example.com").Post());
+			Assert.Equal(HttpStatusCode.Created, Mail("Recipients=sales@example.com", "CCRecipients=manager@example.com").StatusCode);
 			Assert.True(_smtp.Received.TryTake(out MimeMessage message, 5000));
-			Assert.Equal(("Our customers", "sales@example.com"), (message.Subject, message.To.Mailboxes.Single().Address));
+			Assert.Equal(("Our customers", "sales@example.com", "manager@example.com"), (message.Subject, message.To.Mailboxes.Single().Address, message.Cc.Mailboxes.Single().Address));
 			var attachment = (MimePart)message.Attachments.Single();
 			Assert.Equal("Customers.xlsx", attachment.FileName);
 			using var xlsx = new MemoryStream();
 			attachment.Content.DecodeTo(xlsx);
-			Assert.Equal(new[] { "Alfreds", "Bottom-Dollar", "Chop-suey" }, ReportTestHost.ReadXlsx(xlsx.ToArray()).OrderBy(x => x));
+			Assert.Equal(new[] { "Alfreds", "Bottom-Dollar" }, ReportTestHost.ReadXlsx(xlsx.ToArray()).Where(x => x != "Name").OrderBy(x => x));
 			// no recipient: nothing is sent
-			Assert.IsType<BadRequestObjectResult>(await Controller().Post());
+			Assert.Equal(HttpStatusCode.BadRequest, Mail().StatusCode);
 			Assert.False(_smtp.Received.TryTake(out _, 500));
 		}
 	}
