@@ -34,9 +34,10 @@ namespace DrasaLio.Tests.Web
 
 			HttpResponseMessage Mail(params string[] recipients)
 			{
-				// the export options page's own form, filled as a user fills it
+				// the export options page's own form, filled as a user fills it: the boxes left empty are posted empty
 				string page = client.GetStringAsync("/ReportPreview/ExportOptions/" + report["id"]).Result;
-				var form = new Dictionary<string, string> { ["ReportID"] = (string)report["id"], ["FileType"] = "XLSX", ["FileNameNoType"] = "Customers", ["Subject"] = "Our customers" };
+				var form = new Dictionary<string, string> { ["ReportID"] = (string)report["id"], ["FileType"] = "XLSX", ["FileNameNoType"] = "Customers", ["Subject"] = "Our customers",
+					["Recipients"] = "", ["CCRecipients"] = "", ["BCCRecipients"] = "" };
 				foreach (string recipient in recipients)
 				{
 					string name = recipient.Split('=')[0];

@@ -38,11 +38,11 @@ namespace DrasaLio.Web
             underlyingmodel.FileName = this.FileNameNoType;
 
             underlyingmodel.Recipients.Clear();
-            this.Recipients?.ForEach(x => underlyingmodel.Recipients.Add(x));
+            this.Recipients?.Where(x => !string.IsNullOrEmpty(x)).ToList().ForEach(x => underlyingmodel.Recipients.Add(x));
             underlyingmodel.CCRecipients.Clear();
-            this.CCRecipients?.ForEach(x => underlyingmodel.CCRecipients.Add(x));
+            this.CCRecipients?.Where(x => !string.IsNullOrEmpty(x)).ToList().ForEach(x => underlyingmodel.CCRecipients.Add(x));
             underlyingmodel.BCCRecipients.Clear();
-            this.BCCRecipients?.ForEach(x => underlyingmodel.BCCRecipients.Add(x));
+            this.BCCRecipients?.Where(x => !string.IsNullOrEmpty(x)).ToList().ForEach(x => underlyingmodel.BCCRecipients.Add(x));
         }
 
         public string ReportID { get; set; }
