@@ -133,7 +133,8 @@ namespace DrasaLio.Tests.Scheduling
 		{
 			var services = _project.Start();
 			Guid report = CreateReport(services);
-			var id = SaveSchedule(services, report, DateTime.Now.AddSeconds(3)).ID;
+			// far enough ahead that the restart below is done before it, on a busy machine too
+			var id = SaveSchedule(services, report, DateTime.Now.AddSeconds(15)).ID;
 
 			// the program starts again: the schedule comes back from the app database into Quartz
 			_project.StopScheduler();
