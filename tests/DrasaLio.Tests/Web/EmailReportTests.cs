@@ -32,23 +32,18 @@ namespace DrasaLio.Tests.Web
 			report["fields"] = new JArray(new JObject { ["id"] = Guid.NewGuid(), ["reportFieldCommon"] = new JObject { ["field"] = fields["Customers.Name"]["id"], ["display"] = true, ["useDefaultFont"] = true, ["useDefaultFormat"] = true } });
 			Assert.Equal(HttpStatusCode.Created, client.PostAsync("api/CurrentQuickReport", new StringContent(report.ToString(), System.Text.Encoding.UTF8, "application/json")).Result.StatusCode);
 
-			HttpResponseMessage Mail(params string[] recipients)
+			HttpResponseMessage Mail(string to, string cc)
 			{
 				// the export options page's own form, filled as a user fills it: the boxes left empty are posted empty
 				string page = client.GetStringAsync("/ReportPreview/ExportOptions/" + report["id"]).Result;
+				Assert.All(new[] { "Recipients", "CCRecipients", "BCCRecipients" }, x => Assert.Contains("name=\"" + x + "\"", page));
 				var form = new Dictionary<string, string> { ["ReportID"] = (string)report["id"], ["FileType"] = "XLSX", ["FileNameNoType"] = "Customers", ["Subject"] = "Our customers",
-					["Recipients"] = "", ["CCRecipients"] = "", ["BCCRecipients"] = "" };
-				foreach (string recipient in recipients)
-				{
-					string name = recipient.Split('=')[0];
-					Assert.Contains("name=\"" + name + "\"", page);
-					form[name] = recipient.Split('=')[1];
-				}
+					["Recipients"] = to, ["CCRecipients"] = cc, ["BCCRecipients"] = "" };
 				Assert.Equal(HttpStatusCode.OK, run.Post("/ReportPreview/ExportOptions", page, form).StatusCode);
 				return client.PostAsync("api/EmailReport", null).Result;
 			}
 
-			Assert.Equal(HttpStatusCode.Created, Mail("Recipients=sales@example.com", "CCRecipients=manager@example.com").StatusCode);
+			Assert.Equal(HttpStatusCode.Created, Mail("sales@example.com", "manager@example.com").StatusCode);
 			Assert.True(_smtp.Received.TryTake(out MimeMessage message, 5000));
 			Assert.Equal(("Our customers", "sales@example.com", "manager@example.com"), (message.Subject, message.To.Mailboxes.Single().Address, message.Cc.Mailboxes.Single().Address));
 			var attachment = (MimePart)message.Attachments.Single();
@@ -57,7 +52,7 @@ namespace DrasaLio.Tests.Web
 			attachment.Content.DecodeTo(xlsx);
 			Assert.Equal(new[] { "Alfreds", "Bottom-Dollar" }, ReportTestHost.ReadXlsx(xlsx.ToArray()).Where(x => x != "Name").OrderBy(x => x));
 			// no recipient: nothing is sent
-			Assert.Equal(HttpStatusCode.BadRequest, Mail().StatusCode);
+			Assert.Equal(HttpStatusCode.BadRequest, Mail("", "").StatusCode);
 			Assert.False(_smtp.Received.TryTake(out _, 500));
 		}
 	}
