@@ -133,8 +133,7 @@ namespace DrasaLio.Tests.Scheduling
 		{
 			var services = _project.Start();
 			Guid report = CreateReport(services);
-			// far enough ahead that the restart below is done before it, on a busy machine too
-			var id = SaveSchedule(services, report, DateTime.Now.AddSeconds(15)).ID;
+			var id = SaveSchedule(services, report, DateTime.Now.AddSeconds(3)).ID;
 
 			// the program starts again: the schedule comes back from the app database into Quartz
 			_project.StopScheduler();
