@@ -21,6 +21,8 @@ namespace DrasaLio.Tests.Scheduling
 	/// A schedule saved in the app database, run by Quartz on its trigger and by "run now": its quick report over a SQLite
 	/// database is written to a folder, uploaded to an FTP server and e-mailed to an SMTP server, both on 127.0.0.1.
 	/// </summary>
+	// the program's Quartz scheduler (HRScheduler) is one per process: the classes whose services make it do not run side by side
+	[Collection("HRScheduler")]
 	public class ScheduleRunTests : IDisposable
 	{
 		private readonly ReportingProject _project = new ReportingProject("CREATE TABLE Orders (ID INTEGER PRIMARY KEY, Customer VARCHAR(40), Amount DOUBLE);" +

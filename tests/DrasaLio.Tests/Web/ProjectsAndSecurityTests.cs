@@ -28,6 +28,8 @@ namespace DrasaLio.Tests.Web
 	/// The projects pages (change, default, scheduler, databases, delete, import), users, roles, resource permissions,
 	/// tenants and their logo, and the user's data source, through the controllers of the web program
 	/// </summary>
+	// the program's Quartz scheduler (HRScheduler) is one per process: the classes whose services make it do not run side by side
+	[Collection("HRScheduler")]
 	public class ProjectsAndSecurityTests : IDisposable
 	{
 		private readonly string _folder = Path.Combine(Path.GetTempPath(), "DrasaLioProjects" + Guid.NewGuid().ToString("N"));
