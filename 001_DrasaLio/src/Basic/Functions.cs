@@ -434,12 +434,12 @@ namespace DrasaLio
 
         public static int Int(decimal value)
         {
-            return Convert.ToInt32(value);
+            return Convert.ToInt32(Math.Truncate(value));
         }
 
         public static int Int(double value)
         {
-            return Convert.ToInt32(value);
+            return Convert.ToInt32(Math.Truncate(value));
         }
 
         public static bool ISNull(Object value)
@@ -657,7 +657,7 @@ namespace DrasaLio
             }
             if (String.IsNullOrEmpty(newText))
             {
-                return oldText;
+                newText = String.Empty;
             }
             return String.Concat(oldText.AsSpan(0, startPosition), newText, oldText.AsSpan(startPosition + numberOfCharacters));
         }
@@ -760,25 +760,39 @@ namespace DrasaLio
         [Description("functionDescriptionStrTran_1")]
         public static String StrTran(String text, String oldText, String newText, int startOccurrence, int numberOfOccurrences, int flags)
         {
-            if (flags > 0)
-            { // case insensitive match
+            if (!String.IsNullOrEmpty(text) && !String.IsNullOrEmpty(oldText) && (flags > 0 || startOccurrence > 1 || numberOfOccurrences > 0))
+            { // case insensitive match when flags are set, honouring occurrence limits
+                newText ??= String.Empty;
                 int copyIdx = 0;
                 int i = 0;
+                int occurrence = 0;
+                int firstOccurrence = Math.Max(1, startOccurrence);
 
                 int extraChars = (text.Length / oldText.Length) * (newText.Length - oldText.Length);
                 char[] targetChars = new char[text.Length + Math.Max(0, extraChars)];
 
-                string testString = text.ToUpper();
-                string matchString = oldText.ToUpper();
+                string testString = flags > 0 ? text.ToUpper() : text;
+                string matchString = flags > 0 ? oldText.ToUpper() : oldText;
 
                 int idx;
                 while ((idx = testString.IndexOf(matchString, i)) != -1)
                 {
+                    occurrence++;
+                    bool replaceThis = occurrence >= firstOccurrence && (numberOfOccurrences <= 0 || occurrence < firstOccurrence + numberOfOccurrences);
+
                     for (int j = i; j < idx; j++)
                     { targetChars[copyIdx++] = text[j]; }
 
-                    for (int j = 0; j < newText.Length; j++)
-                    { targetChars[copyIdx++] = newText[j]; }
+                    if (replaceThis)
+                    {
+                        for (int j = 0; j < newText.Length; j++)
+                        { targetChars[copyIdx++] = newText[j]; }
+                    }
+                    else
+                    {
+                        for (int j = idx; j < idx + oldText.Length; j++)
+                        { targetChars[copyIdx++] = text[j]; }
+                    }
 
                     i = idx + oldText.Length;
                 }
