@@ -44,10 +44,10 @@ namespace DrasaLio.ReportEngine
             node.InnerText = ID.ToString();
             root.AppendChild(node);
             node = doc.CreateElement("reportid");
-            node.InnerText = Report.ID.ToString();
+            node.InnerText = _reportID.ToString();
             root.AppendChild(node);
             node = doc.CreateElement("reportname");
-            node.InnerText = Report.Name;
+            node.InnerText = Report?.Name ?? string.Empty;
             root.AppendChild(node);
             ((FilterConditions)AskAtRuntimeFilterValues).SaveCollection(root);
             ((FilterConditions)AskAtRuntimeExcludeValues).SaveCollection(root);
