@@ -69,7 +69,7 @@ namespace DrasaLio.Security
                 if (_TenantID == null)
                 {
                     // This is typed to whatever the project setting is
-                    var valueConverted = ConvertStringValue(DeserializedTenantID);
+                    var valueConverted = DeserializedTenantID == null ? null : ConvertStringValue(DeserializedTenantID);
                     _TenantID = valueConverted?.ToString();
                     return valueConverted;
                 }
@@ -94,6 +94,7 @@ namespace DrasaLio.Security
                 else
                 {
                     _TenantID = null;
+                    DeserializedTenantID = null;
                 }
             }
         }
@@ -224,7 +225,7 @@ namespace DrasaLio.Security
                                 errMsg += item.Name + "(" + item.ID.ToString() + ")";
                             }
                             errMsg += " in " + this.GetType().Name + ": " + e.ToString();
-                            throw;
+                            throw new DataException(errMsg, e);
                         }
                         using (var ctx = _dbcontextFactory.CreateDbContext())
                         {
@@ -238,6 +239,7 @@ namespace DrasaLio.Security
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
 
@@ -486,6 +488,7 @@ namespace DrasaLio.Security
             string newHashedPassword = HashFunctions.ComputeHash(password, "SHA256");
             _password = HASH_LEAD.ToString() + newHashedPassword;
             _resettoken = string.Empty;
+            _requesttimestamp = DateTime.MinValue;
         }
 
         public void SetHashedPassword(string password)
@@ -854,7 +857,7 @@ namespace DrasaLio.Security
                                 errMsg += item.Name + "(" + item.ID.ToString() + ")";
                             }
                             errMsg += " in " + this.GetType().Name + ": " + e.ToString();
-                            throw;
+                            throw new DataException(errMsg, e);
                         }
 
                         using (var ctx = _dbContextFactory.CreateDbContext())
@@ -879,6 +882,7 @@ namespace DrasaLio.Security
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
         }
