@@ -84,11 +84,15 @@ namespace DrasaLio.Security
                                 errMessage += item.Name + "(" + item.ID.ToString() + ")";
                             }
                             errMessage += " in " + this.GetType().Name + ": " + ex.ToString();
-                            throw;
+                            throw new DataException(errMessage, ex);
                         }
 
                         using (var context = _dbContextFactory.CreateDbContext())
                         {
+                            if (item.Tenant != null)
+                            {
+                                context.Attach(item.Tenant);
+                            }
                             context.Roles.Add(item);
                             context.SaveChanges();
                         }
@@ -98,7 +102,7 @@ namespace DrasaLio.Security
                 }
                 catch (Exception)
                 {
-                    return;
+                    throw;
                 }
             }
         }
