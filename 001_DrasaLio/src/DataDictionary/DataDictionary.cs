@@ -679,6 +679,8 @@ namespace DrasaLio.DataDictionary
             Roles.Provider = Provider;
             StoredProcedures.Provider = Provider;
 
+            try
+            {
             using (var conn = Provider.GetConnection())
             {
                 conn.Open();
@@ -754,7 +756,9 @@ namespace DrasaLio.DataDictionary
 
                 conn.Close();
             }
-
+            }
+            finally
+            {
             Provider = currentProvider;
             (Databases as DatabaseCollection).Provider = Provider;
             Tables.Provider = Provider;
@@ -766,6 +770,7 @@ namespace DrasaLio.DataDictionary
             JoinTrees.Provider = Provider;
             Roles.Provider = Provider;
             StoredProcedures.Provider = Provider;
+            }
             try
             {
                 File.Delete(config);
@@ -787,6 +792,8 @@ namespace DrasaLio.DataDictionary
 
             using (var conn = Provider.GetConnection())
             {
+                try
+                {
                 conn.Open();
                 using (var tran = conn.BeginTransaction())
                 {
@@ -801,7 +808,9 @@ namespace DrasaLio.DataDictionary
 
                     tran.Commit();
                 }
-
+                }
+                finally
+                {
                 Provider = currentProvider;
                 Fields.Provider = Provider;
                 try
@@ -810,6 +819,7 @@ namespace DrasaLio.DataDictionary
                 }
                 catch
                 {
+                }
                 }
             }
         }
