@@ -58,7 +58,7 @@ namespace DrasaLio.DataDictionary
 
         System.Collections.IEnumerator IEnumerable.GetEnumerator()
         {
-            return _items.GetEnumerator();
+            return _items.Values.Where(CanUserAccess).GetEnumerator();
         }
 
         public new IEnumerable<DataGroup> Where(Func<DataGroup, bool> predicate)
