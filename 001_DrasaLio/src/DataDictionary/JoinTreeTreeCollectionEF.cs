@@ -66,6 +66,6 @@ public class JoinTreeTreeCollectionEF : MetaDataCollectionEF<JoinTree>, IJoinTre
     }
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
     {
-        return _items.GetEnumerator();
+        return _items.Values.GetEnumerator();
     }
 }
