@@ -179,11 +179,12 @@ namespace DrasaLio.DataDictionary
 
         public bool DeleteItem(TItem item)
         {
-            _items.TryRemove(item.ID, out item);
+            _items.TryRemove(item.ID, out _);
             using (var db = _dbFactory.CreateDbContext())
             {
                 TItem found = db.Find <TItem >(item.UId);
-                db.Remove(found);
+                if (found != null)
+                    db.Remove(found);
                 db.SaveChanges();
             }
             return true;
@@ -201,17 +202,18 @@ namespace DrasaLio.DataDictionary
 
         public bool Remove(TItem item)
         {
-            _items.TryRemove(item.ID, out item);
+            _items.TryRemove(item.ID, out _);
             try
             {
                 using (var db = _dbFactory.CreateDbContext())
                 {
                     TItem found = db.Find<TItem>(item.UId);
-                    db.Remove(found);
+                    if (found != null)
+                        db.Remove(found);
                     db.SaveChanges();
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { return false; }
 
             return true;
         }
