@@ -90,6 +90,7 @@ namespace DrasaLio.DataDictionary
                     foreach (Guid guid in field.MetaDataRoles)
                     {
                         Role r = _security.Roles[guid];
+                        if (r == null) continue;
                         field.Roles.Add(r);
                         r.SetReferences(_localizer!);
                     }
@@ -111,6 +112,7 @@ namespace DrasaLio.DataDictionary
                     foreach (Guid guid in field.MetaDataRoles)
                     {
                         Role r = _security.Roles[guid];
+                        if (r == null) continue;
                         field.Roles.Add(r);
                         r.SetReferences(_localizer!);
                     }
@@ -224,7 +226,7 @@ namespace DrasaLio.DataDictionary
         /// <returns></returns>
         public List<Field> GetFieldsForTable(Table table)
         {
-            List<Field> result = new List<Field>(_items!.Values.Where(f => f != null && f.Table != null && f.Table.ID == table.ID && f.Reportable).ToList());
+            List<Field> result = new List<Field>(Where(f => f != null && f.Table != null && f.Table.ID == table.ID && f.Reportable).ToList());
             foreach (Field f in Where(f => f.AppearsInTables.Contains(table) && f.Reportable).ToList())
             {
                 if (!result.Contains(f))
@@ -278,7 +280,7 @@ namespace DrasaLio.DataDictionary
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return _items!.ToList().GetEnumerator();
+            return Where(f => true).GetEnumerator();
         }
 
         public void Add(Field item)
@@ -370,10 +372,13 @@ namespace DrasaLio.DataDictionary
             {
                 //check if calcfield exists and get formularecord
                 using var dbAppContext = _dbAppContextFactory.CreateDbContext();
-                var formularecord = dbAppContext.Formulas!.First(x => x.ID == calcitem.ID);
+                var formularecord = dbAppContext.Formulas!.FirstOrDefault(x => x.ID == calcitem.ID);
 
-                dbAppContext.Formulas!.Remove(formularecord!);
-                dbAppContext.SaveChanges();
+                if (formularecord != null)
+                {
+                    dbAppContext.Formulas!.Remove(formularecord!);
+                    dbAppContext.SaveChanges();
+                }
                 return true;
             }
             else
