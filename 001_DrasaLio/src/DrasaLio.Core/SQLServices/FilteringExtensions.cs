@@ -349,7 +349,7 @@ namespace DrasaLio.SQLServices
 
         private static IPredicate ToPredicate(this OperatorGreater op, IFilterCondition filtercondition)
         {
-            if (filtercondition.Field.DataType == typeof(DateTime) && filtercondition.IgnoreTimeComponent == true)
+            if (filtercondition.Field.DataType == typeof(DateTime) && filtercondition.IgnoreTimeComponent == true && (filtercondition.Type == ConditionValueTypes.Value || filtercondition.Type == ConditionValueTypes.Expression))
             {
                 //Set to max time for Greater
                 filtercondition.Values[0].EvaluatedValue = ((DateTime)filtercondition.Values[0].EvaluatedValue).SetMaxTime();
@@ -378,7 +378,7 @@ namespace DrasaLio.SQLServices
 
         private static IPredicate ToPredicate(this OperatorGreaterEqual op, IFilterCondition filtercondition)
         {
-            if (filtercondition.Field.DataType == typeof(DateTime) && filtercondition.IgnoreTimeComponent == true)
+            if (filtercondition.Field.DataType == typeof(DateTime) && filtercondition.IgnoreTimeComponent == true && (filtercondition.Type == ConditionValueTypes.Value || filtercondition.Type == ConditionValueTypes.Expression))
             {
                 //If Greater equal use the min time
                 filtercondition.Values[0].EvaluatedValue = ((DateTime)filtercondition.Values[0].EvaluatedValue).SetMinTime();
@@ -408,7 +408,7 @@ namespace DrasaLio.SQLServices
 
         private static IPredicate ToPredicate(this OperatorLess op, IFilterCondition filtercondition)
         {
-            if (filtercondition.Field.DataType == typeof(DateTime) && filtercondition.IgnoreTimeComponent == true)
+            if (filtercondition.Field.DataType == typeof(DateTime) && filtercondition.IgnoreTimeComponent == true && (filtercondition.Type == ConditionValueTypes.Value || filtercondition.Type == ConditionValueTypes.Expression))
             {
                 //If Less Than ignore the time component
                 filtercondition.Values[0].EvaluatedValue = ((DateTime)filtercondition.Values[0].EvaluatedValue).SetMinTime();
@@ -437,7 +437,7 @@ namespace DrasaLio.SQLServices
 
         private static IPredicate ToPredicate(this OperatorLessEqual op, IFilterCondition filtercondition)
         {
-            if (filtercondition.Field.DataType == typeof(DateTime) && filtercondition.IgnoreTimeComponent == true)
+            if (filtercondition.Field.DataType == typeof(DateTime) && filtercondition.IgnoreTimeComponent == true && (filtercondition.Type == ConditionValueTypes.Value || filtercondition.Type == ConditionValueTypes.Expression))
             {
                 //If Less Than Equal use the Max time
                 filtercondition.Values[0].EvaluatedValue = ((DateTime)filtercondition.Values[0].EvaluatedValue).SetMaxTime();
