@@ -118,14 +118,14 @@ namespace DrasaLio.ReportEngine
 
             if (Tenant != null)
             {
-                if (_security.CurrentUser != null && !_security.CurrentUser.Tenants.Select(x=>x.ID).ToList()
+                if (_security?.CurrentUser != null && !_security.CurrentUser.Tenants.Select(x=>x.ID).ToList()
                         .Contains(Tenant.ID))
                 {
                     canAccess = _security.CurrentUser.IsInRole(_security.AdministratorRole);
                 }
                 else
                 {
-                    canAccess = true;
+                    canAccess = canAccess && true;
                 }
             }
             return canAccess;
