@@ -170,7 +170,7 @@ namespace DrasaLio.ReportEngine
                 var template = (Template)item;
                 var updatedItem = template.ToStoredTemplate();
                 storedTemplate.TemplateData = updatedItem.TemplateData;
-                storedTemplate.Updated = DateTime.Now;
+                storedTemplate.Updated = DateTime.UtcNow;
                 storedTemplate.Name = updatedItem.Name;
                 storedTemplate.ID = item.ID;
             
