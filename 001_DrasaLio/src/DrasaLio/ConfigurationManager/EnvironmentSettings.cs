@@ -87,7 +87,7 @@ namespace DrasaLio.ConfigurationManager
 
             if (_hostEnvironment != null)
             {
-                return _hostEnvironment.ContentRootPath;
+                return _hostEnvironment.ContentRootPath.AddBS();
             }
 
             return AppDomain.CurrentDomain.BaseDirectory;
