@@ -274,7 +274,7 @@ namespace DrasaLio.ConfigurationManager
                     new XAttribute(nameof(ICustomProjectSetting.DefaultValue), x.DefaultValue ?? string.Empty)))));
             _authentication.Serialize(projectSection);
 
-            Directory.CreateDirectory(Path.GetDirectoryName(_projectFile));
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_projectFile)));
             new XDocument(new XElement(_xmlKeyConfiguration, configSections, connections, values, projectSection)).Save(_projectFile);
             return true;
         }
