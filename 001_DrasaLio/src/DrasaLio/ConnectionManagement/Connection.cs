@@ -290,19 +290,19 @@ namespace DrasaLio.ConnectionManagement
                             value = this.SQLStatement.OutputOptions.ExpressionParameters.Where(x => x.Name == parameter.Name).SingleOrDefault().Value;
                         }
                         //I don't know why, but the SQLClient cuts milliseconds off datetimes it queries, so let's remove them from the parameter values we send.
-                        if (parameter.Type == typeof(DateTime))
+                        if (parameter.Type == typeof(DateTime) && value is DateTime)
                         {
                             p.Value = DateFunctions.StripMilliseconds((DateTime)value);
                         }
                         else
                         {
-                            p.Value = value;
+                            p.Value = value ?? DBNull.Value;
                         }
                         
                         //MySqlConnector throws an error when the parameter size on a string is null, instead of letting it be an arbitrary size. So we need to set the size to the param value length
                         if (parameter.Type == typeof(string))
                         {
-                            p.Size = value.ToString().Length;
+                            p.Size = Convert.ToString(value).Length;
                         }
 
                         cmd.Parameters.Add(p);
