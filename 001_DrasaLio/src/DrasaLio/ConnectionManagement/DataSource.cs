@@ -574,6 +574,7 @@ namespace DrasaLio.ConnectionManagement
 
             foreach (Database database in _datadictionary.Databases.Where(x => x.ConnectionType == ConnectionTypes.UserCanManage || x.ConnectionType == ConnectionTypes.UserCanManageConnectionString))
             {
+                if (this[database] == null) continue;
                 XmlElement connection = xmldoc.CreateElement("Connection");
                 connections.AppendChild(connection);
 
