@@ -178,7 +178,7 @@ namespace DrasaLio.SchemaDiscovery
 			subtable.OriginalTable = originalTable; //do this here because have to have tables in memory and database first
 			await _db.SaveChangesAsync();
 
-			var fields = await _db.Fields.Where(x => x.TableUId == originalTable.UId).ToListAsync();
+			var fields = await _db.Fields.AsNoTracking().Where(x => x.TableUId == originalTable.UId).ToListAsync();
 			var newfields = new Dictionary<Guid, Field>();
 			foreach (var field in fields)
 			{
@@ -194,6 +194,7 @@ namespace DrasaLio.SchemaDiscovery
 					field.Name = field.Name.Replace(oldname, subTableName);
 				field.TableUId = subtable.UId;
 				field.Table = subtable;
+				field.Project = subtable.Project;
 
 				_db.Fields.Add(field);
 				newfields.Add(id, field);
@@ -227,11 +228,12 @@ namespace DrasaLio.SchemaDiscovery
 
 			if (createJoins)
 			{
-				var joins = await _db.Joins.Where(x => x.ChildTableID == originalTable.ID || x.ParentTableID == originalTable.ID).ToListAsync();
+				var joins = await _db.Joins.AsNoTracking().Where(x => x.ChildTableID == originalTable.ID || x.ParentTableID == originalTable.ID).ToListAsync();
 				foreach (var join in joins)
 				{
 					join.UId = 0; //can't clone the database, so I have to fix everything up manually
 					join.ID = Guid.NewGuid();
+					join.Project = subtable.Project;
 					if (join.ParentTableID == originalTable.ID)
 					{
 						join.ParentTableID = subtable.ID;
@@ -697,8 +699,7 @@ namespace DrasaLio.SchemaDiscovery
 			foreach (var subTable in subtables)
 			{
 				var fieldName = subTable.Name + "." + field.FieldName;
-				var schema = string.IsNullOrWhiteSpace(subTable.Schema) ? "" : subTable.Schema + ".";
-				var subField = _db.Fields.Where(x => x.Name == DatabaseName + schema + fieldName).FirstOrDefault();
+				var subField = _db.Fields.Where(x => x.Name == fieldName && x.TableUId == subTable.UId).FirstOrDefault();
 
 				if (subField == null)
 				{
@@ -947,7 +948,6 @@ namespace DrasaLio.SchemaDiscovery
 
 				if (needSubTable)
 				{
-					var schema = parent.Database.Name + "." + (string.IsNullOrWhiteSpace(parent.Schema) ? "" : parent.Schema + ".");
 					if (subTable == null)
 					{
 						var originalNewTableName = parent.Name.Substring(0, 1) == parent.Database.BeginDelimiter;
@@ -960,7 +960,7 @@ namespace DrasaLio.SchemaDiscovery
 
 						Table testTable = null;
 						int j = 1;
-						while ((testTable = await _db.Tables.Where(x => x.Name == (schema + newTableName)).FirstOrDefaultAsync()) != null)
+						while ((testTable = await _db.Tables.Where(x => x.Name == newTableName).FirstOrDefaultAsync()) != null)
 						{
 							if (originalNewTableName)
 								newTableName = this._database.BeginDelimiter + prependName + j.ToString() + this._database.EndDelimiter;
@@ -1287,7 +1287,7 @@ namespace DrasaLio.SchemaDiscovery
 
 			if (connStringUpper.Contains("PROVIDER=") && !providerUsed && !connStringUpper.Contains("DRIVER="))
 			{
-				providerUsed = false;
+				providerUsed = true;
 				if (ExtendedLogging)
 					_logger.InfoFormat("Connecting to OLE DB using {0}", HidePassword(_connString));
 				if (OperatingSystem.IsWindows())
