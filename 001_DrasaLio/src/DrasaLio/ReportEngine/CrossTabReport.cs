@@ -445,7 +445,10 @@ namespace DrasaLio.ReportEngine
             Dictionary<string, string> displayLookup = new Dictionary<string, string>();
             foreach (CrossTabField field in Fields)
             {
-                displayLookup.Add(field.ResultSetFieldName, field.DisplayHeading);
+                if (!displayLookup.ContainsKey(field.ResultSetFieldName))
+                {
+                    displayLookup.Add(field.ResultSetFieldName, field.DisplayHeading);
+                }
             }
 
             //Create pivot
