@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using DrasaLio.ConfigurationManager;
@@ -173,19 +174,19 @@ public class LabelReport : Report
         root.AppendChild(node);
 
         node = document.CreateElement("width");
-        node.InnerText = LabelWidth.ToString();
+        node.InnerText = LabelWidth.ToString(CultureInfo.InvariantCulture);
         root.AppendChild(node);
 
         node = document.CreateElement("height");
-        node.InnerText = LabelHeight.ToString();
+        node.InnerText = LabelHeight.ToString(CultureInfo.InvariantCulture);
         root.AppendChild(node);
 
         node = document.CreateElement("vpitch");
-        node.InnerText = VerticalPitch.ToString();
+        node.InnerText = VerticalPitch.ToString(CultureInfo.InvariantCulture);
         root.AppendChild(node);
 
         node = document.CreateElement("hpitch");
-        node.InnerText = HorizontalPitch.ToString();
+        node.InnerText = HorizontalPitch.ToString(CultureInfo.InvariantCulture);
         root.AppendChild(node);
     }
 
@@ -200,16 +201,16 @@ public class LabelReport : Report
         if (style != "") LabelStyle = LabelStyles.GetStyle(style);
 
         var swidth = root.SelectSingleNode("width").InnerText;
-        if (!string.IsNullOrEmpty(swidth)) LabelWidth = (float) Convert.ToDecimal(swidth);
+        if (!string.IsNullOrEmpty(swidth)) LabelWidth = (float) Convert.ToDecimal(swidth, CultureInfo.InvariantCulture);
 
         var sheight = root.SelectSingleNode("height").InnerText;
-        if (!string.IsNullOrEmpty(sheight)) LabelHeight = (float) Convert.ToDecimal(sheight);
+        if (!string.IsNullOrEmpty(sheight)) LabelHeight = (float) Convert.ToDecimal(sheight, CultureInfo.InvariantCulture);
 
         var svp = root.SelectSingleNode("vpitch").InnerText;
-        if (!string.IsNullOrEmpty(svp)) VerticalPitch = (float) Convert.ToDecimal(svp);
+        if (!string.IsNullOrEmpty(svp)) VerticalPitch = (float) Convert.ToDecimal(svp, CultureInfo.InvariantCulture);
 
         var shp = root.SelectSingleNode("hpitch").InnerText;
-        if (!string.IsNullOrEmpty(shp)) HorizontalPitch = (float) Convert.ToDecimal(shp);
+        if (!string.IsNullOrEmpty(shp)) HorizontalPitch = (float) Convert.ToDecimal(shp, CultureInfo.InvariantCulture);
 
         var stop = root.SelectSingleNode("topmargin").InnerText;
         if (!string.IsNullOrEmpty(stop)) Margins.Top = (float) Convert.ToDecimal(stop);
