@@ -725,7 +725,7 @@ namespace DrasaLio.ReportEngine
                             if (lr.Report.Layout == null)
                             {
                                 //this is a report that will be displayed in a new window.
-                                return;
+                                goto setLinkSettings;
                             }
                         }
 
@@ -802,6 +802,7 @@ namespace DrasaLio.ReportEngine
                     }
                 }
                 //add the drilldown / drillthrough settings to the columns linked
+                setLinkSettings:
                 switch (lr.Type)
                 {
                     case LinkedReportTypes.Drilldown:
