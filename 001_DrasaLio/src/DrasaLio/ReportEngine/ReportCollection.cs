@@ -102,7 +102,7 @@ namespace DrasaLio.ReportEngine
         public bool EditReport(IReportBase report)
         {
             bool CanEdit = false;
-            lock (((ReportBase)report)._lockObject)
+            lock (_reportsBeingEdited)
             {
                 if (!_reportsBeingEdited.Contains(report))
                 {
@@ -115,7 +115,7 @@ namespace DrasaLio.ReportEngine
 
         public void DoneEditingReport(IReportBase report)
         {
-            lock (((ReportBase)report)._lockObject)
+            lock (_reportsBeingEdited)
             {
                 if (_reportsBeingEdited.Contains(report))
                 {
@@ -334,8 +334,15 @@ namespace DrasaLio.ReportEngine
             {
                 foreach (var storedReport in context.Reports)
                 {
-                    IReportBase item = LoadReport(storedReport);
-                    this.Add(item);
+                    try
+                    {
+                        IReportBase item = LoadReport(storedReport);
+                        this.Add(item);
+                    }
+                    catch (Exception ex)
+                    {
+                        _logger?.Error("Error loading report " + storedReport.Name, ex);
+                    }
                 }
             }
             LoadFormulas();
@@ -392,6 +399,7 @@ namespace DrasaLio.ReportEngine
         public void ReloadReports()
         {
             _logger?.Info("Reloading reports");
+            this.Clear();
             LoadReports();
         }
         public bool UserHasAccess(IReportBase item)
@@ -839,7 +847,7 @@ namespace DrasaLio.ReportEngine
                     item.Tenant = _security.CurrentUser.Tenants[0];
                     if (!_security.CurrentUser.IsInRole(_security.AdministratorRole))
                     {
-                        var tags = item.Tags.Where(x => _security.CurrentUser.Tenants.Select(a => a.ID).ToList().Contains(x.Tenant.ID));
+                        var tags = item.Tags.Where(x => x.Tenant == null || _security.CurrentUser.Tenants.Select(a => a.ID).ToList().Contains(x.Tenant.ID)).ToList();
                         item.Tags.Clear();
                         foreach (ITag tag in tags)
                         {
