@@ -153,6 +153,10 @@ namespace DrasaLio.SQLServices
                 foreach(var f in field.GroupingFields)
                 {
                     FieldList.Add(f);
+                    if (DefaultTable == null)
+                    {
+                        DefaultTable = f.Table;
+                    }
                 }
                 GroupingCalculatedFields.Add(field);
             }
