@@ -250,7 +250,7 @@ public partial class SQSQLGrammarParser : Parser {
     	    	p1 = subSearchCondition();
     	    	PopFollow();
     	    	if (state.failed) return;
-    	    	if ( state.backtracking == 0 ) {
+    	    	if ( state.backtracking == 0 && p1 != null ) {
     	    	            p1.LogicalOperator = string.IsNullOrEmpty(orop) ? (LogicalOperatorType?) null : LogicalOperatorType.FromString(orop); 
     	    	            predList.Add(p1);
     	    	}
@@ -281,7 +281,7 @@ public partial class SQSQLGrammarParser : Parser {
     	    	    	p2 = subSearchCondition();
     	    	    	PopFollow();
     	    	    	if (state.failed) return;
-    	    	    	if ( state.backtracking == 0 ) {
+    	    	    	if ( state.backtracking == 0 && p2 != null ) {
     	    	    	    p2.LogicalOperator  = LogicalOperatorType.FromString(ANDop?.Text); 
     	    	    	    predList.Add(p2);
     	    	    	}
