@@ -13,6 +13,7 @@ using Microsoft.Extensions.Logging;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Data;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Xml;
 using CalculatedField = DrasaLio.DataDictionary.CalculatedField;
@@ -525,6 +526,12 @@ namespace DrasaLio.ReportEngine
                             footer = new ReportFooterBand();
                             layout.Bands.Add(footer);
                         }
+                        XRSubreport existing = footer.Controls.OfType<XRSubreport>().FirstOrDefault(c => c.Name == "Appended_" + StringFunctions.CleanName(appended.Name));
+                        if (existing != null)
+                        {
+                            existing.ReportSource = appended.ReportLayout;
+                            continue;
+                        }
                         var sub = new XRSubreport { Name = "Appended_" + StringFunctions.CleanName(appended.Name), ReportSource = appended.ReportLayout, TopF = footer.HeightF };
                         footer.Controls.Add(sub);
                         footer.HeightF += sub.HeightF;
@@ -705,7 +712,7 @@ namespace DrasaLio.ReportEngine
             Add("toptype", TopOptions.Type.ToString());
             Add("topvalue", TopOptions.Value.ToString());
             Add("filterset", FilterSet);
-            Add("margins", string.Join(";", Margins.Left, Margins.Right, Margins.Top, Margins.Bottom));
+            Add("margins", string.Join(";", Margins.Left.ToString(CultureInfo.InvariantCulture), Margins.Right.ToString(CultureInfo.InvariantCulture), Margins.Top.ToString(CultureInfo.InvariantCulture), Margins.Bottom.ToString(CultureInfo.InvariantCulture)));
             XmlElement sources = doc.CreateElement("datasources");
             root.AppendChild(sources);
             foreach (string source in DataSources)
@@ -812,10 +819,10 @@ namespace DrasaLio.ReportEngine
             string[] margins = (Get("margins") ?? "").Split(';');
             if (margins.Length == 4)
             {
-                Margins.Left = float.Parse(margins[0]);
-                Margins.Right = float.Parse(margins[1]);
-                Margins.Top = float.Parse(margins[2]);
-                Margins.Bottom = float.Parse(margins[3]);
+                Margins.Left = float.Parse(margins[0], CultureInfo.InvariantCulture);
+                Margins.Right = float.Parse(margins[1], CultureInfo.InvariantCulture);
+                Margins.Top = float.Parse(margins[2], CultureInfo.InvariantCulture);
+                Margins.Bottom = float.Parse(margins[3], CultureInfo.InvariantCulture);
             }
             DataSources.Clear();
             foreach (XmlNode node in root.SelectNodes("datasources/datasource"))
