@@ -31,7 +31,7 @@ namespace DrasaLio
                 Logger.InfoFormat("Calling AfterSetup method of plugin {0}",hosting.Metadata.Name);
                 try
                 {
-                    result = result && hosting.Value.AfterSetup();
+                    result = hosting.Value.AfterSetup() && result;
                     Logger.InfoFormat("Plugin AfterSetup method returned {0}",result.ToString());
                 }
                 catch(Exception ex)
