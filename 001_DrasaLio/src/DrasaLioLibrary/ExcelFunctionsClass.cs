@@ -158,7 +158,7 @@ namespace DrasaLio.Library
             }
             else
             {
-                s.Append(format);
+                s.Append(c);
             }
 
             c = s.ToString();
