@@ -15,6 +15,7 @@ namespace DrasaLio.Library
             var outputstream = new MemoryStream();
             stream1.CopyTo(outputstream);
             stream2.CopyTo(outputstream);
+            outputstream.Position = 0;
 
             return outputstream;
         }
