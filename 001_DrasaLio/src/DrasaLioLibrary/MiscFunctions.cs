@@ -122,6 +122,7 @@ namespace DrasaLio.Library
                 {
                     client.Connect();
                     client.DeleteFile(file);
+                    result = true;
                 }
             }
             catch (Exception ex)
@@ -173,6 +174,7 @@ namespace DrasaLio.Library
             else
             {
                 Error = target;
+                result = false;
             }
 
 
@@ -213,6 +215,7 @@ namespace DrasaLio.Library
 
                     client.Connect();
                     client.DeleteDirectory(path);
+                    result = true;
                 }
             }
             catch (Exception ex)
