@@ -1004,20 +1004,20 @@ namespace DrasaLio.EFModels
         {
             using (DrasaLioContext conn = _dbContextFactory.CreateDbContext())
             {
-                conn.Add(this);
+                conn.Update(this);
 
-                // add all resources to the database
-                conn.AddRange(_projectResourceFiles);
+                // store all resources in the database
+                conn.UpdateRange(_projectResourceFiles);
 
-                // add all custom settings to the database
-                conn.AddRange(_customUserSettings);
+                // store all custom settings in the database
+                conn.UpdateRange(_customUserSettings);
 
-                // add all connections to the database
-                conn.AddRange(_metaDataConnectionSettings);
+                // store all connections in the database
+                conn.UpdateRange(_metaDataConnectionSettings);
 
-                // add all user resources to the database
+                // store all user resources in the database
                 this._userResources = UserResources.Values.Select(x => x as UserResource).ToList();
-                conn.AddRange(this._userResources);
+                conn.UpdateRange(this._userResources);
                 await conn.SaveChangesAsync();
             }
         }
@@ -1133,6 +1133,7 @@ namespace DrasaLio.EFModels
                 {
                     _projectResourceFiles.Add(resSetting);
                 }
+                _metaDataConnectionSettings.Clear();
                 foreach (ConnectionSetting conn1 in proj._metaDataConnectionSettings)
                 {
                     _metaDataConnectionSettings.Add(conn1);
@@ -1236,6 +1237,9 @@ namespace DrasaLio.EFModels
             instance.KnowledgebaseURL = settings.KnowledgebaseURL;
             instance.LogoImage = settings.LogoImage;
             instance.MaintenanceReminder = settings.MaintenanceReminder;
+            instance.MaxLoginAttempts = settings.MaxLoginAttempts;
+            instance.DisplaySourceDatabaseField = settings.DisplaySourceDatabaseField;
+            instance.DisableSlideToggles = settings.DisableSlideToggles;
             instance.MessagingPort = settings.MessagingPort;
             instance.NewsFeedURL = settings.NewsFeedURL;
             instance.OnlineUpdatesFile = settings.OnlineUpdatesFile;
