@@ -101,7 +101,7 @@ public class ApplyTenantFiltersSQLStatementVisitor : SQLStatementVisitor
 
     public override void Visit(WhereClause whereclause)
     {
-        if (PredicateStack.Peek().Predicates.Count == 0) return;
+        if (PredicateStack.Peek().Predicates.Count == 0) { if (whereclause.Predicate != null) base.Visit(whereclause); return; }
 
         IPredicate newpred;
 
