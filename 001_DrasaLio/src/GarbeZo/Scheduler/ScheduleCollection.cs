@@ -228,7 +228,12 @@ namespace DrasaLio.Scheduling
 		///</summary>
 		public void Clear()
 		{
-			Quartz.DeleteJobs(GetJobKeys());
+			using (DrasaLioAppContext dbContext = _dbContextFactory.CreateDbContext())
+			{
+				dbContext.Schedules.RemoveRange(dbContext.Schedules);
+				dbContext.SaveChanges();
+			}
+			Quartz.DeleteJobs(GetJobKeys()).Wait();
 		}
 
 		///<summary>
