@@ -62,7 +62,7 @@ namespace DrasaLio.DataDictionary
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            return _items.GetEnumerator();
+            return _items.Values.GetEnumerator();
         }
 
         public bool SaveItem(StoredProcedure item)
