@@ -121,7 +121,7 @@ namespace DrasaLio.DataDictionary
 		{
 			get
 			{
-				if (_originalTable == null && !string.IsNullOrWhiteSpace(originalTableID))
+				if (_originalTable == null && _tables != null && !string.IsNullOrWhiteSpace(originalTableID))
 				{
 					_originalTable = _tables[Guid.Parse(originalTableID)];
 				}
