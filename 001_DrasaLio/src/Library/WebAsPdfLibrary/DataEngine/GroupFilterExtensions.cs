@@ -317,6 +317,8 @@ namespace DrasaLio.DataEngine
                     newtmpcond.GroupedField = tmpcond.GroupedField;
                     newtmpcond.Connection = tmpcond.Connection;
                     newtmpcond.Not = tmpcond.Not;
+                    newtmpcond.OpenParentheses = tmpcond.OpenParentheses;
+                    newtmpcond.CloseParentheses = tmpcond.CloseParentheses;
                     conditions[i] = newtmpcond;
                 }
 
@@ -333,6 +335,8 @@ namespace DrasaLio.DataEngine
                     newtmpcond.GroupedField = tmpcond.GroupedField;
                     newtmpcond.Not = tmpcond.Not;
                     newtmpcond.Connection = tmpcond.Connection;
+                    newtmpcond.OpenParentheses = tmpcond.OpenParentheses;
+                    newtmpcond.CloseParentheses = tmpcond.CloseParentheses;
                     conditions[i] = newtmpcond;
                 }
             }
