@@ -72,7 +72,7 @@ namespace DrasaLio.Library
 
         ~ZipLibrary()
         {
-            Dispose(true);
+            Dispose(false);
         }
 
         public void Dispose()
@@ -83,7 +83,7 @@ namespace DrasaLio.Library
 
         protected virtual void Dispose(bool isDisposing)
         {
-            if (_alreadyDisposed)
+            if (_alreadyDisposed || !isDisposing)
             {
                 return;
             }
