@@ -225,7 +225,10 @@ namespace DrasaLio.DataEngine
             _logger.InfoFormat("Calling GetValues method of plugin {0}", plugin.Metadata.Name);
             try
             {
-                valuelist.Add(plugin.Value.GetValues());
+                foreach (var value in plugin.Value.GetValues())
+                {
+                    valuelist.Add(value);
+                }
                 _logger.InfoFormat("Plugin GetValues method returned {0} items", valuelist.Count);
             }
             catch (Exception ex)
@@ -446,7 +449,7 @@ namespace DrasaLio.DataEngine
 
                 foreach (var datasource in report.DataSources) 
                 { 
-                    var results = tasklist[datasource].Result;
+                    var results = await tasklist[datasource];
                     if (results != null)
                     {
                         _logger.InfoFormat("Report {0} had {1} records in datasource {2}", report.Name, results.Rows.Count, datasource);
@@ -1035,12 +1038,13 @@ namespace DrasaLio.DataEngine
                     string expression = CreateAggregateExpressionString(reportaggfield, reportaggfield.SummaryType);
                     foreach (var groupingfield in field.GroupingFields)
                     {
-                        keyvalue += result[report.GetField(groupingfield.Name).ResultSetFieldName].ToString().Replace("'", "''").ToString();
+                        var groupingvalue = result[report.GetField(groupingfield.Name).ResultSetFieldName].ToString().Replace("'", "''").ToString();
+                        keyvalue += groupingvalue;
                         if (!string.IsNullOrEmpty(filter))
                         {
                             filter += " AND ";
                         }
-                        filter += report.GetFields()[0].ResultSetFieldName + "='" + keyvalue.ToString() + "'";
+                        filter += report.GetField(groupingfield.Name).ResultSetFieldName + "='" + groupingvalue + "'";
                     }
 
                     if (field.SummaryType != SummaryTypes.Concatenate)
@@ -2074,13 +2078,19 @@ namespace DrasaLio.DataEngine
                 {
                     field.ResultSetFieldName = newcolumnname.Replace("_Original", "");
                     table.Columns[newcolumnname].ColumnName = field.ResultSetFieldName;
-                    table.Columns[newcolumnname + _sortcolumnsuffix].ColumnName = field.ResultSetFieldName + _sortcolumnsuffix;
+                    if (table.Columns.Contains(newcolumnname + _sortcolumnsuffix))
+                    {
+                        table.Columns[newcolumnname + _sortcolumnsuffix].ColumnName = field.ResultSetFieldName + _sortcolumnsuffix;
+                    }
                 }
                 else
                 {
                     table.Columns[field.ResultSetFieldName].ColumnName = field.ResultSetFieldName + "_Original";
                     table.Columns[newcolumnname].ColumnName = field.ResultSetFieldName;
-                    table.Columns[newcolumnname + _sortcolumnsuffix].ColumnName = field.ResultSetFieldName + _sortcolumnsuffix;
+                    if (table.Columns.Contains(newcolumnname + _sortcolumnsuffix))
+                    {
+                        table.Columns[newcolumnname + _sortcolumnsuffix].ColumnName = field.ResultSetFieldName + _sortcolumnsuffix;
+                    }
                 }
             }
         }
