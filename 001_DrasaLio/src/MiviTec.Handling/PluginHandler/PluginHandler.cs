@@ -39,11 +39,13 @@ public class PluginHandler<T, TMetaData>
         }
     }
 
-    public int Count => _instances.Count;
+    public int Count => EnsureComposed()._instances.Count;
 
     private bool _hasBeenComposed = false;
 
     private readonly ILogger _logger;
+
+    private readonly CompositionContainer? _container;
 
     public PluginHandler()
     {
@@ -65,6 +67,7 @@ public class PluginHandler<T, TMetaData>
     public PluginHandler(CompositionContainer container, ILogger logger, bool composeImmediately = true)
     {
         _logger = logger;
+        _container = container;
 
         if (composeImmediately)
         {
@@ -106,9 +109,19 @@ public class PluginHandler<T, TMetaData>
         _hasBeenComposed = true;
     }
 
+    private PluginHandler<T, TMetaData> EnsureComposed()
+    {
+        if (!_hasBeenComposed && _container != null)
+        {
+            Compose(_container);
+        }
+        return this;
+    }
+
     [SuppressMessage("Usage", "CA1859:Use concrete types when possible for improved performance", Justification = "Explicitly list must be returned as an array")]
     public string[] GetPlugins()
     {
+        EnsureComposed();
         var items = _importedPlugins!.OrderByDescending(p => p.Metadata!.ExecutionPriority).ThenBy(p => p.Metadata!.Name);
         var list = new List<string>();
         foreach (var item in items)
