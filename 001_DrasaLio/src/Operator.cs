@@ -70,6 +70,7 @@ public class Operator : IOperator
             if (HasNotVersion || value == false)
             {
                 _not = value;
+                _displayName = "";
             }
             else
             {
@@ -105,5 +106,6 @@ public class Operator : IOperator
     public void SetReferences(ILocalizer localizer)
     {
         _localizer = localizer;
+        _displayName = "";
     }
 }
