@@ -18,7 +18,7 @@ public class PluginRepository : IPluginRepository
     private List<string> _functionDirectories = [];
     private readonly ExportProvider? _exportprovider;
     private PluginHandler<IApplicationPlugin, IApplicationPluginMetaData>? _application;
-    private readonly PluginHandler<ICustomDataProviderPlugin, ICustomDataProviderPluginMetaData> _customDataProvider;
+    private PluginHandler<ICustomDataProviderPlugin, ICustomDataProviderPluginMetaData>? _customDataProvider;
     private PluginHandler<ICustomReportOutputPlugin, ICustomReportOutputPluginMetaData>? _customReportOutput;
     private PluginHandler<IDataEnginePlugin, IDataEnginePluginMetaData>? _dataEngine;
     private PluginHandler<IDataDictionaryPlugin, IDataDictionaryPluginMetaData>? _dataDictionary;
@@ -114,7 +114,7 @@ public class PluginRepository : IPluginRepository
                 var result = CreateAssembly(code, op, an);
                 if (!result.Success)
                 {
-                    Debugger.Break();
+                    if (Debugger.IsAttached) { Debugger.Break(); }
                     File.WriteAllText(outfile1, result.Diagnostics.Select(x => x.ToString()).Aggregate((concat,str) => concat + "\r\n" + str));
                     try{
                         File.Delete(op);
@@ -129,7 +129,7 @@ public class PluginRepository : IPluginRepository
             }
             catch (Exception ex)
             {
-                Debugger.Break();
+                if (Debugger.IsAttached) { Debugger.Break(); }
                 _logger.Error("Error compiling source file " + file, ex);
             }            
         }
@@ -284,6 +284,8 @@ public class PluginRepository : IPluginRepository
         {
             _logger.InfoFormat("Loaded plugin {0} with version {1}", args: [de.Metadata.Name, de.Metadata.Version]);
         }       
+
+        _customDataProvider = new PluginHandler<ICustomDataProviderPlugin, ICustomDataProviderPluginMetaData>(container, _logger);
 
         _customReportOutput = new PluginHandler<ICustomReportOutputPlugin, ICustomReportOutputPluginMetaData>(container, _logger);
         foreach (var rop in _customReportOutput.Instances)
