@@ -157,11 +157,11 @@ namespace DrasaLio.Storage
                     string parName = result.Substring(parPos);
                     string separ = ",";
                     int separPos = parName.IndexOf(",") + 1;
-                    if (separPos < 1)
+                    if (separPos < 1 || IsCloserSeparator(parName, separPos, " ", ")"))
                     {
                         separ = " ";
                         separPos = parName.IndexOf(" ") + 1;
-                        if (separPos < 1)
+                        if (separPos < 1 || IsCloserSeparator(parName, separPos, ")"))
                         {
                             separ = ")";
                             separPos = parName.IndexOf(")") + 1;
@@ -182,6 +182,16 @@ namespace DrasaLio.Storage
             }
 
             return result;
+        }
+
+        private static bool IsCloserSeparator(string text, int separPos, params string[] others)
+        {
+            foreach (string other in others)
+            {
+                int pos = text.IndexOf(other) + 1;
+                if (pos > 0 && pos < separPos) return true;
+            }
+            return false;
         }
 
         public string GetSQLStatement(string sqlStatement)
@@ -310,6 +320,7 @@ namespace DrasaLio.Storage
                 }
                 catch
                 {
+                    throw;
                 }
             }
         }
