@@ -705,7 +705,7 @@ namespace DrasaLio.ReportEngine
                             {
                                 if (c.LeftF > wide.LeftF && c.TopF == reportObject.TopF)
                                 {
-                                    c.LeftF += diff;
+                                    c.LeftF += shareDiff;
                                     hdr = _columnHeaderContainer.FindControl(((QuickReportField)c.Tag).ResultSetFieldName + "_Heading", true);
                                     if (hdr != null)
                                     {
@@ -750,14 +750,15 @@ namespace DrasaLio.ReportEngine
                             {
                                 parentBand = container;
                             }
-                            groupFooterSummaryPosition.Y = groupTemplate.TopF;
+                            float templateTop = groupTemplate?.TopF ?? 0;
+                            groupFooterSummaryPosition.Y = templateTop;
                             // Find bottom most object and adjust group footer summary position accordingly
                             PointF rightMostPosition = FindRightMostObjectInContainer(parentBand);
                             if (rightMostPosition.X > groupFooterSummaryPosition.X)
                             {
                                 groupFooterSummaryPosition.Y = rightMostPosition.Y;
                                 if (parentBand is XRPanel)
-                                    parentBand.HeightF += groupFooterSummaryPosition.Y - groupTemplate.TopF;
+                                    parentBand.HeightF += groupFooterSummaryPosition.Y - templateTop;
                             }
                         }
                         else
@@ -1139,7 +1140,9 @@ namespace DrasaLio.ReportEngine
                 {
                     summaryStyles.StyleName = LayoutHelper.GetStyleFromTemplate(groupTemplate, LayoutHelper.StyleType.Style);
                 }
-                GroupFooterBand foot = _reportLayout.Bands.OfType<GroupFooterBand>().Where(x => x.Name == ((XRControl)band).Name.Replace("Header", "Footer")).SingleOrDefault() ?? throw new InvalidOperationException("Header band doesn't have an associated footer.");
+                GroupFooterBand foot = _reportLayout.Bands.OfType<GroupFooterBand>().Where(x => x.Name == ((XRControl)band).Name.Replace("Header", "Footer")).SingleOrDefault();
+                if (foot == null)
+                    continue;
                 XRLabel percentOfTotalPerGroup = _layoutHelper.CreateSummaryObject(repField, _reportLayout, foot, summaryStyles, repField.ResultSetFieldName + "_PercentOfTotal_" + foot.Name);
                 percentOfTotalPerGroup.ExpressionBindings.Clear();
                 percentOfTotalPerGroup.TextFormatString = "{0:P}";
