@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using DrasaLio.DataDictionary;
 using DevExpress.XtraPivotGrid;
@@ -205,7 +206,7 @@ namespace DrasaLio.ReportEngine
             xml.AppendChild(elem);
 
             elem = doc.CreateElement("width");
-            elem.InnerText = Width.ToString();
+            elem.InnerText = Width.ToString(CultureInfo.InvariantCulture);
             xml.AppendChild(elem);
 
             elem = doc.CreateElement("horizontalalignment");
@@ -246,7 +247,11 @@ namespace DrasaLio.ReportEngine
             XmlNode widthNode = node.SelectSingleNode("width");
             if (widthNode != null)
             {
-                Width = (float)Convert.ToDouble(widthNode.InnerText);
+                float width;
+                if (float.TryParse(widthNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out width))
+                    Width = width;
+                else
+                    Width = (float)Convert.ToDouble(widthNode.InnerText);
             }
 
             XmlNode horizontalAlignmentNode = node.SelectSingleNode("horizontalalignment");
