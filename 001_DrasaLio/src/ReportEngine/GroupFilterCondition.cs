@@ -95,11 +95,11 @@ namespace DrasaLio.ReportEngine
 		{
 			base.Deserialize(node, fields);
 
-			Guid groupedguid = Guid.Parse(node.SelectSingleNode("groupedfield").InnerText);
-			Guid aggregateguid = Guid.Parse(node.SelectSingleNode("aggregatefield").InnerText);
+			Guid groupedguid;
+			Guid aggregateguid;
 
-			this.GroupedField = report.GetField(groupedguid);
-			this.AggregateField = report.GetField(aggregateguid);
+			this.GroupedField = Guid.TryParse(node.SelectSingleNode("groupedfield").InnerText, out groupedguid) ? report.GetField(groupedguid) : null;
+			this.AggregateField = Guid.TryParse(node.SelectSingleNode("aggregatefield").InnerText, out aggregateguid) ? report.GetField(aggregateguid) : null;
 			this.AggregateFunction = (SummaryTypes)Enum.Parse(typeof(SummaryTypes), node.SelectSingleNode("function").InnerText);
 		}
 	}
