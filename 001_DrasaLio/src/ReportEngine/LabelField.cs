@@ -261,7 +261,7 @@ public class LabelField : ReportField
             var controlType = System.Type.GetType(s) ?? ObjectFunctions.GetType(s);
             if (controlType != null && !typeof(XRControl).IsAssignableFrom(controlType))
                 throw new InvalidCastException($"Type '{s}' is not a report control.");
-            ControlType = controlType;
+            ControlType = controlType ?? typeof(XRLabel);
         }
 
         HorizontalAlignment =
