@@ -243,7 +243,7 @@ namespace DrasaLio.ReportEngine
                 }
                 else
                 {
-                    series = new Series("Series1", _report.ChartTypes[0]);
+                    series = new Series("Series1", _report.ChartTypes.Count == 0 ? ViewType.Bar : _report.ChartTypes[0]);
                     _chart.Series.Add(series);
                     series.DataSource = this.SummaryResults;
                     series.ArgumentDataMember = categoryFieldName;
@@ -270,7 +270,7 @@ namespace DrasaLio.ReportEngine
                         ((SeriesView3DColorEachSupportBase)series.View).ColorEach = true;
                     }
 
-                    if (_report.Shadow)
+                    if (_report.Shadow && series.View is XYDiagramSeriesViewBase)
                     {
                         ((XYDiagramSeriesViewBase)series.View).Shadow.Visible = true;
                     }
@@ -382,7 +382,7 @@ namespace DrasaLio.ReportEngine
             }
             else
             {
-                dataView.RowFilter = seriesFieldName + "=" + (value != null ? value.ToString() : null);
+                dataView.RowFilter = string.IsNullOrEmpty(Convert.ToString(value)) ? seriesFieldName + " IS NULL" : seriesFieldName + "=" + value.ToString();
             }
 
             return dataView;
