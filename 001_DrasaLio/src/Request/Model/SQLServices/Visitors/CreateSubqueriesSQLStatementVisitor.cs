@@ -149,7 +149,7 @@ public class CreateSubqueriesSQLStatementVisitor : SQLStatementVisitor
                     if (nextwhereconditionnumber == -1) 
                         nextwhereconditionnumber = whereclause.Skip(idx).Count();
 
-                    foreach (IFilterCondition ofilter in whereclause.Skip(idx).Take(nextwhereconditionnumber).ToList()) {
+                    foreach (IFilterCondition ofilter in whereclause.Skip(idx).Take(nextwhereconditionnumber + 1).ToList()) {
                         comppred.LogicalOperator = LogicalOperatorType.AND;
                         IPredicate newpred = ofilter.ToPredicate();
                         newpred.LogicalOperator = LogicalOperatorType.OR;
