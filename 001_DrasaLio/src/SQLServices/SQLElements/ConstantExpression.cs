@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace DrasaLio.SQLServices;
 
@@ -54,6 +55,6 @@ public class ConstantExpression : IExpression, ISQLElement
 		{
 			HasTime = true;
 		}
-		Constant = DateTime.Parse(datestring);
+		Constant = DateTime.Parse(datestring, CultureInfo.InvariantCulture);
 	}
 }
