@@ -169,7 +169,7 @@ namespace DrasaLio.SQLServices
 			{
 				// block comment
 				Match("/*");
-				while (!(input.LA(1) == '*' && input.LA(2) == '/'))
+				while (input.LA(1) != CharStreamConstants.EndOfFile && !(input.LA(1) == '*' && input.LA(2) == '/'))
 					MatchAny();
 				Match("*/");
 				Hide();
