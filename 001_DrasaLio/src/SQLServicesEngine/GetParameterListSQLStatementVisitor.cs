@@ -23,7 +23,7 @@ public class GetParameterListSQLStatementVisitor : SQLStatementVisitor
     if (genericfunction.FunctionName.ToUpper() == _getparameterfunction)
     {
       var paramname = genericfunction.Arguments[0] as DbObject;
-      Parameter? param = OutputOptions.ExpressionParameters.Where(x => paramname.Field.Name.Contains(x.Name)).SingleOrDefault();
+      Parameter? param = OutputOptions.ExpressionParameters.Where(x => paramname.Field.Name.Contains(x.Name)).OrderByDescending(x => x.Name.Length).FirstOrDefault();
       if (param != null && !OutputOptions.ReplaceParameterFunctionWithParameterName)
       {
         NewParameterValues.Add(param.Value);
