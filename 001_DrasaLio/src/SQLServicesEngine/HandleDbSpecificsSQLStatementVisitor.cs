@@ -15,9 +15,12 @@ public class HandleDbSpecificsSQLStatementVisitor : SQLStatementVisitor
       if (ce != null && ce.SubExpressions.Count > 1)
       {
         // the value and the wildcard are joined either way round: ? + '%' or '%' + ?
-        IExpression c = ce.SubExpressions[1];
-        if (c is ConstantExpression || c is VariableReferenceExpression)
-          c.Operator = OperatorType.STRCONCAT;
+        for (int i = 1; i < ce.SubExpressions.Count; i++)
+        {
+          IExpression c = ce.SubExpressions[i];
+          if (c is ConstantExpression || c is VariableReferenceExpression)
+            c.Operator = OperatorType.STRCONCAT;
+        }
       }
     }
 
