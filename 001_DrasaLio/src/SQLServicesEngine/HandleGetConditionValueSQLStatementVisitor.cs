@@ -38,21 +38,21 @@ public class HandleGetConditionValueSQLStatementVisitor : SQLStatementVisitor
           if (conditionvalues.Any() && conditionvalues.ElementAtOrDefault(index - 1) != null)
           {
             object value = conditionvalues.ElementAt(index - 1).Value;
-            ConditionValues.Add(key, value);
+            ConditionValues[key] = value;
           }
           else
           {
             if (field.EffectiveDataType == typeof(DateTime))
             {
-              ConditionValues.Add(key, DateTime.Now);
+              ConditionValues[key] = DateTime.Now;
             }
             else if (field.EffectiveDataType == typeof(String))
             {
-              ConditionValues.Add(key, string.Empty);
+              ConditionValues[key] = string.Empty;
             }
             else
             {
-              ConditionValues.Add(key, Activator.CreateInstance(field.EffectiveDataType));
+              ConditionValues[key] = Activator.CreateInstance(field.EffectiveDataType);
             }
             
           }
