@@ -241,7 +241,8 @@ namespace DrasaLio.Scheduling
                 {
                     if (!reporttorun.AllowEmptyResultSet)
                     {
-                        return ReportResult.NoRecords;
+                        result = ReportResult.NoRecords;
+                        continue;
                     }
                 }
 
@@ -266,13 +267,16 @@ namespace DrasaLio.Scheduling
                 mail.Subject = exportsettings.Subject;
                 mail.Body = exportsettings.EmailBody;
 
-                foreach (var task in tasks.Where(x => BelongsTo(x, recipientgroup)))
+                foreach (var task in tasks.Where(x => BelongsTo(x, recipientgroup) && reports.ContainsKey(x.ID)))
                 {
                     var ms = reports[task.ID];
                     ms.Seek(0, SeekOrigin.Begin);
                     mail.Attachments.Add(new System.Net.Mail.Attachment(ms, task.ExportOptions.ActualFileName));
                 }
-                mail.Send();
+                if (mail.Attachments.Count > 0)
+                {
+                    mail.Send();
+                }
             }
             return result;
         }
