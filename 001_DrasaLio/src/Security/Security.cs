@@ -138,8 +138,8 @@ namespace DrasaLio.Security
                 return LoginResult.PluginFailed;
             }
 
+            user.IsFirstLogin = user.LastLogin == null;
             user.LastLogin = DateTime.Now;
-            user.IsFirstLogin = true;
             Users.SaveItem(user);
 
             ContextHelper.SetContextValue(ContextHelper.CurrentUser, user.Name);
