@@ -112,6 +112,10 @@ namespace DrasaLio.SchemaDiscovery
                 .Replace(database.EndDelimiter, "");
 
             var restrictions = new string[4];
+            if (!_ODBC)
+            {
+                restrictions[1] = DatabaseName;
+            }
             restrictions[2] = tableName;
 
             // e.g. GetSchema("Columns", ["database", "", "tableName"])
@@ -166,7 +170,7 @@ namespace DrasaLio.SchemaDiscovery
                     version = (Connection as OdbcConnection).ServerVersion;
                 }
 
-                if (String.Compare(version, "4.1") > 0)
+                if (IsVersionAtLeast41(version))
                 {
                     // Can't query schema on MySqlConnector so fall back to using a DataReader
                     Database database = table.Database;
@@ -191,6 +195,18 @@ namespace DrasaLio.SchemaDiscovery
             }
 
             return captions;
+        }
+
+        private static bool IsVersionAtLeast41(string version)
+        {
+            var parts = (version ?? "").Split('.', '-');
+            int.TryParse(new string(parts[0].TakeWhile(char.IsDigit).ToArray()), out int major);
+            int minor = 0;
+            if (parts.Length > 1)
+            {
+                int.TryParse(new string(parts[1].TakeWhile(char.IsDigit).ToArray()), out minor);
+            }
+            return major > 4 || (major == 4 && minor >= 1);
         }
 
         public DataTable GetForeignKeys(Table table)
