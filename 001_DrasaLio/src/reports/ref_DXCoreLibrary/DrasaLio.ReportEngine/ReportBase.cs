@@ -645,9 +645,10 @@ namespace DrasaLio.ReportEngine
                              
                 LoadReportTypeSpecificProperties(root);
             }
-            catch (Exception)
+            catch (Exception exx)
             {
-
+                _logger?.Error("Error loading report " + Name + "\r\n" + exx.ToString());
+                throw;
             }
             finally
             {
