@@ -174,7 +174,7 @@ public class DSNManager : ISetupPlugin
             if (source != null && s.ContainsKey(_deletedKey) && !string.IsNullOrEmpty(s[_deletedKey]))
             {
                 Application.ConnectionManager.DataSources.DeleteDataSource(source);
-                return true;
+                continue;
             }
 
             if (source == null)
@@ -200,7 +200,7 @@ public class DSNManager : ISetupPlugin
                     string aliasName = s[_databaseAliasKey + GetKeyForDatabase(alias)];
                     if (aliasName != alias.Name)
                     {
-                        source[database].DatabaseAliases.Add(alias, aliasName);
+                        source[database].DatabaseAliases[alias] = aliasName;
                     }
                     else
                     {
