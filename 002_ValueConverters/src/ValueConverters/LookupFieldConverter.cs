@@ -136,7 +136,7 @@ namespace DrasaLio.ValueConverters
                         {
                             var rowVal = lookupRow[i].ToString();
                             var searchVal = _values[i];
-                            if (GetFieldForValue(searchVal) != null || searchVal.Substring(1, searchVal.Length - 2) == rowVal)
+                            if (GetFieldForValue(searchVal) != null || searchVal[0] != '"' || searchVal.Substring(1, searchVal.Length - 2) == rowVal)
                             {
                                 keyValue += rowVal;
                             }
@@ -307,6 +307,8 @@ namespace DrasaLio.ValueConverters
             _lookinFieldNames.Clear();
             _values.Clear();
             _cachedValues = null;
+            _aggregate = null;
+            _aggregateField = null;
             _useEquals = true;
             _useCache = true;
         }
