@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using DrasaLio.DataDictionary;
 using DrasaLio.Plugins;
 
@@ -36,7 +37,8 @@ namespace DrasaLio.ValueConverters
             if (value != null && !string.IsNullOrWhiteSpace(value.ToString()))
             {
                 DateTime dateValue;
-                if (DateTime.TryParse(value.ToString(), out dateValue))
+                if (DateTime.TryParseExact(value.ToString(), _format, CultureInfo.CurrentCulture, DateTimeStyles.None, out dateValue)
+                    || DateTime.TryParse(value.ToString(), out dateValue))
                 {
                     returnValue = dateValue;
                 }
