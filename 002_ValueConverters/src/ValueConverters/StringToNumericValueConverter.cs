@@ -10,7 +10,7 @@ namespace DrasaLio.ValueConverters
         public override object Convert(object value, DataRow row)
         {
             decimal outValue;
-            if(decimal.TryParse(value.ToString(), out outValue))
+            if(value != null && decimal.TryParse(value.ToString(), out outValue))
             {
                 return outValue;
             }
