@@ -275,7 +275,7 @@ public class ConnectionStringManager : ISetupPlugin
             if (datasource != null && setting.ContainsKey(_deletedKey) && !string.IsNullOrEmpty(setting[_deletedKey]))
             {
                 Application.ConnectionManager.DataSources.DeleteDataSource(datasource);
-                return true;
+                continue;
             }
 
             if (datasource == null)
