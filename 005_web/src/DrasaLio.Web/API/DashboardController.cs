@@ -26,6 +26,7 @@ public class DashboardController : SQBaseApiController
         _logger = logger;
     }
 
+    [HttpGet]
     public DashboardModel Get()
     {
         RequestHelper.SetRequestContext(SessionCache, Security, User.Identity, () => IdentityHelper.Signout(this));
