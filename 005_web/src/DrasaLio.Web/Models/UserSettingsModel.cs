@@ -103,6 +103,10 @@ public class UserSettingsModel : WrapperBase<IUserSettings>
         {
             underlyingmodel.DefaultChartTemplate = Guid.Parse(DefaultChartTemplate);
         }
+        if (!String.IsNullOrEmpty(DefaultLabelTemplate))
+        {
+            underlyingmodel.DefaultLabelTemplate = Guid.Parse(DefaultLabelTemplate);
+        }
         underlyingmodel.MainResourceSettings.ResourceMainCulture = Language;
         underlyingmodel.MainResourceSettings.LocaleMainCulture = Culture;
         underlyingmodel.LengthUnits = LengthUnits;
