@@ -38,6 +38,7 @@ namespace DrasaLio.Web
                 .Select(i => new JoinTreeModel
                 {
                     uid = i.UId,
+                    name = i.Name,
                     Tables = i._tableIDs.ToList(),
                     Joins = i._joinIDs != null ? i._joinIDs.ToList() : null
                 });
