@@ -26,12 +26,12 @@ namespace DrasaLio.Web
 
             try
             {
+                var user = _security.Users.Where(x => x.ID == usermodel.ID).SingleOrDefault();
+
                 //Check Authorization
                 if (!_security.CurrentUser.IsInRole(_security.AdministratorRole))
-                    if (!(ProjectSettings.SupportTenants && _security.CurrentUser.IsInRole(_security.TenantAdministratorRole) && _security.CurrentUser.HasTenants(usermodel.Tenants)))
+                    if (!(ProjectSettings.SupportTenants && _security.CurrentUser.IsInRole(_security.TenantAdministratorRole) && user != null && _security.CurrentUser.HasTenants(user.Tenants.Select(x => x.ID).ToList())))
                         return Forbid();
-
-                var user = _security.Users.Where(x => x.ID == usermodel.ID).SingleOrDefault();
 
                 _security.Logout(user);
                 return CreatedAtAction("Post", new { id = usermodel.ID }, usermodel.ID);
