@@ -184,7 +184,7 @@ namespace DrasaLio.Web
             {
                 if (cond.AskAtRuntime)
                 {
-                    string val = filtervalues[cond.ID];
+                    filtervalues.TryGetValue(cond.ID, out string val);
 
                     if (string.IsNullOrEmpty(val))
                     {
