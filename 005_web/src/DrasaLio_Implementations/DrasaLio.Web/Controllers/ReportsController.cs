@@ -65,7 +65,7 @@ namespace DrasaLio.Web
             if (int.TryParse(id, out int seconds))
             {
                 var modifiedCutoff = DateTime.Now.AddSeconds(-1 * seconds);
-                var reports = _reportengine.Reports.Where(x => x.ModifiedAt >= modifiedCutoff);
+                var reports = _reportengine.Reports.Where(x => x != null && x.ModifiedAt >= modifiedCutoff);
                 
                 var reportHeaders = new List<ReportHeaderModel>();
                 foreach (var report in reports)
