@@ -309,6 +309,10 @@ namespace DrasaLio.Web
                     }
                     filtercondition.SetModelProperties(existing, dataDictionary);
                 }
+                foreach (var hiddenCondition in original.Where(x => !(x.Field != null && x.Field.Filterable && x.Visible && x.Ignore == false)))
+                {
+                    ((DrasaLio.Filtering.FilterConditions)underlyingmodel.FilterConditions).Insert(Math.Min(original.IndexOf(hiddenCondition), underlyingmodel.FilterConditions.Count), hiddenCondition);
+                }
 
                 underlyingmodel.FilterSets.Clear();
                 foreach (var filterSet in FilterSets)
@@ -462,6 +466,10 @@ namespace DrasaLio.Web
             if (templateID != Guid.Empty)
             {
                 underlyingmodel.Template = templates.Where(x => x.ID == templateID).SingleOrDefault();
+            }
+            else
+            {
+                underlyingmodel.Template = null;
             }
 
             if (UseTemplatePaperKind == false)
