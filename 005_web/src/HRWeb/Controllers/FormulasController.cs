@@ -78,7 +78,7 @@ namespace DrasaLio.Web
             RequestHelper.SetRequestContext(SessionCache, this.Security, User.Identity, () => IdentityHelper.Signout(this));
 
             var item = _datadictionary.Fields.Where(x => x.ID == id).SingleOrDefault();
-            if (item == null)
+            if (item == null || (ProjectSettings.SupportTenants && !_security.CurrentUser.IsInRole(_security.AdministratorRole) && item.Tenant != null && !_security.CurrentUser.HasTenant(item.Tenant.ID)))
             {
                 return NotFound();
             }
@@ -113,7 +113,10 @@ namespace DrasaLio.Web
                             if (formulaModel.TableID != field.Table.ID) // move tables
                             {
                                 _datadictionary.Fields.DeleteItem(item);
-                                item = new CalculatedField()
+                                item = field is GroupingCalculatedField ? new GroupingCalculatedField()
+                                {
+                                    ID = formulaModel.ID
+                                } : new CalculatedField()
                                 {
                                     ID = formulaModel.ID
                                 };
