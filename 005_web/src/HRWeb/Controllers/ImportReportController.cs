@@ -62,6 +62,8 @@ namespace DrasaLio.Web
                                 _logger.Info("Finished importing report: " + item.Name);
                                 return CreatedAtAction("PostFormData", new { id = item.ID }, item.ID);
                             }
+                            _logger.Error("There report engine did not import the report");
+                            return BadRequest(_localizer.LanguageResources["errorImportingReportCaption"]);
                         } finally
                         {
                             System.IO.File.Delete(fullName);
@@ -75,7 +77,7 @@ namespace DrasaLio.Web
                 }
             } catch (Exception ex) {
                 _logger.Error("There was a problem importing the report: " + ex.ToString());
-                return BadRequest(ex);
+                return BadRequest(_localizer.LanguageResources["errorImportingReportCaption"]);
             }
             return Ok();
         }
