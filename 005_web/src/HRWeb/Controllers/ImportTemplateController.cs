@@ -85,7 +85,7 @@ namespace DrasaLio.Web
                 }
             } catch (Exception ex) {
                 _logger.Error("There was a problem importing the template: " + ex.ToString());
-                return BadRequest(ex);
+                return BadRequest(_localizer.LanguageResources["errorImportingTemplateCaption"]);
             }
             return Ok();
         }
