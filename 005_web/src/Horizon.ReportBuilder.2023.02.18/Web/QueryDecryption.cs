@@ -21,7 +21,7 @@ namespace DrasaLio.Web
 				var urlpart = ExtractQuery(context.Request.GetEncodedUrl());
 
 				var idx = urlpart.IndexOf(ENCRYPT_PARAMETER_NAME, StringComparison.OrdinalIgnoreCase);
-				if(idx > -1)
+				if(idx > -1 && context.Request.Query.ContainsKey(ENCRYPT_PARAMETER_NAME))
                 {
 					var encparam = context.Request.Query[ENCRYPT_PARAMETER_NAME];
 					encparam = "?" + SecurityFunctions.DecryptQueryString(encparam);
