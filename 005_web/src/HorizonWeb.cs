@@ -40,6 +40,7 @@ using DrasaLio.Web;
 using DevExpress.Security.Resources;
 using DevExpress.XtraReports.Security;
 using Microsoft.Extensions.Logging;
+using System.Text.RegularExpressions;
 
 namespace DrasaLio.Web
 {
@@ -180,14 +181,14 @@ namespace DrasaLio.Web
                         options.LoginPath = new PathString("/Account/Login");
                         options.LogoutPath = new PathString("/Account/LogOff");
                         options.SlidingExpiration = true;
-                        options.Cookie.SecurePolicy = CookieSecurePolicy.None;
+                        options.Cookie.SecurePolicy = CookieSecurePolicy.SameAsRequest;
                         options.Cookie.Name = cookiename + "_auth";
                     })
                     .AddCookie("ExternalCookie", options =>
                     {
                         options.LoginPath = new PathString("/Account/Login");
                         options.LogoutPath = new PathString("/Account/LogOff");
-                        options.Cookie.SecurePolicy = CookieSecurePolicy.None;
+                        options.Cookie.SecurePolicy = CookieSecurePolicy.SameAsRequest;
                         options.Cookie.Name = cookiename + "_external_auth";
                     });
             var clearauthsettings = Configuration.GetValue<bool>("clearauthsettings");
@@ -287,8 +288,8 @@ namespace DrasaLio.Web
             }
 
 
-            var sa = defaultConnectionString.Split(ds, StringSplitOptions.None);
-            if (sa[1].AsSpan().StartsWith(Path.DirectorySeparatorChar.ToString()))
+            var sa = Regex.Split(defaultConnectionString, Regex.Escape(ds), RegexOptions.IgnoreCase);
+            if (string.IsNullOrEmpty(ds) || sa.Length < 2 || sa[1].AsSpan().StartsWith(Path.DirectorySeparatorChar.ToString()))
             {
                 return defaultConnectionString;
             }
@@ -427,7 +428,7 @@ namespace DrasaLio.Web
             try
             {
                 AccessSettings.DataResources.SetRules(UrlAccessRule.Allow());
-                AccessSettings.ReportingSpecificResources.SetRules(SerializationFormatRule.Allow(DevExpress.XtraReports.UI.SerializationFormat.Xml, DevExpress.XtraReports.UI.SerializationFormat.CodeDom));
+                AccessSettings.ReportingSpecificResources.SetRules(SerializationFormatRule.Allow(DevExpress.XtraReports.UI.SerializationFormat.Xml));
                 string rootPath = env.ContentRootPath;
                 string appDataPath = Path.Combine(rootPath, "App_Data");
                 string logoPath = Path.Combine(appDataPath, "Logo");
