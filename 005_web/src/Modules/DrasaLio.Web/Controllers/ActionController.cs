@@ -19,7 +19,7 @@ namespace DrasaLio.Web
             _logger = logger;
         }
 
-        [Route("api/action/{name}/{actionParams}")]
+        [Route("api/action/{name}/{*actionParams}")]
         public IActionResult Get(string name, string actionParams)
         {
             RequestHelper.SetRequestContext(SessionCache, Security, User.Identity, () => { IdentityHelper.Signout(this); });
