@@ -39,7 +39,6 @@ namespace DrasaLio.Web
             try
             {
                 var leaked = !DrasaLio.Library.SecurityFunctions.CheckPassword(changePassword.NewPassword);
-                leaked = false;
                 if (leaked)
                 {
                     return BadRequest(_localizer.LanguageResources["leakedPasswordCaption"]);
@@ -47,7 +46,7 @@ namespace DrasaLio.Web
 
                 if (_security.CurrentUser.ChangePassword(changePassword.OldPassword, changePassword.NewPassword))
                 {
-                    return CreatedAtAction(nameof(Post), new { id = changePassword.OldPassword }, changePassword);
+                    return CreatedAtAction(nameof(Post), null, null);
                 }
                 else
                 {
