@@ -177,7 +177,7 @@ public class EnumerationsCollectionModel
         }
         else
         {
-            if (security.CurrentUser.Tenants.Count > 0)
+            if (security.CurrentUser != null && security.CurrentUser.Tenants.Count > 0)
             {
                 DataSources = connectionmanager.DataSources.Where(y => security.CurrentUser.Tenants.Any(x => y.Name == x.DataSource)).Select(x => new { x.Name, x.Description }).ToList();
             }
