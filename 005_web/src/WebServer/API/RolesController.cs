@@ -132,6 +132,12 @@ namespace DrasaLio.Web
 
                 Role role = this._security.Roles.Where(x => x.ID == rolemodel.ID).SingleOrDefault();
 
+                if (role != null && !this._security.CurrentUser.IsInRole(this._security.AdministratorRole)
+                    && (role == this._security.AdministratorRole || !_security.CurrentUser.HasTenant(role.Tenant)))
+                {
+                    return Forbid();
+                }
+
                 if (role != null)
                 {
                     rolemodel.SetModelProperties(role, this._security);
