@@ -106,6 +106,20 @@ namespace DrasaLio.Web
             return string.Empty;
         }
 
+        private bool CanAccessSchedule(ISchedule schedule)
+        {
+            var user = this._security.CurrentUser;
+            if (user.IsInRole(this._security.AdministratorRole))
+            {
+                return true;
+            }
+            if (ProjectSettings.SupportTenants && user.IsInRole(this._security.TenantAdministratorRole) && user.Tenants.Count > 0)
+            {
+                return user.Tenants[0].Name == GetTenantForUser(schedule.User);
+            }
+            return user.Name == schedule.User;
+        }
+
         /// <summary>
         /// Gets a schedule by ID.
         /// </summary>
@@ -119,6 +133,10 @@ namespace DrasaLio.Web
             if (schedule == null)
             {
                 return NotFound();
+            }
+            if (!CanAccessSchedule(schedule))
+            {
+                return Forbid();
             }
 
             // Grab only the reports the schedule has.
@@ -154,6 +172,10 @@ namespace DrasaLio.Web
 
                 if (schedule != null)
                 {
+                    if (!CanAccessSchedule(schedule))
+                    {
+                        return Forbid();
+                    }
                     schedulemodel.SetModelProperties(schedule, this._connectionmanager, this._security);
                 }
                 else
