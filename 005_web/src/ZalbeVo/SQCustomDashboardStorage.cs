@@ -122,7 +122,7 @@ namespace DrasaLio.Web;
             }
             catch (Exception ex)
             {
-
+                throw;
             }
 
         }
