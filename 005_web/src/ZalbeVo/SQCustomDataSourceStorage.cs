@@ -39,7 +39,8 @@ public class SQCustomDataSourceStorage : IDataSourceStorage
         if (_security.CurrentUser.IsInRole(_security.AdministratorRole))
             return documents.Keys;
 
-        List<String> returnValue = [.. _reportEngine.Reports.Select(x => x.Name)];
+        List<String> returnValue = [.. _reportEngine.Reports.Where(x => documents.ContainsKey(x.Name)
+            && (_security.CurrentUser.Name == x.Owner || _security.GetCurrentUserAccess(x.Permissions, Security.AccessRights.None) != Security.AccessRights.None)).Select(x => x.Name)];
         return returnValue;
     }
 }
