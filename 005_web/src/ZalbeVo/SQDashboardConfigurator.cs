@@ -32,7 +32,8 @@ public class SQDashboardConfigurator : DashboardConfigurator
 
     private void DashboardConfigurator_ConfigureDataReloadingTimeout(object sender, ConfigureDataReloadingTimeoutWebEventArgs e)
     {
-        if (_reportEngine.Reports.Where(x => (x is IDashboard) && e.DashboardId == x.ID.ToString()).FirstOrDefault() is IDashboard dashboard)
+        if (_reportEngine.Reports.Where(x => (x is IDashboard) && e.DashboardId == x.ID.ToString()).FirstOrDefault() is IDashboard dashboard
+            && dashboard.DashboardReports.Any() && dashboard.DashboardReports[0].RefreshInterval > 5)
         {
             e.DataReloadingTimeout = new TimeSpan(0,0,dashboard.DashboardReports[0].RefreshInterval - 5);
         }
