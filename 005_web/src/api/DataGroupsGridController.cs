@@ -103,6 +103,8 @@ namespace DrasaLio.Web
 		{
 			// Get the Table associated with the DataGroup
 			var table = await _context.Tables.Where(x => x.ID == model.DefaultTable).FirstOrDefaultAsync();
+			if (table == null)
+				return;
 
 			table.DataGroupIDs ??= new List<Guid>();
 
