@@ -45,7 +45,7 @@ namespace DrasaLio.Web
             }
             catch (System.Exception e)
             {
-                return BadRequest(e);
+                return BadRequest();
             }
         }
     }
