@@ -100,7 +100,7 @@ namespace DrasaLio.Web
             catch (Exception e)
             {
                 _logger.Error(e.ToString());
-                return BadRequest(e);
+                return BadRequest("An error occurred exporting the report.");
             }
             finally
             {
