@@ -48,6 +48,9 @@ namespace DrasaLio.Web
                 catch { }
             }
 
+            if (report == null)
+                return BadRequest(_localizer.LanguageResources["EMAIL_ERROR"]);
+
             if (exportOptions != null)
                 exportOptions.SetModelProperties(report.ExportOptions);
 
