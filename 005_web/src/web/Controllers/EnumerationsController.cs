@@ -47,7 +47,7 @@ namespace DrasaLio.Web
             catch (System.Exception e)
             {
                 this._logger.Error("A problem occurred when creating enumerations collection: ", e);
-                return BadRequest(e);
+                return BadRequest();
             }
         }
 
