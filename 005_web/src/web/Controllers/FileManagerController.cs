@@ -25,7 +25,7 @@ namespace DrasaLio.Web
         [Route("api/file-manager-file-system", Name = "FileManagementFileSystemApi")]
         public object FileSystem(FileSystemCommand command, string arguments)
         {
-            string rootPath = System.IO.Path.GetPathRoot(_hostingEnvironment.ContentRootPath);
+            string rootPath = _hostingEnvironment.ContentRootPath;
 
             var config = new FileSystemConfiguration
             {
