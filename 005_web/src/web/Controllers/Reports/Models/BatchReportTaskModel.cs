@@ -22,7 +22,7 @@ namespace DrasaLio.Web
             //in case the filters have changed.
             if (AskAtRuntimeFilterValues.Count != underlyingmodel.Report.FilterConditions.Count(x => x.AskAtRuntime))
             {
-                AskAtRuntimeFilterValues.AddRange(underlyingmodel.Report.FilterConditions.Select(x => new FilterConditionModel(x)));
+                AskAtRuntimeFilterValues = underlyingmodel.Report.FilterConditions.Where(x => x.AskAtRuntime).Select(x => new FilterConditionModel(x)).ToList();
             }
 
             //exclude filter conditions.
@@ -35,7 +35,7 @@ namespace DrasaLio.Web
             //in case the excludes have changed.
             if (AskAtRuntimeExcludeValues.Count != underlyingmodel.Report.ExcludeConditions.Count(x => x.AskAtRuntime))
             {
-                AskAtRuntimeExcludeValues.AddRange(underlyingmodel.Report.ExcludeConditions.Select(x => new FilterConditionModel(x)));
+                AskAtRuntimeExcludeValues = underlyingmodel.Report.ExcludeConditions.Where(x => x.AskAtRuntime).Select(x => new FilterConditionModel(x)).ToList();
             }
 
             //group exclude filter conditions.
@@ -48,7 +48,7 @@ namespace DrasaLio.Web
             //in case the filters have changed.
             if (AskAtRuntimeGroupValues.Count != underlyingmodel.Report.GroupFilterConditions.Count(x => x.AskAtRuntime))
             {
-                AskAtRuntimeGroupValues.AddRange(underlyingmodel.Report.GroupFilterConditions.Select(x => new FilterConditionModel(x)));
+                AskAtRuntimeGroupValues = underlyingmodel.Report.GroupFilterConditions.Where(x => x.AskAtRuntime).Select(x => new FilterConditionModel(x)).ToList();
             }
 
             AskAtRuntimeParameterValues = new List<ParameterModel>();
