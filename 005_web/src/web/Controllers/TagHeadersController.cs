@@ -58,7 +58,7 @@ namespace DrasaLio.Web
                 else if (!string.IsNullOrWhiteSpace(tag.Expression))
                 {
                     //get the reports for this tags (exclude reports that already have this tag)
-                    IEnumerable<IReportBase> reportsfortag = _reportengine.Reports.GetReportsForTag(tag).Except(reportsquery);
+                    IEnumerable<IReportBase> reportsfortag = _reportengine.Reports.GetReportsForTag(tag).Where(r => !r.Tags.Any(t => t != null && t.ID == tag.ID));
                     model.ReportsInThisTag = reportsfortag.Select(x => x.ID).ToList();
 
                 }
