@@ -130,11 +130,11 @@ namespace DrasaLio.Web
             foreach (Tag tag in Tags)
             {
                 //add to our parent tag if exists
-                if (tag.ParentTag != null)
+                if (tag.ParentTag != null && tagdict.ContainsKey(tag.ParentTag.ID))
                     tagdict[tag.ParentTag.ID].AddChildTagToTag(tagdict[tag.ID]);
                 tagdict[tag.ID].ReportObjectsForThisTag = tagdict[tag.ID].ReportObjectsForThisTag.OrderBy(x=>x.Name).ToList();
             }
-            return tagdict.Values.Where(y => y.ParentTag == null).OrderBy(x=>x.Name).ToList();
+            return tagdict.Values.Where(y => y.ParentTag == null || !tagdict.ContainsKey(Guid.Parse(y.ParentTag))).OrderBy(x=>x.Name).ToList();
         }
     }
 }
