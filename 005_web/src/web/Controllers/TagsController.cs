@@ -84,7 +84,7 @@ namespace DrasaLio.Web
         {
             RequestHelper.SetRequestContext(SessionCache, Security, User.Identity, () => IdentityHelper.Signout(this));
 
-            ITag item = _reportengine.Tags.Where(x => x.ID == id).SingleOrDefault();
+            ITag item = _reportengine.Tags.Where(x => x.ID == id && CanCurrentUserSee(x)).SingleOrDefault();
             if (item == null)
                 return NotFound();
             TagModel model = new TagModel(item);
@@ -110,6 +110,8 @@ namespace DrasaLio.Web
             try
             {
                 Tag Tag = _reportengine.Tags.Where(x => x.ID == Guid.Parse(tag.ID)).SingleOrDefault();
+                if (Tag != null && !CanCurrentUserSee(Tag))
+                    return Forbid();
                 if (Tag == null)
                 {
                     _logger.InfoFormat("Creating new tag {0} ({1}) for user {2}", tag.Name, tag.ID, _security.CurrentUser.Name);
@@ -142,6 +144,15 @@ namespace DrasaLio.Web
                 _logger.Error(e.ToString());
                 return BadRequest();
             }
+        }
+
+        private bool CanCurrentUserSee(Tag t)
+        {
+            if (_security.CurrentUser.IsInRole(_security.AdministratorRole))
+                return true;
+            if (ProjectSettings.SupportTenants && !(t.Tenant == null || _security.CurrentUser.HasTenant(t.Tenant)))
+                return false;
+            return t.CanUserAccess();
         }
     }
 }
