@@ -108,8 +108,7 @@ namespace DrasaLio.Web
                     }
                 }
                 var user = _security.Users.Where(x => x.ID == usermodel.ID).SingleOrDefault();
-                bool weak = !SecurityFunctions.CheckPassword(usermodel.Password);
-                weak = false;
+                bool weak = (user == null || user.Password != usermodel.Password) && !SecurityFunctions.CheckPassword(usermodel.Password);
                 if (weak)
                 {
                     return BadRequest(_localizer.LanguageResources["leakedPasswordCaption"]);
