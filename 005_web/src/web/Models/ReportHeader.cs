@@ -74,9 +74,9 @@ namespace DrasaLio.Web
                     {
                         foreach (KeyValuePair<string, IFilterConditions> fc in r.FilterSets)
                         {
-                            if (fc.Value.All(x => !x.AskAtRuntime))
+                            if (fc.Value.Any(x => x.AskAtRuntime))
                             {
-                                HasAskAtRuntimes = false;
+                                HasAskAtRuntimes = true;
                             }
                         }
                     }
