@@ -38,13 +38,13 @@ namespace DrasaLio.Web
             }
 
             this.CategoryField = new List<string>();
-            if (underlyingmodel.CategoryField != null && underlyingmodel.CategoryField.Field.Reportable)
+            if (underlyingmodel.CategoryField != null && underlyingmodel.CategoryField.Field != null && underlyingmodel.CategoryField.Field.Reportable)
             {
                 this.CategoryField.Add(underlyingmodel.CategoryField.ID.ToString());
             }
 
             this.SeriesField = new List<string>();
-            if (underlyingmodel.SeriesField != null && underlyingmodel.SeriesField.Field.Reportable)
+            if (underlyingmodel.SeriesField != null && underlyingmodel.SeriesField.Field != null && underlyingmodel.SeriesField.Field.Reportable)
             {
                 this.SeriesField.Add(underlyingmodel.SeriesField.ID.ToString());
             }
