@@ -439,7 +439,7 @@ namespace DrasaLio.SQLServices
                                           ? ( genericfunction.Arguments[ 0 ] as Identifier ).Name
                                           : string.Empty;
 
-                var parameter = OutputOptions.ExpressionParameters.Where( x => paramname.Contains( x.Name ) ).SingleOrDefault();
+                var parameter = OutputOptions.ExpressionParameters.Where( x => paramname.Contains( x.Name ) ).OrderByDescending( x => x.Name.Length ).FirstOrDefault();
                 if( parameter != null )
                 {
                     if( OutputOptions.ReplaceParameterFunctionWithParameterName )
