@@ -69,6 +69,12 @@ namespace DrasaLio.Tests.SQL
 			Assert.Equal(expected, Print("select top 5 a, b || c from t where d like 'x%' || ?", dialect));
 		}
 
+		[Fact]
+		public void BothWildcardsOfALikeAreJoinedForSQLite()
+		{
+			Assert.Equal("SELECT a FROM t WHERE d LIKE '%' || ? || '%'", Print("select a from t where d like '%' + ? + '%'", Dialect.SQLite));
+		}
+
 		[Theory]
 		[InlineData("SELECT TOP 2 [name] || '-' || CAST(qty AS TEXT) AS label, COUNT(*) AS n FROM [Order Items] i "
 			+ "WHERE i.shipped >= '2020-01-01' AND name NOT LIKE 'x%' GROUP BY name, qty HAVING COUNT(*) > 0 ORDER BY qty DESC", "b-5:2|a-3:1")]
@@ -139,6 +145,12 @@ namespace DrasaLio.Tests.SQL
 		{
 			Assert.ThrowsAny<RecognitionException>(() => SQLStatement.ParseSQL("SELECT a FROM WHERE", null));
 			Assert.ThrowsAny<RecognitionException>(() => SQLStatement.ParseSQL("SELECT 'a FROM t", null));
+		}
+
+		[Fact]
+		public async Task AnUnclosedCommentIsRejected()
+		{
+			await Assert.ThrowsAnyAsync<RecognitionException>(() => Task.Run(() => SQLStatement.ParseSQL("SELECT a FROM t /* a", null)).WaitAsync(TimeSpan.FromSeconds(10)));
 		}
 	}
 }
