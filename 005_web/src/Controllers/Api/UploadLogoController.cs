@@ -138,7 +138,7 @@ namespace DrasaLio.Web
             catch(Exception ex)
             {
                 _logger.Error("There was a problem uploading the image: " + ex);
-                return BadRequest(ex);
+                return BadRequest();
             }
         }
     }
