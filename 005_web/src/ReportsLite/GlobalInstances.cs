@@ -32,7 +32,8 @@ public class SQCustomDataSourceStorage : IDataSourceStorage {
             return documents.Keys;
         } else
         {
-            var rpts = _reportEngine.Reports.Select(x => {
+            var rpts = _reportEngine.Reports.Where(x => documents.ContainsKey(x.Name)
+                && (_security.CurrentUser.Name == x.Owner || _security.GetCurrentUserAccess(x.Permissions, AccessRights.None) != AccessRights.None)).Select(x => {
                 return x.Name;
             }).ToList();
             return rpts;
