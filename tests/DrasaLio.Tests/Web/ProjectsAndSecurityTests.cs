@@ -143,6 +143,13 @@ namespace DrasaLio.Tests.Web
 		}
 
 		[Fact]
+		public void AUserWithAWeakPasswordIsRefused()
+		{
+			Assert.IsType<BadRequestObjectResult>(_host.Controller<UsersController>().Post(new UserModel { Name = "CLERK", Password = "clerk", Active = true, Roles = new List<Guid>(), Tenants = new List<Guid>() }));
+			Assert.DoesNotContain(_host.Get<ISecurity>().Users, x => x.Name == "CLERK");
+		}
+
+		[Fact]
 		public void RoleResourcePermissionTakesEffectForItsUsers()
 		{
 			var security = _host.Get<ISecurity>();

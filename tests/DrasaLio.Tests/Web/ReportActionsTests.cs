@@ -170,6 +170,14 @@ namespace DrasaLio.Tests.Web
 		}
 
 		[Fact]
+		public void ATagWithAnExpressionHoldsTheReportsItMatches()
+		{
+			string id = Guid.NewGuid().ToString();
+			Assert.IsType<CreatedAtActionResult>(Controller<TagsController>().Post(new TagModel { ID = id, Name = "All of ours", Expression = "true" }));
+			Assert.Contains(_report.ID, Controller<TagHeadersController>().Get().Single(x => x.ID == id).ReportsInThisTag);
+		}
+
+		[Fact]
 		public async Task ASavedReportExportsDirectlyToPdfAndXlsx()
 		{
 			var options = Controller<ReportExportOptionsController>().Get(_report.ID).Value;
