@@ -74,7 +74,7 @@ namespace DrasaLio.ValueConverters
         public override object Convert(object value, DataRow row)
         {
             GetData();
-            var keyValue = value.ToString();
+            var keyValue = (value ?? "").ToString();
             try
             {
                 return _values[keyValue];
