@@ -113,6 +113,27 @@ namespace DrasaLio.Tests.Plugins
 		}
 
 		[Fact]
+		public async Task AStringToDateTimeConverterReadsTheFormatOfItsField()
+		{
+			var services = StartWithPlugins((dd, northwind) =>
+			{
+				var ordered = dd.Tables.New("Ordered");
+				ordered.Database = northwind;
+				ordered.Virtual = true;
+				ordered.Plugin = "SQLStatementPlugin";
+				ordered.PluginData = "<pluginData><SQL>SELECT '20240325' AS OrderDate FROM Orders WHERE ID = 10</SQL><parameters /></pluginData>";
+				dd.Tables.SaveItem(ordered);
+				var date = AddField(dd, ordered, "OrderDate", typeof(string), "StringToDateTimeValueConverter");
+				date.PluginData = "<pluginData><format>yyyyMMdd</format></pluginData>";
+				dd.Fields.SaveItem(date);
+			});
+
+			var rows = await RunQuickReport(services, new[] { "Ordered.OrderDate" });
+
+			Assert.Equal(new DateTime(2024, 3, 25), rows.Rows.Cast<DataRow>().Single()[0]);
+		}
+
+		[Fact]
 		public async Task AVirtualTableFromSQLYieldsRows()
 		{
 			var services = StartWithPlugins((dd, northwind) =>

@@ -98,6 +98,20 @@ namespace DrasaLio.Tests.Security
 		}
 
 		[Fact]
+		public void OnlyTheFirstLoginOfAUserIsAFirstLogin()
+		{
+			_services = Start();
+			var security = _services.GetRequiredService<ISecurity>();
+
+			Assert.Equal(LoginResult.Success, security.Login("ADMIN", "admin"));
+			Assert.True(security.CurrentUser.IsFirstLogin);
+			security.Logout(security.Users["ADMIN"]);
+
+			Assert.Equal(LoginResult.Success, security.Login("ADMIN", "admin"));
+			Assert.False(security.CurrentUser.IsFirstLogin);
+		}
+
+		[Fact]
 		public void AfterTheTrialOnlyAdministratorsGetIn()
 		{
 			// the trial ended yesterday
