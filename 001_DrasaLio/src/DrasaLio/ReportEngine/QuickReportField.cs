@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using DevExpress.XtraPrinting.BarCode;
@@ -538,7 +539,7 @@ public class QuickReportField : ReportField
         node.AppendChild(suppressNode);
 
         var widthNode = doc.CreateElement("width");
-        widthNode.InnerText = Width.ToString();
+        widthNode.InnerText = Width.ToString(CultureInfo.InvariantCulture);
         node.AppendChild(widthNode);
 
         var wordWrapNode = doc.CreateElement("wordwrap");
@@ -586,11 +587,11 @@ public class QuickReportField : ReportField
         barcodeNode.AppendChild(showTextNode);
 
         var heightNode = doc.CreateElement("height");
-        heightNode.InnerText = BarcodeOptions.Size.Height.ToString();
+        heightNode.InnerText = BarcodeOptions.Size.Height.ToString(CultureInfo.InvariantCulture);
         barcodeNode.AppendChild(heightNode);
 
         var barcodeWidthNode = doc.CreateElement("width");
-        barcodeWidthNode.InnerText = BarcodeOptions.Size.Width.ToString();
+        barcodeWidthNode.InnerText = BarcodeOptions.Size.Width.ToString(CultureInfo.InvariantCulture);
         barcodeNode.AppendChild(barcodeWidthNode);
 
         var styleNode = doc.CreateElement("style");
@@ -704,7 +705,7 @@ public class QuickReportField : ReportField
         ShowPercentOfTotal = Convert.ToBoolean(node.SelectSingleNode("showpercent").InnerText);
         StackFieldsInGroupHeader = Convert.ToBoolean(node.SelectSingleNode("stackfields").InnerText);
         SuppressRepeatingValues = Convert.ToBoolean(node.SelectSingleNode("suppress").InnerText);
-        Width = (float)Convert.ToDouble(node.SelectSingleNode("width").InnerText);
+        Width = (float)Convert.ToDouble(node.SelectSingleNode("width").InnerText, CultureInfo.InvariantCulture);
         WordWrap = Convert.ToBoolean(node.SelectSingleNode("wordwrap").InnerText);
 
         var urlField = node.SelectSingleNode("urlfield").InnerText;
@@ -731,8 +732,8 @@ public class QuickReportField : ReportField
         if (node.SelectSingleNode("barcodeoptions/showtext") != null)
         {
             BarcodeOptions.ShowText = Convert.ToBoolean(node.SelectSingleNode("barcodeoptions/showtext").InnerText);
-            var height = (float)Convert.ToDecimal(node.SelectSingleNode("barcodeoptions/height").InnerText);
-            var width = (float)Convert.ToDecimal(node.SelectSingleNode("barcodeoptions/width").InnerText);
+            var height = (float)Convert.ToDecimal(node.SelectSingleNode("barcodeoptions/height").InnerText, CultureInfo.InvariantCulture);
+            var width = (float)Convert.ToDecimal(node.SelectSingleNode("barcodeoptions/width").InnerText, CultureInfo.InvariantCulture);
             BarcodeOptions.Size = new SizeF(width, height);
             var styleType = Library.ObjectFunctions.GetType(node.SelectSingleNode("barcodeoptions/style").InnerText);
             if (styleType != null && !styleType.IsAbstract && typeof(BarCodeGeneratorBase).IsAssignableFrom(styleType))
