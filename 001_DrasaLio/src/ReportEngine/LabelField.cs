@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Xml;
 using DevExpress.XtraPrinting.BarCode;
 using DevExpress.XtraReports.UI;
@@ -172,7 +173,7 @@ public class LabelField : ReportField
         node.InnerText = HorizontalAlignment.ToString();
         root.AppendChild(node);
         node = document.CreateElement("width");
-        node.InnerText = Width.ToString();
+        node.InnerText = Width.ToString(CultureInfo.InvariantCulture);
         root.AppendChild(node);
         node = document.CreateElement("wordwrap");
         node.InnerText = WordWrap.ToString().ToLower();
@@ -184,10 +185,10 @@ public class LabelField : ReportField
         node.InnerText = BarcodeOptions.ShowText.ToString().ToLower();
         bc.AppendChild(node);
         node = document.CreateElement("height");
-        node.InnerText = BarcodeOptions.Size.Height.ToString();
+        node.InnerText = BarcodeOptions.Size.Height.ToString(CultureInfo.InvariantCulture);
         bc.AppendChild(node);
         node = document.CreateElement("width");
-        node.InnerText = BarcodeOptions.Size.Width.ToString();
+        node.InnerText = BarcodeOptions.Size.Width.ToString(CultureInfo.InvariantCulture);
         bc.AppendChild(node);
         node = document.CreateElement("style");
         node.InnerText = BarcodeOptions.Style.ToString();
@@ -266,11 +267,11 @@ public class LabelField : ReportField
 
         HorizontalAlignment =
             (TextAlignment) Enum.Parse(typeof(TextAlignment), node.SelectSingleNode("horalign").InnerText);
-        Width = (float) Convert.ToDouble(node.SelectSingleNode("width").InnerText);
+        Width = (float) Convert.ToDouble(node.SelectSingleNode("width").InnerText, CultureInfo.InvariantCulture);
         WordWrap = Convert.ToBoolean(node.SelectSingleNode("wordwrap").InnerText);
         BarcodeOptions.ShowText = Convert.ToBoolean(node.SelectSingleNode("barcodeoptions/showtext").InnerText);
-        var height = (float) Convert.ToDecimal(node.SelectSingleNode("barcodeoptions/height").InnerText);
-        var width = (float) Convert.ToDecimal(node.SelectSingleNode("barcodeoptions/width").InnerText);
+        var height = (float) Convert.ToDecimal(node.SelectSingleNode("barcodeoptions/height").InnerText, CultureInfo.InvariantCulture);
+        var width = (float) Convert.ToDecimal(node.SelectSingleNode("barcodeoptions/width").InnerText, CultureInfo.InvariantCulture);
         BarcodeOptions.Size = new SizeF(width, height);
         var styleName = node.SelectSingleNode("barcodeoptions/style").InnerText;
         var t = ObjectFunctions.GetType(styleName);
