@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Xml;
 using System.ComponentModel;
 using System.Drawing.Drawing2D;
@@ -643,11 +644,11 @@ namespace DrasaLio.ReportEngine
 
             node = root.SelectSingleNode("height");
             if (node != null)
-                Height = Single.Parse(node.InnerText);
+                Height = Single.Parse(node.InnerText, CultureInfo.InvariantCulture);
 
             node = root.SelectSingleNode("width");
             if (node != null)
-                Width = Single.Parse(node.InnerText);
+                Width = Single.Parse(node.InnerText, CultureInfo.InvariantCulture);
 
             base.LoadOtherProperties(root);
         }
@@ -1152,11 +1153,11 @@ namespace DrasaLio.ReportEngine
 
             node = doc.CreateElement("height");
             root.AppendChild(node);
-            node.InnerText = Height.ToString();
+            node.InnerText = Height.ToString(CultureInfo.InvariantCulture);
 
             node = doc.CreateElement("width");
             root.AppendChild(node);
-            node.InnerText = Width.ToString();
+            node.InnerText = Width.ToString(CultureInfo.InvariantCulture);
 
             base.SaveOtherProperties(root);
         }
