@@ -44,6 +44,23 @@ namespace DrasaLio.Tests.Reports
 			Assert.Equal(new[] { "Alfreds 350", "Bottom-Dollar 700", "Chop-suey 210" }, ((DataTable)chart.DataSource).Rows.Cast<DataRow>().Select(r => r[report.CategoryField.ResultSetFieldName] + " " + r[report.DataFields[0].ResultSetFieldName]));
 		}
 
+		[Fact]
+		public async Task PieChartWithShadowExports()
+		{
+			var report = (ChartReport)_host.Engine.Reports.New(ReportTypes.Chart);
+			report.Name = "Share by customer";
+			report.ChartTypes[0] = ViewType.Pie;
+			report.Shadow = true;
+			report.CategoryField = (ChartField)report.AddField(_host["Customers.Name"]);
+			var amount = (ChartField)report.AddField(_host["Orders.Amount"]);
+			amount.SummaryType = SummaryTypes.Sum;
+			report.DataFields.Add(amount);
+			_host.Engine.Reports.Add(report);
+
+			Assert.True(await _host.Engine.RunReportAsync(report), _host.Engine.Error);
+			ReportTestHost.Export(report, FileTypes.PDF);
+		}
+
 		public void Dispose()
 		{
 			_host.Dispose();

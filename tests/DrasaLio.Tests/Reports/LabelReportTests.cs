@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using DrasaLio.ReportEngine;
 using Xunit;
@@ -31,6 +32,28 @@ namespace DrasaLio.Tests.Reports
 			// a 5160 sheet holds three labels across: the three customers fill its first row
 			var lines = ReportTestHost.ReadPdf(ReportTestHost.Export(report, FileTypes.PDF));
 			Assert.Equal(new[] { "Alfreds Bottom-Dollar Chop-suey", "Germany Canada China" }, lines);
+		}
+
+		[Fact]
+		public void LabelSizesSavedUnderOneCultureLoadUnderAnother()
+		{
+			var report = (LabelReport)_host.Engine.Reports.New(ReportTypes.Label);
+			report.Name = "Customer labels";
+			report.LabelStyle = LabelStyles.GetStyle("5160 Address");
+			report.AddField(_host["Customers.Name"]);
+			var culture = CultureInfo.CurrentCulture;
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				var xml = report.SaveToXML();
+				CultureInfo.CurrentCulture = new CultureInfo("en-US");
+				var loaded = (LabelReport)_host.Engine.Reports.LoadReport(new StoredReport { Name = report.Name, ReportXml = xml.OuterXml });
+				Assert.Equal((report.LabelWidth, report.LabelHeight), (loaded.LabelWidth, loaded.LabelHeight));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		public void Dispose()
