@@ -53,7 +53,7 @@ namespace DrasaLio.DataDictionary
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            return _items.GetEnumerator();
+            return _items.Values.GetEnumerator();
         }
 
         public bool SaveItem(Database item)
