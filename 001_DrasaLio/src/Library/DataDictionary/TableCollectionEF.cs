@@ -158,7 +158,7 @@ namespace DrasaLio.DataDictionary
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            return _items.GetEnumerator();
+            return _items.Values.Where(CanUserAccess).GetEnumerator();
         }
     }
 }
