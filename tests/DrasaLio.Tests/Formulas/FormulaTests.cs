@@ -41,6 +41,17 @@ namespace DrasaLio.Tests.Formulas
 		}
 
 		[Fact]
+		public void IntReplaceAndStrTranGiveTheirDocumentedResults()
+		{
+			var contextFactory = ProjectContextFactory();
+
+			Assert.Equal(2, new EvaluatorFactory<int>(contextFactory).GetEvaluator().Evaluate("Int(2.7)"));
+			var text = new EvaluatorFactory<string>(contextFactory).GetEvaluator();
+			Assert.Equal("Hello", text.Evaluate("Replace(\"Hello world\", 5, 6, \"\")"));
+			Assert.Equal("a.b-c-d", text.Evaluate("StrTran(\"a.b.c.d\", \".\", \"-\", 2, 2, 0)"));
+		}
+
+		[Fact]
 		public void CalculatedFieldWithASampleFunctionEvaluatesPerRow()
 		{
 			var table = new DataTable();
