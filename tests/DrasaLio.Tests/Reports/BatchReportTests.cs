@@ -62,6 +62,19 @@ namespace DrasaLio.Tests.Reports
 			Assert.Equal(new[] { "Name|Country", "Alfreds|Germany", "Bottom-Dollar|Canada", "Chop-suey|China", "11|300", "12|700" }, ReportTestHost.ReadXlsx(ReportTestHost.Export(batch, FileTypes.XLSX)));
 		}
 
+		[Fact]
+		public void BatchWithATaskOfAReportNotInTheCollectionSaves()
+		{
+			var customers = (QuickReport)_host.Engine.Reports.New(ReportTypes.QuickReport);
+			var batch = (BatchReport)_host.Engine.Reports.New(ReportTypes.BatchReport);
+			batch.Name = "Monday batch";
+			batch.BatchReportTasks.Add(batch.NewTask(customers));
+			_host.Engine.Reports.Add(batch);
+
+			batch = _host.SaveAndReload(batch);
+			Assert.Null(Assert.Single(batch.BatchReportTasks).Report);
+		}
+
 		public void Dispose()
 		{
 			_host.Dispose();
