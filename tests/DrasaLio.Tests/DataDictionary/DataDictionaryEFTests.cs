@@ -177,6 +177,27 @@ namespace DrasaLio.Tests.DataDictionary
 		}
 
 		[Fact]
+		public void CollectionsEnumerateTheirItemsAsPlainEnumerables()
+		{
+			var dd = Start().GetRequiredService<IDataDictionary>();
+			dd.Databases.New("Northwind");
+			dd.DataGroups.New("Sales");
+			dd.Tables.New("Customers");
+			dd.Joins.New("CustomerOrders");
+			dd.JoinTrees.New("Customers and orders");
+			dd.Roles.New("Readers");
+			dd.StoredProcedures.New("OrdersSince");
+
+			foreach (System.Collections.IEnumerable collection in new System.Collections.IEnumerable[] { dd.Databases, dd.DataGroups, dd.Tables, dd.Joins, dd.JoinTrees, dd.Roles, dd.StoredProcedures })
+			{
+				foreach (object item in collection)
+				{
+					Assert.IsAssignableFrom<MetaDataObject>(item);
+				}
+			}
+		}
+
+		[Fact]
 		public void ProjectReadFromTheDatabaseKeepsOnlyItsStoredUserResources()
 		{
 			var services = Start();
