@@ -155,6 +155,31 @@ namespace DrasaLio.Tests.SQL
 			Assert.Equal(new List<object> { 100, 600, "%y" }, sql.ParameterValues);
 		}
 
+		[Fact]
+		public void ASubQueryOnATenantTableIsFilteredAlsoWhereTheOuterTableIsNot()
+		{
+			var dd = Start().GetRequiredService<IDataDictionary>();
+			var northwind = dd.Databases.New("Northwind");
+			dd.Databases.SaveItem(northwind);
+			var customers = dd.Tables.New("Customers");
+			customers.Database = northwind;
+			dd.Tables.SaveItem(customers);
+			var orders = dd.Tables.New("Orders");
+			orders.Database = northwind;
+			dd.Tables.SaveItem(orders);
+			var tenant = dd.Fields.New("Orders.TenantID");
+			tenant.Table = orders;
+			tenant.DataType = typeof(string);
+			dd.Fields.SaveItem(tenant);
+			dd.ReloadDataDictionary();
+
+			SQLStatement sql = SQLStatement.ParseSQL("SELECT Name FROM Customers WHERE CustomerID IN (SELECT CustomerID FROM Orders)", dd);
+			sql.OutputOptions.SupportTenants = true;
+			sql.OutputOptions.TenantField = "TenantID";
+			sql.OutputOptions.TenantValues = new List<object> { "north" };
+			Assert.Equal("SELECT Name FROM Customers WHERE CustomerID IN (SELECT CustomerID FROM Orders WHERE Northwind.Orders.TenantID='north')", sql.ToString());
+		}
+
 		public void Dispose()
 		{
 			_provider?.Dispose();
