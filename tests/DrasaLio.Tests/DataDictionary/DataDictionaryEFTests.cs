@@ -213,6 +213,16 @@ namespace DrasaLio.Tests.DataDictionary
 		}
 
 		[Fact]
+		public void ProjectReadFromTheDatabaseIsStoredAgain()
+		{
+			var project = Start().GetRequiredService<IProjectSettings>();
+			project.ApplicationName = "Northwind sales";
+			Assert.True(project.StoreSettings());
+
+			Assert.Equal("Northwind sales", Start().GetRequiredService<IProjectSettings>().ApplicationName);
+		}
+
+		[Fact]
 		public void LegacyDictionaryOverProjectSettingsLoadsTheSame()
 		{
 			var projectFile = Path.Combine(_folder, Defaults.ProjectDataFolder, Defaults.ProjectFileName);
