@@ -409,7 +409,10 @@ namespace DrasaLio.DataDictionary
                         var lessthan = item.Version[item.Version.Length - 1] == '-';
                         var itemversion = (greaterthan || lessthan) ? item.Version.Substring(0, item.Version.Length - 1) : item.Version;
 
-                        var comparison = itemversion.CompareTo(pluginversion);
+                        System.Version parsedItemVersion, parsedPluginVersion;
+                        var comparison = System.Version.TryParse(itemversion, out parsedItemVersion) && System.Version.TryParse(pluginversion, out parsedPluginVersion)
+                            ? parsedItemVersion.CompareTo(parsedPluginVersion)
+                            : itemversion.CompareTo(pluginversion);
                         if ((comparison > 0 && greaterthan) || (comparison < 0 && lessthan) || (itemversion != pluginversion && !(greaterthan || lessthan)))
                         {
                             allowed = false;
