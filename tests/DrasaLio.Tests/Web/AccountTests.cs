@@ -255,6 +255,13 @@ namespace DrasaLio.Tests.Web
 		}
 
 		[Fact]
+		public void ChangePasswordRefusesAWeakNewPassword()
+		{
+			Assert.IsType<BadRequestObjectResult>(_host.Controller<ChangePasswordController>().Post(new ChangePasswordModel { OldPassword = "admin", NewPassword = "password" }));
+			AssertRedirect(Account().Login(new LoginModel { UserName = "ADMIN", Password = "admin" }, null), "Home", "Start");
+		}
+
+		[Fact]
 		public void TwoFactorLogInAsksForTheCodeOfTheSharedKey()
 		{
 			var api = _host.Controller<TwoFactorAuthController>();
