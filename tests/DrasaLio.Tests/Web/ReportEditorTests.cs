@@ -80,6 +80,28 @@ namespace DrasaLio.Tests.Web
 		}
 
 		[Fact]
+		public async Task ConditionTheEditorDoesNotShowStaysWhenTheReportIsSavedAgain()
+		{
+			QuickReportModel model = Controller<QuickReportController>().Get();
+			model.Fields.Add(new QuickReportFieldModel { ID = Guid.NewGuid(), ReportFieldCommon = { Field = _host["Customers.Name"].ID, Display = true, UseDefaultFont = true, UseDefaultFormat = true } });
+			model.Fields.Add(new QuickReportFieldModel { ID = Guid.NewGuid(), ReportFieldCommon = { Field = _host["Orders.Amount"].ID, Display = true, UseDefaultFont = true, UseDefaultFormat = true } });
+			model.ReportCommon.FilterConditions.Add(new FilterConditionModel { Field = _host["Orders.Amount"].ID, Operator = "OperatorBetween", Values = { "60", "500" } });
+			model.ReportCommon.FilterConditions.Add(new FilterConditionModel { Field = _host["Customers.Name"].ID, Operator = "OperatorBegins", Connection = "OrConnection", Values = { "B" } });
+			Assert.IsType<CreatedAtActionResult>(Controller<CurrentQuickReportController>().Post(ThroughJson(model)));
+			Assert.IsType<CreatedAtActionResult>(Controller<SaveReportController>().Post(model.ID));
+
+			// the editor leaves out the condition on a field that is no longer filterable, and sends the others back
+			_host["Customers.Name"].Filterable = false;
+			QuickReportModel back = ThroughJson(Controller<QuickReportController>().Get());
+			Assert.Single(back.ReportCommon.FilterConditions);
+			Assert.IsType<CreatedAtActionResult>(Controller<CurrentQuickReportController>().Post(back));
+
+			var report = (QuickReport)RequestHelper.GetReportForContext(_services.Cache, _services, Controller<QuickReportController>().User.Identity, model.ID);
+			Assert.True(await _host.Engine.RunReportAsync(report), _host.Engine.Error);
+			Assert.Equal(new[] { "Alfreds:300", "Bottom-Dollar:700", "Chop-suey:120", "Chop-suey:90" }, report.ResultSet.Rows.Cast<System.Data.DataRow>().Select(r => r[report.Fields[0].ResultSetFieldName] + ":" + r[report.Fields[1].ResultSetFieldName]).OrderBy(x => x));
+		}
+
+		[Fact]
 		public async Task QuickReportSavedFromTheEditorIsListedAndRunsFromTheList()
 		{
 			QuickReportModel model = Controller<QuickReportController>().Get();
