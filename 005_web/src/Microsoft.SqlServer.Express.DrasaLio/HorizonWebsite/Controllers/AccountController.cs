@@ -418,7 +418,11 @@ namespace DrasaLio.Web
                 {
                     try
                     {
-                        SecurityFunctions.CheckPassword(model.Password);
+                        if (!SecurityFunctions.CheckPassword(model.Password))
+                        {
+                            ModelState.AddModelError("", Localizer.LanguageResources["leakedPasswordCaption"]);
+                            return View(model);
+                        }
 
                         User user = Security.Users.New(model.EmailAddress);
                         user.LicenseType = Licensing.UserLicenseType.UserWithMassEmail;
@@ -641,7 +645,11 @@ namespace DrasaLio.Web
                     {
                         try
                         {
-                            SecurityFunctions.CheckPassword(model.Password);
+                            if (!SecurityFunctions.CheckPassword(model.Password))
+                            {
+                                ModelState.AddModelError("", Localizer.LanguageResources["leakedPasswordCaption"]);
+                                return View(model);
+                            }
 
                             returnedUser.SetPlainTextPassword(model.Password);
                             Security.Users.SaveItem(returnedUser);
