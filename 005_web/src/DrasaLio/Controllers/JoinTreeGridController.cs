@@ -28,7 +28,8 @@ namespace DrasaLio.Web
         {
             _context = context;
             _dataDictionary = dataDictionary;
-            _context.CurrentProj = Int32.Parse(distributedCache.GetString("CurrentProject"));
+            if (Int32.TryParse(distributedCache.GetString("CurrentProject"), out var currentProj))
+                _context.CurrentProj = currentProj;
         }
 
         [HttpGet]
