@@ -342,6 +342,10 @@ namespace DrasaLio.Web
                     }
                     excludecondition.SetModelProperties(existing, dataDictionary);
                 }
+                foreach (var hiddenCondition in original.Where(x => !(x.Field != null && x.Field.Filterable && x.Visible && x.Ignore == false)))
+                {
+                    ((DrasaLio.Filtering.FilterConditions)underlyingmodel.ExcludeConditions).Insert(Math.Min(original.IndexOf(hiddenCondition), underlyingmodel.ExcludeConditions.Count), hiddenCondition);
+                }
             }
 
             if (string.IsNullOrEmpty(ExclusionTable))
