@@ -25,7 +25,8 @@ namespace DrasaLio.Web
         public MetaDataRolesController(DrasaLioContext context, IDistributedCache distributedCache)
         {
             _context = context;
-            _context.CurrentProj = int.Parse(distributedCache.GetString("CurrentProject"));
+            if (int.TryParse(distributedCache.GetString("CurrentProject"), out var currentProj))
+                _context.CurrentProj = currentProj;
         }
 
         [HttpGet]
