@@ -27,7 +27,8 @@ namespace DrasaLio.Web
         public DatabaseTreeViewController(DrasaLioContext db, ILocalizer localizer, IEvaluatorFactory<string> evaluatorFactory, IDistributedCache distributedCache)
         {
             _db = db;
-            _db.CurrentProj = Int32.Parse(distributedCache.GetString("CurrentProject"));
+            if (Int32.TryParse(distributedCache.GetString("CurrentProject"), out var currentProj))
+                _db.CurrentProj = currentProj;
             _localizer = localizer;
             _evaluatorFactory = evaluatorFactory;
             _cache = distributedCache;
