@@ -1135,7 +1135,8 @@ namespace DrasaLio.Web {
         }
         private DrasaLioContext GetDbContext() {
             DrasaLioContext db = _dbContextFactory.CreateDbContext();
-            db.CurrentProj = Int32.Parse(SessionCache.GetString("CurrentProject"));
+            if (Int32.TryParse(SessionCache.GetString("CurrentProject"), out var currentProj))
+                db.CurrentProj = currentProj;
             return db;
         }
     }
