@@ -23,7 +23,8 @@ namespace DrasaLio.Web.Controllers
         public TreeListDataController(DrasaLioContext db, Localization.ILocalizer localizer, ExpressionEvaluator.IEvaluatorFactory<string> evaluatorFactory, Microsoft.Extensions.Caching.Distributed.IDistributedCache distributedCache)
         {
             _db = db;
-            _db.CurrentProj = int.Parse(distributedCache.GetString("CurrentProject"));
+            if (int.TryParse(distributedCache.GetString("CurrentProject"), out var currentProj))
+                _db.CurrentProj = currentProj;
             _localizer = localizer;
             _evaluatorFactory = evaluatorFactory;
             _cache = distributedCache;
