@@ -21,7 +21,8 @@ public class CustomSettingsController : Controller
     public CustomSettingsController(DrasaLioContext context, IDistributedCache distributedCache)
     {
         _context = context;
-        _context.CurrentProj = int.Parse(distributedCache.GetString("CurrentProject"));
+        if (int.TryParse(distributedCache.GetString("CurrentProject"), out var currentProj))
+            _context.CurrentProj = currentProj;
     }
 
     [HttpGet]
