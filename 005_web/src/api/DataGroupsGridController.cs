@@ -33,7 +33,8 @@ namespace DrasaLio.Web
         public DataGroupsGridController(DrasaLioContext context, IDistributedCache distributedCache, ILocalizer localizer, IEvaluatorFactory<string> evaluatorFactory, ISecurity security, IDataDictionary dataDictionary)
 		{
 			_context = context;
-			_context.CurrentProj = int.Parse(distributedCache.GetString("CurrentProject"));
+			if (int.TryParse(distributedCache.GetString("CurrentProject"), out var currentProj))
+				_context.CurrentProj = currentProj;
 			_localizer = localizer;
 			_evaluatorFactory = evaluatorFactory;
 			_security = security;
