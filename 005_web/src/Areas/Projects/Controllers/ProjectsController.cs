@@ -61,7 +61,8 @@ namespace DrasaLio.Web
             _logger = logger;
             HubContext = hub;
             _applifetime = hostApplicationLifetime;
-            _db.CurrentProj = int.Parse(SessionCache.GetString("CurrentProject"));
+            if (int.TryParse(SessionCache.GetString("CurrentProject"), out var currentProj))
+                _db.CurrentProj = currentProj;
             _services = services;
         }
 
