@@ -21,7 +21,8 @@ namespace DrasaLio.Web.Controllers
         public TreeListSearchController(DrasaLioContext db, ILocalizer localizer, IEvaluatorFactory<string> evaluatorFactory, IDistributedCache distributedCache)
         {
             _db = db;
-            _db.CurrentProj = int.Parse(distributedCache.GetString("CurrentProject"));
+            if (int.TryParse(distributedCache.GetString("CurrentProject"), out var currentProj))
+                _db.CurrentProj = currentProj;
             _localizer = localizer;
             _evaluatorFactory = evaluatorFactory;
             _cache = distributedCache;
