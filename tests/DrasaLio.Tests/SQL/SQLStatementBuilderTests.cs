@@ -180,6 +180,28 @@ namespace DrasaLio.Tests.SQL
 			Assert.Equal("SELECT Name FROM Customers WHERE CustomerID IN (SELECT CustomerID FROM Orders WHERE Northwind.Orders.TenantID='north')", sql.ToString());
 		}
 
+		[Fact]
+		public void DateFilterIgnoringTimeComparesWithAnotherField()
+		{
+			var dd = Start().GetRequiredService<IDataDictionary>();
+			var orders = dd.Tables.New("Orders");
+			orders.Database = dd.Databases.New("Northwind");
+			var ordered = dd.Fields.New("Orders.Ordered");
+			ordered.Table = orders;
+			ordered.DataType = typeof(DateTime);
+			var shipped = dd.Fields.New("Orders.Shipped");
+			shipped.Table = orders;
+			shipped.DataType = typeof(DateTime);
+
+			var shippedLater = new FilterCondition(shipped, new OperatorGreater()) { Type = ConditionValueTypes.Field, IgnoreTimeComponent = true };
+			shippedLater.Values.Add(ordered);
+
+			var predicate = (CompoundPredicate)new List<IFilterCondition> { shippedLater }.ToPredicate();
+			var comparison = Assert.IsType<ComparisonPredicate>(Assert.Single(predicate.Predicates));
+			Assert.Equal(ComparisonOperatorType.GREATERTHAN, comparison.ComparisonOperator);
+			Assert.IsNotType<VariableReferenceExpression>(comparison.RHS);
+		}
+
 		public void Dispose()
 		{
 			_provider?.Dispose();
