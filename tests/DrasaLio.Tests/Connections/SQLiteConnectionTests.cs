@@ -95,6 +95,31 @@ namespace DrasaLio.Tests.Connections
 			}
 		}
 
+		[Fact]
+		public async Task RefreshKeepsOneCopyOfEachSubtableField()
+		{
+			var staff = Path.Combine(_folder, "staff.db");
+			using (var conn = new SQLiteConnection("Data Source=" + staff))
+			{
+				conn.Open();
+				using (var cmd = conn.CreateCommand())
+				{
+					cmd.CommandText = "CREATE TABLE Employees (ID INTEGER PRIMARY KEY, Name VARCHAR(40), ManagerID INTEGER REFERENCES Employees(ID));";
+					cmd.ExecuteNonQuery();
+				}
+			}
+			using (var db = CreateProjectDatabase())
+			{
+				for (int run = 0; run < 2; run++) // the self-join makes a subtable; the second run refreshes it
+				{
+					await new DrasaLio.SchemaDiscovery.SchemaDiscovery(db, null, db.Projects.First()) { ConnectionString = "Driver=SQLite3;Database=" + staff, Refresh = run > 0 }.FillCollections();
+				}
+
+				var fields = db.Fields.IgnoreQueryFilters().ToList().Select(x => x.Name).OrderBy(x => x).ToArray();
+				Assert.Equal(new[] { "Employees.ID", "Employees.ManagerID", "Employees.Name", "EmployeesSubtable.ID", "EmployeesSubtable.ManagerID", "EmployeesSubtable.Name" }, fields);
+			}
+		}
+
 		public void Dispose()
 		{
 			SQLiteConnection.ClearAllPools();
