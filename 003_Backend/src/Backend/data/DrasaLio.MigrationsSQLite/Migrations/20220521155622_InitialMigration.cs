@@ -1,1147 +1,714 @@
-using Microsoft.EntityFrameworkCore;
-using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Migrations;
-using Microsoft.EntityFrameworkCore.Infrastructure;
-
 #nullable disable
 
-namespace DrasaLio.MigrationsSQLite.Migrations;
-
-[DbContext(typeof(DrasaLioContext))]
-[Migration("20220521155622_InitialMigration")]
-public partial class InitialMigration : Migration
+namespace DrasaLio.MigrationsSQLite.Migrations
 {
-    /// <inheritdoc />
-    protected override void BuildTargetModel(ModelBuilder modelBuilder)
+    public partial class InitialMigration : Migration
     {
-#pragma warning disable 612, 618
-        modelBuilder.HasAnnotation("ProductVersion", "8.0.5");
-
-        modelBuilder.Entity("DrasaLio.ConfigurationManager.ConnectionSetting", b =>
-            {
-                b.Property<Guid>("ID")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("ConnectionString")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Encrypt")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Name")
-                    .HasColumnType("TEXT");
-
-                b.Property<int?>("ProjectInstanceId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("ProviderName")
-                    .HasColumnType("TEXT");
-
-                b.HasKey("ID");
-
-                b.HasIndex("ProjectInstanceId");
-
-                b.ToTable("ConnectionSetting", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.ConfigurationManager.CustomProjectSetting", b =>
-            {
-                b.Property<int>("Id")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Caption")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("DefaultValue")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("Name")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("ProjectId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Type")
-                    .HasColumnType("TEXT");
-
-                b.HasKey("Id");
-
-                b.HasIndex("ProjectId");
-
-                b.ToTable("CustomSettings", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.ConfigurationManager.ResourceSettings", b =>
-            {
-                b.Property<int>("Id")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("LocaleMainCulture")
-                    .HasColumnType("TEXT");
-
-                b.Property<int?>("ProjectInstanceId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("ResourceMainCulture")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("ResourcePath")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("ResourcePrefix")
-                    .HasColumnType("TEXT");
-
-                b.HasKey("Id");
-
-                b.HasIndex("ProjectInstanceId");
-
-                b.ToTable("ResourceSettings", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.ConfigurationManager.UserResource", b =>
-            {
-                b.Property<int>("Id")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Name")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("ProjectId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<int>("Rights")
-                    .HasColumnType("INTEGER");
-
-                b.HasKey("Id");
-
-                b.HasIndex("ProjectId");
-
-                b.ToTable("UserResources", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.DataGroup", b =>
-            {
-                b.Property<int>("UId")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("Changed")
-                    .HasColumnType("INTEGER");
-
-                b.Property<Guid>("DefaultAppView")
-                    .HasColumnType("TEXT");
-
-                b.Property<Guid>("DefaultTable")
-                    .HasColumnType("TEXT");
-
-                b.Property<Guid>("ID")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Loading")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Name")
-                    .HasColumnType("TEXT");
-
-                b.Property<int?>("ProjectId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<int?>("TableUId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<DateTime>("Updated")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("UserDefined")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("Version")
-                    .HasColumnType("TEXT");
-
-                b.HasKey("UId");
-
-                b.HasIndex("ProjectId");
-
-                b.HasIndex("TableUId");
-
-                b.ToTable("DataGroups", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.Database", b =>
-            {
-                b.Property<int>("UId")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("Active")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("BeginDelimiter")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Changed")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("ConnectionString")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("ConnectionType")
-                    .HasColumnType("INTEGER");
-
-                b.Property<int?>("DatabaseSharingConnectionUId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("EndDelimiter")
-                    .HasColumnType("TEXT");
-
-                b.Property<Guid>("ID")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Loading")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Name")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("Order")
-                    .HasColumnType("INTEGER");
-
-                b.Property<int?>("ProjectId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<DateTime>("Updated")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("UserDefined")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("Version")
-                    .HasColumnType("TEXT");
-
-                b.HasKey("UId");
-
-                b.HasIndex("DatabaseSharingConnectionUId");
-
-                b.HasIndex("ProjectId");
-
-                b.ToTable("Databases", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.Field", b =>
-            {
-                b.Property<int>("UId")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("AllowValues")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("AppearsInTableIDs")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("Caption")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Changed")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Comments")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("ContentType")
-                    .HasColumnType("INTEGER");
-
-                b.Property<int>("DefaultSummaryType")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Discriminator")
-                    .IsRequired()
-                    .HasMaxLength(21)
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Favorite")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("FieldName")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("FieldRefs")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Filterable")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Format")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("Heading")
-                    .HasColumnType("TEXT");
-
-                b.Property<Guid>("ID")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Loading")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("MetaDataRoles")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("Name")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("Order")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("PluginData")
-                    .HasColumnType("TEXT");
-
-                b.Property<int?>("ProjectId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("Reportable")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("Sortable")
-                    .HasColumnType("INTEGER");
-
-                b.Property<int>("TableUId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<Guid?>("TenantID")
-                    .HasColumnType("TEXT");
-
-                b.Property<DateTime>("Updated")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("UserDefined")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("ValueConverter")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("ValuesMethod")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("Version")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("_dataType")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("_outputDataType")
-                    .HasColumnType("TEXT");
-
-                b.HasKey("UId");
-
-                b.HasIndex("ProjectId");
-
-                b.HasIndex("TableUId");
-
-                b.ToTable("Fields", (string)null);
-
-                b.HasDiscriminator().HasValue("Field");
-
-                b.UseTphMappingStrategy();
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.Join", b =>
-            {
-                b.Property<int>("UId")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("Changed")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("ChildFields")
-                    .HasColumnType("TEXT");
-
-                b.Property<Guid>("ChildTableID")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("ComplexExpression")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("HowToFilterUnfavoredTable")
-                    .HasColumnType("INTEGER");
-
-                b.Property<Guid>("ID")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("JoinType")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("Loading")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Name")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("ParentFields")
-                    .HasColumnType("TEXT");
-
-                b.Property<Guid>("ParentTableID")
-                    .HasColumnType("TEXT");
-
-                b.Property<int?>("ProjectId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<DateTime>("Updated")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("UserDefined")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("Version")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("Weight")
-                    .HasColumnType("INTEGER");
-
-                b.HasKey("UId");
-
-                b.HasIndex("ProjectId");
-
-                b.ToTable("Joins", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.JoinExpression", b =>
-            {
-                b.Property<int>("UId")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("ChildFieldID")
-                    .HasColumnType("TEXT");
-
-                b.Property<int?>("JoinUId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("ParentFieldID")
-                    .HasColumnType("TEXT");
-
-                b.HasKey("UId");
-
-                b.HasIndex("JoinUId");
-
-                b.ToTable("JoinExpression", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.JoinTree", b =>
-            {
-                b.Property<int>("UId")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("Changed")
-                    .HasColumnType("INTEGER");
-
-                b.Property<Guid>("ID")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Loading")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Name")
-                    .HasColumnType("TEXT");
-
-                b.Property<int?>("ProjectId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<DateTime>("Updated")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("UserDefined")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("Version")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("_joinIDs")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("_tableIDs")
-                    .HasColumnType("TEXT");
-
-                b.HasKey("UId");
-
-                b.HasIndex("ProjectId");
-
-                b.ToTable("JoinTrees", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.MetaDataRole", b =>
-            {
-                b.Property<int>("UId")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("Changed")
-                    .HasColumnType("INTEGER");
-
-                b.Property<Guid>("ID")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Internal")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("Loading")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Name")
-                    .HasColumnType("TEXT");
-
-                b.Property<int?>("ProjectId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<DateTime>("Updated")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("UserDefined")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("Version")
-                    .HasColumnType("TEXT");
-
-                b.HasKey("UId");
-
-                b.HasIndex("ProjectId");
-
-                b.ToTable("MetaDataRoles", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.Parameter", b =>
-            {
-                b.Property<int>("UId")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Caption")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("Direction")
-                    .HasColumnType("INTEGER");
-
-                b.Property<Guid>("ID")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("MultiValue")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Name")
-                    .HasColumnType("TEXT");
-
-                b.Property<int?>("ProjectId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("SerializedType")
-                    .HasColumnType("TEXT");
-
-                b.Property<int?>("StoredProcedureUId")
-                    .HasColumnType("INTEGER");
-
-                b.HasKey("UId");
-
-                b.HasIndex("ProjectId");
-
-                b.HasIndex("StoredProcedureUId");
-
-                b.ToTable("Parameters", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.StoredProcedure", b =>
-            {
-                b.Property<int>("UId")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("Changed")
-                    .HasColumnType("INTEGER");
-
-                b.Property<Guid>("ID")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Loading")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Name")
-                    .HasColumnType("TEXT");
-
-                b.Property<int?>("ProjectId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<DateTime>("Updated")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("UserDefined")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("Version")
-                    .HasColumnType("TEXT");
-
-                b.HasKey("UId");
-
-                b.HasIndex("ProjectId");
-
-                b.ToTable("StoredProcedures", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.Table", b =>
-            {
-                b.Property<int>("UId")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Caption")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Changed")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("DataGroupIDs")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("DatabaseUId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("Favorite")
-                    .HasColumnType("INTEGER");
-
-                b.Property<int?>("FieldUId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<Guid>("ID")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Loading")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("MetaDataRoles")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("Name")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("NoRefresh")
-                    .HasColumnType("INTEGER");
-
-                b.Property<int?>("OriginalTableUId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Plugin")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("PluginData")
-                    .HasColumnType("TEXT");
-
-                b.Property<int?>("ProjectId")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("Reportable")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("Schema")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("SubtableFilter")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("TableName")
-                    .HasColumnType("TEXT");
-
-                b.Property<DateTime>("Updated")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("UserDefined")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("Version")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("Virtual")
-                    .HasColumnType("INTEGER");
-
-                b.HasKey("UId");
-
-                b.HasIndex("DatabaseUId");
-
-                b.HasIndex("FieldUId");
-
-                b.HasIndex("OriginalTableUId");
-
-                b.HasIndex("ProjectId");
-
-                b.ToTable("Tables", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.EFModels.ProjectInstance", b =>
-            {
-                b.Property<int>("Id")
-                    .ValueGeneratedOnAdd()
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("ADFSMetadataAddress")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("ADFSRealm")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("AllowAccessToReportsWhenNoAccessToFields")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("AllowMultipleDataSources")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("AllowPasswordResets")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("AlwaysAddDelimitersToNames")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("ApplicationIcon")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("ApplicationName")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("AutomaticValuesQuery")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("CompanyName")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("CompanyURL")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("CustomerPortalURL")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("DefaultApplicationView")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("DefaultAutoAddDistinct")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("DefaultConnectionString")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("DefaultDataGroup")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("DefaultHowToFilterUnfavoredTable")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("DefaultLanguage")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("DefaultProvider")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("DefaultTable")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("DemoEmailFromAddress")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("DemoEmailFromName")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("DemoEmailPassword")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("DemoEmailSMTPPort")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("DemoEmailSMTPServer")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("DemoEmailUseSSL")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("DemoEmailUserName")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("DemoVersionDays")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("DisableSlideToggles")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("DisplayAllDataGroup")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("DisplaySourceDatabaseField")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("EnableFavorites")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("EncryptConnectionStrings")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("EndUserHelpURL")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("FacebookAppID")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("FacebookAppSecret")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("FacebookID")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("GoogleClientID")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("GoogleClientSecret")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("ImpersonateSchedulerUser")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("IncludeJoinsInWhereClause")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("KnowledgebaseURL")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("LogOffRedirect")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("LogoImage")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("MaintenanceReminder")
-                    .HasColumnType("INTEGER");
-
-                b.Property<int>("MaxLoginAttempts")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("MessagingPort")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("NewsFeedURL")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("OnlineUpdatesFile")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("OnlineUpdatesPassword")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("OnlineUpdatesURL")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("OnlineUpdatesUsername")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("OpenIdAuthority")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("OpenIdClientId")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("OpenIdClientSecret")
-                    .HasColumnType("TEXT");
-
-                b.Property<Guid>("ProjectID")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("QueryPerformsJoins")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("SalesEmail")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("SalesPhone")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("SendTicketsToSupportEmail")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("ShortApplicationName")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("SkipSchemaRetrieval")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("SupportContactInfo")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("SupportEmail")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("SupportMultiLanguages")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("SupportOnlineUpdates")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("SupportTenants")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("SupportURL")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("TenantIDField")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("TenantIDFieldType")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("Timeout")
-                    .HasColumnType("INTEGER");
-
-                b.Property<string>("TwitterConsumerKey")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("TwitterConsumerSecret")
-                    .HasColumnType("TEXT");
-
-                b.Property<string>("TwitterID")
-                    .HasColumnType("TEXT");
-
-                b.Property<bool>("UseApplicationViewsByDefault")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("UseRtrimCollationForInMemoryJoins")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("UseWithNoLock")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("UsersCanRegister")
-                    .HasColumnType("INTEGER");
-
-                b.HasKey("Id");
-
-                b.ToTable("Projects", (string)null);
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.CalculatedField", b =>
-            {
-                b.HasBaseType("DrasaLio.DataDictionary.Field");
-
-                b.Property<string>("Expression")
-                    .HasColumnType("TEXT");
-
-                b.Property<int>("ExpressionType")
-                    .HasColumnType("INTEGER");
-
-                b.Property<bool>("UserDefinedFormula")
-                    .HasColumnType("INTEGER");
-
-                b.HasDiscriminator().HasValue("CalculatedField");
-            });
-
-        modelBuilder.Entity("DrasaLio.ConfigurationManager.ConnectionSetting", b =>
-            {
-                b.HasOne("DrasaLio.EFModels.ProjectInstance", null)
-                    .WithMany("_metaDataConnectionSettings")
-                    .HasForeignKey("ProjectInstanceId");
-            });
-
-        modelBuilder.Entity("DrasaLio.ConfigurationManager.CustomProjectSetting", b =>
-            {
-                b.HasOne("DrasaLio.EFModels.ProjectInstance", "Project")
-                    .WithMany("_customUserSettings")
-                    .HasForeignKey("ProjectId")
-                    .OnDelete(DeleteBehavior.Cascade)
-                    .IsRequired();
-
-                b.Navigation("Project");
-            });
-
-        modelBuilder.Entity("DrasaLio.ConfigurationManager.ResourceSettings", b =>
-            {
-                b.HasOne("DrasaLio.EFModels.ProjectInstance", null)
-                    .WithMany("_projectResourceFiles")
-                    .HasForeignKey("ProjectInstanceId");
-            });
-
-        modelBuilder.Entity("DrasaLio.ConfigurationManager.UserResource", b =>
-            {
-                b.HasOne("DrasaLio.EFModels.ProjectInstance", "Project")
-                    .WithMany("_userResources")
-                    .HasForeignKey("ProjectId")
-                    .OnDelete(DeleteBehavior.Cascade)
-                    .IsRequired();
-
-                b.Navigation("Project");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.DataGroup", b =>
-            {
-                b.HasOne("DrasaLio.EFModels.ProjectInstance", "Project")
-                    .WithMany()
-                    .HasForeignKey("ProjectId")
-                    .OnDelete(DeleteBehavior.Cascade);
-
-                b.HasOne("DrasaLio.DataDictionary.Table", null)
-                    .WithMany("DataGroups")
-                    .HasForeignKey("TableUId");
-
-                b.Navigation("Project");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.Database", b =>
-            {
-                b.HasOne("DrasaLio.DataDictionary.Database", "DatabaseSharingConnection")
-                    .WithMany()
-                    .HasForeignKey("DatabaseSharingConnectionUId");
-
-                b.HasOne("DrasaLio.EFModels.ProjectInstance", "Project")
-                    .WithMany()
-                    .HasForeignKey("ProjectId")
-                    .OnDelete(DeleteBehavior.Cascade);
-
-                b.Navigation("DatabaseSharingConnection");
-
-                b.Navigation("Project");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.Field", b =>
-            {
-                b.HasOne("DrasaLio.EFModels.ProjectInstance", "Project")
-                    .WithMany()
-                    .HasForeignKey("ProjectId");
-
-                b.HasOne("DrasaLio.DataDictionary.Table", "Table")
-                    .WithMany()
-                    .HasForeignKey("TableUId")
-                    .OnDelete(DeleteBehavior.Cascade)
-                    .IsRequired();
-
-                b.Navigation("Project");
-
-                b.Navigation("Table");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.Join", b =>
-            {
-                b.HasOne("DrasaLio.EFModels.ProjectInstance", "Project")
-                    .WithMany()
-                    .HasForeignKey("ProjectId")
-                    .OnDelete(DeleteBehavior.Cascade);
-
-                b.Navigation("Project");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.JoinExpression", b =>
-            {
-                b.HasOne("DrasaLio.DataDictionary.Join", "Join")
-                    .WithMany("Expressions")
-                    .HasForeignKey("JoinUId")
-                    .OnDelete(DeleteBehavior.Cascade);
-
-                b.Navigation("Join");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.JoinTree", b =>
-            {
-                b.HasOne("DrasaLio.EFModels.ProjectInstance", "Project")
-                    .WithMany()
-                    .HasForeignKey("ProjectId")
-                    .OnDelete(DeleteBehavior.Cascade);
-
-                b.Navigation("Project");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.MetaDataRole", b =>
-            {
-                b.HasOne("DrasaLio.EFModels.ProjectInstance", "Project")
-                    .WithMany()
-                    .HasForeignKey("ProjectId")
-                    .OnDelete(DeleteBehavior.Cascade);
-
-                b.Navigation("Project");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.Parameter", b =>
-            {
-                b.HasOne("DrasaLio.EFModels.ProjectInstance", "Project")
-                    .WithMany()
-                    .HasForeignKey("ProjectId");
-
-                b.HasOne("DrasaLio.DataDictionary.StoredProcedure", null)
-                    .WithMany("Parameters")
-                    .HasForeignKey("StoredProcedureUId");
-
-                b.Navigation("Project");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.StoredProcedure", b =>
-            {
-                b.HasOne("DrasaLio.EFModels.ProjectInstance", "Project")
-                    .WithMany()
-                    .HasForeignKey("ProjectId")
-                    .OnDelete(DeleteBehavior.Cascade);
-
-                b.Navigation("Project");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.Table", b =>
-            {
-                b.HasOne("DrasaLio.DataDictionary.Database", "Database")
-                    .WithMany()
-                    .HasForeignKey("DatabaseUId")
-                    .OnDelete(DeleteBehavior.Cascade)
-                    .IsRequired();
-
-                b.HasOne("DrasaLio.DataDictionary.Field", null)
-                    .WithMany("AppearsInTables")
-                    .HasForeignKey("FieldUId");
-
-                b.HasOne("DrasaLio.DataDictionary.Table", "OriginalTable")
-                    .WithMany()
-                    .HasForeignKey("OriginalTableUId");
-
-                b.HasOne("DrasaLio.EFModels.ProjectInstance", "Project")
-                    .WithMany()
-                    .HasForeignKey("ProjectId");
-
-                b.Navigation("Database");
-
-                b.Navigation("OriginalTable");
-
-                b.Navigation("Project");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.Field", b =>
-            {
-                b.Navigation("AppearsInTables");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.Join", b =>
-            {
-                b.Navigation("Expressions");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.StoredProcedure", b =>
-            {
-                b.Navigation("Parameters");
-            });
-
-        modelBuilder.Entity("DrasaLio.DataDictionary.Table", b =>
-            {
-                b.Navigation("DataGroups");
-            });
-
-        modelBuilder.Entity("DrasaLio.EFModels.ProjectInstance", b =>
-            {
-                b.Navigation("_customUserSettings");
-
-                b.Navigation("_metaDataConnectionSettings");
-
-                b.Navigation("_projectResourceFiles");
-
-                b.Navigation("_userResources");
-            });
-#pragma warning restore 612, 618
+        /// <inheritdoc />
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.CreateTable(
+                name: "Projects",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ADFSMetadataAddress = table.Column<string>(type: "TEXT", nullable: true),
+                    ADFSRealm = table.Column<string>(type: "TEXT", nullable: true),
+                    AllowAccessToReportsWhenNoAccessToFields = table.Column<bool>(type: "INTEGER", nullable: false),
+                    AllowMultipleDataSources = table.Column<bool>(type: "INTEGER", nullable: false),
+                    AllowPasswordResets = table.Column<bool>(type: "INTEGER", nullable: false),
+                    AlwaysAddDelimitersToNames = table.Column<bool>(type: "INTEGER", nullable: false),
+                    ApplicationIcon = table.Column<string>(type: "TEXT", nullable: true),
+                    ApplicationName = table.Column<string>(type: "TEXT", nullable: true),
+                    AutomaticValuesQuery = table.Column<bool>(type: "INTEGER", nullable: false),
+                    CompanyName = table.Column<string>(type: "TEXT", nullable: true),
+                    CompanyURL = table.Column<string>(type: "TEXT", nullable: true),
+                    CustomerPortalURL = table.Column<string>(type: "TEXT", nullable: true),
+                    DefaultApplicationView = table.Column<string>(type: "TEXT", nullable: true),
+                    DefaultAutoAddDistinct = table.Column<bool>(type: "INTEGER", nullable: false),
+                    DefaultConnectionString = table.Column<string>(type: "TEXT", nullable: true),
+                    DefaultDataGroup = table.Column<string>(type: "TEXT", nullable: true),
+                    DefaultHowToFilterUnfavoredTable = table.Column<int>(type: "INTEGER", nullable: false),
+                    DefaultLanguage = table.Column<string>(type: "TEXT", nullable: true),
+                    DefaultProvider = table.Column<string>(type: "TEXT", nullable: true),
+                    DefaultTable = table.Column<string>(type: "TEXT", nullable: true),
+                    DemoEmailFromAddress = table.Column<string>(type: "TEXT", nullable: true),
+                    DemoEmailFromName = table.Column<string>(type: "TEXT", nullable: true),
+                    DemoEmailPassword = table.Column<string>(type: "TEXT", nullable: true),
+                    DemoEmailSMTPPort = table.Column<int>(type: "INTEGER", nullable: false),
+                    DemoEmailSMTPServer = table.Column<string>(type: "TEXT", nullable: true),
+                    DemoEmailUseSSL = table.Column<bool>(type: "INTEGER", nullable: false),
+                    DemoEmailUserName = table.Column<string>(type: "TEXT", nullable: true),
+                    DemoVersionDays = table.Column<int>(type: "INTEGER", nullable: false),
+                    DisableSlideToggles = table.Column<bool>(type: "INTEGER", nullable: false),
+                    DisplayAllDataGroup = table.Column<bool>(type: "INTEGER", nullable: false),
+                    DisplaySourceDatabaseField = table.Column<bool>(type: "INTEGER", nullable: false),
+                    EnableFavorites = table.Column<bool>(type: "INTEGER", nullable: false),
+                    EncryptConnectionStrings = table.Column<bool>(type: "INTEGER", nullable: false),
+                    EndUserHelpURL = table.Column<string>(type: "TEXT", nullable: true),
+                    FacebookAppID = table.Column<string>(type: "TEXT", nullable: true),
+                    FacebookAppSecret = table.Column<string>(type: "TEXT", nullable: true),
+                    FacebookID = table.Column<string>(type: "TEXT", nullable: true),
+                    GoogleClientID = table.Column<string>(type: "TEXT", nullable: true),
+                    GoogleClientSecret = table.Column<string>(type: "TEXT", nullable: true),
+                    ImpersonateSchedulerUser = table.Column<bool>(type: "INTEGER", nullable: false),
+                    IncludeJoinsInWhereClause = table.Column<bool>(type: "INTEGER", nullable: false),
+                    KnowledgebaseURL = table.Column<string>(type: "TEXT", nullable: true),
+                    LogOffRedirect = table.Column<string>(type: "TEXT", nullable: true),
+                    LogoImage = table.Column<string>(type: "TEXT", nullable: true),
+                    MaintenanceReminder = table.Column<bool>(type: "INTEGER", nullable: false),
+                    MaxLoginAttempts = table.Column<int>(type: "INTEGER", nullable: false),
+                    MessagingPort = table.Column<string>(type: "TEXT", nullable: true),
+                    NewsFeedURL = table.Column<string>(type: "TEXT", nullable: true),
+                    OnlineUpdatesFile = table.Column<string>(type: "TEXT", nullable: true),
+                    OnlineUpdatesPassword = table.Column<string>(type: "TEXT", nullable: true),
+                    OnlineUpdatesURL = table.Column<string>(type: "TEXT", nullable: true),
+                    OnlineUpdatesUsername = table.Column<string>(type: "TEXT", nullable: true),
+                    OpenIdAuthority = table.Column<string>(type: "TEXT", nullable: true),
+                    OpenIdClientId = table.Column<string>(type: "TEXT", nullable: true),
+                    OpenIdClientSecret = table.Column<string>(type: "TEXT", nullable: true),
+                    ProjectID = table.Column<Guid>(type: "TEXT", nullable: false),
+                    QueryPerformsJoins = table.Column<bool>(type: "INTEGER", nullable: false),
+                    SalesEmail = table.Column<string>(type: "TEXT", nullable: true),
+                    SalesPhone = table.Column<string>(type: "TEXT", nullable: true),
+                    SendTicketsToSupportEmail = table.Column<bool>(type: "INTEGER", nullable: false),
+                    ShortApplicationName = table.Column<string>(type: "TEXT", nullable: true),
+                    SkipSchemaRetrieval = table.Column<bool>(type: "INTEGER", nullable: false),
+                    SupportContactInfo = table.Column<string>(type: "TEXT", nullable: true),
+                    SupportEmail = table.Column<string>(type: "TEXT", nullable: true),
+                    SupportMultiLanguages = table.Column<bool>(type: "INTEGER", nullable: false),
+                    SupportOnlineUpdates = table.Column<bool>(type: "INTEGER", nullable: false),
+                    SupportTenants = table.Column<bool>(type: "INTEGER", nullable: false),
+                    SupportURL = table.Column<string>(type: "TEXT", nullable: true),
+                    TenantIDField = table.Column<string>(type: "TEXT", nullable: true),
+                    TenantIDFieldType = table.Column<string>(type: "TEXT", nullable: true),
+                    Timeout = table.Column<int>(type: "INTEGER", nullable: false),
+                    TwitterConsumerKey = table.Column<string>(type: "TEXT", nullable: true),
+                    TwitterConsumerSecret = table.Column<string>(type: "TEXT", nullable: true),
+                    TwitterID = table.Column<string>(type: "TEXT", nullable: true),
+                    UseApplicationViewsByDefault = table.Column<bool>(type: "INTEGER", nullable: false),
+                    UseRtrimCollationForInMemoryJoins = table.Column<bool>(type: "INTEGER", nullable: false),
+                    UseWithNoLock = table.Column<bool>(type: "INTEGER", nullable: false),
+                    UsersCanRegister = table.Column<bool>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_Projects", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "ConnectionSetting",
+                columns: table => new
+                {
+                    ID = table.Column<Guid>(type: "TEXT", nullable: false),
+                    ConnectionString = table.Column<string>(type: "TEXT", nullable: true),
+                    Encrypt = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: true),
+                    ProjectInstanceId = table.Column<int>(type: "INTEGER", nullable: true),
+                    ProviderName = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_ConnectionSetting", x => x.ID);
+                    table.ForeignKey(
+                        name: "FK_ConnectionSetting_Projects_ProjectInstanceId",
+                        column: x => x.ProjectInstanceId,
+                        principalTable: "Projects",
+                        principalColumn: "Id");
+                });
+
+            migrationBuilder.CreateTable(
+                name: "CustomSettings",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ProjectId = table.Column<int>(type: "INTEGER", nullable: false),
+                    Caption = table.Column<string>(type: "TEXT", nullable: true),
+                    DefaultValue = table.Column<string>(type: "TEXT", nullable: true),
+                    Name = table.Column<string>(type: "TEXT", nullable: true),
+                    Type = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_CustomSettings", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_CustomSettings_Projects_ProjectId",
+                        column: x => x.ProjectId,
+                        principalTable: "Projects",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "Databases",
+                columns: table => new
+                {
+                    UId = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    DatabaseSharingConnectionUId = table.Column<int>(type: "INTEGER", nullable: true),
+                    ProjectId = table.Column<int>(type: "INTEGER", nullable: true),
+                    Active = table.Column<bool>(type: "INTEGER", nullable: false),
+                    BeginDelimiter = table.Column<string>(type: "TEXT", nullable: true),
+                    Changed = table.Column<bool>(type: "INTEGER", nullable: false),
+                    ConnectionString = table.Column<string>(type: "TEXT", nullable: true),
+                    ConnectionType = table.Column<int>(type: "INTEGER", nullable: false),
+                    EndDelimiter = table.Column<string>(type: "TEXT", nullable: true),
+                    ID = table.Column<Guid>(type: "TEXT", nullable: false),
+                    Loading = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: true),
+                    Order = table.Column<int>(type: "INTEGER", nullable: false),
+                    Updated = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    UserDefined = table.Column<string>(type: "TEXT", nullable: true),
+                    Version = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_Databases", x => x.UId);
+                    table.ForeignKey(
+                        name: "FK_Databases_Databases_DatabaseSharingConnectionUId",
+                        column: x => x.DatabaseSharingConnectionUId,
+                        principalTable: "Databases",
+                        principalColumn: "UId");
+                    table.ForeignKey(
+                        name: "FK_Databases_Projects_ProjectId",
+                        column: x => x.ProjectId,
+                        principalTable: "Projects",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "Joins",
+                columns: table => new
+                {
+                    UId = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ProjectId = table.Column<int>(type: "INTEGER", nullable: true),
+                    Changed = table.Column<bool>(type: "INTEGER", nullable: false),
+                    ChildFields = table.Column<string>(type: "TEXT", nullable: true),
+                    ChildTableID = table.Column<Guid>(type: "TEXT", nullable: false),
+                    ComplexExpression = table.Column<string>(type: "TEXT", nullable: true),
+                    HowToFilterUnfavoredTable = table.Column<int>(type: "INTEGER", nullable: false),
+                    ID = table.Column<Guid>(type: "TEXT", nullable: false),
+                    JoinType = table.Column<int>(type: "INTEGER", nullable: false),
+                    Loading = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: true),
+                    ParentFields = table.Column<string>(type: "TEXT", nullable: true),
+                    ParentTableID = table.Column<Guid>(type: "TEXT", nullable: false),
+                    Updated = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    UserDefined = table.Column<string>(type: "TEXT", nullable: true),
+                    Version = table.Column<string>(type: "TEXT", nullable: true),
+                    Weight = table.Column<int>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_Joins", x => x.UId);
+                    table.ForeignKey(
+                        name: "FK_Joins_Projects_ProjectId",
+                        column: x => x.ProjectId,
+                        principalTable: "Projects",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "JoinTrees",
+                columns: table => new
+                {
+                    UId = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ProjectId = table.Column<int>(type: "INTEGER", nullable: true),
+                    Changed = table.Column<bool>(type: "INTEGER", nullable: false),
+                    ID = table.Column<Guid>(type: "TEXT", nullable: false),
+                    Loading = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: true),
+                    Updated = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    UserDefined = table.Column<string>(type: "TEXT", nullable: true),
+                    Version = table.Column<string>(type: "TEXT", nullable: true),
+                    _joinIDs = table.Column<string>(type: "TEXT", nullable: true),
+                    _tableIDs = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_JoinTrees", x => x.UId);
+                    table.ForeignKey(
+                        name: "FK_JoinTrees_Projects_ProjectId",
+                        column: x => x.ProjectId,
+                        principalTable: "Projects",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "MetaDataRoles",
+                columns: table => new
+                {
+                    UId = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ProjectId = table.Column<int>(type: "INTEGER", nullable: true),
+                    Changed = table.Column<bool>(type: "INTEGER", nullable: false),
+                    ID = table.Column<Guid>(type: "TEXT", nullable: false),
+                    Internal = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Loading = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: true),
+                    Updated = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    UserDefined = table.Column<string>(type: "TEXT", nullable: true),
+                    Version = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_MetaDataRoles", x => x.UId);
+                    table.ForeignKey(
+                        name: "FK_MetaDataRoles_Projects_ProjectId",
+                        column: x => x.ProjectId,
+                        principalTable: "Projects",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "ResourceSettings",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    LocaleMainCulture = table.Column<string>(type: "TEXT", nullable: true),
+                    ProjectInstanceId = table.Column<int>(type: "INTEGER", nullable: true),
+                    ResourceMainCulture = table.Column<string>(type: "TEXT", nullable: true),
+                    ResourcePath = table.Column<string>(type: "TEXT", nullable: true),
+                    ResourcePrefix = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_ResourceSettings", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_ResourceSettings_Projects_ProjectInstanceId",
+                        column: x => x.ProjectInstanceId,
+                        principalTable: "Projects",
+                        principalColumn: "Id");
+                });
+
+            migrationBuilder.CreateTable(
+                name: "StoredProcedures",
+                columns: table => new
+                {
+                    UId = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ProjectId = table.Column<int>(type: "INTEGER", nullable: true),
+                    Changed = table.Column<bool>(type: "INTEGER", nullable: false),
+                    ID = table.Column<Guid>(type: "TEXT", nullable: false),
+                    Loading = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: true),
+                    Updated = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    UserDefined = table.Column<string>(type: "TEXT", nullable: true),
+                    Version = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_StoredProcedures", x => x.UId);
+                    table.ForeignKey(
+                        name: "FK_StoredProcedures_Projects_ProjectId",
+                        column: x => x.ProjectId,
+                        principalTable: "Projects",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "UserResources",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ProjectId = table.Column<int>(type: "INTEGER", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: true),
+                    Rights = table.Column<int>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_UserResources", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_UserResources_Projects_ProjectId",
+                        column: x => x.ProjectId,
+                        principalTable: "Projects",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "JoinExpression",
+                columns: table => new
+                {
+                    UId = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    JoinUId = table.Column<int>(type: "INTEGER", nullable: true),
+                    ChildFieldID = table.Column<string>(type: "TEXT", nullable: true),
+                    ParentFieldID = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_JoinExpression", x => x.UId);
+                    table.ForeignKey(
+                        name: "FK_JoinExpression_Joins_JoinUId",
+                        column: x => x.JoinUId,
+                        principalTable: "Joins",
+                        principalColumn: "UId",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "Parameters",
+                columns: table => new
+                {
+                    UId = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ProjectId = table.Column<int>(type: "INTEGER", nullable: true),
+                    Caption = table.Column<string>(type: "TEXT", nullable: true),
+                    Direction = table.Column<int>(type: "INTEGER", nullable: false),
+                    ID = table.Column<Guid>(type: "TEXT", nullable: false),
+                    MultiValue = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: true),
+                    SerializedType = table.Column<string>(type: "TEXT", nullable: true),
+                    StoredProcedureUId = table.Column<int>(type: "INTEGER", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_Parameters", x => x.UId);
+                    table.ForeignKey(
+                        name: "FK_Parameters_Projects_ProjectId",
+                        column: x => x.ProjectId,
+                        principalTable: "Projects",
+                        principalColumn: "Id");
+                    table.ForeignKey(
+                        name: "FK_Parameters_StoredProcedures_StoredProcedureUId",
+                        column: x => x.StoredProcedureUId,
+                        principalTable: "StoredProcedures",
+                        principalColumn: "UId");
+                });
+
+            migrationBuilder.CreateTable(
+                name: "DataGroups",
+                columns: table => new
+                {
+                    UId = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ProjectId = table.Column<int>(type: "INTEGER", nullable: true),
+                    Changed = table.Column<bool>(type: "INTEGER", nullable: false),
+                    DefaultAppView = table.Column<Guid>(type: "TEXT", nullable: false),
+                    DefaultTable = table.Column<Guid>(type: "TEXT", nullable: false),
+                    ID = table.Column<Guid>(type: "TEXT", nullable: false),
+                    Loading = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Name = table.Column<string>(type: "TEXT", nullable: true),
+                    TableUId = table.Column<int>(type: "INTEGER", nullable: true),
+                    Updated = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    UserDefined = table.Column<string>(type: "TEXT", nullable: true),
+                    Version = table.Column<string>(type: "TEXT", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_DataGroups", x => x.UId);
+                    table.ForeignKey(
+                        name: "FK_DataGroups_Projects_ProjectId",
+                        column: x => x.ProjectId,
+                        principalTable: "Projects",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "Fields",
+                columns: table => new
+                {
+                    UId = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    ProjectId = table.Column<int>(type: "INTEGER", nullable: true),
+                    TableUId = table.Column<int>(type: "INTEGER", nullable: false),
+                    AllowValues = table.Column<bool>(type: "INTEGER", nullable: false),
+                    AppearsInTableIDs = table.Column<string>(type: "TEXT", nullable: true),
+                    Caption = table.Column<string>(type: "TEXT", nullable: true),
+                    Changed = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Comments = table.Column<string>(type: "TEXT", nullable: true),
+                    ContentType = table.Column<int>(type: "INTEGER", nullable: false),
+                    DefaultSummaryType = table.Column<int>(type: "INTEGER", nullable: false),
+                    Discriminator = table.Column<string>(type: "TEXT", maxLength: 21, nullable: false),
+                    Favorite = table.Column<bool>(type: "INTEGER", nullable: false),
+                    FieldName = table.Column<string>(type: "TEXT", nullable: true),
+                    FieldRefs = table.Column<string>(type: "TEXT", nullable: true),
+                    Filterable = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Format = table.Column<string>(type: "TEXT", nullable: true),
+                    Heading = table.Column<string>(type: "TEXT", nullable: true),
+                    ID = table.Column<Guid>(type: "TEXT", nullable: false),
+                    Loading = table.Column<bool>(type: "INTEGER", nullable: false),
+                    MetaDataRoles = table.Column<string>(type: "TEXT", nullable: true),
+                    Name = table.Column<string>(type: "TEXT", nullable: true),
+                    Order = table.Column<int>(type: "INTEGER", nullable: false),
+                    PluginData = table.Column<string>(type: "TEXT", nullable: true),
+                    Reportable = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Sortable = table.Column<bool>(type: "INTEGER", nullable: false),
+                    TenantID = table.Column<Guid>(type: "TEXT", nullable: true),
+                    Updated = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    UserDefined = table.Column<string>(type: "TEXT", nullable: true),
+                    ValueConverter = table.Column<string>(type: "TEXT", nullable: true),
+                    ValuesMethod = table.Column<string>(type: "TEXT", nullable: true),
+                    Version = table.Column<string>(type: "TEXT", nullable: true),
+                    _dataType = table.Column<string>(type: "TEXT", nullable: true),
+                    _outputDataType = table.Column<string>(type: "TEXT", nullable: true),
+                    Expression = table.Column<string>(type: "TEXT", nullable: true),
+                    ExpressionType = table.Column<int>(type: "INTEGER", nullable: true),
+                    UserDefinedFormula = table.Column<bool>(type: "INTEGER", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_Fields", x => x.UId);
+                    table.ForeignKey(
+                        name: "FK_Fields_Projects_ProjectId",
+                        column: x => x.ProjectId,
+                        principalTable: "Projects",
+                        principalColumn: "Id");
+                });
+
+            migrationBuilder.CreateTable(
+                name: "Tables",
+                columns: table => new
+                {
+                    UId = table.Column<int>(type: "INTEGER", nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    DatabaseUId = table.Column<int>(type: "INTEGER", nullable: false),
+                    OriginalTableUId = table.Column<int>(type: "INTEGER", nullable: true),
+                    ProjectId = table.Column<int>(type: "INTEGER", nullable: true),
+                    Caption = table.Column<string>(type: "TEXT", nullable: true),
+                    Changed = table.Column<bool>(type: "INTEGER", nullable: false),
+                    DataGroupIDs = table.Column<string>(type: "TEXT", nullable: true),
+                    Favorite = table.Column<bool>(type: "INTEGER", nullable: false),
+                    FieldUId = table.Column<int>(type: "INTEGER", nullable: true),
+                    ID = table.Column<Guid>(type: "TEXT", nullable: false),
+                    Loading = table.Column<bool>(type: "INTEGER", nullable: false),
+                    MetaDataRoles = table.Column<string>(type: "TEXT", nullable: true),
+                    Name = table.Column<string>(type: "TEXT", nullable: true),
+                    NoRefresh = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Plugin = table.Column<string>(type: "TEXT", nullable: true),
+                    PluginData = table.Column<string>(type: "TEXT", nullable: true),
+                    Reportable = table.Column<bool>(type: "INTEGER", nullable: false),
+                    Schema = table.Column<string>(type: "TEXT", nullable: true),
+                    SubtableFilter = table.Column<string>(type: "TEXT", nullable: true),
+                    TableName = table.Column<string>(type: "TEXT", nullable: true),
+                    Updated = table.Column<DateTime>(type: "TEXT", nullable: false),
+                    UserDefined = table.Column<string>(type: "TEXT", nullable: true),
+                    Version = table.Column<string>(type: "TEXT", nullable: true),
+                    Virtual = table.Column<bool>(type: "INTEGER", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_Tables", x => x.UId);
+                    table.ForeignKey(
+                        name: "FK_Tables_Databases_DatabaseUId",
+                        column: x => x.DatabaseUId,
+                        principalTable: "Databases",
+                        principalColumn: "UId",
+                        onDelete: ReferentialAction.Cascade);
+                    table.ForeignKey(
+                        name: "FK_Tables_Fields_FieldUId",
+                        column: x => x.FieldUId,
+                        principalTable: "Fields",
+                        principalColumn: "UId");
+                    table.ForeignKey(
+                        name: "FK_Tables_Projects_ProjectId",
+                        column: x => x.ProjectId,
+                        principalTable: "Projects",
+                        principalColumn: "Id");
+                    table.ForeignKey(
+                        name: "FK_Tables_Tables_OriginalTableUId",
+                        column: x => x.OriginalTableUId,
+                        principalTable: "Tables",
+                        principalColumn: "UId");
+                });
+
+            migrationBuilder.CreateIndex(
+                name: "IX_ConnectionSetting_ProjectInstanceId",
+                table: "ConnectionSetting",
+                column: "ProjectInstanceId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_CustomSettings_ProjectId",
+                table: "CustomSettings",
+                column: "ProjectId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_Databases_DatabaseSharingConnectionUId",
+                table: "Databases",
+                column: "DatabaseSharingConnectionUId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_Databases_ProjectId",
+                table: "Databases",
+                column: "ProjectId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_DataGroups_ProjectId",
+                table: "DataGroups",
+                column: "ProjectId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_DataGroups_TableUId",
+                table: "DataGroups",
+                column: "TableUId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_Fields_ProjectId",
+                table: "Fields",
+                column: "ProjectId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_Fields_TableUId",
+                table: "Fields",
+                column: "TableUId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_JoinExpression_JoinUId",
+                table: "JoinExpression",
+                column: "JoinUId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_Joins_ProjectId",
+                table: "Joins",
+                column: "ProjectId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_JoinTrees_ProjectId",
+                table: "JoinTrees",
+                column: "ProjectId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_MetaDataRoles_ProjectId",
+                table: "MetaDataRoles",
+                column: "ProjectId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_Parameters_ProjectId",
+                table: "Parameters",
+                column: "ProjectId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_Parameters_StoredProcedureUId",
+                table: "Parameters",
+                column: "StoredProcedureUId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_ResourceSettings_ProjectInstanceId",
+                table: "ResourceSettings",
+                column: "ProjectInstanceId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_StoredProcedures_ProjectId",
+                table: "StoredProcedures",
+                column: "ProjectId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_Tables_DatabaseUId",
+                table: "Tables",
+                column: "DatabaseUId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_Tables_FieldUId",
+                table: "Tables",
+                column: "FieldUId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_Tables_OriginalTableUId",
+                table: "Tables",
+                column: "OriginalTableUId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_Tables_ProjectId",
+                table: "Tables",
+                column: "ProjectId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_UserResources_ProjectId",
+                table: "UserResources",
+                column: "ProjectId");
+
+            migrationBuilder.AddForeignKey(
+                name: "FK_DataGroups_Tables_TableUId",
+                table: "DataGroups",
+                column: "TableUId",
+                principalTable: "Tables",
+                principalColumn: "UId");
+
+            migrationBuilder.AddForeignKey(
+                name: "FK_Fields_Tables_TableUId",
+                table: "Fields",
+                column: "TableUId",
+                principalTable: "Tables",
+                principalColumn: "UId",
+                onDelete: ReferentialAction.Cascade);
+        }
+
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropForeignKey(
+                name: "FK_Databases_Projects_ProjectId",
+                table: "Databases");
+
+            migrationBuilder.DropForeignKey(
+                name: "FK_Fields_Projects_ProjectId",
+                table: "Fields");
+
+            migrationBuilder.DropForeignKey(
+                name: "FK_Tables_Projects_ProjectId",
+                table: "Tables");
+
+            migrationBuilder.DropForeignKey(
+                name: "FK_Fields_Tables_TableUId",
+                table: "Fields");
+
+            migrationBuilder.DropTable(
+                name: "ConnectionSetting");
+
+            migrationBuilder.DropTable(
+                name: "CustomSettings");
+
+            migrationBuilder.DropTable(
+                name: "DataGroups");
+
+            migrationBuilder.DropTable(
+                name: "JoinExpression");
+
+            migrationBuilder.DropTable(
+                name: "JoinTrees");
+
+            migrationBuilder.DropTable(
+                name: "MetaDataRoles");
+
+            migrationBuilder.DropTable(
+                name: "Parameters");
+
+            migrationBuilder.DropTable(
+                name: "ResourceSettings");
+
+            migrationBuilder.DropTable(
+                name: "UserResources");
+
+            migrationBuilder.DropTable(
+                name: "Joins");
+
+            migrationBuilder.DropTable(
+                name: "StoredProcedures");
+
+            migrationBuilder.DropTable(
+                name: "Projects");
+
+            migrationBuilder.DropTable(
+                name: "Tables");
+
+            migrationBuilder.DropTable(
+                name: "Databases");
+
+            migrationBuilder.DropTable(
+                name: "Fields");
+        }
     }
 }
