@@ -211,31 +211,31 @@ namespace DrasaLio.Web
             foreach (var field in this.Fields)
             {
 
-                var fiu = existingfields.Where(x => x.ID == field.ID).SingleOrDefault();
-                if (fiu == null)
+                var reportField = existingfields.Where(x => x.ID == field.ID).SingleOrDefault();
+                if (reportField == null)
                 {
-                    fiu = underlyingmodel.Fields.New(dataDictionary.Fields[field.ReportFieldCommon.Field]);
+                    reportField = underlyingmodel.Fields.New(dataDictionary.Fields[field.ReportFieldCommon.Field]);
                 }
                 else
                 {
-                    underlyingmodel.Fields.Add(fiu);
+                    underlyingmodel.Fields.Add(reportField);
                 }
 
-                field.SetModelProperties(fiu, dataDictionary);
+                field.SetModelProperties(reportField, dataDictionary);
 
                 if(this.CategoryField.Contains(field.ID.ToString()))
                 {
-                    underlyingmodel.CategoryField = fiu;
+                    underlyingmodel.CategoryField = reportField;
                 }
 
                  if(this.SeriesField.Contains(field.ID.ToString()))
                 {
-                    underlyingmodel.SeriesField = fiu;
+                    underlyingmodel.SeriesField = reportField;
                 }
 
                 if(this.DataFields.Contains(field.ID.ToString()))
                 {
-                    underlyingmodel.DataFields.Add(fiu);
+                    underlyingmodel.DataFields.Add(reportField);
                 }  
             }
 

@@ -91,22 +91,22 @@ namespace DrasaLio.Web
             var fields = new Dictionary<string, CrossTabField>();
             foreach (var field in this.Fields)
             {
-                var fiu = existingfields.Where(x => x.ID == field.ID).SingleOrDefault();
-                if (fiu == null)
+                var reportField = existingfields.Where(x => x.ID == field.ID).SingleOrDefault();
+                if (reportField == null)
                 {
-                    fiu = underlyingmodel.Fields.New(dataDictionary.Fields[field.ReportFieldCommon.Field]);
+                    reportField = underlyingmodel.Fields.New(dataDictionary.Fields[field.ReportFieldCommon.Field]);
                 }
                 else
                 {
-                    underlyingmodel.Fields.Add(fiu);
+                    underlyingmodel.Fields.Add(reportField);
                 }
 
                 if (config.LengthUnits == LengthUnit.Centimeters)
                 {
                     field.Width = field.Width.CentimetersToInches();
                 }
-                field.SetModelProperties(fiu, dataDictionary);
-                fields[fiu.ID.ToString()] = fiu;
+                field.SetModelProperties(reportField, dataDictionary);
+                fields[reportField.ID.ToString()] = reportField;
             }
 
             // the order of the IDs is the order of the fields in each area

@@ -76,20 +76,20 @@ namespace DrasaLio.Web
 
             foreach (var field in this.Fields)
             {
-                var fiu = existingfields.Where(x => x.ID == field.ID).SingleOrDefault();
-                if (fiu == null)
+                var reportField = existingfields.Where(x => x.ID == field.ID).SingleOrDefault();
+                if (reportField == null)
                 {
-                    fiu = underlyingmodel.Fields.New(dataDictionary.Fields[field.ReportFieldCommon.Field]);
+                    reportField = underlyingmodel.Fields.New(dataDictionary.Fields[field.ReportFieldCommon.Field]);
                 }
                 else
                 {
-                    underlyingmodel.Fields.Add(fiu);
+                    underlyingmodel.Fields.Add(reportField);
                 }
 
                 field.Width /= factor;
                 field.BarcodeHeight /= factor;
                 field.BarcodeWidth /= factor;
-                field.SetModelProperties(fiu, dataDictionary);
+                field.SetModelProperties(reportField, dataDictionary);
             }
 
             underlyingmodel.LabelWidth = this.LabelWidth / factor;

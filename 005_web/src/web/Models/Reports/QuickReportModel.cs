@@ -65,18 +65,18 @@ namespace DrasaLio.Web
             var fieldsinreport = new List<KeyValuePair<QuickReportFieldModel, QuickReportField>>();
             foreach (var field in this.Fields)
             {
-                var fiu = existingfields.Where(x => x.ID == field.ID).SingleOrDefault();
-                if (fiu == null)
+                var reportField = existingfields.Where(x => x.ID == field.ID).SingleOrDefault();
+                if (reportField == null)
                 {
-                    fiu = underlyingmodel.Fields.New(dataDictionary.Fields[field.ReportFieldCommon.Field]);
+                    reportField = underlyingmodel.Fields.New(dataDictionary.Fields[field.ReportFieldCommon.Field]);
                 }
                 else
                 {
-                    underlyingmodel.Fields.Add(fiu);
+                    underlyingmodel.Fields.Add(reportField);
                 }
 
-                field.SetModelProperties(fiu, dataDictionary);
-                fieldsinreport.Add(new KeyValuePair<QuickReportFieldModel, QuickReportField>(field, fiu));
+                field.SetModelProperties(reportField, dataDictionary);
+                fieldsinreport.Add(new KeyValuePair<QuickReportFieldModel, QuickReportField>(field, reportField));
             }
 
             //The fields refer to each other, so they are pointed at each other once all of them are in the report
