@@ -32,11 +32,11 @@ namespace DrasaLio.Web
         public static void SetModelProperties(List<LinkedReportModel> models, LinkedReportCollection linkedreports, List<IReportField> fields)
         {
             linkedreports.Clear();
-            foreach (var linkedreport in models)
+            foreach (var model in models)
             {
-                LinkedReport liu = new LinkedReport();
-                linkedreports.Add(liu);
-                linkedreport.SetModelProperties(liu, fields);
+                LinkedReport linkedReport = new LinkedReport();
+                linkedreports.Add(linkedReport);
+                model.SetModelProperties(linkedReport, fields);
             }
         }
 
