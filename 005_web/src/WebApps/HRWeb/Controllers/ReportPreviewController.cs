@@ -158,17 +158,17 @@ public class ReportPreviewController : SQBaseController
 
             try
             {
-                IReport rfe = this._reportengine.Reports[guid] as IReport;
-                if (rfe != null)
+                IReport storedReport = this._reportengine.Reports[guid] as IReport;
+                if (storedReport != null)
                 {
                     foreach (var condition in report.FilterConditions.Where(x => x.SaveOnRun))
                     {
-                        var conditionONstore = rfe.FilterConditions.First(x => x.ID == condition.ID);
-                        conditionONstore.Values.Clear();
-                        conditionONstore.Values.AddValues(condition.Values);
+                        var storedCondition = storedReport.FilterConditions.First(x => x.ID == condition.ID);
+                        storedCondition.Values.Clear();
+                        storedCondition.Values.AddValues(condition.Values);
                     }
 
-                    this._reportengine.Reports.SaveReport(rfe);
+                    this._reportengine.Reports.SaveReport(storedReport);
                 }
             }
             catch (Exception) { }
