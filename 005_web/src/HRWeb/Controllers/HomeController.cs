@@ -79,11 +79,11 @@ namespace DrasaLio.Web
 
             if (_security.CurrentUser != null)
             {
-                RequestParameterHelper rph = new RequestParameterHelper(this, ProjectSettings, UserSettings);
-                if(rph.ReportToRun != Guid.Empty) {
-                    RequestHelper.SetContextPropertyValue<Guid>(SessionCache, this.User.Identity, rph.ReportToRun, ContextPropertyTypes.ReportToRun);
-                    if(rph.FilterValues.Count > 0) {
-                        RequestHelper.SetContextPropertyValue<Dictionary<Guid, String>>(SessionCache, this.User.Identity, rph.FilterValues, ContextPropertyTypes.ReportToRunValues);
+                RequestParameterHelper requestParameters = new RequestParameterHelper(this, ProjectSettings, UserSettings);
+                if(requestParameters.ReportToRun != Guid.Empty) {
+                    RequestHelper.SetContextPropertyValue<Guid>(SessionCache, this.User.Identity, requestParameters.ReportToRun, ContextPropertyTypes.ReportToRun);
+                    if(requestParameters.FilterValues.Count > 0) {
+                        RequestHelper.SetContextPropertyValue<Dictionary<Guid, String>>(SessionCache, this.User.Identity, requestParameters.FilterValues, ContextPropertyTypes.ReportToRunValues);
                     }
                 }
             }            

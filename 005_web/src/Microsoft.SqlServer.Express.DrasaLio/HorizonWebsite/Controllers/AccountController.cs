@@ -103,9 +103,9 @@ namespace DrasaLio.Web
             LoginModel lm = new LoginModel();
 
             //First, check for and validate a raw query string for UN and PW information
-            RequestParameterHelper rph = new RequestParameterHelper(this, ProjectSettings, UserSettings);
+            RequestParameterHelper requestParameters = new RequestParameterHelper(this, ProjectSettings, UserSettings);
 
-            bool hasUserInfoInQuery = !string.IsNullOrEmpty(rph.UserName) && !string.IsNullOrEmpty(rph.Password);
+            bool hasUserInfoInQuery = !string.IsNullOrEmpty(requestParameters.UserName) && !string.IsNullOrEmpty(requestParameters.Password);
 
             if (returnUrl is not null && returnUrl.ToLowerInvariant().Contains("/account/logoff"))
             {
@@ -126,7 +126,7 @@ namespace DrasaLio.Web
 
 
             //add custom parameters
-            foreach (KeyValuePair<string, string> kvp in rph.CustomParameters)
+            foreach (KeyValuePair<string, string> kvp in requestParameters.CustomParameters)
             {
                 _loginParameters.Add(kvp.Key, kvp.Value);
             }
@@ -139,17 +139,17 @@ namespace DrasaLio.Web
                 Text = x.Description
             });
 
-            if (!string.IsNullOrEmpty(rph.UserName) && !string.IsNullOrEmpty(rph.Password))
+            if (!string.IsNullOrEmpty(requestParameters.UserName) && !string.IsNullOrEmpty(requestParameters.Password))
             {
                 LoginModel model = new LoginModel
                 {
-                    UserName = rph.UserName,
-                    Password = rph.Password
+                    UserName = requestParameters.UserName,
+                    Password = requestParameters.Password
                 };
 
-                if (!string.IsNullOrEmpty(rph.Datasource))
+                if (!string.IsNullOrEmpty(requestParameters.Datasource))
                 {
-                    model.Datasource = rph.Datasource;
+                    model.Datasource = requestParameters.Datasource;
                 }
                 else
                 {
@@ -157,15 +157,15 @@ namespace DrasaLio.Web
                     model.Datasource = connManager.DataSources[0].Name;
                 }
 
-                if (rph.ReportToRun != Guid.Empty)
+                if (requestParameters.ReportToRun != Guid.Empty)
                 {
-                    model.ReportToRun = rph.ReportToRun;
+                    model.ReportToRun = requestParameters.ReportToRun;
 
-                    if (rph.FilterValues.Count > 0)
+                    if (requestParameters.FilterValues.Count > 0)
                     {
                         //store the filter values for later
                         RequestHelper.SetContextPropertyValue<Dictionary<Guid, string>>(
-                            SessionCache, User.Identity, rph.FilterValues,
+                            SessionCache, User.Identity, requestParameters.FilterValues,
                             ContextPropertyTypes.ReportToRunValues, string.Empty);
                     }
                 }
