@@ -281,18 +281,18 @@ public class EnumerationsCollectionModel
         List<ViewType> nonseriescharts = ChartReport.GetNonSeriesChartTypes();
         List<ViewType> seriescharts = ChartReport.GetSeriesChartTypes();
         List<ViewType> multidatafieldcharts = ChartReport.GetMultiDataFieldChartTypes();
-        LocalizedEnumMember nonech = new()
+        LocalizedEnumMember noneChartType = new()
         {
             Key = "None"
         };
-        nonech.Value = nonech.Key;
-        nonech.LocalizedString = localizer.LanguageResources[nonech.Key];
+        noneChartType.Value = noneChartType.Key;
+        noneChartType.LocalizedString = localizer.LanguageResources[noneChartType.Key];
         ChartViewTypes = localizer.GetLocalizedEnumMembers(typeof(ViewType)).OrderBy(x => x.LocalizedString).Where(y => nonseriescharts.Contains((ViewType)y.Value)).ToList();
-        ChartViewTypes.Add(nonech);
+        ChartViewTypes.Add(noneChartType);
         SeriesChartViewTypes = localizer.GetLocalizedEnumMembers(typeof(ViewType)).OrderBy(x => x.LocalizedString).Where(y => seriescharts.Contains((ViewType)y.Value)).ToList();
-        SeriesChartViewTypes.Add(nonech);
+        SeriesChartViewTypes.Add(noneChartType);
         MultiDataFieldChartViewTypes = localizer.GetLocalizedEnumMembers(typeof(ViewType)).OrderBy(x => x.LocalizedString).Where(y => multidatafieldcharts.Contains((ViewType)y.Value)).ToList();
-        MultiDataFieldChartViewTypes.Add(nonech);
+        MultiDataFieldChartViewTypes.Add(noneChartType);
 
         DevExpress.XtraReports.UI.XRChart chart = new();
         AppearanceNames = chart.GetAppearanceNames().OrderBy(x => x);
@@ -346,8 +346,8 @@ public class EnumerationsCollectionModel
         ObservableCollection<IOperator> operators = Operators.GetOperators();
         foreach (IOperator op in operators.Where(x => x.Not == false))
         {
-            IOperator op2 = operators.Where(x => x.GetType().Name == op.GetType().Name && x.Not).SingleOrDefault();
-            if (op2 == null)
+            IOperator negatedOperator = operators.Where(x => x.GetType().Name == op.GetType().Name && x.Not).SingleOrDefault();
+            if (negatedOperator == null)
             {
                 options.Add(new
                 {
@@ -362,7 +362,7 @@ public class EnumerationsCollectionModel
                 {
                     OperatorName = op.GetType().Name,
                     PositiveForm = op.DisplayName,
-                    NegativeForm = op2.DisplayName
+                    NegativeForm = negatedOperator.DisplayName
                 });
             }
         }
