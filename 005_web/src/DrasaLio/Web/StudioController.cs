@@ -688,8 +688,8 @@ namespace DrasaLio.Web {
                     Join relJoin = await db.Joins.Where(x => tables.Contains(x.ParentTableID) && tables.Contains(x.ChildTableID)).FirstOrDefaultAsync();
                     String keyField = "";
                     keyField = relJoin.ChildFields[0];
-                    XElement fpk = new XElement("pluginData", new XElement("keyField", new XAttribute("name", keyField)), new XElement("returnField", new XAttribute("name", fieldToReturn.ID)));
-                    model.PluginData = fpk.ToString();
+                    XElement pluginData = new XElement("pluginData", new XElement("keyField", new XAttribute("name", keyField)), new XElement("returnField", new XAttribute("name", fieldToReturn.ID)));
+                    model.PluginData = pluginData.ToString();
                 }
                 if (model.FieldRefIDs != null) {
                     model.UnloadedFields.Clear();
@@ -811,8 +811,8 @@ namespace DrasaLio.Web {
                     Join relJoin = await db.Joins.Where(x => tables.Contains(x.ParentTableID) && tables.Contains(x.ChildTableID)).FirstOrDefaultAsync();
                     String keyField = "";
                     keyField = relJoin.ChildFields[0];
-                    XElement fpk = new XElement("pluginData", new XElement("keyField", new XAttribute("name", keyField)), new XElement("returnField", new XAttribute("name", fieldToReturn.ID)));
-                    model.PluginData = fpk.ToString();
+                    XElement pluginData = new XElement("pluginData", new XElement("keyField", new XAttribute("name", keyField)), new XElement("returnField", new XAttribute("name", fieldToReturn.ID)));
+                    model.PluginData = pluginData.ToString();
                 }
                 if (model.FieldRefIDs != null) {
                     model.UnloadedFields.Clear();
