@@ -449,8 +449,8 @@ namespace DrasaLio.Web {
                 string newname = model.Name;
                 Table table = await db.Tables.AsNoTracking().Where(x => model.UId == x.UId).FirstOrDefaultAsync();
                 string oldname = table.Name;
-                EFModels.ProjectInstance pro = db.Projects.Find(db.CurrentProj);
-                DrasaLio.SchemaDiscovery.SchemaDiscovery schemaDiscovery = new DrasaLio.SchemaDiscovery.SchemaDiscovery(db, null, pro);
+                EFModels.ProjectInstance project = db.Projects.Find(db.CurrentProj);
+                DrasaLio.SchemaDiscovery.SchemaDiscovery schemaDiscovery = new DrasaLio.SchemaDiscovery.SchemaDiscovery(db, null, project);
                 Table clone = await schemaDiscovery.CreateSubTable(table, newname, true);
 
                 return Created(clone.UId.ToString(), clone);
