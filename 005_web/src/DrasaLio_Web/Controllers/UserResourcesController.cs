@@ -103,23 +103,23 @@ namespace DrasaLio.Web {
 
         private static void PopulateModel(UserResource model, IDictionary values)
         {
-            string iDETAG = nameof(StudioResourceModel.id);
-            string nAMETAG = nameof(model.Name);
-            string dEFAULTACCESS = nameof(StudioResourceModel.DefaultAccess);
+            string idKey = nameof(StudioResourceModel.id);
+            string nameKey = nameof(model.Name);
+            string defaultAccessKey = nameof(StudioResourceModel.DefaultAccess);
 
-            if (values.Contains(iDETAG))
+            if (values.Contains(idKey))
             {
-                model.Id = Convert.ToInt32(values[iDETAG]);
+                model.Id = Convert.ToInt32(values[idKey]);
             }
 
-            if (values.Contains(nAMETAG))
+            if (values.Contains(nameKey))
             {
-                model.Name=Convert.ToString(values[nAMETAG]); 
+                model.Name=Convert.ToString(values[nameKey]); 
             }
-            if (values.Contains(dEFAULTACCESS))
+            if (values.Contains(defaultAccessKey))
             {
-                bool d = Convert.ToBoolean(values[dEFAULTACCESS]);
-                model.Rights=(d)?AccessRights.Allowed:AccessRights.Denyed;
+                bool defaultAccess = Convert.ToBoolean(values[defaultAccessKey]);
+                model.Rights=(defaultAccess)?AccessRights.Allowed:AccessRights.Denyed;
             }
         }
 
