@@ -392,11 +392,11 @@ namespace DrasaLio.Web
             {
                 HubContext = app.ApplicationServices.GetRequiredService<IHubContext<MessageHub>>();
                 var httpContextAccessor = app.ApplicationServices.GetRequiredService<IHttpContextAccessor>();
-                var logger2 = app.ApplicationServices.GetRequiredService<ILogger<CustomReportStorage>>();
+                var reportStorageLogger = app.ApplicationServices.GetRequiredService<ILogger<CustomReportStorage>>();
                 _httpContextAccessor = httpContextAccessor;
 
                 var distributedCache = app.ApplicationServices.GetRequiredService<IDistributedCache>();
-                ReportStorageWebExtension.RegisterExtensionGlobal(new CustomReportStorage(httpContextAccessor, HubContext, distributedCache, logger2));
+                ReportStorageWebExtension.RegisterExtensionGlobal(new CustomReportStorage(httpContextAccessor, HubContext, distributedCache, reportStorageLogger));
 
                 var sqsecurity = app.ApplicationServices.GetService<ISecurity>();
                 var sqscheduler = app.ApplicationServices.GetService<Scheduling.IScheduler>();
