@@ -164,9 +164,9 @@ namespace DrasaLio.Web
             foreach (Field field in fieldsToCheck)
             {
                 string actualFormula = model.Expression.ToLower();
-                bool check1 = !string.IsNullOrEmpty(field.Name) && actualFormula.Contains(field.Name.ToLower());
-                bool check2 = foundFields.Contains(field);
-                if(check1 && !check2)
+                bool formulaMentionsField = !string.IsNullOrEmpty(field.Name) && actualFormula.Contains(field.Name.ToLower());
+                bool alreadyFound = foundFields.Contains(field);
+                if(formulaMentionsField && !alreadyFound)
                     foundFields.Add(field);
             }
             model.FieldList.Clear();
