@@ -38,8 +38,8 @@ namespace DrasaLio.Web
 
             try
             {
-                var leaked = !DrasaLio.Library.SecurityFunctions.CheckPassword(changePassword.NewPassword);
-                if (leaked)
+                var weak = !DrasaLio.Library.SecurityFunctions.CheckPassword(changePassword.NewPassword);
+                if (weak)
                 {
                     return BadRequest(_localizer.LanguageResources["leakedPasswordCaption"]);
                 }
