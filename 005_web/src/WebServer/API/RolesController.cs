@@ -152,15 +152,15 @@ namespace DrasaLio.Web
                 //Add permissions to data groups.
                 foreach (DataGroup datagroup in this._datadictionary.DataGroups)
                 {
-                    var dg = rolemodel.DatagroupsInRole.Where(x => Guid.Parse(x.Id) == datagroup.ID).SingleOrDefault();
+                    var dataGroupInRole = rolemodel.DatagroupsInRole.Where(x => Guid.Parse(x.Id) == datagroup.ID).SingleOrDefault();
 
                     // remove permission to this role
-                    var rolePermissions = datagroup.Permissions?.Where(x => x.Role == role).SingleOrDefault();
-                    if (rolePermissions != null) { datagroup.RemovePermission(rolePermissions); }
+                    var rolePermission = datagroup.Permissions?.Where(x => x.Role == role).SingleOrDefault();
+                    if (rolePermission != null) { datagroup.RemovePermission(rolePermission); }
                     
-                    if (dg != null)
+                    if (dataGroupInRole != null)
                     {
-                        datagroup.AddPermission(new Permission(role, dg.Access));     
+                        datagroup.AddPermission(new Permission(role, dataGroupInRole.Access));     
                     }
                 }
 
