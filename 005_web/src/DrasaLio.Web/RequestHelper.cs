@@ -113,8 +113,8 @@ namespace DrasaLio.Web
             var props = SessionCache.Get(username.ToUpper());
             if (props != null)
             {
-                var propertes = new ReadOnlySpan<byte>(props);
-                return JsonSerializer.Deserialize<RequestContextProperties>(propertes);
+                var properties = new ReadOnlySpan<byte>(props);
+                return JsonSerializer.Deserialize<RequestContextProperties>(properties);
             }
             return null;
         }
