@@ -52,9 +52,9 @@ namespace DrasaLio.Web
         private readonly DefaultConnectionSettings defaultConnectionSettings;
         private readonly IServiceProvider _services;
 
-        public HomeController(ISecurity security, IWebHostEnvironment hostingEnvironment, DrasaLioContext db, IOptions<DefaultConnectionSettings> connSettings, IServiceProvider services, IHostApplicationLifetime appLiftetime)
+        public HomeController(ISecurity security, IWebHostEnvironment hostingEnvironment, DrasaLioContext db, IOptions<DefaultConnectionSettings> connSettings, IServiceProvider services, IHostApplicationLifetime appLifetime)
         {
-            _applifetime = appLiftetime;
+            _applifetime = appLifetime;
             _security = security;
             _hostingEnvironment = hostingEnvironment;
             _db = db;
