@@ -65,7 +65,7 @@ namespace DrasaLio.Web
                     memoryStream.Position = 0;
                 }
 
-                return GetReponseForFile(memoryStream, Path.GetFileName(filePath));
+                return GetResponseForFile(memoryStream, Path.GetFileName(filePath));
             }
             catch (Exception ex)
             {

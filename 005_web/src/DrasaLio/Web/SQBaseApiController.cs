@@ -128,7 +128,7 @@ namespace DrasaLio.Web
                 return _sessioncache;
             }
         }
-        internal IActionResult GetReponseForFile(Stream filestream, String filename)
+        internal IActionResult GetResponseForFile(Stream filestream, String filename)
         {
             filestream.Seek(0, SeekOrigin.Begin);
             string ContentType = "APPLICATION/octet-stream";

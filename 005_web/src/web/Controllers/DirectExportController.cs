@@ -86,7 +86,7 @@ namespace DrasaLio.Web
                         filename = System.IO.Path.ChangeExtension(filename, "zip");
 
                     _logger.Info("Stream created successfully, returning to browser.");
-                    return GetReponseForFile(stream, filename);
+                    return GetResponseForFile(stream, filename);
                 }
                 else
                 {
@@ -94,7 +94,7 @@ namespace DrasaLio.Web
                     XtraReport error = ReportEngine.MessageReportCreator.CreateMessageReport("An error occurred running the report: " + result.ToString(), ReportEngine.MessageReportTypes.Error);
                     error.DisplayName = "Error";
                     error.ExportToPdf(stream);
-                    return GetReponseForFile(stream, "Error.pdf");
+                    return GetResponseForFile(stream, "Error.pdf");
                 }
             }
             catch (Exception e)

@@ -43,7 +43,7 @@ namespace DrasaLio.Web
             {
                 byte[] bytes = new UTF8Encoding(encoderShouldEmitUTF8Identifier: true).GetBytes(r.ToStoredReport().ReportXml);
                 MemoryStream memoryStream = new MemoryStream(bytes);
-                return GetReponseForFile(memoryStream, Path.GetFileName(r.FileName));
+                return GetResponseForFile(memoryStream, Path.GetFileName(r.FileName));
             }
 
             return result;

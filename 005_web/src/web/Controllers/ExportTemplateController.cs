@@ -47,7 +47,7 @@ namespace DrasaLio.Web
                 byte[] bytes = new UTF8Encoding(encoderShouldEmitUTF8Identifier: true).GetBytes(t.ToStoredTemplate().TemplateData);
                 MemoryStream memoryStream = new MemoryStream(bytes);
                 var filename = StringFunctions.ValidFileName(t.Name) + ".sqt";
-                return GetReponseForFile(memoryStream, filename);
+                return GetResponseForFile(memoryStream, filename);
             }
 
             return result;

@@ -150,7 +150,7 @@ namespace DrasaLio.Web
 
         }
 
-        protected IActionResult GetReponseForFile(Stream filestream, string filename)
+        protected IActionResult GetResponseForFile(Stream filestream, string filename)
         {
 
             filestream.Seek(0, SeekOrigin.Begin);
