@@ -182,8 +182,7 @@ namespace DrasaLio.Web
                 {
                     var layout = new ReportLayout();
                     layout.LoadLayoutFromXml(stream);
-                    T therepot = (T)(object)layout;
-                    return therepot;
+                    return (T)(object)layout;
                     
                 }
             }
@@ -258,7 +257,7 @@ namespace DrasaLio.Web
                 {
                     var layout = new ReportLayout();
                     layout.LoadLayoutFromXml(stream);
-                    (currentreport as IReport).ReportLayout = (object) layout;
+                    (currentreport as IReport).ReportLayout = layout;
                 }
             }
             return currentreport;
