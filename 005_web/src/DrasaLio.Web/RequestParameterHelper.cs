@@ -1,4 +1,3 @@
-using DrasaLio.Collections;
 using DrasaLio.ConfigurationManager;
 using DrasaLio.ReportEngine;
 using Microsoft.AspNetCore.Mvc;
@@ -31,7 +30,7 @@ namespace DrasaLio.Web
         {
             foreach(var key in CustomParameters.Keys)
             {
-                ((FixedElementDictionary<string, object>)Users[user].CustomSettings)[key] = CustomParameters[key];
+                Users[user].CustomSettings[key] = CustomParameters[key];
             }
         }
 
