@@ -79,7 +79,6 @@ namespace DrasaLio.Web
                 {
                     filename = System.IO.Path.GetFileName(report.ExportOptions.ActualFileName);
                     bool shouldZip = !String.IsNullOrEmpty(report.ExportOptions.Password) && report.ExportOptions.Type != ReportEngine.FileTypes.CSV_SingleFile;
-                    bool isPDFfamily = report.ExportOptions.Type == ReportEngine.FileTypes.PDF || report.ExportOptions.Type == ReportEngine.FileTypes.HTML || report.ExportOptions.Type == ReportEngine.FileTypes.HTML5 || report.ExportOptions.Type == ReportEngine.FileTypes.MHT;
                     bool isMultiPageType = report.ExportOptions.Type == ReportEngine.FileTypes.HTML || report.ExportOptions.Type == ReportEngine.FileTypes.ImageCollection;
 
                     if (shouldZip || (report.ExportOptions.OutputEachGroupToSeparateFile && !(report.ExportOptions.CreateTabbedDocument && isMultiPageType)))
