@@ -434,13 +434,13 @@ namespace DrasaLio.SQLServices
                 options.VariableReferenceValues.Enqueue(value);
             }
 
-            HandleAliasesSQLStatementVisitor paliasv = new HandleAliasesSQLStatementVisitor(options);
-            pred.Accept(paliasv);
+            HandleAliasesSQLStatementVisitor aliasVisitor = new HandleAliasesSQLStatementVisitor(options);
+            pred.Accept(aliasVisitor);
 
-            GenerateSQLStatementVisitor psv = new GenerateSQLStatementVisitor(options);
-            pred.Accept(psv);
+            GenerateSQLStatementVisitor sqlVisitor = new GenerateSQLStatementVisitor(options);
+            pred.Accept(sqlVisitor);
             
-            return psv.SQLText.ToString();
+            return sqlVisitor.SQLText.ToString();
         }
 
         public string GetDataTableSortString()
@@ -503,8 +503,8 @@ namespace DrasaLio.SQLServices
                 }
                 else if(Passthrough)
                 {
-                    var fieldspel = field.FieldName.Split(new string[] { "PASSTHROUGHFIELD_" }, StringSplitOptions.RemoveEmptyEntries);
-                    aliases.Add(field, fieldspel[0]);
+                    var fieldNameParts = field.FieldName.Split(new string[] { "PASSTHROUGHFIELD_" }, StringSplitOptions.RemoveEmptyEntries);
+                    aliases.Add(field, fieldNameParts[0]);
                 }
                 else
                 {
@@ -792,13 +792,13 @@ namespace DrasaLio.SQLServices
                 if (lastfield != null && filter.Connection != null)
                 {
                     bool differentTablesOrd = (filter.Connection is OrConnection) && filter.Field.Table != lastfield.Table && SplittingQuery();
-                    bool containsExpresionOrd = (filter.Connection is OrConnection) &&
+                    bool containsExpressionOrd = (filter.Connection is OrConnection) &&
                         (filter.Field.ExpressionType() == ExpressionTypes.Expression ||
                         lastfield.ExpressionType() == ExpressionTypes.Expression ||
                         filter.Values.Any(v => IsFilterValueCalculatedField(v, filter.Type)));
 
 
-                    if (differentTablesOrd || containsExpresionOrd)
+                    if (differentTablesOrd || containsExpressionOrd)
                     {
                         return allfilters;
                     }
