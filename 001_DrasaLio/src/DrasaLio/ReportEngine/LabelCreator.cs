@@ -113,8 +113,8 @@ public class LabelCreator : IReportCreator
 
         if (_report.Margins.Top > 0)
         {
-            var topment = _report.Margins.Top * 100;
-            _reportLayout.Margins.Top = (int) topment;
+            var topMargin = _report.Margins.Top * 100;
+            _reportLayout.Margins.Top = (int) topMargin;
         }
 
         if (_report.Margins.Left > 0)
