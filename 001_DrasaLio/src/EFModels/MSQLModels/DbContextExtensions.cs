@@ -30,8 +30,8 @@ namespace DrasaLio
             foreach(T item in newItems)
             {
                 TKey newKey = keyFunc(item);
-                var exits = currentItems.FirstOrDefault(x => newKey.Equals(keyFunc(x)));
-                if(exits == null)
+                var existing = currentItems.FirstOrDefault(x => newKey.Equals(keyFunc(x)));
+                if(existing == null)
                 {
                     currentItems.Add(context.Find<T>(keyFunc(item)));
                 }
