@@ -484,7 +484,7 @@ namespace DrasaLio.ReportEngine
                 position.X = MoveToNextPosition(reportObject.LeftF, reportObject.WidthF);
                 int reportWidth = Convert.ToInt32(_reportLayout.PageWidth - _reportLayout.Margins.Left - _reportLayout.Margins.Right);
                 bool changedToLandscape = false;
-                int intialwidth = reportWidth;
+                int initialWidth = reportWidth;
                 if (reportObject.LeftF + reportObject.WidthF > reportWidth && _report.Orientation == OrientationType.Portrait && !_reportLayout.Landscape)
                 {
                     _reportLayout.Landscape = true;
@@ -503,7 +503,7 @@ namespace DrasaLio.ReportEngine
                     reportObject.LeftF = position.X;
                     reportObject.TopF = position.Y;
                     position.X = MoveToNextPosition(reportObject.LeftF, reportObject.WidthF);
-                    if (changedToLandscape && reportObject.LeftF + reportObject.WidthF < intialwidth)
+                    if (changedToLandscape && reportObject.LeftF + reportObject.WidthF < initialWidth)
                         _reportLayout.Landscape = false;
                 }
             }
@@ -823,7 +823,7 @@ namespace DrasaLio.ReportEngine
                 }
 
                 var changedToLandscape = false;
-                var intialwidth = reportWidth;
+                var initialWidth = reportWidth;
                 if (reportObject.LeftF + reportObject.WidthF > reportWidth && _report.Orientation == OrientationType.Portrait && !_reportLayout.Landscape)
                 {
                     _reportLayout.Landscape = true;
@@ -850,10 +850,10 @@ namespace DrasaLio.ReportEngine
                         summaryObject.LeftF = summaryPosition.X;
                         summaryObject.TopF = summaryPosition.Y;
                     }
-                    if (changedToLandscape && reportObject.LeftF + reportObject.WidthF < intialwidth)
+                    if (changedToLandscape && reportObject.LeftF + reportObject.WidthF < initialWidth)
                     {
                         _reportLayout.Landscape = false;
-                        reportWidth = intialwidth;
+                        reportWidth = initialWidth;
                     }
                 }
 
