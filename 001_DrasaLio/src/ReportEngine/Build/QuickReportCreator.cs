@@ -955,8 +955,8 @@ namespace DrasaLio.ReportEngine
                 var groupHeaderBand = _reportLayout.Bands.OfType<GroupHeaderBand>().Where(x => x.Name == ((XRControl)summaryObject.Band).Name.Replace("Footer", "Header")).SingleOrDefault();
                 if (groupHeaderBand != null)
                 {
-                    var grouphField = groupHeaderBand.GroupFields[0].FieldName;
-                    resultsetfieldname = $"([][[GroupFieldName] == [^.GroupFieldName]].Sum( {resultsetfieldname} ))".Replace("GroupFieldName", grouphField);
+                    var groupFieldName = groupHeaderBand.GroupFields[0].FieldName;
+                    resultsetfieldname = $"([][[GroupFieldName] == [^.GroupFieldName]].Sum( {resultsetfieldname} ))".Replace("GroupFieldName", groupFieldName);
                 }
                 condition = condition.Replace(repField.Field.FieldName, resultsetfieldname, StringComparison.InvariantCultureIgnoreCase);
                 condition = condition.Replace(" AND ", " && ", StringComparison.InvariantCultureIgnoreCase);
@@ -1157,8 +1157,8 @@ namespace DrasaLio.ReportEngine
                     GroupHeaderBand parent = grps.OfType<GroupHeaderBand>().Where(x => x.Name == parentbandname).SingleOrDefault();
                     if (parent != null)
                     {
-                        string grouphField = parent.GroupFields[0].FieldName;
-                        string total = ("([][[GroupFieldName] == [^.GroupFieldName]].Sum( " + name + " ))").Replace("GroupFieldName", grouphField);
+                        string groupFieldName = parent.GroupFields[0].FieldName;
+                        string total = ("([][[GroupFieldName] == [^.GroupFieldName]].Sum( " + name + " ))").Replace("GroupFieldName", groupFieldName);
                         ex = "sumSum( " + name + " )";
                         ex = ex + " / " + total;
                     }
