@@ -1192,7 +1192,7 @@ namespace DrasaLio.ReportEngine
             // Resize Page Header
             var pageBand = _reportLayout.Bands.GetBandByType(typeof(PageHeaderBand));
             _layoutHelper.SetContainerHeightToMinimum(pageBand);
-            pageBand.HeightF += 10;
+            pageBand.HeightF += BAND_HEIGHT_PADDING;
 
             // Resize Detail Band
             _layoutHelper.SetContainerHeightToMinimum(_detailBand);
@@ -1206,7 +1206,7 @@ namespace DrasaLio.ReportEngine
                 {
                     _layoutHelper.SetContainerHeightToMinimum(band);
                     if (band.Controls.Count > 0)
-                        band.HeightF += 10;
+                        band.HeightF += BAND_HEIGHT_PADDING;
                 }
             }
         }
