@@ -952,7 +952,7 @@ namespace DrasaLio.ReportEngine
                 };
                 string condition = format.Condition;
                 string resultsetfieldname = "[" + repField.ResultSetFieldName + "]";
-                var groupHeaderBand = _reportLayout.Bands.OfType<GroupHeaderBand>().Where(x => x.Name == ((XRControl)summaryObject.Band).Name.Replace("Footer", "Header")).SingleOrDefault();
+                var groupHeaderBand = _reportLayout.Bands.OfType<GroupHeaderBand>().Where(x => x.Name == summaryObject.Band.Name.Replace("Footer", "Header")).SingleOrDefault();
                 if (groupHeaderBand != null)
                 {
                     var groupFieldName = groupHeaderBand.GroupFields[0].FieldName;
@@ -1140,7 +1140,7 @@ namespace DrasaLio.ReportEngine
                 {
                     summaryStyles.StyleName = LayoutHelper.GetStyleFromTemplate(groupTemplate, LayoutHelper.StyleType.Style);
                 }
-                GroupFooterBand foot = _reportLayout.Bands.OfType<GroupFooterBand>().Where(x => x.Name == ((XRControl)band).Name.Replace("Header", "Footer")).SingleOrDefault();
+                GroupFooterBand foot = _reportLayout.Bands.OfType<GroupFooterBand>().Where(x => x.Name == band.Name.Replace("Header", "Footer")).SingleOrDefault();
                 if (foot == null)
                     continue;
                 XRLabel percentOfTotalPerGroup = _layoutHelper.CreateSummaryObject(repField, _reportLayout, foot, summaryStyles, repField.ResultSetFieldName + "_PercentOfTotal_" + foot.Name);
@@ -1153,7 +1153,7 @@ namespace DrasaLio.ReportEngine
                 }
                 else
                 {
-                    string parentbandname = ((XRControl)band).Name.Replace((arg + 1).ToString(), arg.ToString());
+                    string parentbandname = band.Name.Replace((arg + 1).ToString(), arg.ToString());
                     GroupHeaderBand parent = grps.OfType<GroupHeaderBand>().Where(x => x.Name == parentbandname).SingleOrDefault();
                     if (parent != null)
                     {
