@@ -1353,10 +1353,10 @@ namespace DrasaLio.ReportEngine
                 var lab = c as XRLabel;
                 if (lab != null && lab.StyleName == _colHeadingStyleName)
                 {
-                    if (((XRControl)c).Tag == null || !((XRControl)c).Tag.ToString().ToUpper().Contains("TEMPLATE"))
+                    if (lab.Tag == null || !lab.Tag.ToString().ToUpper().Contains("TEMPLATE"))
                     {
-                        if (!tops.Contains(((XRControl)c).TopF))
-                            tops.Add(((XRControl)c).TopF);
+                        if (!tops.Contains(lab.TopF))
+                            tops.Add(lab.TopF);
                     }
                 }
             }
@@ -1372,15 +1372,15 @@ namespace DrasaLio.ReportEngine
                     var lab = c as XRLabel;
                     if (lab != null && lab.StyleName == _colHeadingStyleName)
                     {
-                        if (((XRControl)c).Tag == null || !((XRControl)c).Tag.ToString().ToUpper().Contains("TEMPLATE"))
+                        if (lab.Tag == null || !lab.Tag.ToString().ToUpper().Contains("TEMPLATE"))
                         {
-                            if (((XRControl)c).TopF == top)
+                            if (lab.TopF == top)
                             {
-                                if (((XRControl)c).HeightF > max)
-                                    maxTop = ((XRControl)c).TopF;
+                                if (lab.HeightF > max)
+                                    maxTop = lab.TopF;
 
-                                max = Math.Max(max, ((XRControl)c).HeightF);
-                                maxBottom = Math.Max(maxBottom, ((XRControl)c).BottomF);
+                                max = Math.Max(max, lab.HeightF);
+                                maxBottom = Math.Max(maxBottom, lab.BottomF);
                             }
                         }
                     }
@@ -1390,17 +1390,17 @@ namespace DrasaLio.ReportEngine
                     var lab = c as XRLabel;
                     if (lab != null && lab.StyleName == _colHeadingStyleName)
                     {
-                        if (((XRControl)c).Tag == null || !((XRControl)c).Tag.ToString().ToUpper().Contains("TEMPLATE"))
+                        if (lab.Tag == null || !lab.Tag.ToString().ToUpper().Contains("TEMPLATE"))
                         {
-                            if (((XRControl)c).TopF == top)
+                            if (lab.TopF == top)
                             {
-                                if (((XRControl)c).TopF > maxTop && ((XRControl)c).TopF < maxTop + max)
+                                if (lab.TopF > maxTop && lab.TopF < maxTop + max)
                                 {
-                                    ((XRControl)c).TopF = maxTop + max + VERTICAL_ROW_SPACING;
+                                    lab.TopF = maxTop + max + VERTICAL_ROW_SPACING;
                                 }
-                                else if (((XRControl)c).HeightF < max)
+                                else if (lab.HeightF < max)
                                 {
-                                    ((XRControl)c).HeightF = max;
+                                    lab.HeightF = max;
                                 }
                             }
                         }
