@@ -1330,14 +1330,14 @@ namespace DrasaLio.ReportEngine
                     resultSet = SummaryResults;
                 }
             }
-            var layout = ((XRControl)reportLayout) as ReportLayout;
+            var layout = reportLayout as ReportLayout;
             ((XtraReport)reportLayout).DataSource = ((XtraReport)reportLayout).DataSource == null ? null : resultSet;
             layout.AllControls<DetailReportBand>().ToList().ForEach(detail => detail.DataSource = resultSet);
             layout.AllControls<XRChart>().ToList().ForEach(chart => { try { chart.DataSource = resultSet; } catch (Exception) { } });
             layout.AllControls<XRPivotGrid>().ToList().ForEach(pivot => pivot.DataSource = resultSet);
             layout.AllControls<XRCrossTab>().ToList().ForEach(xtab => xtab.DataSource = resultSet);
             layout.AllControls<XRSparkline>().ToList().ForEach(sl => sl.DataSource = resultSet);
-            LayoutHelper.SetReportDataBinding((ReportLayout)reportLayout, resultSet);
+            LayoutHelper.SetReportDataBinding(layout, resultSet);
 
         }
 
