@@ -149,18 +149,18 @@ namespace DrasaLio.ReportEngine
 
                 foreach (XmlNode p in parameters)
                 {
-                    LinkedReportParameter current2 = new LinkedReportParameter(current);
+                    LinkedReportParameter parameter = new LinkedReportParameter(current);
 
-                    current.Parameters.Add(current2);
+                    current.Parameters.Add(parameter);
 
                     Guid conditionID = Guid.Parse(p.SelectSingleNode("condition").InnerText);
                     s = p.SelectSingleNode("type").InnerText;
-                    current2.reportID = reportID;
-                    current2.conditionID = conditionID;
-                    current2.Type = (LinkedReportParameterTypes)Enum.Parse(typeof(LinkedReportParameterTypes), s);
-                    string s2 = p.SelectSingleNode("value").InnerText;
+                    parameter.reportID = reportID;
+                    parameter.conditionID = conditionID;
+                    parameter.Type = (LinkedReportParameterTypes)Enum.Parse(typeof(LinkedReportParameterTypes), s);
+                    string valueText = p.SelectSingleNode("value").InnerText;
 
-                    current2.Value = Guid.Parse(s2);
+                    parameter.Value = Guid.Parse(valueText);
                 }
             }
         }
