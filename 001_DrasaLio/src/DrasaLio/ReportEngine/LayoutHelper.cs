@@ -747,21 +747,21 @@ namespace DrasaLio.ReportEngine
                                 switch (param.Type)
                                 {
                                     case LinkedReportParameterTypes.Field:
-                                        var fld = report.GetField(param.Value);
+                                        var sourceField = report.GetField(param.Value);
                                         var r_param = new Parameter
                                         {
-                                            Name = fld.ResultSetFieldName,
+                                            Name = sourceField.ResultSetFieldName,
                                             Visible = false,
-                                            Type = fld.Field.EffectiveDataType
+                                            Type = sourceField.Field.EffectiveDataType
                                         };
                                         sub.ReportSource.Parameters.Add(r_param);
-                                        var fld1 = lr.Report.GetField(param.Condition.Field.Name);
+                                        var linkedField = lr.Report.GetField(param.Condition.Field.Name);
                                         if (!string.IsNullOrEmpty(sub.ReportSource.FilterString))
                                         {
                                             sub.ReportSource.FilterString += " AND ";
                                         }
-                                        sub.ReportSource.FilterString += "[" + fld1.ResultSetFieldName + "] = ?" + fld.ResultSetFieldName;
-                                        var bind = new ParameterBinding(fld.ResultSetFieldName, null, fld.ResultSetFieldName);
+                                        sub.ReportSource.FilterString += "[" + linkedField.ResultSetFieldName + "] = ?" + sourceField.ResultSetFieldName;
+                                        var bind = new ParameterBinding(sourceField.ResultSetFieldName, null, sourceField.ResultSetFieldName);
                                         sub.ParameterBindings.Add(bind);
                                         break;
                                     case LinkedReportParameterTypes.FilterCondition:
@@ -859,21 +859,21 @@ namespace DrasaLio.ReportEngine
                         switch (param.Type)
                         {
                             case LinkedReportParameterTypes.Field:
-                                var fld = report.GetField(param.Value);
+                                var sourceField = report.GetField(param.Value);
                                 var r_param = new Parameter
                                 {
-                                    Name = fld.ResultSetFieldName,
+                                    Name = sourceField.ResultSetFieldName,
                                     Visible = false,
-                                    Type = fld.Field.EffectiveDataType
+                                    Type = sourceField.Field.EffectiveDataType
                                 };
                                 sub.ReportSource.Parameters.Add(r_param);
-                                var fld1 = lr.Report.GetField(param.Condition.Field.Name);
+                                var linkedField = lr.Report.GetField(param.Condition.Field.Name);
                                 if (!string.IsNullOrEmpty(sub.ReportSource.FilterString))
                                 {
                                     sub.ReportSource.FilterString += " AND ";
                                 }
-                                sub.ReportSource.FilterString += "[" + fld1.ResultSetFieldName + "] = ?" + fld.ResultSetFieldName;
-                                var bind = new ParameterBinding(fld.ResultSetFieldName, null, fld.ResultSetFieldName);
+                                sub.ReportSource.FilterString += "[" + linkedField.ResultSetFieldName + "] = ?" + sourceField.ResultSetFieldName;
+                                var bind = new ParameterBinding(sourceField.ResultSetFieldName, null, sourceField.ResultSetFieldName);
                                 sub.ParameterBindings.Add(bind);
                                 break;
                             case LinkedReportParameterTypes.FilterCondition:
