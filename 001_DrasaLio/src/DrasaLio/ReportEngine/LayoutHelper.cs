@@ -1627,84 +1627,83 @@ namespace DrasaLio.ReportEngine
 
         public static XRControl CloneControl(XRControl control)
         {
-            var c1 = Activator.CreateInstance(control.GetType());
-            var co = (XRControl)c1;
+            var clone = (XRControl)Activator.CreateInstance(control.GetType());
 
             // Copy relevant Properties which are inherited into this point
-            co.AnchorVertical = control.AnchorVertical;
-            co.BackColor = control.GetEffectiveBackColor();
-            co.Bookmark = control.Bookmark;
-            co.BookmarkParent = control.BookmarkParent;
-            co.BorderColor = control.GetEffectiveBorderColor();
-            co.BorderDashStyle = control.GetEffectiveBorderDashStyle();
-            co.Borders = control.GetEffectiveBorders();
-            co.BorderWidth = (float)(int)control.GetEffectiveBorderWidth();
-            co.BoundsF = control.BoundsF;
-            co.CanGrow = control.CanGrow;
-            co.CanShrink = control.CanShrink;
+            clone.AnchorVertical = control.AnchorVertical;
+            clone.BackColor = control.GetEffectiveBackColor();
+            clone.Bookmark = control.Bookmark;
+            clone.BookmarkParent = control.BookmarkParent;
+            clone.BorderColor = control.GetEffectiveBorderColor();
+            clone.BorderDashStyle = control.GetEffectiveBorderDashStyle();
+            clone.Borders = control.GetEffectiveBorders();
+            clone.BorderWidth = (float)(int)control.GetEffectiveBorderWidth();
+            clone.BoundsF = control.BoundsF;
+            clone.CanGrow = control.CanGrow;
+            clone.CanShrink = control.CanShrink;
             if (control.DataBindings.Count > 0)
             {
-                co.DataBindings.Add(control.DataBindings[0].PropertyName, control.DataBindings[0].DataSource, control.DataBindings[0].DataMember,
+                clone.DataBindings.Add(control.DataBindings[0].PropertyName, control.DataBindings[0].DataSource, control.DataBindings[0].DataMember,
                     control.DataBindings[0].FormatString);
             }
             foreach (ExpressionBinding bind in control.ExpressionBindings)
             {
-                co.ExpressionBindings.Add(bind);
+                clone.ExpressionBindings.Add(bind);
             }
-            co.EvenStyleName = control.EvenStyleName;
-            co.Font = control.GetEffectiveFont();
-            co.ForeColor = control.GetEffectiveForeColor();
-            co.FormattingRules.AddRange(control.FormattingRules);
-            co.KeepTogether = control.KeepTogether;
-            co.NavigateUrl = control.NavigateUrl;
-            co.Target = control.Target;
-            co.OddStyleName = control.OddStyleName;
-            co.Padding = control.GetEffectivePadding();
-            co.SnapLineMargin = control.SnapLineMargin;
-            co.SnapLinePadding = control.SnapLinePadding;
-            co.StyleName = control.StyleName;
-            co.StylePriority.UseBackColor = control.StylePriority.UseBackColor;
-            co.StylePriority.UseBorderColor = control.StylePriority.UseBorderColor;
-            co.StylePriority.UseBorderDashStyle = control.StylePriority.UseBorderDashStyle;
-            co.StylePriority.UseBorders = control.StylePriority.UseBorders;
-            co.StylePriority.UseBorderWidth = control.StylePriority.UseBorderWidth;
-            co.StylePriority.UseFont = control.StylePriority.UseFont;
-            co.StylePriority.UseForeColor = control.StylePriority.UseForeColor;
-            co.StylePriority.UsePadding = control.StylePriority.UsePadding;
-            co.StylePriority.UseTextAlignment = control.StylePriority.UseTextAlignment;
-            co.Tag = control.Tag;
-            co.Text = control.Text;
-            co.TextAlignment = control.GetEffectiveTextAlignment();
-            co.Visible = control.Visible;
-            co.WordWrap = control.WordWrap;
-            co.XlsxFormatString = control.XlsxFormatString;
+            clone.EvenStyleName = control.EvenStyleName;
+            clone.Font = control.GetEffectiveFont();
+            clone.ForeColor = control.GetEffectiveForeColor();
+            clone.FormattingRules.AddRange(control.FormattingRules);
+            clone.KeepTogether = control.KeepTogether;
+            clone.NavigateUrl = control.NavigateUrl;
+            clone.Target = control.Target;
+            clone.OddStyleName = control.OddStyleName;
+            clone.Padding = control.GetEffectivePadding();
+            clone.SnapLineMargin = control.SnapLineMargin;
+            clone.SnapLinePadding = control.SnapLinePadding;
+            clone.StyleName = control.StyleName;
+            clone.StylePriority.UseBackColor = control.StylePriority.UseBackColor;
+            clone.StylePriority.UseBorderColor = control.StylePriority.UseBorderColor;
+            clone.StylePriority.UseBorderDashStyle = control.StylePriority.UseBorderDashStyle;
+            clone.StylePriority.UseBorders = control.StylePriority.UseBorders;
+            clone.StylePriority.UseBorderWidth = control.StylePriority.UseBorderWidth;
+            clone.StylePriority.UseFont = control.StylePriority.UseFont;
+            clone.StylePriority.UseForeColor = control.StylePriority.UseForeColor;
+            clone.StylePriority.UsePadding = control.StylePriority.UsePadding;
+            clone.StylePriority.UseTextAlignment = control.StylePriority.UseTextAlignment;
+            clone.Tag = control.Tag;
+            clone.Text = control.Text;
+            clone.TextAlignment = control.GetEffectiveTextAlignment();
+            clone.Visible = control.Visible;
+            clone.WordWrap = control.WordWrap;
+            clone.XlsxFormatString = control.XlsxFormatString;
             if (control is XRShape shape)
             {
-                ((XRShape)co).Angle = shape.Angle;
-                ((XRShape)co).FillColor = shape.FillColor;
-                ((XRShape)co).LineWidth = shape.LineWidth;
-                ((XRShape)co).Shape = shape.Shape;
-                ((XRShape)co).Stretch = shape.Stretch;
+                ((XRShape)clone).Angle = shape.Angle;
+                ((XRShape)clone).FillColor = shape.FillColor;
+                ((XRShape)clone).LineWidth = shape.LineWidth;
+                ((XRShape)clone).Shape = shape.Shape;
+                ((XRShape)clone).Stretch = shape.Stretch;
             }
             else if (control is XRLabel Label)
             {
-                ((XRLabel)co).Angle = Label.Angle;
-                ((XRLabel)co).AutoWidth = Label.AutoWidth;
-                ((XRLabel)co).Lines = Label.Lines;
-                ((XRLabel)co).Multiline = Label.Multiline;
-                ((XRLabel)co).NullValueText = Label.NullValueText;
-                ((XRLabel)co).ProcessDuplicatesMode = Label.ProcessDuplicatesMode;
-                ((XRLabel)co).ProcessDuplicatesTarget = Label.ProcessDuplicatesTarget;
-                ((XRLabel)co).ProcessNullValues = Label.ProcessNullValues;
-                ((XRLabel)co).Summary = Label.Summary;
+                ((XRLabel)clone).Angle = Label.Angle;
+                ((XRLabel)clone).AutoWidth = Label.AutoWidth;
+                ((XRLabel)clone).Lines = Label.Lines;
+                ((XRLabel)clone).Multiline = Label.Multiline;
+                ((XRLabel)clone).NullValueText = Label.NullValueText;
+                ((XRLabel)clone).ProcessDuplicatesMode = Label.ProcessDuplicatesMode;
+                ((XRLabel)clone).ProcessDuplicatesTarget = Label.ProcessDuplicatesTarget;
+                ((XRLabel)clone).ProcessNullValues = Label.ProcessNullValues;
+                ((XRLabel)clone).Summary = Label.Summary;
             }
             else if (control is XRPageInfo pageInfo)
             {
-                ((XRPageInfo)co).PageInfo = pageInfo.PageInfo;
-                ((XRPageInfo)co).Format = pageInfo.Format;
+                ((XRPageInfo)clone).PageInfo = pageInfo.PageInfo;
+                ((XRPageInfo)clone).Format = pageInfo.Format;
             }
 
-            return co;
+            return clone;
         }
 
         public virtual void SetAlignment(ReportField repField, XRControl reportObject)
