@@ -471,8 +471,8 @@ namespace DrasaLio.ReportEngine
                 {
                     template = template.Parent.Parent;
                 }
-                position.X = (float)template.LeftF;
-                position.Y = (float)template.TopF;
+                position.X = template.LeftF;
+                position.Y = template.TopF;
             }
             return position;
         }
