@@ -141,7 +141,7 @@ public class PluginRepository : IPluginRepository
     {
         var encoding = Encoding.UTF8;
         string pdbfilename = Path.ChangeExtension(assemblyName, "pdb");
-        var outputPath = outputfile.Replace(".dll", ".pdb");
+        var pdbPath = outputfile.Replace(".dll", ".pdb");
         var sourceName = Path.ChangeExtension(assemblyName, "cs");
         byte[] encodedsource = encoding.GetBytes(source);
         SourceText srctext = SourceText.From(encodedsource, encodedsource.Length, encoding, SourceHashAlgorithm.Sha1);
@@ -177,7 +177,7 @@ public class PluginRepository : IPluginRepository
             if (compilationResult.Success)
             {
                 WriteStream(ms, outputfile);
-                WriteStream(pdbms, outputPath);
+                WriteStream(pdbms, pdbPath);
             }
             return compilationResult;
         }
