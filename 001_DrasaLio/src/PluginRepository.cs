@@ -153,14 +153,12 @@ public class PluginRepository : IPluginRepository
                     )
                     , encoding: encoding, path: sourceName);
 
-        OptimizationLevel oplevel = OptimizationLevel.Debug;
         CSharpCompilation compilationobj = CSharpCompilation.Create(assemblyName, syntaxTrees: [dbgSyntTree],
                                                 references: CompilationReferences,
                                                 options: new CSharpCompilationOptions(
                                                     outputKind: OutputKind.DynamicallyLinkedLibrary,
                                                     optimizationLevel: OptimizationLevel.Debug,
                                                     allowUnsafe: false)
-                                                        .WithOptimizationLevel(oplevel)
                                                         .WithPlatform(Microsoft.CodeAnalysis.Platform.AnyCpu));
 
         using var ms = new MemoryStream();
