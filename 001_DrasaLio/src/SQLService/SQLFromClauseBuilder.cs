@@ -108,9 +108,9 @@ namespace DrasaLio.SQLServices
 				else
 				{
 					var pred = SQLStatement.ParsePredicate(join.ComplexExpression);
-					var vistor = new EnumerateInvolvedFieldsSQLStatementVisitor(_datadictionary);
-					pred.Accept(vistor);
-					foreach (var field in vistor.InvolvedFields)
+					var visitor = new EnumerateInvolvedFieldsSQLStatementVisitor(_datadictionary);
+					pred.Accept(visitor);
+					foreach (var field in visitor.InvolvedFields)
 					{
 						fieldList.AddIfNew(field);
 					}
@@ -118,9 +118,9 @@ namespace DrasaLio.SQLServices
 				if (sink.OriginalTable != null && !string.IsNullOrWhiteSpace(sink.SubtableFilter))
 				{
 					var pred = SQLStatement.ParsePredicate(sink.SubtableFilter);
-					var vistor = new EnumerateInvolvedFieldsSQLStatementVisitor(_datadictionary);
-					pred.Accept(vistor);
-					foreach (var field in vistor.InvolvedFields)
+					var visitor = new EnumerateInvolvedFieldsSQLStatementVisitor(_datadictionary);
+					pred.Accept(visitor);
+					foreach (var field in visitor.InvolvedFields)
 					{
 						fieldList.AddIfNew(field);
 					}

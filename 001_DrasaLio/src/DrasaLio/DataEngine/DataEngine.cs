@@ -2182,15 +2182,15 @@ namespace DrasaLio.DataEngine
                         foreach (DataRow row in table.Rows)
                         {
                             var keyvalue = row[groupfilter.GroupedField.ResultSetFieldName].ToString().Replace("'", "''").ToString();
-                            var conatenatingField = row[groupfilter.AggregateField.ResultSetFieldName].ToString();
+                            var concatenatingField = row[groupfilter.AggregateField.ResultSetFieldName].ToString();
                             if (!listmap.ContainsKey(keyvalue))
                             {
                                 listmap.Add(keyvalue, new HashSet<string>());
-                                listmap[keyvalue].Add(conatenatingField);
+                                listmap[keyvalue].Add(concatenatingField);
                             }
                             else
                             {
-                                listmap[keyvalue].Add(conatenatingField);
+                                listmap[keyvalue].Add(concatenatingField);
                             }
                         }
 

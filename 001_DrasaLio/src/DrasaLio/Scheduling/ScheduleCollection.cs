@@ -177,14 +177,14 @@ namespace DrasaLio.Scheduling
 
 				schedule.Serialize(jobdata);
 
-				bool succesfullyremoved = true;
+				bool successfullyRemoved = true;
 
 				if (Quartz.CheckExists(jobkey).Result)
 				{
-					succesfullyremoved = Quartz.DeleteJob(jobkey).Result;
+					successfullyRemoved = Quartz.DeleteJob(jobkey).Result;
 				}
 
-				if (succesfullyremoved)
+				if (successfullyRemoved)
 				{
 					var SqJob = JobBuilder.Create<SQScheduleJob>()
 								   .WithIdentity(jobkey)
