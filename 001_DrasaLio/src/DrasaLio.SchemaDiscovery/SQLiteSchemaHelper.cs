@@ -88,8 +88,7 @@ namespace DrasaLio.SchemaDiscovery
 
         public System.Data.Common.DbParameterCollection GetStoredProcedureParameters(string procName)
         {
-            System.Data.Common.DbParameterCollection result = null ;
-            return result;
+            return null;
         }
 
         public DataTable GetSchema(string schemaType,string[] restrictions)
