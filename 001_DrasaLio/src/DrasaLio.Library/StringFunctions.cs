@@ -26,6 +26,27 @@ public static class StringFunctions
     #endregion
 
     /// <summary>
+    /// Compares two dotted version numbers part by part, numerically where both parts are numbers; a missing part counts as 0.
+    /// </summary>
+    public static int CompareVersions(string left, string right)
+    {
+        var leftParts = left.Split('.');
+        var rightParts = right.Split('.');
+        for (int index = 0; index < Math.Max(leftParts.Length, rightParts.Length); index++)
+        {
+            var leftPart = index < leftParts.Length ? leftParts[index] : "0";
+            var rightPart = index < rightParts.Length ? rightParts[index] : "0";
+            int compared = int.TryParse(leftPart, out var leftNumber) && int.TryParse(rightPart, out var rightNumber)
+                ? leftNumber.CompareTo(rightNumber) : string.CompareOrdinal(leftPart, rightPart);
+            if (compared != 0)
+            {
+                return compared;
+            }
+        }
+        return 0;
+    }
+
+    /// <summary>
     /// Converts a string to an Url encoded string.
     /// </summary>
     public static string UrlEncode(this string s)

@@ -409,10 +409,7 @@ namespace DrasaLio.DataDictionary
                         var lessthan = item.Version[item.Version.Length - 1] == '-';
                         var itemversion = (greaterthan || lessthan) ? item.Version.Substring(0, item.Version.Length - 1) : item.Version;
 
-                        System.Version parsedItemVersion, parsedPluginVersion;
-                        var comparison = System.Version.TryParse(itemversion, out parsedItemVersion) && System.Version.TryParse(pluginversion, out parsedPluginVersion)
-                            ? parsedItemVersion.CompareTo(parsedPluginVersion)
-                            : itemversion.CompareTo(pluginversion);
+                        var comparison = DrasaLio.Library.StringFunctions.CompareVersions(itemversion, pluginversion);
                         if ((comparison > 0 && greaterthan) || (comparison < 0 && lessthan) || (itemversion != pluginversion && !(greaterthan || lessthan)))
                         {
                             allowed = false;

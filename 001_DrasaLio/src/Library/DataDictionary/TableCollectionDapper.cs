@@ -133,7 +133,7 @@ namespace DrasaLio.DataDictionary
                                 var plus = item.Version[item.Version.Length - 1] == '+';
                                 var minus = item.Version[item.Version.Length - 1] == '-';
                                 var checkWith = (plus || minus ? item.Version.Substring(0, item.Version.Length - 1) : item.Version);
-                                var compared = CompareVersions(checkWith, result);
+                                var compared = StringFunctions.CompareVersions(checkWith, result);
                                 if ((compared > 0 && plus) || (compared < 0 && minus) || (checkWith != result && !plus && !minus))
                                 {
                                     returnValue = false;
@@ -151,24 +151,6 @@ namespace DrasaLio.DataDictionary
             }
 
             return returnValue;
-        }
-
-        private static int CompareVersions(string left, string right)
-        {
-            var leftParts = left.Split('.');
-            var rightParts = right.Split('.');
-            for (int index = 0; index < Math.Max(leftParts.Length, rightParts.Length); index++)
-            {
-                var leftPart = index < leftParts.Length ? leftParts[index] : "0";
-                var rightPart = index < rightParts.Length ? rightParts[index] : "0";
-                int compared = int.TryParse(leftPart, out var leftNumber) && int.TryParse(rightPart, out var rightNumber)
-                    ? leftNumber.CompareTo(rightNumber) : string.CompareOrdinal(leftPart, rightPart);
-                if (compared != 0)
-                {
-                    return compared;
-                }
-            }
-            return 0;
         }
 
         public Table GetItem(string name)

@@ -217,10 +217,7 @@ namespace DrasaLio.DataDictionary
                             var greaterThan = item.Version[item.Version.Length - 1] == '+';
                             var earlierThan = item.Version[item.Version.Length - 1] == '-';
                             var testVersion = greaterThan || earlierThan ? item.Version.Substring(0, item.Version.Length - 1) : item.Version;
-                            System.Version parsedTestVersion, parsedPluginVersion;
-                            var compareResult = System.Version.TryParse(testVersion, out parsedTestVersion) && System.Version.TryParse(version, out parsedPluginVersion)
-                                ? parsedTestVersion.CompareTo(parsedPluginVersion)
-                                : testVersion.CompareTo(version);
+                            var compareResult = StringFunctions.CompareVersions(testVersion, version);
                             if ((compareResult > 0 && greaterThan) ||
                                 (compareResult < 0 && earlierThan) ||
                                 (testVersion != version && !(greaterThan || earlierThan)))
