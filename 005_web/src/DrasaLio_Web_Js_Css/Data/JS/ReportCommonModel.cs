@@ -17,11 +17,11 @@ namespace DrasaLio.Web
             FilterConditions = new List<FilterConditionModel>();
             ExcludeConditions = new List<FilterConditionModel>();
 
-            foreach (var filterCondition in underlyingmodel.FilterConditions.Where(x => x.Field != null && x.Field.Filterable && x.Visible && x.Ignore == false))
+            foreach (var filterCondition in underlyingmodel.FilterConditions.Where(IsShownInEditor))
             {
                 FilterConditions.Add(new FilterConditionModel(filterCondition));
             }
-            foreach (var excludeCondition in underlyingmodel.ExcludeConditions.Where(x => x.Field != null && x.Field.Filterable && x.Visible && x.Ignore == false))
+            foreach (var excludeCondition in underlyingmodel.ExcludeConditions.Where(IsShownInEditor))
             {
                 ExcludeConditions.Add(new FilterConditionModel(excludeCondition));
             }
@@ -285,6 +285,25 @@ namespace DrasaLio.Web
             CustomJoins = new List<CustomJoinModel>();
             Parameters = new List<ParameterModel>();
         }
+        /// <summary>
+        /// The editor is sent only the conditions it shows; those are the ones it sends back.
+        /// </summary>
+        private static bool IsShownInEditor(DrasaLio.Filtering.IFilterCondition condition)
+        {
+            return condition.Field != null && condition.Field.Filterable && condition.Visible && condition.Ignore == false;
+        }
+
+        /// <summary>
+        /// Puts the conditions that the editor was not shown back at their places among those it sent back.
+        /// </summary>
+        private static void PutBackConditionsNotShownInEditor(List<DrasaLio.Filtering.IFilterCondition> original, DrasaLio.Filtering.IFilterConditions conditions)
+        {
+            foreach (var hiddenCondition in original.Where(x => !IsShownInEditor(x)))
+            {
+                ((DrasaLio.Filtering.FilterConditions)conditions).Insert(Math.Min(original.IndexOf(hiddenCondition), conditions.Count), hiddenCondition);
+            }
+        }
+
         public void SetModelProperties(DrasaLio.ReportEngine.Report underlyingmodel, List<DrasaLio.ReportEngine.ITemplate> templates,
             DrasaLio.DataDictionary.IDataDictionary dataDictionary, List<Permission> permissions, List<Tag> tags, ISecurity security, IUserSettings config)
         {
@@ -309,10 +328,7 @@ namespace DrasaLio.Web
                     }
                     filtercondition.SetModelProperties(existing, dataDictionary);
                 }
-                foreach (var hiddenCondition in original.Where(x => !(x.Field != null && x.Field.Filterable && x.Visible && x.Ignore == false)))
-                {
-                    ((DrasaLio.Filtering.FilterConditions)underlyingmodel.FilterConditions).Insert(Math.Min(original.IndexOf(hiddenCondition), underlyingmodel.FilterConditions.Count), hiddenCondition);
-                }
+                PutBackConditionsNotShownInEditor(original, underlyingmodel.FilterConditions);
 
                 underlyingmodel.FilterSets.Clear();
                 foreach (var filterSet in FilterSets)
@@ -342,10 +358,7 @@ namespace DrasaLio.Web
                     }
                     excludecondition.SetModelProperties(existing, dataDictionary);
                 }
-                foreach (var hiddenCondition in original.Where(x => !(x.Field != null && x.Field.Filterable && x.Visible && x.Ignore == false)))
-                {
-                    ((DrasaLio.Filtering.FilterConditions)underlyingmodel.ExcludeConditions).Insert(Math.Min(original.IndexOf(hiddenCondition), underlyingmodel.ExcludeConditions.Count), hiddenCondition);
-                }
+                PutBackConditionsNotShownInEditor(original, underlyingmodel.ExcludeConditions);
             }
 
             if (string.IsNullOrEmpty(ExclusionTable))
