@@ -57,24 +57,8 @@ namespace DrasaLio.Web
                 
 
                 var models = new List<ScheduleHeaderModel>();
-                List<ISchedule> items;
-                if (this._security.CurrentUser.IsInRole(this._security.AdministratorRole)) // admin get all
-                {
-                    items = this._scheduler.Schedules.ToList();
-                }
-                else if (ProjectSettings.SupportTenants && this._security.CurrentUser.IsInRole(this._security.TenantAdministratorRole) && this._security.CurrentUser.Tenants.Count > 0)
-                {// tenant admin get just their tenant schedules
-                    var tenant = this._security.CurrentUser.Tenants[0].Name;
-                    items = this._scheduler.Schedules.ToList().Where(x=>tenant == GetTenantForUser(x.User)).ToList();
+                List<ISchedule> items = this._scheduler.Schedules.ToList().Where(CanAccessSchedule).ToList();
 
-                }
-                else // get only this user's schedules
-                {
-                    
-                    items = this._scheduler.Schedules.ToList().Where(x => this._security.CurrentUser.Name == x.User).ToList();
-                }
-
-                
                 foreach (var schedule in items)
                 {
                     try

@@ -38,26 +38,7 @@ namespace DrasaLio.Web
             RequestHelper.SetRequestContext(SessionCache, Security, User.Identity, () => IdentityHelper.Signout(this));
 
             Dictionary<Guid, TagModel> Tags = new Dictionary<Guid, TagModel>();
-            List<Tag> TagItems;
-            if (_security.CurrentUser.IsInRole(_security.AdministratorRole))
-                TagItems = _reportengine.Tags.ToList();
-            else
-            {
-                if (!ProjectSettings.SupportTenants)
-                    TagItems = _reportengine.Tags.Where(x => x.CanUserAccess()).ToList();
-                else
-                {
-                    TagItems = new List<Tag>();
-                    foreach (var t in _reportengine.Tags)
-                    {
-                        if (t.Tenant == null || _security.CurrentUser.HasTenant(t.Tenant))
-                        {
-                            if (t.CanUserAccess())
-                                TagItems.Add(t);
-                        }
-                    }
-                }
-            }
+            List<Tag> TagItems = _reportengine.Tags.Where(CanCurrentUserSee).ToList();
             foreach (Tag tag in TagItems)
             {
                 if (tag != null)
