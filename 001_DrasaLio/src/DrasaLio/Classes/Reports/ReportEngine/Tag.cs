@@ -123,10 +123,6 @@ namespace DrasaLio.ReportEngine
                 {
                     canAccess = _security.CurrentUser.IsInRole(_security.AdministratorRole);
                 }
-                else
-                {
-                    canAccess = canAccess && true;
-                }
             }
             return canAccess;
         }
