@@ -526,13 +526,14 @@ namespace DrasaLio.ReportEngine
                             footer = new ReportFooterBand();
                             layout.Bands.Add(footer);
                         }
-                        XRSubreport existing = footer.Controls.OfType<XRSubreport>().FirstOrDefault(c => c.Name == "Appended_" + StringFunctions.CleanName(appended.Name));
+                        string name = "Appended_" + StringFunctions.CleanName(appended.Name);
+                        XRSubreport existing = footer.Controls.OfType<XRSubreport>().FirstOrDefault(c => c.Name == name);
                         if (existing != null)
                         {
                             existing.ReportSource = appended.ReportLayout;
                             continue;
                         }
-                        var sub = new XRSubreport { Name = "Appended_" + StringFunctions.CleanName(appended.Name), ReportSource = appended.ReportLayout, TopF = footer.HeightF };
+                        var sub = new XRSubreport { Name = name, ReportSource = appended.ReportLayout, TopF = footer.HeightF };
                         footer.Controls.Add(sub);
                         footer.HeightF += sub.HeightF;
                     }
