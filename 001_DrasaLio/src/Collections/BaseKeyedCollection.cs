@@ -24,7 +24,7 @@ namespace DrasaLio.Collections
 
 		#region ICollection
 
-		public int Count
+		public virtual int Count
 		{
 			get
 			{

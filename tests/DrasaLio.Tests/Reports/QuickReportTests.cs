@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using DrasaLio.Filtering;
 using DrasaLio.ReportEngine;
+using DrasaLio.Security;
 using Xunit;
 
 namespace DrasaLio.Tests.Reports
@@ -60,6 +61,24 @@ namespace DrasaLio.Tests.Reports
 			Assert.True(await _host.Engine.RunReportAsync(report), _host.Engine.Error);
 			Assert.Empty(report.ResultSet.Rows);
 			Assert.DoesNotContain(ReportTestHost.ReadPdf(ReportTestHost.Export(report, FileTypes.PDF)), line => line.Any(char.IsDigit));
+		}
+
+		[Fact]
+		public void AUserFindsOnlyTheReportsOpenToThem()
+		{
+			var open = _host.SaveOrdersOfACustomer();
+			var closed = (QuickReport)_host.Engine.Reports.New(ReportTypes.QuickReport);
+			closed.Name = "For administrators";
+			closed.AddField(_host["Orders.Amount"]);
+			closed.AddPermission(new Permission(_host.Security.AdministratorRole, AccessRights.Read));
+			_host.Engine.Reports.Add(closed);
+			_host.Engine.Reports.SaveReport(closed);
+			User viewer = _host.Security.Users.New("VIEWER");
+			viewer.SetPlainTextPassword("viewer");
+			_host.Security.Users.SaveItem(viewer);
+			Assert.Equal(LoginResult.Success, _host.Security.Login("VIEWER", "viewer"));
+
+			Assert.Equal(new[] { open.Name }, _host.Engine.Reports.Where(r => r.Name.Length > 0).Select(r => r.Name));
 		}
 
 		public void Dispose()

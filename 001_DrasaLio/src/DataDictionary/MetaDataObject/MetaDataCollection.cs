@@ -109,7 +109,10 @@ namespace DrasaLio.DataDictionary
             }
         }
 
-        public int Count => _items.Count;
+        /// <summary>
+        /// The number of items the current user can access: those CopyTo copies, so a copy (ToList) holds only them.
+        /// </summary>
+        public int Count => _items.Values.Count(CanUserAccess);
 
         public bool Contains(TItem item)
         {
@@ -118,7 +121,6 @@ namespace DrasaLio.DataDictionary
 
         public void CopyTo(TItem[] array, int arrayIndex)
         {
-            int num = 0;
             foreach (TItem value in _items.Values)
             {
                 if (CanUserAccess(value))
@@ -126,14 +128,7 @@ namespace DrasaLio.DataDictionary
                     array.SetValue(value, arrayIndex);
                     arrayIndex++;
                 }
-                else
-                {
-                    num++;
-                }
             }
-
-            if (num > 0)
-                Array.Resize(ref array, arrayIndex - num + 1);
         }
 
         public bool DeleteItem(string ID)

@@ -1005,9 +1005,19 @@ namespace DrasaLio.ReportEngine
             }
         }
 
+        /// <summary>
+        /// The number of reports the current user can access: those CopyTo copies, so a copy (ToList) holds only them.
+        /// </summary>
+        public override int Count
+        {
+            get
+            {
+                return Enumerable.Count(this, CanUserAccess);
+            }
+        }
+
         public override void CopyTo(IReportBase[] array, int arrayIndex)
         {
-            int duff = 0;
             foreach (var item in this)
             {
                 if (CanUserAccess(item))
@@ -1015,14 +1025,6 @@ namespace DrasaLio.ReportEngine
                     array.SetValue(item, arrayIndex);
                     arrayIndex++;
                 }
-                else
-                {
-                    duff++;
-                }
-            }
-            if (duff > 0)
-            {
-                Array.Resize(ref array, array.Length - duff);
             }
         }
 

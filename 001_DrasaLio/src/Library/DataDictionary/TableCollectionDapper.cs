@@ -61,9 +61,19 @@ namespace DrasaLio.DataDictionary
             item.SetReferences(_localizer, _evaluatorFactory, this, _databases);
         }
 
+        /// <summary>
+        /// The number of tables the current user can access: those CopyTo copies, so a copy (ToList) holds only them.
+        /// </summary>
+        public override int Count
+        {
+            get
+            {
+                return Enumerable.Count(this, CanUserAccess);
+            }
+        }
+
         public override void CopyTo(Table[] array, int arrayIndex)
         {
-            int notAccessCount = 0;
             foreach (Table currentTable in this)
             {
                 if (CanUserAccess(currentTable))
@@ -71,14 +81,6 @@ namespace DrasaLio.DataDictionary
                     array.SetValue(currentTable, arrayIndex);
                     ++arrayIndex;
                 }
-                else
-                {
-                    ++notAccessCount;
-                }
-            }
-            if (notAccessCount > 0)
-            {
-                Array.Resize(ref array, arrayIndex - notAccessCount + 1);
             }
         }
 

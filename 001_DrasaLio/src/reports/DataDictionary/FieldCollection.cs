@@ -150,9 +150,19 @@ namespace DrasaLio.DataDictionary
             return result;
         }
 
+        /// <summary>
+        /// The number of fields the current user can access: those CopyTo copies, so a copy (ToList) holds only them.
+        /// </summary>
+        public override int Count
+        {
+            get
+            {
+                return Enumerable.Count(this, CanUserAccess);
+            }
+        }
+
         public override void CopyTo(Field[] array, int arrayIndex)
         {
-            int numExcludedElements = 0;
             foreach (var item in this)
             {
                 if (CanUserAccess(item))
@@ -160,12 +170,6 @@ namespace DrasaLio.DataDictionary
                     array.SetValue(item, arrayIndex);
                     arrayIndex++;
                 }
-                else
-                    numExcludedElements++;
-            }
-            if (numExcludedElements > 0)
-            {
-                Array.Resize(ref array, arrayIndex - numExcludedElements + 1);
             }
         }
 
