@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Antlr.Runtime;
 using Microsoft.Data.Sqlite;
@@ -138,6 +139,22 @@ namespace DrasaLio.Tests.SQL
 			GenericFunction iif = Assert.IsType<GenericFunction>(formula.SubExpressions[formula.SubExpressions.Count - 1]);
 			Assert.Equal(3, iif.Arguments.Count);
 			Assert.IsType<CastFunction>(SQLStatement.ParseExpression("CAST([a] AS Int32)"));
+		}
+
+		[Fact]
+		public void ARealInAFormulaIsReadAlikeInEveryCulture()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				// in German the point groups thousands
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				Assert.Equal(1.5m, Assert.IsType<ConstantExpression>(SQLStatement.ParseExpression("1.5")).Constant);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

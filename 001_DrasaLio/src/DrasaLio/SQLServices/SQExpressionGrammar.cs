@@ -2187,7 +2187,7 @@ public class SQExpressionGrammarParser : Parser
                     	if ( state.backtracking == 0 )
                     	{
 
-                    	  		result = new ConstantExpression(decimal.Parse( (Real57 != null ? Real57.Text : null) ));
+                    	  		result = new ConstantExpression(decimal.Parse( (Real57 != null ? Real57.Text : null), System.Globalization.CultureInfo.InvariantCulture ));
 
                     	  	}
 
