@@ -212,8 +212,8 @@ namespace DrasaLio.SQLServices
 					if (JoinTreeMatches(unmatched, jointree))
 					{
 						AddJoinTree(jointree);
+						unmatched = unmatched.Where(x => !jointree.Tables.Contains(x)).ToList();
 					}
-					unmatched = unmatched.Where(x => !jointree.Tables.Contains(x)).ToList();
 				}
 			}
 			return unmatched;

@@ -181,6 +181,51 @@ namespace DrasaLio.Tests.SQL
 		}
 
 		[Fact]
+		public void TablesOfAJoinTreeOverlappingAnAddedOneStillJoinTheFromClause()
+		{
+			var dd = Start().GetRequiredService<IDataDictionary>();
+			var northwind = dd.Databases.New("Northwind");
+			dd.Databases.SaveItem(northwind);
+			Field AddKey(string tableName, string fieldName)
+			{
+				var table = dd.Tables[tableName] ?? dd.Tables.New(tableName);
+				table.Database = northwind;
+				dd.Tables.SaveItem(table);
+				var field = dd.Fields.New(tableName + "." + fieldName);
+				field.Table = table;
+				field.DataType = typeof(int);
+				dd.Fields.SaveItem(field);
+				return field;
+			}
+			void AddJoinAndTree(Field parent, Field child)
+			{
+				var join = dd.Joins.New(parent.Table.Name + child.Table.Name);
+				join.ParentTable = parent.Table;
+				join.ChildTable = child.Table;
+				join.Expressions.Add(new JoinExpression(child, parent, join));
+				dd.Joins.SaveItem(join);
+				var tree = dd.JoinTrees.New(join.Name);
+				tree.Tables.Add(parent.Table);
+				tree.Tables.Add(child.Table);
+				tree.Joins.Add(join);
+				dd.JoinTrees.SaveItem(tree);
+			}
+			// two join trees sharing Orders: whichever is added first, the other one's table is joined by path
+			AddJoinAndTree(AddKey("Customers", "CustomerID"), AddKey("Orders", "CustomerID"));
+			AddJoinAndTree(AddKey("Orders", "OrderID"), AddKey("Items", "OrderID"));
+			dd.ReloadDataDictionary();
+
+			var builder = new SQLStatementBuilder(dd, HowToFilterUnfavoredTable.IncludeInWhere);
+			foreach (var name in new[] { "Customers.CustomerID", "Orders.OrderID", "Items.OrderID" })
+			{
+				Assert.True(builder.AddField(dd.Fields[name], AggregateFunctionType.NONE));
+			}
+			string sql = Assert.Single(builder.ToNativeSQLStatement()).Value.ToString();
+			string from = sql.Substring(sql.IndexOf(" FROM "));
+			Assert.All(new[] { "Customers", "Orders", "Items" }, table => Assert.Contains(table, from));
+		}
+
+		[Fact]
 		public void DateFilterIgnoringTimeComparesWithAnotherField()
 		{
 			var dd = Start().GetRequiredService<IDataDictionary>();
