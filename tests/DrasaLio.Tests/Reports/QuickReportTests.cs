@@ -64,6 +64,21 @@ namespace DrasaLio.Tests.Reports
 		}
 
 		[Fact]
+		public async Task AnExclusionOnTheReportsOwnTableLeavesTheRows()
+		{
+			var report = (QuickReport)_host.Engine.Reports.New(ReportTypes.QuickReport);
+			report.Name = "Customers";
+			report.AddField(_host["Customers.Name"]);
+			// the exclusion table (the first field's) is the exclusion's own table: no keys link the two, so nothing is excluded
+			var canada = new FilterCondition(_host["Customers.Country"], new OperatorEquals());
+			canada.Values.Add("Canada");
+			report.ExcludeConditions.Add(canada);
+
+			Assert.True(await _host.Engine.RunReportAsync(report), _host.Engine.Error);
+			Assert.Equal(3, report.ResultSet.Rows.Count);
+		}
+
+		[Fact]
 		public void AUserFindsOnlyTheReportsOpenToThem()
 		{
 			var open = _host.SaveOrdersOfACustomer();

@@ -534,7 +534,8 @@ namespace DrasaLio.DataEngine
             {
                 return null;
             }
-            if (report.ExcludeConditions != null && report.ExcludeConditions.Count > 0)
+            // without keys (an exclusion FillKeyCollections does not support) no row can be matched, so none is excluded
+            if (report.ExcludeConditions != null && report.ExcludeConditions.Count > 0 && parentkeys.Count > 0)
             {
                 var excludebuilder = ConvertReportToSQLStatementBuilder(report, true, childkeys);
                 var excludetable = await PrepareDataTable(excludebuilder, datasource, report, ct);
