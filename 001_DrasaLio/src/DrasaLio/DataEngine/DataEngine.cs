@@ -2301,7 +2301,7 @@ namespace DrasaLio.DataEngine
             var keystringbuilder = new StringBuilder();
             foreach (var key in keylist)
             {
-                keystringbuilder.Append(row[key].ToString());
+                keystringbuilder.Append(row[key].ToString()).Append('\0');
             }
             return keystringbuilder.ToString();
         }
