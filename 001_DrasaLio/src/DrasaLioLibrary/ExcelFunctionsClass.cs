@@ -189,7 +189,17 @@ namespace DrasaLio.Library
                 var columnName = worksheet.Cells[1, col].Value;
 
                 var columnValue = worksheet.Cells[2, col].Value;
-                dataTable.Columns.Add(columnName?.ToString() ?? "", columnValue?.GetType() ?? typeof(object));
+                var columnType = columnValue?.GetType() ?? typeof(object);
+                //A column whose rows hold values of different types takes them as objects, so that none is lost
+                for (var row = firstRow; row <= lastRow; row++)
+                {
+                    var value = worksheet.Cells[row, col].Value;
+                    if (value != null && value.GetType() != columnType)
+                    {
+                        columnType = typeof(object);
+                    }
+                }
+                dataTable.Columns.Add(columnName?.ToString() ?? "", columnType);
             }
 
             for (var row = firstRow; row <= lastRow; row++)

@@ -153,6 +153,32 @@ namespace DrasaLio.Tests.Plugins
 			Assert.Equal(new object[] { "Bottom-Dollar", 40.0 }, rows.Rows.Cast<DataRow>().Single().ItemArray);
 		}
 
+		[Fact]
+		public async Task AVirtualTableFromExcelKeepsTextBelowANumber()
+		{
+			string file = Path.Combine(_project.Folder, "Codes.xlsx");
+			using (var package = new OfficeOpenXml.ExcelPackage())
+			{
+				var sheet = package.Workbook.Worksheets.Add("Codes");
+				sheet.Cells["A1:A3"].Value = new object[,] { { "Code" }, { 10.0 }, { "A7" } };
+				package.SaveAs(new FileInfo(file));
+			}
+			var services = StartWithPlugins((dd, northwind) =>
+			{
+				var codes = dd.Tables.New("Codes");
+				codes.Database = northwind;
+				codes.Virtual = true;
+				codes.Plugin = "ExcelToTablePlugin";
+				codes.PluginData = "<pluginData><ExcelFile>" + file + "</ExcelFile><WorksheetNumber>0</WorksheetNumber></pluginData>";
+				dd.Tables.SaveItem(codes);
+				AddField(dd, codes, "Code", typeof(string));
+			});
+
+			var rows = await RunQuickReport(services, new[] { "Codes.Code" });
+
+			Assert.Equal(new[] { "10", "A7" }, rows.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])));
+		}
+
 		private static void Execute(string server, string statements)
 		{
 			using (var conn = new MySqlConnection(server))
