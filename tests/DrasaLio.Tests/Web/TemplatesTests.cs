@@ -33,6 +33,17 @@ namespace DrasaLio.Tests.Web
 		}
 
 		[Fact]
+		public void ATemplateWithMarkupInItsNameAndCommentSavesAndLoadsBack()
+		{
+			var template = new Template { ID = Guid.NewGuid(), Name = "Sales & Costs <\"EU\">", Comment = "ends in ]]> here", UserName = "O'Brien", TemplateLayout = new ReportLayout() };
+
+			var loaded = new Template();
+			loaded.Load(template.ToStoredTemplate());
+
+			Assert.Equal((template.Name, template.Comment, "O'Brien"), (loaded.Name, loaded.Comment, loaded.CreatedBy));
+		}
+
+		[Fact]
 		public void ACopyOfTheShippedTemplateExportedWithItsLineEndsImportsAndReadsBack()
 		{
 			using var run = new FirstRun();

@@ -228,18 +228,18 @@ namespace DrasaLio.ReportEngine
             this.ModifiedBy = this.UserName;
 
             StringBuilder metadata = new StringBuilder();
-            metadata.AppendLine("/// <template name=\"" + this.Name + "\" id=\"" + this.ID.ToString() + "\">");
+            metadata.AppendLine("/// <template name=\"" + System.Security.SecurityElement.Escape(this.Name) + "\" id=\"" + this.ID.ToString() + "\">");
             if (string.IsNullOrEmpty(this.Comment))
             {
                 metadata.AppendLine("/// <comment/>");
             }
             else
             {
-                metadata.AppendLine("/// <comment><![CDATA[" + this.Comment + "]]></comment>");
+                metadata.AppendLine("/// <comment><![CDATA[" + this.Comment.Replace("]]>", "]]]]><![CDATA[>") + "]]></comment>");
             }
             var culture = new System.Globalization.CultureInfo("");
-            metadata.AppendLine("/// <created by=\"" + this.CreatedBy + "\" at=\"" + this.CreatedAt.ToString("G", culture) + "\"/>");
-            metadata.AppendLine("/// <modified by=\"" + this.ModifiedBy + "\" at=\"" + this.ModifiedAt.ToString("G", culture) + "\"/>");
+            metadata.AppendLine("/// <created by=\"" + System.Security.SecurityElement.Escape(this.CreatedBy) + "\" at=\"" + this.CreatedAt.ToString("G", culture) + "\"/>");
+            metadata.AppendLine("/// <modified by=\"" + System.Security.SecurityElement.Escape(this.ModifiedBy) + "\" at=\"" + this.ModifiedAt.ToString("G", culture) + "\"/>");
             metadata.AppendLine(TEMPLATE_END);
             string outputMetadata = metadata.ToString();
 
