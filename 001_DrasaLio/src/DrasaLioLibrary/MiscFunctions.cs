@@ -118,11 +118,23 @@ namespace DrasaLio.Library
             Error = "";
             try
             {
-                using (var client = GetClient())
+                if (UseSFTP)
                 {
-                    client.Connect();
-                    client.DeleteFile(file);
-                    result = true;
+                    using (var client = GetSFTPClient())
+                    {
+                        client.Connect();
+                        client.DeleteFile(file);
+                        result = true;
+                    }
+                }
+                else
+                {
+                    using (var client = GetClient())
+                    {
+                        client.Connect();
+                        client.DeleteFile(file);
+                        result = true;
+                    }
                 }
             }
             catch (Exception ex)
@@ -188,13 +200,35 @@ namespace DrasaLio.Library
 
             try
             {
-                using (var client = GetClient())
+                if (UseSFTP)
                 {
+                    using (var client = GetSFTPClient())
+                    {
+                        client.Connect();
+                        //Create each missing folder of the path, as the FTP client does
+                        var folder = path.StartsWith("/") ? "/" : "";
+                        foreach (var part in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+                        {
+                            folder += part;
+                            if (!client.Exists(folder))
+                            {
+                                client.CreateDirectory(folder);
+                            }
+                            folder += "/";
+                        }
+                        result = true;
+                    }
+                }
+                else
+                {
+                    using (var client = GetClient())
+                    {
 
-                    client.Connect();
-                    client.CreateDirectory(path, true);
+                        client.Connect();
+                        client.CreateDirectory(path, true);
 
-                    result = true;
+                        result = true;
+                    }
                 }
             }
             catch (Exception ex)
@@ -210,12 +244,24 @@ namespace DrasaLio.Library
             Error = "";
             try 
             {
-                using (var client = GetClient())
+                if (UseSFTP)
                 {
+                    using (var client = GetSFTPClient())
+                    {
+                        client.Connect();
+                        client.DeleteDirectory(path);
+                        result = true;
+                    }
+                }
+                else
+                {
+                    using (var client = GetClient())
+                    {
 
-                    client.Connect();
-                    client.DeleteDirectory(path);
-                    result = true;
+                        client.Connect();
+                        client.DeleteDirectory(path);
+                        result = true;
+                    }
                 }
             }
             catch (Exception ex)
@@ -232,15 +278,27 @@ namespace DrasaLio.Library
             Error = "";
             try
             {
-                using (var client = GetClient())
+                if (UseSFTP)
                 {
-
-                    client.Connect();
-                    var list = client.GetListing(path);
-                    foreach(var item in list)
+                    using (var client = GetSFTPClient())
                     {
-                        var name = item.Name;
-                        result.Add(name);
+                        client.Connect();
+                        //The SFTP listing holds the folder itself and its parent, which the FTP listing leaves out
+                        result.AddRange(client.ListDirectory(path).Select(x => x.Name).Where(x => x != "." && x != ".."));
+                    }
+                }
+                else
+                {
+                    using (var client = GetClient())
+                    {
+
+                        client.Connect();
+                        var list = client.GetListing(path);
+                        foreach(var item in list)
+                        {
+                            var name = item.Name;
+                            result.Add(name);
+                        }
                     }
                 }
             }
@@ -250,6 +308,11 @@ namespace DrasaLio.Library
             }
 
             return result;
+        }
+
+        private Renci.SshNet.SftpClient GetSFTPClient()
+        {
+            return new Renci.SshNet.SftpClient(_server, port: _port, _username, _password);
         }
 
         private FluentFTP.FtpClient GetClient()
