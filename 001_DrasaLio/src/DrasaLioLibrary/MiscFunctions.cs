@@ -79,8 +79,12 @@ namespace DrasaLio.Library
                 using (var client = GetClient())
                 {
                     client.Connect();
-                    client.UploadStream(source, target, FluentFTP.FtpRemoteExists.Overwrite);
-                    result = true;
+                    //A server that refuses the file after the transfer makes the upload fail without an exception
+                    result = client.UploadStream(source, target, FluentFTP.FtpRemoteExists.Overwrite) == FluentFTP.FtpStatus.Success;
+                    if (!result)
+                    {
+                        Error = client.LastReply.ErrorMessage;
+                    }
                 }
             }
             catch (Exception ex)

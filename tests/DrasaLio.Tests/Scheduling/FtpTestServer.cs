@@ -12,6 +12,9 @@ namespace DrasaLio.Tests.Scheduling
 	{
 		public BlockingCollection<KeyValuePair<string, byte[]>> Stored { get; } = new BlockingCollection<KeyValuePair<string, byte[]>>();
 
+		// the reply to a file once it is stored
+		public string StoredReply { get; set; } = "226 stored";
+
 		protected override void Converse(TcpClient client)
 		{
 			TcpListener passive = null;
@@ -71,7 +74,7 @@ namespace DrasaLio.Tests.Scheduling
 							}
 							passive.Stop();
 							passive = null;
-							writer.WriteLine("226 stored");
+							writer.WriteLine(StoredReply);
 							break;
 						case "QUIT":
 							writer.WriteLine("221 bye");

@@ -2,6 +2,7 @@ using System.Text;
 using DrasaLio.ConfigurationManager;
 using DrasaLio.ConnectionManagement;
 using DrasaLio.DataDictionary;
+using DrasaLio.Library;
 using DrasaLio.Mail;
 using DrasaLio.ReportEngine;
 using DrasaLio.Scheduling;
@@ -153,6 +154,16 @@ namespace DrasaLio.Tests.Scheduling
 			{
 				_project.StopScheduler();
 			}
+		}
+
+		[Fact]
+		public void AnUploadThatTheServerRefusesAfterTheTransferFails()
+		{
+			_ftp.StoredReply = "452 Insufficient storage space";
+			var ftp = new FTPFunctions("ftp://127.0.0.1:" + _ftp.Port, "reports", "secret");
+
+			Assert.False(ftp.Upload(new MemoryStream(Encoding.UTF8.GetBytes("Alfreds")), "/reports/Orders.csv"));
+			Assert.Contains("Insufficient storage space", ftp.Error);
 		}
 
 		// the schedules API as the logged-in ADMIN calls it
