@@ -1,8 +1,11 @@
+using System.Security.Claims;
 using DrasaLio.ReportEngine;
+using DrasaLio.Security;
 using DrasaLio.Tests.Reports;
 using DrasaLio.Web;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.Primitives;
 using Xunit;
 
@@ -59,6 +62,28 @@ namespace DrasaLio.Tests.Web
 				var created = Assert.IsType<CreatedAtActionResult>(await import.PostFormData());
 				Assert.Equal("Sales", host.Get<IReportEngine>().Reports[(Guid)created.Value].Name);
 			}
+		}
+
+		[Fact]
+		public void ExportingAllReportsNeedsTheImportExportRight()
+		{
+			using var host = new WebApiHost(Path.Combine(_folder, "first"));
+			var export = AsClerk(host, host.Controller<ExportAllReportsController>(), importExport: false);
+			Assert.IsType<BadRequestResult>(export.Get());
+		}
+
+		/// <summary>
+		/// The controller for a request of CLERK, a user who is no administrator, logged in; his role has the import and export right or not
+		/// </summary>
+		private static T AsClerk<T>(WebApiHost host, T controller, bool importExport) where T : ControllerBase
+		{
+			var role = new RoleModel { ID = Guid.NewGuid(), Name = "Clerks", DatagroupsInRole = new(), DatasourcesInRole = new(), UserResourceAccess = new() { new UserResourceModel { Name = SecurityResources.ImportExportResourceName, Access = importExport } } };
+			Assert.IsType<CreatedAtActionResult>(host.Controller<RolesController>().Post(role));
+			Assert.IsType<CreatedAtActionResult>(host.Controller<UsersController>().Post(new UserModel { Name = "CLERK", Password = "Clerk#2025", Active = true, Roles = new List<Guid> { role.ID }, Tenants = new List<Guid>() }));
+			Assert.Equal(LoginResult.Success, host.Get<ISecurity>().Login("CLERK", "Clerk#2025"));
+			host.Get<IDistributedCache>().SetContextPropertiesForUser("CLERK", "", "session2", "en");
+			controller.HttpContext.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.NameIdentifier, "CLERK"), new Claim(ClaimTypes.Name, "CLERK"), new Claim(IdentityHelper.SessionIDKey, "session2") }, "Cookies"));
+			return controller;
 		}
 	}
 }

@@ -25,6 +25,12 @@ namespace DrasaLio.Web
         {
             RequestHelper.SetRequestContext(SessionCache, Security, User.Identity, () => IdentityHelper.Signout(this));
 
+            // Confirm logged in user has import export privileges.
+            if (!SecurityResources.CurrentUserHasAccess(SecurityResources.ImportExportResourceName, _security, ProjectSettings))
+            {
+                return BadRequest();
+            }
+
             using (MemoryStream stream = new MemoryStream())
             {
                 using (var archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
