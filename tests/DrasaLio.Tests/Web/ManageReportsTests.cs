@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using System.Security.Claims;
 using DrasaLio.ReportEngine;
 using DrasaLio.Security;
@@ -70,6 +71,28 @@ namespace DrasaLio.Tests.Web
 			using var host = new WebApiHost(Path.Combine(_folder, "first"));
 			var export = AsClerk(host, host.Controller<ExportAllReportsController>(), importExport: false);
 			Assert.IsType<BadRequestResult>(export.Get());
+		}
+
+		[Fact]
+		public void ExportingAllReportsLeavesOutTheReportsTheUserMayNotRead()
+		{
+			using var host = new WebApiHost(Path.Combine(_folder, "first"));
+			var reports = host.Get<IReportEngine>().Reports;
+			foreach (string name in new[] { "Sales", "Payroll" })
+			{
+				var report = reports.New(ReportTypes.QuickReport);
+				report.Name = name;
+				if (name == "Payroll")
+				{
+					report.AddPermission(new Permission { Role = host.Get<ISecurity>().AdministratorRole, Access = AccessRights.Read });
+				}
+				reports.Add(report);
+				reports.SaveReport(report);
+			}
+
+			var file = Assert.IsType<FileContentResult>(AsClerk(host, host.Controller<ExportAllReportsController>(), importExport: true).Get());
+			using var zip = new ZipArchive(new MemoryStream(file.FileContents));
+			Assert.Equal(new[] { "Sales" }, zip.Entries.Select(x => Path.GetFileNameWithoutExtension(x.Name)).ToArray());
 		}
 
 		/// <summary>

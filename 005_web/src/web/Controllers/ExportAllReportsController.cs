@@ -37,6 +37,10 @@ namespace DrasaLio.Web
                 {
                     foreach (IReportBase report in _reportengine.Reports)
                     {
+                        if (!_reportengine.Reports.UserHasAccess(report))
+                        {
+                            continue;
+                        }
                         StoredReport storedreport = report.ToStoredReport();
 
                         ZipArchiveEntry readmeEntry = archive.CreateEntry(storedreport.Name);
