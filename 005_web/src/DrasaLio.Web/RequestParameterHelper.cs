@@ -59,6 +59,11 @@ namespace DrasaLio.Web
                     this.UserName = controller.Request.Query[Defaults.UsernameParameter];
                     this.Password = controller.Request.Query[Defaults.PasswordParameter];
                 }
+                // A fake password, which is how external accounts are signed in, is not taken
+                if (this.Password != null && this.Password.Contains(IdentityHelper.ExternalLoginUserIdentifier))
+                {
+                    this.Password = string.Empty;
+                }
 
                 if (keys.Contains(Defaults.DatasourceParameter))
                 {

@@ -314,5 +314,20 @@ namespace DrasaLio.Tests.Web
 			AssertRedirect(Account("?token=" + token).Login((string)null), "Home", "Start");
 			Assert.Equal("JANE", SignedIn);
 		}
+
+		[Fact]
+		public void ADirectLinkRefusesThePasswordOfAnAccountMadeAtAnExternalSignIn()
+		{
+			// the password the program gives such an account: its name and a fixed identifier
+			AddUser("JANE", "JANE" + "D5A3C4E1-DB90-412F-B6A8-33F46C883F54");
+			var accessor = new HttpContextAccessor();
+			var direct = ActivatorUtilities.CreateInstance<ReportPreviewDirectController>(_host.Get<IServiceProvider>(), accessor);
+			var browser = Account("?username=JANE&password=JANED5A3C4E1-DB90-412F-B6A8-33F46C883F54");
+			(direct.ControllerContext, direct.Url) = (browser.ControllerContext, browser.Url);
+			accessor.HttpContext = direct.HttpContext;
+
+			Assert.IsType<BadRequestResult>(direct.Report());
+			Assert.Null(SignedIn);
+		}
 	}
 }
