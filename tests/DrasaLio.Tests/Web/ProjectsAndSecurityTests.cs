@@ -1,4 +1,5 @@
 using System.Data.SQLite;
+using System.Security.Claims;
 using DrasaLio.ConfigurationManager;
 using DrasaLio.ConnectionManagement;
 using DrasaLio.EFModels;
@@ -7,6 +8,7 @@ using DrasaLio.Plugins;
 using DrasaLio.Security;
 using DrasaLio.Tests.Reports;
 using DrasaLio.Web;
+using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -15,6 +17,7 @@ using Microsoft.AspNetCore.Mvc.ViewFeatures;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Extensions.Options;
@@ -214,6 +217,22 @@ namespace DrasaLio.Tests.Web
 
 			await resources.Delete(resource.Id);
 			Assert.DoesNotContain(db.UserResources.AsNoTracking(), x => x.Name == "Export");
+		}
+
+		[Fact]
+		public async Task OnlyAnAdministratorReloadsTheProgram()
+		{
+			_host.Controller<UsersController>().Post(new UserModel { Name = "CLERK", Password = "Clerk#2025", Active = true, Roles = new List<Guid>(), Tenants = new List<Guid>() });
+			Assert.Equal(LoginResult.Success, _host.Get<ISecurity>().Login("CLERK", "Clerk#2025"));
+			int stops = 0;
+			var lifetime = Fake.Of<IHostApplicationLifetime>(new() { ["StopApplication"] = _ => stops++ });
+			var clerk = LoggedInRequest.For(new HomeController(_host.Get<ISecurity>(), Fake.Of<IWebHostEnvironment>(), null, Options.Create(new DefaultConnectionSettings()), _host.Get<IServiceProvider>(), lifetime),
+				Fake.Of<IAuthenticationService>(new() { ["SignOutAsync"] = _ => Task.CompletedTask }), _host.Get<IServiceProvider>());
+			clerk.Url = Fake.Of<IUrlHelper>();
+			clerk.HttpContext.RequestServices.GetRequiredService<IDistributedCache>().SetContextPropertiesForUser("CLERK", "", "session1", "en");
+			clerk.HttpContext.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.NameIdentifier, "CLERK"), new Claim(IdentityHelper.SessionIDKey, "session1") }, "Cookies"));
+			Assert.IsType<ForbidResult>(await clerk.Reload());
+			Assert.Equal(0, stops);
 		}
 
 		#endregion

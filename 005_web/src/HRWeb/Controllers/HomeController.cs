@@ -104,6 +104,11 @@ namespace DrasaLio.Web
         
         public async Task<ActionResult> Reload()
         {
+            RequestHelper.SetRequestContext(SessionCache, this.Security, this.User.Identity, () => IdentityHelper.Signout(this));
+            if (_security.CurrentUser == null || !_security.CurrentUser.IsInRole(_security.AdministratorRole))
+            {
+                return Forbid();
+            }
             await HttpContext.SignOutAsync("Cookies");
             _applifetime.StopApplication();
             return RedirectToAction("Start");
