@@ -80,6 +80,14 @@ namespace DrasaLio.Tests.Web
 		}
 
 		[Fact]
+		public async Task TheLastProjectIsDeletedWhileItIsCurrent()
+		{
+			using var db = Projects(out ProjectsController projects);
+			Assert.Equal(1, Assert.IsType<CreatedResult>(await projects.DeleteProject(new ChangeProjectModel { SelectedProject = "1" })).Value);
+			Assert.Empty(db.Projects);
+		}
+
+		[Fact]
 		public async Task DatabaseIsAddedAndRefreshedFromASecondSQLiteFile()
 		{
 			string file = Path.Combine(_folder, "sales.db");

@@ -119,9 +119,12 @@ namespace DrasaLio.Web
             if (currentProject == projectID)
             {
                 var newProj = await _db.Projects.FirstOrDefaultAsync();
-                SessionCache.SetString("CurrentProject", newProj.Id.ToString());
-                _db.CurrentProj = projectID;
-                currentProject = newProj.Id;
+                if (newProj != null)
+                {
+                    SessionCache.SetString("CurrentProject", newProj.Id.ToString());
+                    _db.CurrentProj = newProj.Id;
+                    currentProject = newProj.Id;
+                }
                 return this.Created("", 1);
             }
 
