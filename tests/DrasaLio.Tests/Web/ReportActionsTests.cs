@@ -144,6 +144,19 @@ namespace DrasaLio.Tests.Web
 		}
 
 		[Fact]
+		public async Task ALayoutTheStorageCannotSaveIsNotAnsweredAsSaved()
+		{
+			var designer = LoggedInRequest.For(new CustomReportDesignerController(null), _session, _host.Services);
+			designer.Request.Body = new MemoryStream();
+			new XtraReport().SaveLayoutToXml(designer.Request.Body);
+			designer.Request.Body.Position = 0;
+			_program.GetRequiredService<IHttpContextAccessor>().HttpContext = designer.HttpContext;
+			ReportStorageWebExtension.RegisterExtensionGlobal(ActivatorUtilities.CreateInstance<CustomReportStorage>(_program));
+			// saved as a new layout under a name that is the ID of no report or template
+			await Assert.ThrowsAsync<FormatException>(() => designer.SetNewData("Customers copy"));
+		}
+
+		[Fact]
 		public void ATagIsMadeRenamedFilledAndDeleted()
 		{
 			string id = Guid.NewGuid().ToString();

@@ -150,6 +150,7 @@ namespace DrasaLio.Web
             catch (Exception ex)
             {
                 _logger.Error("Error saving advanced layout.", ex);
+                throw;
             }
             return reportID;
         }
