@@ -1,10 +1,12 @@
 using DrasaLio.Security;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.SignalR;
 
 namespace DrasaLio.Web
 {
 	public class MessageHub : Hub
 	{
+		[Authorize(Policy = "Administrators")]
 		public void Send(string messagetype, string message)
 		{
 			Clients.All.SendAsync(messagetype, message);
