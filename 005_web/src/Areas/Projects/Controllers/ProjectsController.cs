@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
@@ -26,6 +27,7 @@ using DevExtreme.AspNet.Mvc;
 namespace DrasaLio.Web
 {
 
+    [Authorize(Policy = "Administrators")]
     public class ProjectsController : Controller
     {
         private DefaultConnectionSettings DefaultConnection { get; set; }
