@@ -15,6 +15,8 @@ namespace DrasaLio.Tests.Web
 	/// <summary>
 	/// Copying, exporting and importing reports through the manage-reports calls of the web program
 	/// </summary>
+	// the program's Quartz scheduler (HRScheduler) is one per process: the classes whose services make it do not run side by side
+	[Collection("HRScheduler")]
 	public class ManageReportsTests : IDisposable
 	{
 		private readonly string _folder = Path.Combine(Path.GetTempPath(), "DrasaLioManage" + Guid.NewGuid().ToString("N"));
