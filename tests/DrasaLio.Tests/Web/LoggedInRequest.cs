@@ -22,6 +22,14 @@ namespace DrasaLio.Tests.Web
 		/// </summary>
 		public static T For<T>(T controller, params object[] services) where T : ControllerBase
 		{
+			return As(UserName, controller, services);
+		}
+
+		/// <summary>
+		/// The same request for another user who has logged in
+		/// </summary>
+		public static T As<T>(string userName, T controller, params object[] services) where T : ControllerBase
+		{
 			var collection = new ServiceCollection();
 			collection.AddDistributedMemoryCache();
 			IServiceProvider program = services.OfType<IServiceProvider>().FirstOrDefault();
@@ -35,11 +43,11 @@ namespace DrasaLio.Tests.Web
 			var provider = new RequestServices(collection.BuildServiceProvider(), program);
 			// logging in keeps the user's data source in the session
 			string datasource = DrasaLio.Library.ContextHelper.GetContextValue(DrasaLio.Library.ContextHelper.CurrentDatasource) ?? "";
-			provider.GetRequiredService<IDistributedCache>().SetContextPropertiesForUser(UserName, datasource, "session1", "en");
+			provider.GetRequiredService<IDistributedCache>().SetContextPropertiesForUser(userName, datasource, "session1", "en");
 			var identity = new ClaimsIdentity(new[]
 			{
-				new Claim(ClaimTypes.NameIdentifier, UserName),
-				new Claim(ClaimTypes.Name, UserName),
+				new Claim(ClaimTypes.NameIdentifier, userName),
+				new Claim(ClaimTypes.Name, userName),
 				new Claim(IdentityHelper.SessionIDKey, "session1")
 			}, "Cookies");
 			controller.ControllerContext = new ControllerContext { HttpContext = new DefaultHttpContext { RequestServices = provider, User = new ClaimsPrincipal(identity) } };

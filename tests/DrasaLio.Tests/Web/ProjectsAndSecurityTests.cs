@@ -1,5 +1,4 @@
 using System.Data.SQLite;
-using System.Security.Claims;
 using DrasaLio.ConfigurationManager;
 using DrasaLio.ConnectionManagement;
 using DrasaLio.EFModels;
@@ -17,7 +16,6 @@ using Microsoft.AspNetCore.Mvc.ViewFeatures;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Distributed;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Extensions.Options;
@@ -234,11 +232,9 @@ namespace DrasaLio.Tests.Web
 			Assert.Equal(LoginResult.Success, _host.Get<ISecurity>().Login("CLERK", "Clerk#2025"));
 			int stops = 0;
 			var lifetime = Fake.Of<IHostApplicationLifetime>(new() { ["StopApplication"] = _ => stops++ });
-			var clerk = LoggedInRequest.For(new HomeController(_host.Get<ISecurity>(), Fake.Of<IWebHostEnvironment>(), null, Options.Create(new DefaultConnectionSettings()), _host.Get<IServiceProvider>(), lifetime),
+			var clerk = LoggedInRequest.As("CLERK", new HomeController(_host.Get<ISecurity>(), Fake.Of<IWebHostEnvironment>(), null, Options.Create(new DefaultConnectionSettings()), _host.Get<IServiceProvider>(), lifetime),
 				Fake.Of<IAuthenticationService>(new() { ["SignOutAsync"] = _ => Task.CompletedTask }), _host.Get<IServiceProvider>());
 			clerk.Url = Fake.Of<IUrlHelper>();
-			clerk.HttpContext.RequestServices.GetRequiredService<IDistributedCache>().SetContextPropertiesForUser("CLERK", "", "session1", "en");
-			clerk.HttpContext.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.NameIdentifier, "CLERK"), new Claim(IdentityHelper.SessionIDKey, "session1") }, "Cookies"));
 			Assert.IsType<ForbidResult>(await clerk.Reload());
 			Assert.Equal(0, stops);
 		}
