@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Data;
 using System.Linq;
 using DrasaLio.Library;
@@ -217,6 +218,7 @@ namespace DrasaLio.Collections
 								continue;
 							}
 							AddToCollection(item);
+							OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item));
 						}
 					}
 				}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -42,9 +43,12 @@ namespace DrasaLio.Tests.Collections
 			roles.SaveItem(everyone);
 
 			var loaded = new TestRoleCollection(provider);
+			var added = new List<object>();
+			loaded.CollectionChanged += (sender, e) => added.AddRange(e.NewItems?.Cast<object>() ?? Enumerable.Empty<object>());
 			loaded.LoadCollection();
 
 			TestRole role = Assert.Single(loaded);
+			Assert.Same(role, Assert.Single(added));
 			Assert.Equal(everyone.ID, role.ID);
 			Assert.Equal("All users", role.Name);
 			Assert.True(role.Internal);
